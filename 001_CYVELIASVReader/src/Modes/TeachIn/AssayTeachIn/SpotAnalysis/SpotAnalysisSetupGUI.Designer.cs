@@ -1,0 +1,460 @@
+namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis
+{
+    partial class SpotAnalysisSetupGUI
+    {
+        /// <summary> 
+        /// Erforderliche Designervariable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        private System.Windows.Forms.SplitContainer _splitContainer1;
+        private System.Windows.Forms.ToolStrip _toolStrip1;
+        private System.Windows.Forms.ToolStripButton _btnZoomOut;
+        private System.Windows.Forms.ToolStripButton _btnZoomIn;
+        private System.Windows.Forms.ToolStripSeparator _toolStripSeparator2;
+        private CYVELIA.LORROLIO.SVImageDisplayControl _imageDisplay;
+        private System.Windows.Forms.GroupBox _groupBox5;
+        private System.Windows.Forms.ListView _resultListView;
+        private System.Windows.Forms.ToolStripComboBox _cboImageToDisp;
+        private System.Windows.Forms.PropertyGrid _propGridSpotAnalysis;
+        private System.Windows.Forms.TextBox _txtEditResults;
+        private System.Windows.Forms.ToolStripComboBox _cboChannelConfig;
+        private System.Windows.Forms.ToolStrip _toolStripArrayLayout;
+        private System.Windows.Forms.ToolStripLabel _toolStripLblSpotAnalysis;
+        private System.Windows.Forms.ToolStripSeparator _toolStripSeparator1;
+        private System.Windows.Forms.ToolStripButton _btnSave;
+        private System.Windows.Forms.ToolStripSeparator _toolStripSeparator3;
+        private System.Windows.Forms.ToolStripSeparator _toolStripSeparator4;
+        private System.Windows.Forms.Button _btnMicroArrayPosition;
+        private System.Windows.Forms.Button _btnSaveImages;
+        private System.Windows.Forms.Button _btnApplyChanges;
+        private System.Windows.Forms.ToolStripLabel _lblChannelconfig;
+        private System.Windows.Forms.RichTextBox _txtPropertyGridHelp;
+        private System.Windows.Forms.SplitContainer _splitContainer2;
+
+
+        /// <summary> 
+        /// Verwendete Ressourcen bereinigen.
+        /// </summary>
+        /// <param name="disposing">True, wenn verwaltete Ressourcen gelöscht werden sollen; andernfalls False.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (_imageDisplay != null)
+                {
+                    _imageDisplay.Dispose();
+                }
+                _emptyImage.Dispose();
+                if (_displayedImage != null)
+                {
+                    _displayedImage.Dispose();
+                    _displayedImage = null;
+                }
+                if (_imageBuffer != null)
+                {
+                    _imageBuffer.Dispose();
+                }
+                if (_channelImageBuffers != null)
+                {
+                    foreach (var image in _channelImageBuffers)
+                    {
+                        image.Dispose();
+                    }
+                }
+
+                if (components != null) { components.Dispose(); }
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Komponenten-Designer generierter Code
+
+        /// <summary> 
+        /// Erforderliche Methode für die Designerunterstützung. 
+        /// Der Inhalt der Methode darf nicht mit dem Code-Editor geändert werden.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this._splitContainer1 = new System.Windows.Forms.SplitContainer();
+            this._splitContainer2 = new System.Windows.Forms.SplitContainer();
+            this._propGridSpotAnalysis = new System.Windows.Forms.PropertyGrid();
+            this._txtPropertyGridHelp = new System.Windows.Forms.RichTextBox();
+            this._toolStripArrayLayout = new System.Windows.Forms.ToolStrip();
+            this._toolStripLblSpotAnalysis = new System.Windows.Forms.ToolStripLabel();
+            this._toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+            this._btnSave = new System.Windows.Forms.ToolStripButton();
+            this._toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
+            this._btnApplyChanges = new System.Windows.Forms.Button();
+            this._toolStrip1 = new System.Windows.Forms.ToolStrip();
+            this._btnZoomOut = new System.Windows.Forms.ToolStripButton();
+            this._btnZoomIn = new System.Windows.Forms.ToolStripButton();
+            this._toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
+            this._cboImageToDisp = new System.Windows.Forms.ToolStripComboBox();
+            this._toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
+            this._lblChannelconfig = new System.Windows.Forms.ToolStripLabel();
+            this._cboChannelConfig = new System.Windows.Forms.ToolStripComboBox();
+            this._imageDisplay = new CYVELIA.LORROLIO.SVImageDisplayControl();
+            this._btnMicroArrayPosition = new System.Windows.Forms.Button();
+            this._btnSaveImages = new System.Windows.Forms.Button();
+            this._groupBox5 = new System.Windows.Forms.GroupBox();
+            this._txtEditResults = new System.Windows.Forms.TextBox();
+            this._resultListView = new System.Windows.Forms.ListView();
+            ((System.ComponentModel.ISupportInitialize)(this._splitContainer1)).BeginInit();
+            this._splitContainer1.Panel1.SuspendLayout();
+            this._splitContainer1.Panel2.SuspendLayout();
+            this._splitContainer1.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this._splitContainer2)).BeginInit();
+            this._splitContainer2.Panel1.SuspendLayout();
+            this._splitContainer2.Panel2.SuspendLayout();
+            this._splitContainer2.SuspendLayout();
+            this._toolStripArrayLayout.SuspendLayout();
+            this._toolStrip1.SuspendLayout();
+            this._groupBox5.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // _splitContainer1
+            // 
+            this._splitContainer1.Anchor = ((System.Windows.Forms.AnchorStyles) ((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this._splitContainer1.BackColor = System.Drawing.SystemColors.Control;
+            this._splitContainer1.Location = new System.Drawing.Point(3, 3);
+            this._splitContainer1.Name = "_splitContainer1";
+            this._splitContainer1.Orientation = System.Windows.Forms.Orientation.Horizontal;
+            // 
+            // _splitContainer1.Panel1
+            // 
+            this._splitContainer1.Panel1.Controls.Add(this._splitContainer2);
+            this._splitContainer1.Panel1.Controls.Add(this._toolStripArrayLayout);
+            this._splitContainer1.Panel1.Controls.Add(this._btnApplyChanges);
+            this._splitContainer1.Panel1.Controls.Add(this._toolStrip1);
+            this._splitContainer1.Panel1.Controls.Add(this._imageDisplay);
+            this._splitContainer1.Panel1.Controls.Add(this._btnMicroArrayPosition);
+            this._splitContainer1.Panel1.Controls.Add(this._btnSaveImages);
+            // 
+            // _splitContainer1.Panel2
+            // 
+            this._splitContainer1.Panel2.BackColor = System.Drawing.SystemColors.Window;
+            this._splitContainer1.Panel2.Controls.Add(this._groupBox5);
+            this._splitContainer1.Size = new System.Drawing.Size(1103, 1017);
+            this._splitContainer1.SplitterDistance = 683;
+            this._splitContainer1.SplitterWidth = 6;
+            this._splitContainer1.TabIndex = 10;
+            // 
+            // _splitContainer2
+            // 
+            this._splitContainer2.Anchor = ((System.Windows.Forms.AnchorStyles) (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this._splitContainer2.Location = new System.Drawing.Point(705, 36);
+            this._splitContainer2.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this._splitContainer2.Name = "_splitContainer2";
+            this._splitContainer2.Orientation = System.Windows.Forms.Orientation.Horizontal;
+            // 
+            // _splitContainer2.Panel1
+            // 
+            this._splitContainer2.Panel1.Controls.Add(this._propGridSpotAnalysis);
+            // 
+            // _splitContainer2.Panel2
+            // 
+            this._splitContainer2.Panel2.Controls.Add(this._txtPropertyGridHelp);
+            this._splitContainer2.Size = new System.Drawing.Size(391, 527);
+            this._splitContainer2.SplitterDistance = 344;
+            this._splitContainer2.SplitterWidth = 6;
+            this._splitContainer2.TabIndex = 70;
+            // 
+            // _propGridSpotAnalysis
+            // 
+            this._propGridSpotAnalysis.BackColor = System.Drawing.SystemColors.Control;
+            this._propGridSpotAnalysis.Dock = System.Windows.Forms.DockStyle.Fill;
+            this._propGridSpotAnalysis.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte) (0)));
+            this._propGridSpotAnalysis.HelpVisible = false;
+            this._propGridSpotAnalysis.LineColor = System.Drawing.Color.LightSteelBlue;
+            this._propGridSpotAnalysis.Location = new System.Drawing.Point(0, 0);
+            this._propGridSpotAnalysis.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this._propGridSpotAnalysis.Name = "_propGridSpotAnalysis";
+            this._propGridSpotAnalysis.PropertySort = System.Windows.Forms.PropertySort.NoSort;
+            this._propGridSpotAnalysis.Size = new System.Drawing.Size(391, 344);
+            this._propGridSpotAnalysis.TabIndex = 36;
+            this._propGridSpotAnalysis.ToolbarVisible = false;
+            this._propGridSpotAnalysis.ViewBackColor = System.Drawing.Color.Beige;
+            this._propGridSpotAnalysis.SelectedGridItemChanged += new System.Windows.Forms.SelectedGridItemChangedEventHandler(this._propGridSpotAnalysis_SelectedGridItemChanged);
+            // 
+            // _txtPropertyGridHelp
+            // 
+            this._txtPropertyGridHelp.Dock = System.Windows.Forms.DockStyle.Fill;
+            this._txtPropertyGridHelp.Location = new System.Drawing.Point(0, 0);
+            this._txtPropertyGridHelp.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this._txtPropertyGridHelp.Name = "_txtPropertyGridHelp";
+            this._txtPropertyGridHelp.ReadOnly = true;
+            this._txtPropertyGridHelp.ScrollBars = System.Windows.Forms.RichTextBoxScrollBars.ForcedVertical;
+            this._txtPropertyGridHelp.Size = new System.Drawing.Size(391, 177);
+            this._txtPropertyGridHelp.TabIndex = 69;
+            this._txtPropertyGridHelp.Text = "";
+            // 
+            // _toolStripArrayLayout
+            // 
+            this._toolStripArrayLayout.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this._toolStripArrayLayout.AutoSize = false;
+            this._toolStripArrayLayout.Dock = System.Windows.Forms.DockStyle.None;
+            this._toolStripArrayLayout.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
+            this._toolStripArrayLayout.ImageScalingSize = new System.Drawing.Size(24, 24);
+            this._toolStripArrayLayout.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this._toolStripLblSpotAnalysis,
+            this._toolStripSeparator1,
+            this._btnSave,
+            this._toolStripSeparator3});
+            this._toolStripArrayLayout.Location = new System.Drawing.Point(707, 5);
+            this._toolStripArrayLayout.Name = "_toolStripArrayLayout";
+            this._toolStripArrayLayout.Padding = new System.Windows.Forms.Padding(0, 0, 2, 0);
+            this._toolStripArrayLayout.Size = new System.Drawing.Size(390, 30);
+            this._toolStripArrayLayout.TabIndex = 67;
+            this._toolStripArrayLayout.Text = "toolStrip1";
+            // 
+            // _toolStripLblSpotAnalysis
+            // 
+            this._toolStripLblSpotAnalysis.Font = new System.Drawing.Font("Tahoma", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte) (0)));
+            this._toolStripLblSpotAnalysis.ForeColor = System.Drawing.SystemColors.HotTrack;
+            this._toolStripLblSpotAnalysis.Name = "_toolStripLblSpotAnalysis";
+            this._toolStripLblSpotAnalysis.Size = new System.Drawing.Size(145, 27);
+            this._toolStripLblSpotAnalysis.Text = "Spot Analysis";
+            // 
+            // _toolStripSeparator1
+            // 
+            this._toolStripSeparator1.Name = "_toolStripSeparator1";
+            this._toolStripSeparator1.Size = new System.Drawing.Size(6, 30);
+            // 
+            // _btnSave
+            // 
+            this._btnSave.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this._btnSave.Image = global::CYVELIA.SVReader.Properties.Resources.save_24x241;
+            this._btnSave.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
+            this._btnSave.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this._btnSave.Name = "_btnSave";
+            this._btnSave.Size = new System.Drawing.Size(28, 27);
+            this._btnSave.Text = "Save";
+            this._btnSave.Click += new System.EventHandler(this.m_toolStripBtnSave_Click);
+            // 
+            // _toolStripSeparator3
+            // 
+            this._toolStripSeparator3.Name = "_toolStripSeparator3";
+            this._toolStripSeparator3.Size = new System.Drawing.Size(6, 30);
+            // 
+            // _btnApplyChanges
+            // 
+            this._btnApplyChanges.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this._btnApplyChanges.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte) (0)));
+            this._btnApplyChanges.Location = new System.Drawing.Point(707, 647);
+            this._btnApplyChanges.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this._btnApplyChanges.Name = "_btnApplyChanges";
+            this._btnApplyChanges.Size = new System.Drawing.Size(390, 30);
+            this._btnApplyChanges.TabIndex = 68;
+            this._btnApplyChanges.Text = "Apply changes";
+            this._btnApplyChanges.UseVisualStyleBackColor = true;
+            this._btnApplyChanges.Click += new System.EventHandler(this.m_applyChangesButton_Click);
+            // 
+            // _toolStrip1
+            // 
+            this._toolStrip1.Anchor = ((System.Windows.Forms.AnchorStyles) (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this._toolStrip1.AutoSize = false;
+            this._toolStrip1.Dock = System.Windows.Forms.DockStyle.None;
+            this._toolStrip1.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
+            this._toolStrip1.ImageScalingSize = new System.Drawing.Size(24, 24);
+            this._toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this._btnZoomOut,
+            this._btnZoomIn,
+            this._toolStripSeparator2,
+            this._cboImageToDisp,
+            this._toolStripSeparator4,
+            this._lblChannelconfig,
+            this._cboChannelConfig});
+            this._toolStrip1.Location = new System.Drawing.Point(4, 5);
+            this._toolStrip1.Name = "_toolStrip1";
+            this._toolStrip1.Padding = new System.Windows.Forms.Padding(0, 0, 2, 0);
+            this._toolStrip1.Size = new System.Drawing.Size(703, 30);
+            this._toolStrip1.TabIndex = 3;
+            this._toolStrip1.Text = "toolStrip1";
+            // 
+            // _btnZoomOut
+            // 
+            this._btnZoomOut.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this._btnZoomOut.Image = global::CYVELIA.SVReader.Properties.Resources.zoom_out_24x24;
+            this._btnZoomOut.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
+            this._btnZoomOut.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this._btnZoomOut.Name = "_btnZoomOut";
+            this._btnZoomOut.Size = new System.Drawing.Size(28, 27);
+            this._btnZoomOut.Text = "Zoom Out";
+            this._btnZoomOut.Click += new System.EventHandler(this.OnToolStripBtnZoomOut_Click);
+            // 
+            // _btnZoomIn
+            // 
+            this._btnZoomIn.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this._btnZoomIn.Image = global::CYVELIA.SVReader.Properties.Resources.zoom_in_24x24;
+            this._btnZoomIn.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
+            this._btnZoomIn.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this._btnZoomIn.Name = "_btnZoomIn";
+            this._btnZoomIn.Size = new System.Drawing.Size(28, 27);
+            this._btnZoomIn.Text = "Zoom In";
+            this._btnZoomIn.Click += new System.EventHandler(this.OnToolStripBtnZoomIn_Click);
+            // 
+            // _toolStripSeparator2
+            // 
+            this._toolStripSeparator2.Name = "_toolStripSeparator2";
+            this._toolStripSeparator2.Size = new System.Drawing.Size(6, 30);
+            // 
+            // _cboImageToDisp
+            // 
+            this._cboImageToDisp.AutoSize = false;
+            this._cboImageToDisp.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this._cboImageToDisp.Margin = new System.Windows.Forms.Padding(0);
+            this._cboImageToDisp.Name = "_cboImageToDisp";
+            this._cboImageToDisp.Size = new System.Drawing.Size(100, 33);
+            this._cboImageToDisp.SelectedIndexChanged += new System.EventHandler(this.OnComboImageToDisplay_SelectionChanged);
+            // 
+            // _toolStripSeparator4
+            // 
+            this._toolStripSeparator4.Name = "_toolStripSeparator4";
+            this._toolStripSeparator4.Size = new System.Drawing.Size(6, 30);
+            // 
+            // _lblChannelconfig
+            // 
+            this._lblChannelconfig.Name = "_lblChannelconfig";
+            this._lblChannelconfig.Size = new System.Drawing.Size(132, 27);
+            this._lblChannelconfig.Text = "ChannelConfig:";
+            // 
+            // _cboChannelConfig
+            // 
+            this._cboChannelConfig.AutoSize = false;
+            this._cboChannelConfig.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this._cboChannelConfig.Margin = new System.Windows.Forms.Padding(0);
+            this._cboChannelConfig.Name = "_cboChannelConfig";
+            this._cboChannelConfig.Size = new System.Drawing.Size(105, 33);
+            this._cboChannelConfig.SelectedIndexChanged += new System.EventHandler(this.OnChannelSelectChanged);
+            // 
+            // _imageDisplay
+            // 
+            this._imageDisplay.Anchor = ((System.Windows.Forms.AnchorStyles) ((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this._imageDisplay.BackColor = System.Drawing.SystemColors.Control;
+            this._imageDisplay.FalseColorMode = CYVELIA.LORROLIO.SVImageDisplayControl.eFalseColorMode.StretchedImage;
+            this._imageDisplay.Location = new System.Drawing.Point(0, 36);
+            this._imageDisplay.Margin = new System.Windows.Forms.Padding(6, 8, 6, 8);
+            this._imageDisplay.MouseLBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseLBtnMode.ZoomRect;
+            this._imageDisplay.MouseRBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseRBtnMode.Drag;
+            this._imageDisplay.MouseWheelMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseWheelMode.Zoom;
+            this._imageDisplay.Name = "_imageDisplay";
+            this._imageDisplay.OptimizationMode = CYVELIA.LORROLIO.SVImageDisplayControl.eOptimizationMode.Linear;
+            this._imageDisplay.ShowGOOs = true;
+            this._imageDisplay.ShowIGOOs = true;
+            this._imageDisplay.ShowInfoText = false;
+            this._imageDisplay.ShowOptimizationCombo = false;
+            this._imageDisplay.ShowUserLimitEdits = false;
+            this._imageDisplay.Size = new System.Drawing.Size(697, 641);
+            this._imageDisplay.TabIndex = 2;
+            this._imageDisplay.ZoomFactor = 1D;
+            this._imageDisplay.MouseInteraction += new System.EventHandler<CYVELIA.LORROLIO.SVImageDisplayControl.SVMouseEventArgs>(this.m_ImageDisplay_MouseInteraction);
+            // 
+            // _btnMicroArrayPosition
+            // 
+            this._btnMicroArrayPosition.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this._btnMicroArrayPosition.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte) (0)));
+            this._btnMicroArrayPosition.Image = global::CYVELIA.SVReader.Properties.Resources.Plate;
+            this._btnMicroArrayPosition.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this._btnMicroArrayPosition.Location = new System.Drawing.Point(870, 570);
+            this._btnMicroArrayPosition.Margin = new System.Windows.Forms.Padding(2);
+            this._btnMicroArrayPosition.Name = "_btnMicroArrayPosition";
+            this._btnMicroArrayPosition.Size = new System.Drawing.Size(227, 70);
+            this._btnMicroArrayPosition.TabIndex = 60;
+            this._btnMicroArrayPosition.Text = "Microarray position";
+            this._btnMicroArrayPosition.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this._btnMicroArrayPosition.UseVisualStyleBackColor = true;
+            this._btnMicroArrayPosition.Click += new System.EventHandler(this.m_microArrayPositionButton_Click);
+            // 
+            // _btnSaveImages
+            // 
+            this._btnSaveImages.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this._btnSaveImages.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte) (0)));
+            this._btnSaveImages.Location = new System.Drawing.Point(705, 570);
+            this._btnSaveImages.Margin = new System.Windows.Forms.Padding(2);
+            this._btnSaveImages.Name = "_btnSaveImages";
+            this._btnSaveImages.Size = new System.Drawing.Size(164, 33);
+            this._btnSaveImages.TabIndex = 26;
+            this._btnSaveImages.Text = "Save Images...";
+            this._btnSaveImages.UseVisualStyleBackColor = true;
+            this._btnSaveImages.Click += new System.EventHandler(this.m_saveImagesButton_Click);
+            // 
+            // _groupBox5
+            // 
+            this._groupBox5.BackColor = System.Drawing.SystemColors.Control;
+            this._groupBox5.Controls.Add(this._txtEditResults);
+            this._groupBox5.Controls.Add(this._resultListView);
+            this._groupBox5.Dock = System.Windows.Forms.DockStyle.Fill;
+            this._groupBox5.Location = new System.Drawing.Point(0, 0);
+            this._groupBox5.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this._groupBox5.Name = "_groupBox5";
+            this._groupBox5.Padding = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this._groupBox5.Size = new System.Drawing.Size(1103, 328);
+            this._groupBox5.TabIndex = 8;
+            this._groupBox5.TabStop = false;
+            this._groupBox5.Text = "Results";
+            // 
+            // _txtEditResults
+            // 
+            this._txtEditResults.Location = new System.Drawing.Point(504, 75);
+            this._txtEditResults.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this._txtEditResults.Name = "_txtEditResults";
+            this._txtEditResults.Size = new System.Drawing.Size(148, 26);
+            this._txtEditResults.TabIndex = 1;
+            this._txtEditResults.Visible = false;
+            this._txtEditResults.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txtEditResults_KeyPress);
+            this._txtEditResults.Leave += new System.EventHandler(this.txtEditResults_Leave);
+            // 
+            // _resultListView
+            // 
+            this._resultListView.BackColor = System.Drawing.Color.Beige;
+            this._resultListView.Dock = System.Windows.Forms.DockStyle.Fill;
+            this._resultListView.FullRowSelect = true;
+            this._resultListView.GridLines = true;
+            this._resultListView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
+            this._resultListView.LabelEdit = true;
+            this._resultListView.Location = new System.Drawing.Point(4, 24);
+            this._resultListView.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this._resultListView.Name = "_resultListView";
+            this._resultListView.Size = new System.Drawing.Size(1095, 299);
+            this._resultListView.TabIndex = 0;
+            this._resultListView.UseCompatibleStateImageBehavior = false;
+            this._resultListView.View = System.Windows.Forms.View.Details;
+            this._resultListView.MouseClick += new System.Windows.Forms.MouseEventHandler(this.m_ResultListView_MouseClick);
+            // 
+            // SpotAnalysisSetupGUI
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
+            this.Controls.Add(this._splitContainer1);
+            this.Margin = new System.Windows.Forms.Padding(0);
+            this.Name = "SpotAnalysisSetupGUI";
+            this.Size = new System.Drawing.Size(1111, 1026);
+            this._splitContainer1.Panel1.ResumeLayout(false);
+            this._splitContainer1.Panel2.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this._splitContainer1)).EndInit();
+            this._splitContainer1.ResumeLayout(false);
+            this._splitContainer2.Panel1.ResumeLayout(false);
+            this._splitContainer2.Panel2.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this._splitContainer2)).EndInit();
+            this._splitContainer2.ResumeLayout(false);
+            this._toolStripArrayLayout.ResumeLayout(false);
+            this._toolStripArrayLayout.PerformLayout();
+            this._toolStrip1.ResumeLayout(false);
+            this._toolStrip1.PerformLayout();
+            this._groupBox5.ResumeLayout(false);
+            this._groupBox5.PerformLayout();
+            this.ResumeLayout(false);
+
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CYVELIA.Misc
+{
+	public class TransportLayerClosedException : Exception
+	{
+		public TransportLayerClosedException() {}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Valrarix.ArrayReader.RemoteControl {
+    internal interface IRemoteControlDeserializer : System.IDisposable {
+
+        T Deserialize<T>();
+
+    }
+}

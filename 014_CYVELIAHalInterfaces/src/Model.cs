@@ -1,0 +1,29 @@
+namespace CYVELIA.Hal.Interfaces
+{
+  /// <summary>
+  /// The instrument models
+  /// </summary>
+  public enum Model
+  {
+    /// <summary>
+    /// Indicates an undefined model
+    /// </summary>
+    Undefined,
+    /// <summary>
+    /// Clair
+    /// </summary>
+    Clair,
+    /// <summary>
+    /// Flair
+    /// </summary>
+    Flair,
+    /// <summary>
+    /// Car - autoloading
+    /// </summary>
+    CAR,
+    /// <summary>
+    /// Clair Reflex
+    /// </summary>
+    ClairReflex
+  }
+}

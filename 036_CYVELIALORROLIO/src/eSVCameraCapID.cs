@@ -1,0 +1,37 @@
+namespace CYVELIA.LORROLIO
+{
+	/// <summary>
+	/// Values are explicit and grouped by tens per subsystem, so new identifiers must not reuse an
+	/// existing number; numeric order differs from declaration order.
+	/// </summary>
+	public enum eSVCameraCapID
+	{
+		COLOR_BLUE_GAIN = 93,
+		COLOR_GREEN_GAIN = 92,
+		COLOR_RED_GAIN = 91,
+		SERVICE_ENABLE_TEST_IMG = 80,
+		COOLER_IS_CUR_TEMP_OK = 74,
+		COOLER_LEVEL_TEMP_OK = 73,
+		COOLER_CUR_TEMP = 72,
+		COOLER_REF_TEMP = 71,
+		COOLER_ENABLE = 70,
+		SHUTTER_DELAY = 61,
+		SHUTTER_ENABLE = 60,
+		TRIGGER_MODE = 50,
+		BLACKLEVEL_ENABLE_CORR = 43,
+		BLACKLEVEL_VALUE_FS = 42,
+		BLACKLEVEL_VALUE_HQ = 41,
+		BLACKLEVEL_VALUE = 40,
+		SYSTEM_CMG = 27,
+		SYSTEM_ENABLE_CONTCLEAR = 33,
+		SYSTEM_PAUSE_TIME = 32,
+		SYSTEM_VERT_CLEAR_BUNDLING = 31,
+		SYSTEM_ENABLE_PRECLEAR = 30,
+		SAMPLING_SUBSAMPLE_XY = 24,
+		SAMPLING_BINNING_XY = 21,
+		SAMPLING_SCAN_MODE = 20,
+		BASE_ROI = 12,
+		BASE_EXPOSURE = 11,
+		BASE_GAIN = 10
+	}
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using CYVELIA.ArrayReaderImaging.ImageSource;
+using CYVELIA.LORROLIO;
+using NUnit.Framework;
+using CYVELIA.SVReader;
+
+namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
+{
+    class TestBase
+    {
+        protected FileImageSource _fileImageSourceDark;
+        protected List<Tuple<CSVImage, int, int>> _tilesDark;
+        protected List<Tuple<CSVImage, int, int>> _tilesBright;
+        protected CSVImage _expectedImageDark;
+        protected CSVImage _expectedImageBright;
+        protected StitchingController.TileParameters _tileParametersDark;
+        protected StitchingController.TileParameters _tileParametersBright;
+        protected List<IRegistration> _registrationAlgos;
+        protected List<ITilePositionOptimization> _optimizationsAlgos;
+
+        /// <summary>
+        /// This runs before every test, so the reference images are reloaded and cut again each
+        /// time.
+        /// </summary>
+        [SetUp]
+        public void Init()
+        {
+            CreateExpectedImages();
+            _tileParametersDark = CreateTiles(_expectedImageDark, true);
+            _tileParametersBright = CreateTiles(_expectedImageBright, false);
+
+            InitOptimizationAlgos();
+            InitRegistrationAlgos();
+        }
+
+        /// <summary>
+        /// This fills the registration list, and the method below fills the optimization list. Init
+        /// calls both, so each test gets every variant.
+        /// </summary>
+        public void InitOptimizationAlgos()
+        {
+            _registrationAlgos = new List<IRegistration>();
+            _registrationAlgos.Add(new TMWeightEdges() as IRegistration);
+            _registrationAlgos.Add(new TMOnFIlteredEdgesAndFilterWeights() as IRegistration);
+            _registrationAlgos.Add(new TMWithSobelAndDustFilter() as IRegistration);
+            _registrationAlgos.Add(new TMWeightFilteredEdges() as IRegistration);
+        }
+
+        public void InitRegistrationAlgos()
+        {
+            _optimizationsAlgos = new List<ITilePositionOptimization>();
+            _optimizationsAlgos.Add(new AverageOffsetOptimization() as ITilePositionOptimization);
+            _optimizationsAlgos.Add(new MinimumSpanningTreeOptimization() as ITilePositionOptimization);
+            _optimizationsAlgos.Add(new HighestRegQualityOptimization() as ITilePositionOptimization);
+            _optimizationsAlgos.Add(new TopLeftOffsetOptimization() as ITilePositionOptimization);
+        }
+
+        /// <summary>
+        /// This disposes the reference images and every tile cut from them.
+        /// </summary>
+        [TearDown]
+        public void Cleanup()
+        {
+            _expectedImageDark.DisposeIfNotNull();
+            _expectedImageBright.DisposeIfNotNull();
+            foreach (var image in _tilesDark)
+            {
+                image.Item1.DisposeIfNotNull();
+            }
+            foreach (var image in _tilesBright)
+            {
+                image.Item1.DisposeIfNotNull();
+            }
+        }
+
+        /// <summary>
+        /// Creates the two source images for the tests.
+        /// </summary>
+        public void CreateExpectedImages()
+        {
+            _expectedImageDark = new CSVImage();
+
+            _expectedImageDark.Create(@"\\fileserver.example\share\testdata\imgBlack.tif");
+
+            _expectedImageBright = new CSVImage();
+            _expectedImageBright.Create(@"\\fileserver.example\share\testdata\imgWhite.tif");
+        }
+
+        /// <summary>
+        /// cutting an image in tileCountX * tileCountY pieces of width * height pixels with a pitch of tileWidth * tileHeight --> overlapping
+        /// </summary>
+        /// <param name="img">source image</param>
+        public StitchingController.TileParameters CreateTiles(CSVImage img, bool backgroundIsDark)
+        {
+            // A 300 px tile size with a 200 px pitch gives 100 px overlaps. Three by two tiles
+            // cover 200*2+300 = 700 by 200+300 = 500, which matches the user image size below.
+            int tileWidth = 200;
+            int tileHeight = 200;
+            uint tileCountX = 3;
+            uint tileCountY = 2;
+            uint width = 300;
+            uint height = 300;
+            if (backgroundIsDark)
+            {
+                _tilesDark = new List<Tuple<CSVImage, int, int>>();
+            }
+            else
+            {
+                _tilesBright = new List<Tuple<CSVImage, int, int>>();
+            }
+            Point startPoint = new Point(0, 0);
+            for (int y = 0; y < tileCountY; y++)
+            {
+                startPoint.X = 0;
+                for (int x = 0; x < tileCountX; x++)
+                {
+                    // Each ROI must lie inside the source image, so the reference images must be
+                    // at least 700 by 500.
+                    using (var roi = new CSVImageROI(startPoint, width, height, img))
+                    {
+                        CSVImage cutImage = new CSVImage();
+                        cutImage.Create(roi);
+                        if (backgroundIsDark)
+                        {
+                            _tilesDark.Add(new Tuple<CSVImage, int, int>(cutImage, x, y));
+                        }
+                        else
+                        {
+                            _tilesBright.Add(new Tuple<CSVImage, int, int>(cutImage, x, y));
+                        }
+                        // Every tile is also written to a file named by its grid position.
+                        cutImage.SaveToFile("d:\\img_" + x + "_" + y + ".Tif", eSVImageFileFormat.Tif);
+                    }
+                    startPoint.X = startPoint.X + tileWidth;
+                }
+                startPoint.Y = startPoint.Y + tileHeight;
+            }
+
+            // One channel is used, with the pitch as DistX/DistY. MaxDisplacement 20 and a match
+            // region of 60 fit inside the 100 px overlap.
+            var tileParameters = new StitchingController.TileParameters(1, (int)tileCountX, (int)tileCountY, tileWidth, tileHeight,
+                new Size(700, 500), backgroundIsDark, new Size(20, 20), new Size(60, 60), new Size(50, 50),"","");
+
+            return tileParameters;
+        }
+    }
+}

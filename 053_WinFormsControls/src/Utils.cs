@@ -1,0 +1,53 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+
+namespace WinFormsControls
+{
+    public class Utils
+    {
+       /// <summary>
+       /// Throws if the type has no property named propertyName, since the lookup then yields null.
+       /// </summary>
+       public static void SetBrowsable(Type t, string propertyName, bool value)
+        {
+            //get the attributes for the property
+            AttributeCollection attributes = TypeDescriptor.GetProperties(t)[propertyName].Attributes;
+
+            //find the BrowsableAttribute for the property
+            BrowsableAttribute browsableAttr = (BrowsableAttribute)attributes[typeof(BrowsableAttribute)];
+
+            //get a reference to the private field that you want to change
+            FieldInfo fld = browsableAttr.GetType().GetField("browsable", BindingFlags.Instance |
+                                                           BindingFlags.NonPublic);
+
+            //change its value and you're done
+            if (fld != null)
+            {
+                // The change reaches every instance of the type, because the attribute object is
+                // shared through the type's cached property descriptors.
+                fld.SetValue(browsableAttr, value);
+            }
+        }
+
+        public static void SetReadonly(Type t, string propertyName, bool value)
+        {
+            //get the attributes for the property
+            AttributeCollection attributes = TypeDescriptor.GetProperties(t)[propertyName].Attributes;
+
+            //find the readonlyAttribute for the property
+            ReadOnlyAttribute roAttr = (ReadOnlyAttribute)attributes[typeof(ReadOnlyAttribute)];
+
+            //get a reference to the private field that you want to change
+            FieldInfo fld = roAttr.GetType().GetField("isReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
+
+            //change its value and you're done
+            if (fld != null)
+            {
+                // Like SetBrowsable, this affects all instances of the type and silently does
+                // nothing if the field is missing.
+                fld.SetValue(roAttr, value);
+            }
+        }
+    }
+}
