@@ -9,12 +9,12 @@ namespace CYVELIA.Lib.Logging
     /// </summary>
     public static class SVLogger
     {
-        private static readonly ILog Log;
+        private static readonly ILog Logger;
 
         static SVLogger()
         {
             // configuration occurs in startup code of main assembly
-            Log = log4net.LogManager.GetLogger(Assembly.GetCallingAssembly(), "SVLogger");
+            Logger = log4net.LogManager.GetLogger(Assembly.GetCallingAssembly(), "SVLogger");
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace CYVELIA.Lib.Logging
         /// </summary>
         public static bool IsDebugEnabled
         {
-            get { return Log.IsDebugEnabled; }
+            get { return Logger.IsDebugEnabled; }
         }
         
         /// <summary>
@@ -32,9 +32,9 @@ namespace CYVELIA.Lib.Logging
         /// <param name="ex">Exception</param>
         public static void Debug(string message, Exception ex = null)
         {
-            if (Log.IsDebugEnabled)
+            if (Logger.IsDebugEnabled)
             {
-                Log.Debug(message, ex);
+                Logger.Debug(message, ex);
             }
         }
         
@@ -45,9 +45,9 @@ namespace CYVELIA.Lib.Logging
         /// <param name="ex">Exception</param>
         public static void Info(string message, Exception ex = null)
         {
-            if (Log.IsInfoEnabled)
+            if (Logger.IsInfoEnabled)
             {
-                Log.Info(message, ex);
+                Logger.Info(message, ex);
             }
         }
 
@@ -58,9 +58,9 @@ namespace CYVELIA.Lib.Logging
         /// <param name="ex">Exception</param>
         public static void Warn(string message, Exception ex = null)
         {
-            if (Log.IsWarnEnabled) 
+            if (Logger.IsWarnEnabled) 
             {
-                Log.Warn(message, ex);
+                Logger.Warn(message, ex);
             }
         }
 
@@ -81,9 +81,36 @@ namespace CYVELIA.Lib.Logging
         /// <param name="ex">Exception</param>
         public static void Error(string message, Exception ex = null)
         {
-            if (Log.IsErrorEnabled) 
+            if (Logger.IsErrorEnabled) 
             {
-                Log.Error(message, ex);
+                Logger.Error(message, ex);
+            }
+        }
+
+        /// <summary>
+        /// Log a message with the given level
+        /// </summary>
+        /// <param name="level">Level</param>
+        /// <param name="message">Message</param>
+        public static void Log(eSVLogLevel level, string message)
+        {
+            switch (level)
+            {
+                case eSVLogLevel.Warning:
+                    Warn(message);
+                    break;
+                case eSVLogLevel.Error:
+                    Error(message);
+                    break;
+                case eSVLogLevel.Fatal:
+                    Fatal(message);
+                    break;
+                case eSVLogLevel.Information:
+                    Info(message);
+                    break;
+                default:
+                    Debug(message);
+                    break;
             }
         }
 
@@ -94,9 +121,9 @@ namespace CYVELIA.Lib.Logging
         /// <param name="ex">Exception</param>
         public static void Fatal(string message, Exception ex = null)
         {
-            if (Log.IsFatalEnabled) 
+            if (Logger.IsFatalEnabled) 
             {
-                Log.Fatal(message, ex);
+                Logger.Fatal(message, ex);
             }
         }
 
