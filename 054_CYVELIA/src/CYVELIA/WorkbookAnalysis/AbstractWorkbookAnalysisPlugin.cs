@@ -267,6 +267,23 @@ namespace CYVELIA.WorkbookAnalysis
 
 			return data;
 		}
+
+		/// <summary>
+		/// Writes the context's parameters of the channel, one per row from row 1: the name in
+		/// column A, the value in the given column (1-based) of the parameter worksheet.
+		/// </summary>
+		protected void InsertParameterData(string channelId, WorkbookAnalysisConfig config, Workbook workbook, int index, int column)
+		{
+			Worksheet sheet = ExcelWorkbookHelper.GetWorksheet(workbook, config.ParameterWorksheetName);
+			Range origin = sheet["A1", Missing.Value];
+			int row = 1;
+			foreach (var parameter in _context.GetParameters(channelId, index))
+			{
+				origin[row, 1] = parameter.Key;
+				origin[row, column] = parameter.Value;
+				row++;
+			}
+		}
 	}
 
 	internal static class ExcelWorkbookHelper
@@ -296,6 +313,30 @@ namespace CYVELIA.WorkbookAnalysis
 				throw new SVException(string.Format("Workbook \"{0}\" can't be opened", workbookFileName));
 			}
 			return workbook;
+		}
+
+		/// <summary>
+		/// The worksheet of that name; a missing one is added after the last sheet.
+		/// </summary>
+		internal static Worksheet GetWorksheet(Workbook workbook, string worksheetName)
+		{
+			Sheets sheets = workbook.Worksheets;
+			for (int i = 1; i <= sheets.Count; i++)
+			{
+				Worksheet sheet = (Worksheet) sheets[i];
+				if (sheet.Name == worksheetName)
+				{
+					return sheet;
+				}
+			}
+			Worksheet added = (Worksheet) sheets.Add(Missing.Value, sheets[sheets.Count], Missing.Value, Missing.Value);
+			added.Name = worksheetName;
+			return added;
+		}
+
+		internal static Range GetWorksheetRange(Workbook workbook, string worksheetName, string cell1, string cell2)
+		{
+			return GetWorksheet(workbook, worksheetName)[cell1, cell2];
 		}
 
 		internal static void Copy(Range source, Range dest)

@@ -13,10 +13,6 @@ using Microsoft.Office.Interop.Excel;
 
 using CYVELIA.SVLib;
 using CYVELIA.AR.PlugIn;
-using CYVELIA.AR.PlugIn.Chart;
-using CYVELIA.AR.PlugIn.RackLib;
-using CYVELIA.AR.PlugIn.Report;
-using CYVELIA.AR.PlugIn.ScanLib;
 using CYVELIA.AR.PlugIn.Workbook;
 
 using Excel = Microsoft.Office.Interop.Excel;
