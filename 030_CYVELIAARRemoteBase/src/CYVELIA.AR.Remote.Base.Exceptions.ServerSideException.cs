@@ -39,7 +39,15 @@ namespace CYVELIA.AR.Remote.Base
         /// </summary>
         protected ServerSideException(SerializationInfo info, StreamingContext context)
             : base(info, context)
-        { }
+        {
+            PreviousStacktrace = info.GetString("PreviousStacktrace");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("PreviousStacktrace", PreviousStacktrace);
+        }
     }
 
 }
