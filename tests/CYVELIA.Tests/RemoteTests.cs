@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using CYVELIA.AR.Remote.Base;
+using CYVELIA.AR.Remote.Base.Interfaces;
+using CYVELIA.AR.Remote.Base.Remoting;
+using CYVELIA.AR.Remote.Client;
+using NUnit.Framework;
+
+namespace CYVELIA.Tests
+{
+    /// <summary>
+    /// The AR remote client against a RemoteServer in another AppDomain, over TCP on loopback:
+    /// calls, results, server events back to the client, and a mode started on demand.
+    /// </summary>
+    [TestFixture]
+    public class RemoteTests
+    {
+        [Test]
+        public void ClientReadsStatusMovesTheTrayAndListsResultsOverTcp()
+        {
+            var port = FreePort();
+            var domain = AppDomain.CreateDomain("ar remote server", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var host = (TestServerHost) domain.CreateInstanceAndUnwrap(typeof (TestServerHost).Assembly.FullName,
+                    typeof (TestServerHost).FullName);
+                host.Start("127.0.0.1", port);
+
+                var shutdown = new ManualResetEvent(false);
+                using (var client = ClientFactory.Connect("127.0.0.1", port, 5000, ex => { }, () => shutdown.Set()))
+                {
+                    Assert.AreEqual(InstrumentStatus.Idle, client.CurInstrumentStatus);
+                    Assert.AreEqual("AR-0001", client.InstrumentId);
+                    Assert.AreEqual("1.2", client.VersionInfo["Reader"]);
+
+                    var trayOpened = Callback(done => client.StartUnloadSample(done));
+                    Assert.IsNull(trayOpened.Exception);
+                    Assert.IsNull(Callback(done => client.StartLoadSample(done)).Exception);
+
+                    // a failing init reaches the client with message and server stack trace
+                    var init = (ServerSideException) Callback(done => client.StartInit(done)).Exception;
+                    Assert.AreEqual("camera missing", init.Message);
+                    Assert.AreEqual("at Camera.Open()", init.PreviousStacktrace);
+
+                    var library = client.StartMode<ILibraryMode>();
+                    CollectionAssert.AreEqual(new[] {"job1", "job2"}, library.QueryScanjobResultIds.ToArray());
+                    client.StopMode();
+                    Assert.IsTrue(host.LibraryStopped);
+
+                    // the watchdog reports the server going away
+                    host.Stop();
+                    Assert.IsTrue(shutdown.WaitOne(5000), "lost connection not reported");
+                }
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Test]
+        public void ConnectToAPortWithoutServerFails()
+        {
+            // Mono reports the refused connection as RemotingException, .NET as SocketException
+            var ex = Assert.Catch(() => ClientFactory.Connect("127.0.0.1", FreePort(), 5000, e => { }, () => { }));
+            StringAssert.Contains("refused", ex.Message);
+        }
+
+        private static AsyncStatus Callback(Action<Action<AsyncStatus>> start)
+        {
+            AsyncStatus status = null;
+            var done = new ManualResetEvent(false);
+            start(s =>
+            {
+                status = s;
+                done.Set();
+            });
+            Assert.IsTrue(done.WaitOne(5000), "no callback from the server");
+            return status;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>
+    /// Runs in the server's AppDomain: a RemoteServer over a test reader and library mode.
+    /// </summary>
+    public class TestServerHost : MarshalByRefObject
+    {
+        private RemoteServer _server;
+        private TestLibraryMode _library;
+
+        public void Start(string ip, int port)
+        {
+            _server = new RemoteServer(new TestReader(), null, null, () => _library = new TestLibraryMode());
+            _server.Start(ip, port);
+        }
+
+        public bool LibraryStopped
+        {
+            get { return _library != null && _library.Stopped; }
+        }
+
+        public void Stop()
+        {
+            _server.Stop();
+        }
+    }
+
+    internal class TestReader : IArrayreaderRemote
+    {
+        public event Action<AsyncStatus> StartUnloadSampleDone;
+        public event Action<AsyncStatus> StartLoadSampleDone;
+        public event Action<AsyncStatus> StartInitDone;
+        public event Action<AsyncStatus> StartShutdownDone;
+
+        public InstrumentStatus CurInstrumentStatus
+        {
+            get { return InstrumentStatus.Idle; }
+        }
+
+        public Dictionary<string, string> VersionInfo
+        {
+            get { return new Dictionary<string, string> {{"Reader", "1.2"}}; }
+        }
+
+        public Dictionary<string, string> SystemFolders
+        {
+            get { return new Dictionary<string, string>(); }
+        }
+
+        public string InstrumentId
+        {
+            get { return "AR-0001"; }
+        }
+
+        public bool IsSampleLoaded { get; private set; }
+
+        // like the reader, completion comes later on a thread of its own
+        public void StartInit()
+        {
+            ThreadPool.QueueUserWorkItem(_ => StartInitDone(new AsyncStatus(new ServerSideException("camera missing", "at Camera.Open()"))));
+        }
+
+        public void StartShutdown()
+        {
+            ThreadPool.QueueUserWorkItem(_ => StartShutdownDone(new AsyncStatus()));
+        }
+
+        public void StartUnloadSample()
+        {
+            ThreadPool.QueueUserWorkItem(_ => StartUnloadSampleDone(new AsyncStatus()));
+        }
+
+        public void StartLoadSample()
+        {
+            ThreadPool.QueueUserWorkItem(_ => StartLoadSampleDone(new AsyncStatus()));
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    internal class TestLibraryMode : ILibraryModeRemote
+    {
+        public bool Stopped;
+
+        public void Start()
+        {
+        }
+
+        public void Stop()
+        {
+            Stopped = true;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        public IEnumerable<string> QueryScanjobResultIds
+        {
+            // a lazy sequence, as LibraryMode's would be without its ToList
+            get { return new[] {"job1", "job2"}.Select(id => id); }
+        }
+
+        public void DeleteScanjobResult(string resultId) { throw new NotSupportedException(); }
+        public ScanResult GetScanjobResult(string resultId) { throw new NotSupportedException(); }
+        public ImageInfo OpenImage(string resultId, string imageId) { throw new NotSupportedException(); }
+        public void CloseImage() { throw new NotSupportedException(); }
+        public byte[] GetImageData() { throw new NotSupportedException(); }
+        public byte[] GetImageData(int x, int y, int width, int height) { throw new NotSupportedException(); }
+        public void StartReAnalyzeResult(string resultId, string assayName, Action<ReanalyzeResult> progressAction) { throw new NotSupportedException(); }
+        public void AbortReAnalysis() { throw new NotSupportedException(); }
+    }
+}
