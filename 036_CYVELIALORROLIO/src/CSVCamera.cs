@@ -306,10 +306,32 @@ namespace CYVELIA.LORROLIO
         }
 		
 		/// <summary>
-		/// There is no getter. Any value other than EXTERN or SOFTWARE selects free run.
+		/// Any value other than EXTERN or SOFTWARE selects free run.
 		/// </summary>
 		public virtual eSVTriggerMode TriggerMode
 		{
+            get
+            {
+                if (!IsOpen())
+                {
+                    throw new CSVException(E_CAM_NOT_OPENED, CSVUtils.FormatErrorString(E_CAM_NOT_OPENED));
+                }
+                eSVTriggerModes mode;
+                int lErrorRes = Module1.SVCAM_GetTriggerMode(m_hCamera, out mode);
+                if (lErrorRes != SVSTATUS_NO_ERROR)
+                {
+                    throw new CSVException(lErrorRes, CSVUtils.FormatErrorString(lErrorRes));
+                }
+                switch (mode)
+                {
+                    case eSVTriggerModes.SV_EXTERN:
+                        return eSVTriggerMode.TRIGGER_EXTERN;
+                    case eSVTriggerModes.SV_SOFTWARE:
+                        return eSVTriggerMode.TRIGGER_SOFTWARE;
+                    default:
+                        return eSVTriggerMode.TRIGGER_FREE_RUNNING;
+                }
+            }
             set
             {
                 if (!IsOpen())

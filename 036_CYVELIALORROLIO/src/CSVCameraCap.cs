@@ -85,6 +85,66 @@ namespace CYVELIA.LORROLIO
 		#endregion
 		
 		#region Protected methods
+
+		protected CSVCameraCap()
+		{
+		}
+
+		/// <summary>Takes type, id, attributes, item type and name from the native struct.</summary>
+		protected CSVCameraCap(SSVCapBase* pCap)
+		{
+			this.m_Type = (eSVCapType)pCap->lType;
+			this.m_iID = pCap->lID;
+			this.m_iAttribs = pCap->lAttribs;
+			this.m_ItemType = (eSVCapItemType)pCap->lItemType;
+			this.m_strCapName = Marshal.PtrToStringAnsi(new IntPtr(pCap->szName));
+		}
+
+		protected virtual void Free()
+		{
+		}
+
+		/// <summary>Allocates a zeroed native struct of the given size (freed by CSVCameraCapFactory.ReleaseCapStruct).</summary>
+		protected SSVCapBase* AllocCapStruct(int iSizeBytes)
+		{
+			byte* p = (byte*)Marshal.AllocHGlobal(iSizeBytes).ToPointer();
+			for (int i = 0; i < iSizeBytes; i++)
+				p[i] = 0;
+			SSVCapBase* pCap = (SSVCapBase*)p;
+			pCap->lType = (int)this.m_Type;
+			pCap->lID = this.m_iID;
+			pCap->lAttribs = this.m_iAttribs;
+			pCap->lItemType = (int)this.m_ItemType;
+			byte[] name = System.Text.Encoding.ASCII.GetBytes(this.m_strCapName ?? "");
+			for (int i = 0; i < name.Length && i < SV_MAX_CAP_STRING_LENGTH - 1; i++)
+				pCap->szName[i] = (sbyte)name[i];
+			return pCap;
+		}
+
+		/// <summary>Writes Value as an item of ItemType to pDst (the inverse of Cast).</summary>
+		protected void WriteItem(void* pDst, object Value)
+		{
+			switch (this.m_ItemType)
+			{
+				case eSVCapItemType.DOUBLE:
+					*(double*)pDst = Convert.ToDouble(Value);
+					break;
+
+				case eSVCapItemType.INT32:
+					*(int*)pDst = Convert.ToInt32(Value);
+					break;
+
+				case eSVCapItemType.STRING:
+					byte[] s = System.Text.Encoding.ASCII.GetBytes(Convert.ToString(Value) ?? "");
+					int n = (int)Math.Min(s.Length, SV_MAX_CAP_STRING_LENGTH - 1);
+					Marshal.Copy(s, 0, new IntPtr(pDst), n);
+					((byte*)pDst)[n] = 0;
+					break;
+
+				default:
+					throw new CSVException(E_INVALID_CAST_ITEM_TYPE, CSVUtils.FormatErrorString(E_INVALID_CAST_ITEM_TYPE));
+			}
+		}
 		
 		/// <summary>
 		/// Size of one item by ItemType: DOUBLE 8, INT32 4, STRING 65. Any other item type throws.

@@ -16,6 +16,26 @@ namespace CYVELIA.LORROLIO
             base.Free();
         }
 
+        public unsafe CSVCameraCapArray(SSVCapArray* pCap) : base(&pCap->Base)
+        {
+            uint itemSize = GetItemSizeBytes();
+            m_aItems = new Object[pCap->uiNofItems];
+            for (uint i = 0; i < pCap->uiNofItems; i++)
+                m_aItems[i] = Cast(pCap->pItems + i * itemSize);
+        }
+
+        public override unsafe SSVCapBase* CreateCapStruct()
+        {
+            uint itemSize = GetItemSizeBytes();
+            int nofItems = m_aItems == null ? 0 : m_aItems.Length;
+            SSVCapArray* pCap = (SSVCapArray*)AllocCapStruct(sizeof(SSVCapArray) + (int)itemSize * nofItems);
+            pCap->uiNofItems = (uint)nofItems;
+            pCap->pItems = (byte*)(pCap + 1);
+            for (int i = 0; i < nofItems; i++)
+                WriteItem(pCap->pItems + i * itemSize, m_aItems[i]);
+            return &pCap->Base;
+        }
+
         public Object[] Items { get { return m_aItems; } }
 
         public override Object Current 

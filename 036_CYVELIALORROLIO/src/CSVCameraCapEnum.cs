@@ -13,6 +13,29 @@ namespace CYVELIA.LORROLIO
 
         protected Object[] m_aItems;
 
+        public unsafe CSVCameraCapEnum(SSVCapEnum* pCap) : base(&pCap->Base)
+        {
+            uint itemSize = GetItemSizeBytes();
+            m_aItems = new Object[pCap->uiNofItems];
+            for (uint i = 0; i < pCap->uiNofItems; i++)
+                m_aItems[i] = Cast(pCap->pItems + i * itemSize);
+            m_uiDefaultIdx = pCap->uiDefaultIdx;
+            m_uiCurrentIdx = pCap->uiCurrentIdx;
+        }
+
+        public override unsafe SSVCapBase* CreateCapStruct()
+        {
+            uint itemSize = GetItemSizeBytes();
+            SSVCapEnum* pCap = (SSVCapEnum*)AllocCapStruct(sizeof(SSVCapEnum) + (int)itemSize * m_aItems.Length);
+            pCap->uiNofItems = (uint)m_aItems.Length;
+            pCap->uiDefaultIdx = m_uiDefaultIdx;
+            pCap->uiCurrentIdx = m_uiCurrentIdx;
+            pCap->pItems = (byte*)(pCap + 1);
+            for (int i = 0; i < m_aItems.Length; i++)
+                WriteItem(pCap->pItems + i * itemSize, m_aItems[i]);
+            return &pCap->Base;
+        }
+
         private void Free()
         {
                m_aItems = null;

@@ -14,6 +14,18 @@ namespace CYVELIA.LORROLIO
         }
 
         private Object m_Value;
+
+        public unsafe CSVCameraCapOneValue(SSVCapOneValue* pCap) : base(&pCap->Base)
+        {
+            m_Value = Cast(pCap->Value.Data);
+        }
+
+        public override unsafe SSVCapBase* CreateCapStruct()
+        {
+            SSVCapOneValue* pCap = (SSVCapOneValue*)AllocCapStruct(sizeof(SSVCapOneValue));
+            WriteItem(pCap->Value.Data, m_Value);
+            return &pCap->Base;
+        }
         
         public override Object Current 
         { 

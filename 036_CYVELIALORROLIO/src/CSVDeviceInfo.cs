@@ -21,6 +21,50 @@ namespace CYVELIA.LORROLIO
 		private string m_strIAMAddress;
 		private string m_strFirmwareVersion;
 
+		public CSVDeviceInfo(string strDeviceLabel, string strDeviceDesc, string strDeviceTypeByName, string strDeviceID,
+			string strUsedScanner, string strUsedScanAddress, string strCCM, string strCCMAddress, string strIAM,
+			string strIAMAddress, string strFirmwareVersion)
+		{
+			this.m_strDeviceLabel = strDeviceLabel;
+			this.m_strDeviceDesc = strDeviceDesc;
+			this.m_strDeviceTypeByName = strDeviceTypeByName;
+			this.m_strDeviceID = strDeviceID;
+			this.m_strUsedScanner = strUsedScanner;
+			this.m_strUsedScanAddress = strUsedScanAddress;
+			this.m_strCCM = strCCM;
+			this.m_strCCMAddress = strCCMAddress;
+			this.m_strIAM = strIAM;
+			this.m_strIAMAddress = strIAMAddress;
+			this.m_strFirmwareVersion = strFirmwareVersion;
+		}
+
+		internal CSVDeviceInfo(SSVDeviceInfo Info)
+			: this(Info.Label, Info.Desc, Info.TypeByName, Info.DeviceID, Info.UsedScanner, Info.UsedScanAddress,
+				Info.CCM, Info.CCMAddress, Info.IAM, Info.IAMAddress, Info.FirmwareVersion)
+		{
+		}
+
+		internal SSVDeviceInfo ToNative()
+		{
+			return new SSVDeviceInfo
+			{
+				Label = m_strDeviceLabel, Desc = m_strDeviceDesc, TypeByName = m_strDeviceTypeByName, DeviceID = m_strDeviceID,
+				UsedScanner = m_strUsedScanner, UsedScanAddress = m_strUsedScanAddress, CCM = m_strCCM,
+				CCMAddress = m_strCCMAddress, IAM = m_strIAM, IAMAddress = m_strIAMAddress, FirmwareVersion = m_strFirmwareVersion
+			};
+		}
+
+		/// <summary>
+		/// A virtual camera device of type "VIRTUAL". Its frames come from the image file or folder set
+		/// as the scan address of the device with the same ID in the device configuration, else from a
+		/// generated pattern.
+		/// </summary>
+		public static CSVDeviceInfo CreateVirtualDevice(string strDeviceLabel)
+		{
+			return new CSVDeviceInfo(strDeviceLabel, "Virtual camera", "VIRTUAL", "VIRTUAL_" + strDeviceLabel,
+				"VIRTUAL", "", "VIRTUAL", strDeviceLabel, "VIRTUAL", strDeviceLabel, "1.0.0");
+		}
+
 		public string DeviceLabel
 		{
 			get

@@ -19,6 +19,27 @@ namespace CYVELIA.LORROLIO
 		private eSVImageFormat m_ImgFormat;
 		private ulong m_uiImageSizeBytes;
 
+		public CSVImageHeader(uint uiWidthPix, uint uiHeightPix, uint uiNofChannels, uint uiNofPlanes, uint uiNofBitsPerChannel,
+			uint uiNofBytesPerChannel, uint uiNextPixelBytes, uint uiNextLineBytes, eSVImageFormat ImgFormat, ulong uiImageSizeBytes)
+		{
+			this.m_uiWidthPix = uiWidthPix;
+			this.m_uiHeightPix = uiHeightPix;
+			this.m_uiNofChannels = uiNofChannels;
+			this.m_uiNofPlanes = uiNofPlanes;
+			this.m_uiNofBitsPerChannel = uiNofBitsPerChannel;
+			this.m_uiNofBytesPerChannel = uiNofBytesPerChannel;
+			this.m_uiNextPixelBytes = uiNextPixelBytes;
+			this.m_uiNextLineBytes = uiNextLineBytes;
+			this.m_ImgFormat = ImgFormat;
+			this.m_uiImageSizeBytes = uiImageSizeBytes;
+		}
+
+		internal CSVImageHeader(SSVImageHeader Hdr)
+			: this(Hdr.uiWidthPix, Hdr.uiHeightPix, Hdr.uiNofChannels, Hdr.uiNofPlanes, Hdr.uiNofBitsPerChannel,
+				Hdr.uiNofBytesPerChannel, Hdr.uiNextPixelBytes, Hdr.uiNextLineBytes, (eSVImageFormat)Hdr.lImgFormat, Hdr.ullImageSizeBytes)
+		{
+		}
+
 		public uint WidthPix
 		{
 			get

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using CYVELIA.LORROLIO.LORROLIOManaged;
-using AxSVImageDispXLib;
 using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.ExceptionServices;
@@ -22,6 +21,58 @@ namespace CYVELIA.LORROLIO
 		public CSVImageROI()
 		{
 
+		}
+
+		/// <summary>
+		/// A view of the region of Image that starts at PtUpperLeft. The region must lie inside the
+		/// image; the pointer is the image's buffer at that pixel.
+		/// </summary>
+		public unsafe CSVImageROI(Point PtUpperLeft, uint dwWidth, uint dwHeight, CSVImage Image)
+		{
+			CSVImageHeader header = Image.GetImageHeader();
+			if (PtUpperLeft.X < 0 || PtUpperLeft.Y < 0 ||
+				(ulong)PtUpperLeft.X + dwWidth > header.WidthPix || (ulong)PtUpperLeft.Y + dwHeight > header.HeightPix)
+			{
+				throw new CSVException(E_INVALID_ROI, CSVUtils.FormatErrorString(E_INVALID_ROI));
+			}
+			m_Image = Image;
+			m_ImageHeader = header;
+			m_PtUpperLeftPixel = PtUpperLeft;
+			m_dwROIWidthPixel = dwWidth;
+			m_dwROIHeightPixel = dwHeight;
+			byte* pBase = Image.AccessImageData();
+			m_Data = pBase == null ? null : pBase + (long)PtUpperLeft.Y * header.NextLineBytes + (long)PtUpperLeft.X * header.NextPixelBytes;
+		}
+
+		private const int E_INVALID_ROI = -100008;
+
+		/// <summary>
+		/// Copies the pixels of Src into Dst; both must have the same size and pixel layout.
+		/// </summary>
+		public static unsafe void Copy(CSVImageROI Dst, CSVImageROI Src)
+		{
+			if (Dst.GetWidth() != Src.GetWidth() || Dst.GetHeight() != Src.GetHeight() ||
+				Dst.GetNofBitsPerChannel() != Src.GetNofBitsPerChannel() || Dst.GetNofChannels() != Src.GetNofChannels() ||
+				Dst.GetNextPixelBytes() != Src.GetNextPixelBytes())
+			{
+				throw new CSVException(E_INVALID_ROI, CSVUtils.FormatErrorString(E_INVALID_ROI));
+			}
+			long lineBytes = (long)Src.GetWidth() * Src.GetNextPixelBytes();
+			byte* pSrc = Src.GetReadAccess();
+			byte* pDst = Dst.GetWriteAccess();
+			for (uint y = 0; y < Src.GetHeight(); y++)
+			{
+				Buffer.MemoryCopy(pSrc + (long)y * Src.GetNextLineBytes(), pDst + (long)y * Dst.GetNextLineBytes(), lineBytes, lineBytes);
+			}
+		}
+
+		/// <summary>
+		/// Adds a rectangle GOO to the owning image; Rect is in coordinates of this region.
+		/// </summary>
+		public long AddGOORect(Rectangle Rect, Color LineColor, int iLineWidth, Color FillColor)
+		{
+			Rect.Offset(m_PtUpperLeftPixel);
+			return m_Image.AddGOORect(Rect, LineColor, iLineWidth, FillColor);
 		}
 
 		~CSVImageROI()
