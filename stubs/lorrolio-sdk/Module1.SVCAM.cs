@@ -265,6 +265,15 @@ internal partial class Module1
 					}
 				}
 				cam.LastError = res;
+				if (nofFrames > 0 && done + 1 == nofFrames)
+				{
+					// the snap is complete once its frame is handed on: the camera may be started again from the callback
+					lock (cam)
+					{
+						if (gen == cam.Generation && cam.Status == 2)
+							cam.Status = 1;
+					}
+				}
 				if (cb != null)
 				{
 					try

@@ -1,0 +1,169 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using CYVELIA.LORROLIO;
+using NUnit.Framework;
+
+namespace CYVELIA.Tests
+{
+    [TestFixture]
+    public class LorrolioTests
+    {
+        private string _dir;
+
+        [SetUp]
+        public void SetUp()
+        {
+            _dir = Path.Combine(Path.GetTempPath(), "LorrolioTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_dir);
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Directory.Delete(_dir, true);
+        }
+
+        private static unsafe CSVImage CreateRamp(uint w, uint h)
+        {
+            var img = new CSVImage();
+            img.Create(w, h, 16, 1, true);
+            using (CSVImageROI roi = img.GetROI())
+            {
+                byte* p = roi.GetWriteAccess();
+                for (uint y = 0; y < h; y++)
+                    for (uint x = 0; x < w; x++)
+                        *(ushort*)(p + y * roi.GetNextLineBytes() + x * roi.GetNextPixelBytes()) = (ushort)(y * 100 + x);
+            }
+            return img;
+        }
+
+        private static unsafe ushort Pixel16(CSVImage img, uint x, uint y)
+        {
+            using (CSVImageROI roi = img.GetROI())
+                return *(ushort*)(roi.GetReadAccess() + y * roi.GetNextLineBytes() + x * roi.GetNextPixelBytes());
+        }
+
+        [Test]
+        public void RoiCopySurvivesATiffRoundTrip()
+        {
+            using (CSVImage src = CreateRamp(40, 30))
+            using (CSVImage part = new CSVImage())
+            using (CSVImage loaded = new CSVImage())
+            {
+                Assert.AreNotEqual(0, src.GetHandle());
+                part.Create(new CSVImageROI(new Point(5, 7), 20, 10, src));
+                string file = Path.Combine(_dir, "part.tif");
+                part.SaveToFile(file, eSVImageFileFormat.TIFF);
+
+                Assert.IsTrue(loaded.IsEmpty());
+                loaded.Create(file);
+                Assert.AreEqual(20, loaded.GetWidth());
+                Assert.AreEqual(10, loaded.GetHeight());
+                Assert.AreEqual(16, loaded.GetImageHeader().NofBitsPerChannel);
+                Assert.AreEqual(7 * 100 + 5, Pixel16(loaded, 0, 0));
+                Assert.AreEqual(16 * 100 + 24, Pixel16(loaded, 19, 9));
+
+                var ex = Assert.Throws<CSVException>(() => new CSVImageROI(new Point(30, 0), 20, 10, src));
+                StringAssert.Contains("outside", ex.Message);
+            }
+        }
+
+        private class FrameWaiter
+        {
+            public readonly AutoResetEvent Got = new AutoResetEvent(false);
+            public CSVImage Image;
+
+            public void OnFrame(CSVCamera cam, CSVEventFrameCaptured e)
+            {
+                CSVImage img;
+                cam.GetImage(ref e, out img);
+                Image = img;
+                Got.Set();
+            }
+        }
+
+        private static CSVImage Snap(CSVCamera cam, FrameWaiter waiter)
+        {
+            cam.StartSnap();
+            Assert.IsTrue(waiter.Got.WaitOne(5000), "no frame");
+            return waiter.Image;
+        }
+
+        [Test]
+        public void VirtualCameraServesTheGivenImageAtRoiSizeAndFollowsExposure()
+        {
+            string file = Path.Combine(_dir, "source.tif");
+            using (CSVImage src = CreateRamp(40, 30))
+                src.SaveToFile(file);
+
+            using (var mgr = new CSVDeviceManager())
+            using (var cam = new CSVCamera())
+            {
+                var dev = CSVDeviceInfo.CreateVirtualDevice("TestCam");
+                mgr.AddDevice(new CSVDeviceInfo(dev.DeviceLabel, dev.DeviceDesc, dev.DeviceTypeByName, dev.DeviceID,
+                    dev.UsedScanner, file, dev.CCM, dev.CCMAddress, dev.IAM, dev.IAMAddress, dev.FirmwareVersion));
+                try
+                {
+                    Assert.AreEqual(1, mgr.GetDeviceInfos("VIRTUAL").Length);
+                    var waiter = new FrameWaiter();
+                    cam.EvFrameCaptured += waiter.OnFrame;
+                    cam.Open(dev, "");
+                    Assert.AreEqual(eSVCameraStatus.READY, cam.GetStatus().Status);
+
+                    cam.SetCapCurrent((int)eSVCameraCapID.BASE_ROI, new SSVRect(10, 5, 16, 8));
+                    cam.SetCapCurrent((int)eSVCameraCapID.BASE_EXPOSURE, 5.0);
+                    using (CSVImage dim = Snap(cam, waiter))
+                    {
+                        Assert.AreEqual(16, dim.GetWidth());
+                        Assert.AreEqual(8, dim.GetHeight());
+                        // 16-bit source shown as 12-bit data, at half the reference exposure (10 ms)
+                        Assert.AreEqual(((5 * 100 + 10) >> 4) / 2.0, Pixel16(dim, 0, 0), 0.5);
+
+                        cam.SetCapCurrent((int)eSVCameraCapID.BASE_EXPOSURE, 20.0);
+                        Assert.AreEqual(20.0, cam.ExposureTime);
+                        using (CSVImage bright = Snap(cam, waiter))
+                        {
+                            Assert.AreEqual(4 * Pixel16(dim, 15, 7), Pixel16(bright, 15, 7), 2);
+                            Assert.Greater(Pixel16(bright, 15, 7), Pixel16(dim, 15, 7));
+                        }
+                    }
+
+                    var err = Assert.Throws<CSVException>(() => cam.SetCapCurrent((int)eSVCameraCapID.BASE_ROI, new SSVRect(30, 0, 16, 8)));
+                    Assert.AreEqual(-520003, err.GetErrorCode());
+                }
+                finally
+                {
+                    mgr.RemoveDevice(dev.DeviceID);
+                }
+            }
+        }
+
+        [Test]
+        public void SoftwareTriggeredGrabDeliversOneFramePerTrigger()
+        {
+            using (var cam = new CSVCamera())
+            {
+                int frames = 0;
+                var got = new AutoResetEvent(false);
+                cam.EvFrameCaptured += (s, e) => { Interlocked.Increment(ref frames); got.Set(); };
+                cam.Open(CSVDeviceInfo.CreateVirtualDevice("TrigCam"), "");
+                cam.TriggerMode = eSVTriggerMode.TRIGGER_SOFTWARE;
+                Assert.AreEqual(eSVTriggerMode.TRIGGER_SOFTWARE, cam.TriggerMode);
+                cam.StartGrab();
+                Assert.AreEqual(eSVCameraStatus.ACQ, cam.GetStatus().Status);
+                Assert.IsFalse(got.WaitOne(300), "frame without trigger");
+                cam.DoTrigger();
+                Assert.IsTrue(got.WaitOne(5000));
+                cam.DoTrigger();
+                Assert.IsTrue(got.WaitOne(5000));
+                cam.Freeze();
+                Assert.AreEqual(2, frames);
+                Assert.AreEqual(eSVCameraStatus.READY, cam.GetStatus().Status);
+                cam.Close();
+                Assert.AreEqual(eSVCameraStatus.NOT_OPEN, cam.GetStatus().Status);
+            }
+        }
+    }
+}
