@@ -45,7 +45,7 @@ namespace CYVELIA.Imaging
             {
                 // Each row is found through the stride, so padding bytes at row ends are not
                 // written.
-                ushort* pDst = (ushort*)((uint)(roi.GetReadAccess()) + roi.GetNextLineBytes() * iy);
+                ushort* pDst = (ushort*)(roi.GetReadAccess() + roi.GetNextLineBytes() * iy);
                 for (uint ix = 0; ix < width; ix++)
                 {
                     pDst[ix] = fillColor;

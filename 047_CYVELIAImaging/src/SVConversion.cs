@@ -1,5 +1,6 @@
 using System;
 using CYVELIA.LORROLIO;
+using SVAPI = CYVELIA.LORROLIO;
 
 namespace CYVELIA.Imaging
 {
@@ -52,9 +53,9 @@ namespace CYVELIA.Imaging
                 {
                     // Each row is found from the base pointer plus the stride (GetNextLineBytes),
                     // never width times pixel size, because rows may be padded. The pointer is
-                    // cast through uint, which assumes 32-bit addresses.
-                    pSrc = (byte*)((uint)(roi.GetReadAccess()) + roi.GetNextLineBytes() * iy);
-                    pDst = (ushort*)((uint)(roiDst.GetWriteAccess()) + roiDst.GetNextLineBytes() * iy);
+                    // advanced as a pointer, so 64-bit addresses are kept.
+                    pSrc = (byte*)(roi.GetReadAccess() + roi.GetNextLineBytes() * iy);
+                    pDst = (ushort*)(roiDst.GetWriteAccess() + roiDst.GetNextLineBytes() * iy);
 
                     for (ix = 0; ix < width; ix++)
                     {
@@ -167,8 +168,8 @@ namespace CYVELIA.Imaging
 				uint height = DstRoi.GetHeight();
 				for (i = 0; i < height; i++)
 				{
-					float* src = (float*)((uint)(SrcRoi.GetReadAccess()) + SrcRoi.GetNextLineBytes() * i);
-					ushort* dst = (ushort*)((uint)(DstRoi.GetWriteAccess()) + DstRoi.GetNextLineBytes() * i);
+					float* src = (float*)(SrcRoi.GetReadAccess() + SrcRoi.GetNextLineBytes() * i);
+					ushort* dst = (ushort*)(DstRoi.GetWriteAccess() + DstRoi.GetNextLineBytes() * i);
 
 					for (j = 0; j < width; j++)
 					{
@@ -225,8 +226,8 @@ namespace CYVELIA.Imaging
                     for (uint iy = 0; iy < height; iy++)
                     {
                         UInt16 value16;
-                        UInt16* src = (UInt16*)((uint)(SrcRoi.GetReadAccess()) + SrcRoi.GetNextLineBytes() * iy);
-                        UInt16* dst = (UInt16*)((uint)(DstRoi.GetWriteAccess()) + DstRoi.GetNextLineBytes() * iy);
+                        UInt16* src = (UInt16*)(SrcRoi.GetReadAccess() + SrcRoi.GetNextLineBytes() * iy);
+                        UInt16* dst = (UInt16*)(DstRoi.GetWriteAccess() + DstRoi.GetNextLineBytes() * iy);
 
                         if (fillLowerBitsWithNoise)
                         {
@@ -312,21 +313,21 @@ namespace CYVELIA.Imaging
 
             for (iy = 0; iy < height; iy++)
             {
-                UInt16* pSrc = (UInt16*)((uint)(SrcRoi.GetReadAccess()) + SrcRoi.GetNextLineBytes() * iy);
-                byte* pDst = (byte*)((uint)(DstRoi.GetWriteAccess()) + DstRoi.GetNextLineBytes() * iy);
+                UInt16* pSrc = (UInt16*)(SrcRoi.GetReadAccess() + SrcRoi.GetNextLineBytes() * iy);
+                byte* pDst = (byte*)(DstRoi.GetWriteAccess() + DstRoi.GetNextLineBytes() * iy);
 
                 //lookup table approach:
                 if (width > 0)
                 {
                     // This is the byte distance from the destination row to the source row. Adding
-                    // it to pDst2 reads the source one byte per destination pixel, while the
-                    // source is 16-bit and advances by two bytes per pixel.
-                    UInt32 subtractValue = (UInt32)((byte*)pSrc - pDst);
+                    // it to pDst2 reads the source one byte per destination pixel: this table is
+                    // for 8-bit sources.
+                    long subtractValue = (byte*)pSrc - pDst;
                     byte* pDst2 = pDst;
 
                     for (UInt32 ix = width; ix > 0; ix--)
                     {
-                        *pDst2 = paLookupTable[*((byte*)(subtractValue + (UInt32)pDst2))];
+                        *pDst2 = paLookupTable[*(pDst2 + subtractValue)];
                         pDst2++;
                     }
                 }
@@ -342,8 +343,8 @@ namespace CYVELIA.Imaging
 
             for (iy = 0; iy < height; iy++)
             {
-                UInt16* pSrc = (UInt16*)((uint)(SrcRoi.GetReadAccess()) + SrcRoi.GetNextLineBytes() * iy);
-                byte* pDst = (byte*)((uint)(DstRoi.GetWriteAccess()) + DstRoi.GetNextLineBytes() * iy);
+                UInt16* pSrc = (UInt16*)(SrcRoi.GetReadAccess() + SrcRoi.GetNextLineBytes() * iy);
+                byte* pDst = (byte*)(DstRoi.GetWriteAccess() + DstRoi.GetNextLineBytes() * iy);
 
                 for (ix = 0; ix < width; ix++)
                 {

@@ -522,12 +522,11 @@ namespace CYVELIA.Imaging
             int ly = 0 ;
             while ( ly < lYmax )
             {
-                // Rows are addressed by line pitch. Pointers are built through int casts, which
-                // assume a 32-bit address space.
+                // Rows are addressed by line pitch.
                 srcLineOffs = (int)srcRoi.GetNextLineBytes() * ly;
                 maskLineOffs = (int)maskRoi.GetNextLineBytes() * ly;
-                srcPtr = (byte*)((int)srcRoi.GetReadAccess() + srcLineOffs);
-                maskPtr = (byte*)((int)maskRoi.GetReadAccess() + maskLineOffs);
+                srcPtr = (byte*)(srcRoi.GetReadAccess() + srcLineOffs);
+                maskPtr = (byte*)(maskRoi.GetReadAccess() + maskLineOffs);
                 
                int lx = 0 ;
                while ( lx < lXmax )
@@ -562,7 +561,7 @@ namespace CYVELIA.Imaging
             while (ly < lYmax)
             {
                 lLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
-                lpPixelCoordinate = (byte*)((int)(srcRoi.GetReadAccess()) + lLineOffs);
+                lpPixelCoordinate = (byte*)(srcRoi.GetReadAccess() + lLineOffs);
                 uint lx = 0;
                 while (lx < lXmax)
                 {
@@ -600,8 +599,8 @@ namespace CYVELIA.Imaging
 			  {
 				  srcLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
 				  maskLineOffs = (int)maskRoi.GetNextLineBytes() * (int)ly;
-				  srcPtr = (ushort*)((int)srcRoi.GetReadAccess() + srcLineOffs);
-				  maskPtr = (byte*)((int)maskRoi.GetReadAccess() + maskLineOffs);
+				  srcPtr = (ushort*)(srcRoi.GetReadAccess() + srcLineOffs);
+				  maskPtr = (byte*)(maskRoi.GetReadAccess() + maskLineOffs);
 				  
 				  uint lx = 0;
 				  while (lx < lXmax)
@@ -629,8 +628,8 @@ namespace CYVELIA.Imaging
 				  {
 					  srcLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
 					  maskLineOffs = (int)maskRoi.GetNextLineBytes() * (int)ly;
-					  srcPtr = (ushort*)((int)srcRoi.GetReadAccess() + srcLineOffs);
-					  maskPtr = (byte*)((int)maskRoi.GetReadAccess() + maskLineOffs);
+					  srcPtr = (ushort*)(srcRoi.GetReadAccess() + srcLineOffs);
+					  maskPtr = (byte*)(maskRoi.GetReadAccess() + maskLineOffs);
 					  
 					  uint lx = 0;
 					  while (lx < lXmax)
@@ -688,7 +687,7 @@ namespace CYVELIA.Imaging
 				while ( ly < lYmax )
 				{
 					lLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
-					lpPixelCoordinate = (ushort*)((int)(srcRoi.GetWriteAccess()) + lLineOffs);
+					lpPixelCoordinate = (ushort*)(srcRoi.GetWriteAccess() + lLineOffs);
 					lx = 0;
 					while (lx < lXmax)
 					{
@@ -715,7 +714,7 @@ namespace CYVELIA.Imaging
 				while ( ly < lYmax )
 				{
 					lLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
-					lpPixelCoordinate = (ushort*)((int)(srcRoi.GetWriteAccess()) + lLineOffs);
+					lpPixelCoordinate = (ushort*)(srcRoi.GetWriteAccess() + lLineOffs);
 					lx = 0;
 					while (lx < lXmax)
 					{
@@ -759,7 +758,7 @@ namespace CYVELIA.Imaging
             while (ly < y)
             {
                 lLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
-                lpPixelCoordinate = (byte*)((int)(srcRoi.GetWriteAccess()) + lLineOffs + (int)ColorChannel);
+                lpPixelCoordinate = (byte*)(srcRoi.GetWriteAccess() + lLineOffs + (int)ColorChannel);
                 lx = 0;
                 while (lx < x)
                 {

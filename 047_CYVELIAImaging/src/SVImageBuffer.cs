@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CYVELIA.LORROLIO;
+using CYVELIA.SVLib;
 
 namespace CYVELIA.Imaging
 {

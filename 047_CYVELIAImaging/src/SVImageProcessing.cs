@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
+using SVAPI = CYVELIA.LORROLIO;
 
 namespace CYVELIA.Imaging {
     /// <summary>

@@ -104,7 +104,7 @@ namespace CYVELIA.Imaging
 
             switch (focusMethod)
             {
-                case FocusMethod.First:
+                case FocusMethod.Variance:
                     {
                         focusValue = 0;
                         double mean = SVStatistics.Mean(SVConversion.RoiToArray(roi));

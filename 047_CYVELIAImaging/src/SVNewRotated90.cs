@@ -68,8 +68,8 @@ namespace CYVELIA.Imaging
                 lDstPixelOffs = (int)dstRoi.GetNextPixelBytes() * (int)(lYmax - 1 - ly);
                 lSrcLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
                 lDstLineOffs = (int)dstRoi.GetNextLineBytes();
-                lpDstPixelCoordinate = (byte*)((int)(dstRoi.GetWriteAccess()) + lDstPixelOffs);
-               lpSrcPixelCoordinate = (byte*)((int)(srcRoi.GetReadAccess()) + lSrcLineOffs);
+                lpDstPixelCoordinate = (byte*)(dstRoi.GetWriteAccess() + lDstPixelOffs);
+               lpSrcPixelCoordinate = (byte*)(srcRoi.GetReadAccess() + lSrcLineOffs);
                 
                 uint lx = 0;
                 while ( lx < lXmax )
@@ -78,7 +78,7 @@ namespace CYVELIA.Imaging
 
 					++lx;
 					// Each next source pixel goes one destination line further down.
-					lpDstPixelCoordinate = (byte*)( lDstLineOffs + (int)lpDstPixelCoordinate );
+					lpDstPixelCoordinate = (lpDstPixelCoordinate + lDstLineOffs);
                 }
                 ++ly;
             }
@@ -98,8 +98,8 @@ namespace CYVELIA.Imaging
                 int lDstPixelOffs = (int)dstRoi.GetNextPixelBytes() * (int)(lYmax - 1 - ly);
                 lSrcLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
                 int lDstLineOffs = (int)dstRoi.GetNextLineBytes();
-                lpDstPixelCoordinate = (byte*)((int)(dstRoi.GetWriteAccess()) + lDstPixelOffs);
-                lpSrcPixelCoordinate = (ushort*)((int)(srcRoi.GetReadAccess()) + lSrcLineOffs);
+                lpDstPixelCoordinate = (byte*)(dstRoi.GetWriteAccess() + lDstPixelOffs);
+                lpSrcPixelCoordinate = (ushort*)(srcRoi.GetReadAccess() + lSrcLineOffs);
 
                 uint lx = 0;
                 while ( lx < lXmax )
@@ -107,7 +107,7 @@ namespace CYVELIA.Imaging
                     *(ushort*)lpDstPixelCoordinate = lpSrcPixelCoordinate[lx];
 						
 					++lx;
-					lpDstPixelCoordinate = (byte*)( lDstLineOffs + (int)lpDstPixelCoordinate );
+					lpDstPixelCoordinate = (lpDstPixelCoordinate + lDstLineOffs);
                 }
                 ++ly;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Threading;
+using CYVELIA.Imaging;
 using CYVELIA.LORROLIO;
 using NUnit.Framework;
 
@@ -67,6 +68,65 @@ namespace CYVELIA.Tests
 
                 var ex = Assert.Throws<CSVException>(() => new CSVImageROI(new Point(30, 0), 20, 10, src));
                 StringAssert.Contains("outside", ex.Message);
+            }
+        }
+
+        private static unsafe byte Pixel8(CSVImage img, uint x, uint y)
+        {
+            using (CSVImageROI roi = img.GetROI())
+                return *(roi.GetReadAccess() + y * roi.GetNextLineBytes() + x);
+        }
+
+        [Test]
+        public void Grey16To8ScalesTheGivenRangeAndClipsOutside()
+        {
+            using (CSVImage src = CreateRamp(40, 30))   // pixel = y * 100 + x
+            {
+                CSVImage dst;
+                SVConversion.Grey16To8(src, out dst, 1000, 2000);
+                Assert.AreEqual(8, dst.GetImageHeader().NofBitsPerChannel);
+                Assert.AreEqual(40, dst.GetWidth());
+                Assert.AreEqual(0, Pixel8(dst, 0, 5));      // 500, below the range
+                Assert.AreEqual(128, Pixel8(dst, 0, 15));   // 1500, the middle
+                Assert.AreEqual(255, Pixel8(dst, 5, 25));   // 2505, above the range
+                dst.Dispose();
+
+                // an 8-bit source goes through the 8-bit table, one byte per pixel
+                CSVImage eight, back;
+                SVConversion.Grey16To8(src, out eight, 0, 4095);
+                SVConversion.Grey16To8(eight.GetROI(), out back, 0, 255);
+                Assert.AreEqual(Pixel8(eight, 39, 29), Pixel8(back, 39, 29));
+                Assert.AreEqual(Pixel8(eight, 17, 20), Pixel8(back, 17, 20));
+                eight.Dispose();
+                back.Dispose();
+            }
+        }
+
+        [Test]
+        public void TiffWriterAppendsLinesThatTheReaderReadsBack()
+        {
+            string file = Path.Combine(_dir, "slide.tif");
+            using (CSVImage src = CreateRamp(40, 30))
+            {
+                using (var writer = new SVTIFFWriter(file, SVTIFFWriter.eCompression.LZW))
+                {
+                    writer.WriteTIFFHeader(40, 30, 16);
+                    writer.WriteImageData(src.GetROI(0, 0, 40, 10));
+                    writer.WriteImageData(src.GetROI(0, 10, 40, 20));
+                    writer.Close();
+                }
+                using (var reader = new SVTIFFReader(file))
+                using (CSVImage img = new CSVImage())
+                {
+                    SVTIFFHeader header = reader.ReadTIFFHeader();
+                    Assert.AreEqual(40, header.ImageWidthPix);
+                    Assert.AreEqual(30, header.ImageHeightPix);
+                    Assert.AreEqual(16, header.BitsPerChannel);
+                    img.Create(header.ImageWidthPix, header.ImageHeightPix, header.BitsPerChannel, 1, false);
+                    reader.ReadImgData(img.GetROI());
+                    Assert.AreEqual(Pixel16(src, 3, 9), Pixel16(img, 3, 9));
+                    Assert.AreEqual(Pixel16(src, 39, 29), Pixel16(img, 39, 29));
+                }
             }
         }
 

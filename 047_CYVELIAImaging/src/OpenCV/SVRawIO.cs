@@ -23,7 +23,7 @@ namespace CYVELIA.Imaging.OpenCV
 				{
 					for (int i =0; i<(int)Img.GetHeight(); ++i)
 					{
-						float* data = (float*)(i*nofBytes+(int)data1);
+						float* data = (float*)(data1 + (long)i * nofBytes);
 						for(int j= 0;j<(int)Img.GetWidth();j++)
 						{
 							sw.Write(((float)*(data+j)).ToString()+";");
@@ -43,6 +43,37 @@ namespace CYVELIA.Imaging.OpenCV
 				sw.Close();
 			}
 
+		}
+
+		/// <summary>
+		/// Reads a file that Write made: a 32-bit float image with one line per row and the pixel
+		/// values separated by ';'.
+		/// </summary>
+		public unsafe void Read(string fileName, out CSVImage dstImg)
+		{
+			string[] lines;
+			try
+			{
+				lines = Array.FindAll(File.ReadAllLines(fileName), l => l.Trim().Length > 0);
+			}
+			catch (Exception)
+			{
+				throw new CSVImagingException(-1, "RAW file Read Error");
+			}
+			string[][] values = Array.ConvertAll(lines, l => l.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
+			uint width = values.Length == 0 ? 0 : (uint)values[0].Length;
+			dstImg = new CSVImage();
+			dstImg.Create(width, (uint)values.Length, 32, 1, true);
+			byte* data1 = dstImg.AccessImageData();
+			int nofBytes = (int)dstImg.GetImageHeader().NextLineBytes;
+			for (int i = 0; i < values.Length; ++i)
+			{
+				if (values[i].Length != width)
+					throw new CSVImagingException(-1, "RAW file Read Error");
+				float* data = (float*)(data1 + (long)i * nofBytes);
+				for (int j = 0; j < width; j++)
+					data[j] = float.Parse(values[i][j]);
+			}
 		}
 
 		public void ReadSviRaw(string fileName, out CSVImage dstImg)
