@@ -14,7 +14,7 @@ namespace CYVELIA.LORROLIO
     {
         protected int m_ID;
         protected Point[] m_aVertices = null;
-        internal AxSVImageDispXLib.AxSVImageDispX m_DisplayX;
+        internal ISVUserIGOODisplay m_DisplayX;
 
         protected abstract void OnDraw(System.Drawing.Graphics g, SVCoordTransform coordTransform);
 
@@ -38,7 +38,7 @@ namespace CYVELIA.LORROLIO
             m_ID = lID;
         }
 
-        internal void SetDisplayX(AxSVImageDispXLib.AxSVImageDispX displayX)
+        internal void SetDisplayX(ISVUserIGOODisplay displayX)
         {
             m_DisplayX = displayX;
         }
@@ -57,13 +57,10 @@ namespace CYVELIA.LORROLIO
             }
         }
 
-        internal void OnUserIGOODraw(AxSVImageDispXLib._DSVImageDispXEvents_UserIGOODrawEvent e)
+        internal void OnUserIGOODraw(System.Drawing.Graphics g, System.Drawing.Point refPt, double dZoomX, double dZoomY)
         {
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromHdc(new IntPtr(e.hDC));
-            System.Drawing.Point point = new System.Drawing.Point(e.refPtX, e.refPtY);
-
             // Zoom is passed separately for X and Y, so shapes may scale unevenly.
-            OnDraw(g, new SVCoordTransform(point, e.dZoomX, e.dZoomY));
+            OnDraw(g, new SVCoordTransform(refPt, dZoomX, dZoomY));
         }
 
         internal System.Drawing.Point[] Vertices { get { return m_aVertices; } }
