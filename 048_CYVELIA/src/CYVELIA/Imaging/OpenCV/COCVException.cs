@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using CYVELIA.SVLib;
-using SVImagingOpenCV;
 
 namespace CYVELIA.Imaging.OpenCV
 {

@@ -1,4 +1,5 @@
 using System;
+using SVAPI = CYVELIA.LORROLIO;
 using System.Security.Permissions;
 using System.Security;
 using System.Runtime.InteropServices;
@@ -23,7 +24,13 @@ namespace CYVELIA.Imaging.OpenCV {
             BINARIZE_INV = 1,	// value = value > threshold ? 0 : max_value
             TRUNCATE = 2,		// value = value > threshold ? threshold : value
             TO_ZERO = 3,		// value = value > threshold ? value : 0
-            TO_ZERO_INV = 4		// value = value > threshold ? 0 : value
+            TO_ZERO_INV = 4,	// value = value > threshold ? 0 : value
+            // Names the callers use for the same modes.
+            CV_THRESH_BINARY = BINARIZE,
+            Binary = BINARIZE,
+            ThreshBinary = BINARIZE,
+            V_BINARY = BINARIZE,
+            V_BINARY_INVERT = BINARIZE_INV
         }
 
         /// <summary> <!-- Threshold -->
@@ -56,6 +63,15 @@ namespace CYVELIA.Imaging.OpenCV {
 
                 Threshold(ImgSrc.GetROI(), ImgDst.GetROI(), dThreshold, dMaxValue, Mode);
             }
+        }
+
+        /// <summary> <!-- Threshold -->
+        /// SV.SVAPI.CSVImageROIからSV.SVAPI.CSVImageROIのスレッショルド処理 (cvThreshold; same depth and channels)
+        /// </summary> <!-- Threshold -->
+        public static void Threshold(SVAPI.CSVImageROI RoiSrc, SVAPI.CSVImageROI RoiDst, double dThreshold, double dMaxValue, eThresholdMode Mode)
+        {
+            SvCv.SvImg src = SvCv.From(RoiSrc), dst = SvCv.From(RoiDst);
+            SvCv.Check(SvCv.svcv_threshold(ref src, ref dst, dThreshold, dMaxValue, MapThresholdMode(Mode)));
         }
 
         /// <summary>

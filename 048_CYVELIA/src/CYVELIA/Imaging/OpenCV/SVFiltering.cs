@@ -1,4 +1,5 @@
 using System;
+using SVAPI = CYVELIA.LORROLIO;
 using System.Security.Permissions;
 using System.Security;
 using System.Runtime.InteropServices;
@@ -62,6 +63,28 @@ namespace CYVELIA.Imaging.OpenCV {
         {
             // Uses the same zero height and sigmas as the image overload.
             Smooth(RoiSrc, RoiDst, SVFiltering.eSmoothType.GAUSSIAN, apertureWidth, 0, 0, 0);
+        }
+
+        /// <summary> <!-- Smooth -->
+        /// SV.SVAPI.CSVImageROIからSV.SVAPI.CSVImageROIのSmooth処理 (cvSmooth parameters)
+        /// </summary> <!-- Smooth -->
+        public static void Smooth(SVAPI.CSVImageROI RoiSrc, SVAPI.CSVImageROI RoiDst, eSmoothType smoothType, int param1, int param2, double param3, double param4)
+        {
+            SvCv.SvImg src = SvCv.From(RoiSrc), dst = SvCv.From(RoiDst);
+            SvCv.Check(SvCv.svcv_smooth(ref src, ref dst, (int)smoothType, param1, param2, param3, param4));
+        }
+
+        /// <summary> <!-- Sobel -->
+        /// SV.SVAPI.CSVImageからSV.SVAPI.CSVImageのSobel処理
+        /// <remarks> The result keeps the source format; 8- and 16-bit results saturate (negative slopes become 0). </remarks>
+        /// </summary> <!-- Sobel -->
+        public static void Sobel(CSVImage ImgSrc, out CSVImage ImgDst, int xOrder, int yOrder, int apertureSize)
+        {
+            ImgDst = new SVAPI.CSVImage();
+            ImgDst.Create(ImgSrc.GetImageHeader(), false);
+
+            SvCv.SvImg src = SvCv.From(ImgSrc), dst = SvCv.From(ImgDst);
+            SvCv.Check(SvCv.svcv_sobel(ref src, ref dst, xOrder, yOrder, apertureSize));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using SVAPI = CYVELIA.LORROLIO;
 using System.Security.Permissions;
 using System.Security;
 using System.Runtime.InteropServices;
@@ -23,7 +24,18 @@ namespace CYVELIA.Imaging.OpenCV {
             NNEIGH = 0,
             LINEAR = 1,
             AREA = 2,
-            BICUBIC = 3
+            BICUBIC = 3,
+            // Names the callers use for the same modes.
+            NEAREST = NNEIGH,
+            eNN = NNEIGH,
+            NearestNeighbor = NNEIGH,
+            NearestNeighbour = NNEIGH,
+            INTERPOLATION_MODE_NEAREST_NEIGHBOR = NNEIGH,
+            Linear = LINEAR,
+            eIM_BILINEAR = LINEAR,
+            CUBIC = BICUBIC,
+            INTER_CUBIC = BICUBIC,
+            INTERPOLATION_MODE_CUBIC = BICUBIC
         }
         /// <summary>
         /// Values 4–6 are not flip codes. MapFlipMode translates them, and FLIP_NONE has no
@@ -34,7 +46,10 @@ namespace CYVELIA.Imaging.OpenCV {
             FLIP_NONE = 0,
             FLIP_HORIZONTAL = 4,
             FLIP_VERTICAL = 5,
-            FLIP_BOTH = 6
+            FLIP_BOTH = 6,
+            // Names the callers use for the same modes.
+            eOff = FLIP_NONE,
+            BOTH = FLIP_BOTH
         }
 
         /// <summary> <!-- Resize -->
@@ -122,6 +137,79 @@ namespace CYVELIA.Imaging.OpenCV {
             ImgDst.Create(ImgSrc.GetImageHeader(), false);
 
             Flip(ImgSrc.GetROI(), ImgDst.GetROI(), FlipMode);
+        }
+
+        /// <summary> <!-- Resize -->
+        /// SV.SVAPI.CSVImageROIからSV.SVAPI.CSVImageROIのResize処理 (to the destination's size)
+        /// </summary> <!-- Resize -->
+        public static void Resize(SVAPI.CSVImageROI RoiSrc, SVAPI.CSVImageROI RoiDst, eInterpolationMode InterPMode)
+        {
+            SvCv.SvImg src = SvCv.From(RoiSrc), dst = SvCv.From(RoiDst);
+            SvCv.Check(SvCv.svcv_resize(ref src, ref dst, MapInterpolationMode(InterPMode)));
+        }
+
+        /// <summary> <!-- Rotate -->
+        /// SV.SVAPI.CSVImageROIからSV.SVAPI.CSVImageROIのRotate処理
+        /// <remarks> cv2DRotationMatrix (angle in degrees, counter-clockwise on screen) and cvWarpAffine;
+        /// pixels from outside the source become 0. </remarks>
+        /// </summary> <!-- Rotate -->
+        public static void Rotate(SVAPI.CSVImageROI RoiSrc, SVAPI.CSVImageROI RoiDst, System.Drawing.PointF ptCenter, double dAngle, double dScale, eInterpolationMode InterPMode)
+        {
+            Transform(RoiSrc, RoiDst, System.Drawing.PointF.Empty, ptCenter, dAngle, dScale, InterPMode);
+        }
+
+        /// <summary> <!-- Transform -->
+        /// Rotate処理 into a destination whose upper left corner lies at ptOffset in the rotated frame
+        /// (the bounding box of the rotated source may start at negative coordinates).
+        /// </summary> <!-- Transform -->
+        public static void Transform(SVAPI.CSVImageROI RoiSrc, SVAPI.CSVImageROI RoiDst, System.Drawing.PointF ptOffset, System.Drawing.PointF ptCenter, double dAngle, double dScale, eInterpolationMode InterPMode)
+        {
+            SvCv.SvImg src = SvCv.From(RoiSrc), dst = SvCv.From(RoiDst);
+            SvCv.Check(SvCv.svcv_warp_affine(ref src, ref dst, ptCenter.X, ptCenter.Y, dAngle, dScale, -ptOffset.X, -ptOffset.Y, MapInterpolationMode(InterPMode)));
+        }
+
+        /// <summary> <!-- SVGeometry, Flip -->
+        /// SV.SVAPI.CSVImageROIからSV.SVAPI.CSVImageROIのFlip処理
+        /// </summary> <!-- SVGeometry, Flip -->
+        public static void Flip(SVAPI.CSVImageROI RoiSrc, SVAPI.CSVImageROI RoiDst, eFlipMode FlipMode)
+        {
+            SvCv.SvImg src = SvCv.From(RoiSrc), dst = SvCv.From(RoiDst);
+            SvCv.Check(SvCv.svcv_flip(ref src, ref dst, MapFlipMode(FlipMode)));
+        }
+
+        /// <summary> <!-- ConvertScale -->
+        /// dst = src * dScale + dShift into a new single-precision (32-bit float) image of the same size and channels
+        /// </summary> <!-- ConvertScale -->
+        public static void ConvertScale(SVAPI.CSVImage ImgSrc, out SVAPI.CSVImage ImgDst, double dScale, double dShift)
+        {
+            ConvertScale(ImgSrc, out ImgDst, dScale, dShift, 32);
+        }
+
+        /// <summary> <!-- ConvertScale -->
+        /// dst = src * dScale into a new 8-bit image (saturated), e.g. 1/256 turns 16-bit data into 8-bit data
+        /// </summary> <!-- ConvertScale -->
+        public static void ConvertScale(SVAPI.CSVImage ImgSrc, out SVAPI.CSVImage ImgDst, double dScale)
+        {
+            ConvertScale(ImgSrc, out ImgDst, dScale, 0, 8);
+        }
+
+        private static void ConvertScale(SVAPI.CSVImage ImgSrc, out SVAPI.CSVImage ImgDst, double dScale, double dShift, uint dstBits)
+        {
+            ImgDst = new SVAPI.CSVImage();
+            ImgDst.Create(ImgSrc.GetWidth(), ImgSrc.GetHeight(), dstBits, ImgSrc.GetImageHeader().NofChannels, false);
+
+            SvCv.SvImg src = SvCv.From(ImgSrc), dst = SvCv.From(ImgDst);
+            SvCv.Check(SvCv.svcv_convert_scale(ref src, ref dst, dScale, dShift));
+        }
+
+        /// <summary> <!-- Remap -->
+        /// dst(x, y) = src(mapX(x, y), mapY(x, y)) with absolute 32-bit float maps (cvRemap); pixels mapped from
+        /// outside the source get iFillValue. ImgDst must already be created with the source's format.
+        /// </summary> <!-- Remap -->
+        public static void Remap(SVAPI.CSVImage ImgSrc, SVAPI.CSVImage ImgDst, SVAPI.CSVImage MapX, SVAPI.CSVImage MapY, eInterpolationMode InterPMode, int iFillValue)
+        {
+            SvCv.SvImg src = SvCv.From(ImgSrc), dst = SvCv.From(ImgDst), mx = SvCv.From(MapX), my = SvCv.From(MapY);
+            SvCv.Check(SvCv.svcv_remap(ref src, ref dst, ref mx, ref my, MapInterpolationMode(InterPMode), iFillValue));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using SVAPI = CYVELIA.LORROLIO;
 using System.Security.Permissions;
 using System.Security;
 using System.Runtime.InteropServices;
@@ -21,7 +22,29 @@ namespace CYVELIA.Imaging.OpenCV {
         {
             RECT,
             CROSS,
-            ELLIPSE
+            ELLIPSE,
+            // Names the callers use for the same shape.
+            Rect = RECT,
+            Rectangle = RECT,
+            Rectangular = RECT
+        }
+
+        /// <summary> <!-- MorphologicalDilate -->
+        /// SV.SVAPI.CSVImageROIからSV.SVAPI.CSVImageROIのDilate処理 (anchor in the middle of the neighbourhood)
+        /// </summary> <!-- MorphologicalDilate -->
+        public static void Dilate(SVAPI.CSVImageROI RoiSrc, SVAPI.CSVImageROI RoiDst, UInt32 NeighWidth, UInt32 NeighHeight, eShape NeighShape)
+        {
+            SvCv.SvImg src = SvCv.From(RoiSrc), dst = SvCv.From(RoiDst);
+            SvCv.Check(SvCv.svcv_morph(ref src, ref dst, (int)NeighWidth, (int)NeighHeight, (int)NeighShape, 1));
+        }
+
+        /// <summary> <!-- MorphologicalErode -->
+        /// SV.SVAPI.CSVImageROIからSV.SVAPI.CSVImageROIのErode処理
+        /// </summary> <!-- MorphologicalErode -->
+        public static void Erode(SVAPI.CSVImageROI RoiSrc, SVAPI.CSVImageROI RoiDst, UInt32 NeighWidth, UInt32 NeighHeight, eShape NeighShape)
+        {
+            SvCv.SvImg src = SvCv.From(RoiSrc), dst = SvCv.From(RoiDst);
+            SvCv.Check(SvCv.svcv_morph(ref src, ref dst, (int)NeighWidth, (int)NeighHeight, (int)NeighShape, 0));
         }
 
         /// <summary> <!-- MorphologicalDilate -->

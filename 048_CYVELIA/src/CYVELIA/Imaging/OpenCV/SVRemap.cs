@@ -392,7 +392,7 @@ namespace CYVELIA.Imaging.OpenCV
                     pDstRemapperImg = m_tempImg;
                 }
 
-                SVGeometry.Remap(srcImg, out pDstRemapperImg, m_mapImgX, m_mapImgY, m_properties.InterpolationMode, 0);
+                SVGeometry.Remap(srcImg, pDstRemapperImg, m_mapImgX, m_mapImgY, m_properties.InterpolationMode, 0);
 
                 if (needsClipping)
                 {

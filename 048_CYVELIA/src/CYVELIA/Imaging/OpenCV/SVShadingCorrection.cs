@@ -381,7 +381,7 @@ namespace CYVELIA.Imaging.OpenCV
                     // This is the byte distance between the source and destination rows. The
                     // source is read through dstData plus this distance, so only dstData has to
                     // advance.
-                    int pp = (int)((byte*)srcData - (byte*)dstData);
+                    nint pp = (nint)((byte*)srcData - (byte*)dstData);
 
                     for (uint p = widthRow; p > 0; --p)
                     {

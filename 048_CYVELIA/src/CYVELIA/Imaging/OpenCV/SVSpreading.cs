@@ -33,7 +33,7 @@ namespace CYVELIA.Imaging.OpenCV
                         byte* ptr = (byte*)readAccess;
                         // Distance from image row to mask row, so ptr + num3 reads the mask byte
                         // for the same column.
-                        int num3 = (int)(writeAccess - (byte*)readAccess);
+                        nint num3 = (nint)(writeAccess - (byte*)readAccess);
                         uint num4 = width;
                         do
                         {
