@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.LORROLIO;
 using NUnit.Framework;
@@ -113,22 +114,40 @@ namespace CYVELIA.Tests
         }
 
         [Test]
-        public unsafe void RemapShiftsByTheMapAndFillsOutside()
+        public void RemapMovesByTheMapFilesAndClipsTheBorder()
         {
-            CSVImage src = Make(32, 8, 8, (x, y) => 5 * x + 1);
-            CSVImage mapX = new CSVImage(), mapY = new CSVImage(), dst = new CSVImage();
-            mapX.Create(32, 8, 32, 1, false);
-            mapY.Create(32, 8, 32, 1, false);
-            for (int y = 0; y < 8; y++)
-                for (int x = 0; x < 32; x++)
+            string dir = Path.Combine(Path.GetTempPath(), "opencv-remap-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                // Offset maps: every pixel is taken from 3 columns further right.
+                CSVImage offX, offY = new CSVImage();
+                offY.Create(32, 8, 32, 1, true);
+                SVGeometry.ConvertScale(Make(32, 8, 8, (x, y) => 3), out offX, 1, 0);
+                var rawIO = new SVRawIO();
+                rawIO.Write(Path.Combine(dir, "x.raw"), offX);
+                rawIO.Write(Path.Combine(dir, "y.raw"), offY);
+
+                var props = new SVRemap.Properties
                 {
-                    ((float*)(mapX.GetROI().GetWriteAccess() + mapX.GetROI().GetNextLineBytes() * y))[x] = x + 3;
-                    ((float*)(mapY.GetROI().GetWriteAccess() + mapY.GetROI().GetNextLineBytes() * y))[x] = y;
-                }
-            dst.Create(src.GetImageHeader(), false);
-            SVGeometry.Remap(src, dst, mapX, mapY, SVGeometry.eInterpolationMode.LINEAR, 0);
-            Assert.AreEqual(5 * 13 + 1, At(dst, 10, 4));
-            Assert.AreEqual(0, At(dst, 31, 4));
+                    MapThumbFileNameX = Path.Combine(dir, "x.raw"),
+                    MapThumbFileNameY = Path.Combine(dir, "y.raw"),
+                    BorderClippingXPix = 2,
+                    BorderClippingYPix = 2,
+                };
+                CSVImage src = Make(32, 8, 8, (x, y) => 5 * x + 1), dst = new CSVImage();
+                using (var remap = new SVRemap(props, src))
+                    remap.Run(src, dst);
+
+                Assert.AreEqual(28, dst.GetWidth());
+                Assert.AreEqual(4, dst.GetHeight());
+                // dst(x, y) = src(x + 2 + 3, y + 2)
+                Assert.AreEqual(5 * (10 + 5) + 1, At(dst, 10, 1));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Test]
