@@ -161,6 +161,35 @@ namespace CYVELIA.Tests
         }
 
         [Test]
+        public void IcpStepPairsNearestPointsAndRecoversTheRigidTransform()
+        {
+            var src = new System.Collections.Generic.List<Point> { new Point(0, 0), new Point(100, 0), new Point(0, 50), new Point(80, 90) };
+            // dst = R(90 degrees) * src + (10, 20)
+            var dst = new System.Collections.Generic.List<Point>();
+            foreach (Point p in src)
+                dst.Add(new Point(-p.Y + 10, p.X + 20));
+            dst.Reverse();
+            var moved = new System.Collections.Generic.List<Point>();
+            foreach (Point p in src)
+                moved.Add(new Point(-p.Y + 11, p.X + 19));
+
+            var idx = new System.Collections.Generic.List<System.Collections.Generic.List<int>>();
+            var dist = new System.Collections.Generic.List<System.Collections.Generic.List<double>>();
+            SVMachineLearning.KNNSearch(dst, moved, 1, ref idx, ref dist);
+            Assert.AreEqual(new[] { 3, 2, 1, 0 }, idx[0].ToArray());
+            Assert.AreEqual(Math.Sqrt(2), dist[0][0], 1e-9);
+
+            float[,] R = null;
+            float[] T = null;
+            SVMachineLearning.FindBestTransform(src, new System.Collections.Generic.List<Point> { dst[3], dst[2], dst[1], dst[0] }, ref R, ref T);
+            Assert.AreEqual(0, R[0, 0], 1e-5);
+            Assert.AreEqual(-1, R[0, 1], 1e-5);
+            Assert.AreEqual(1, R[1, 0], 1e-5);
+            Assert.AreEqual(10, T[0], 1e-3);
+            Assert.AreEqual(20, T[1], 1e-3);
+        }
+
+        [Test]
         public void RotationAboutTheCentreTurnsAndAnOpenCvErrorComesBackAsCOCVException()
         {
             CSVImage img = Make(20, 20, 8, (x, y) => x == 15 && y == 10 ? 255 : 0), rotated;
