@@ -120,6 +120,14 @@ namespace CYVELIA.Imaging
         }
 
         /// <summary>
+        /// Adds an existing image, replacing (and disposing) an image of the same name.
+        /// </summary>
+        public void Add(string name, CSVImage image)
+        {
+            Add(name, image, true);
+        }
+
+        /// <summary>
         /// Removes a single image from buffer.
         /// </summary>
         /// <param name="name">name of image</param>

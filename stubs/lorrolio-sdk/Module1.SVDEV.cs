@@ -15,6 +15,7 @@ internal partial class Module1
 	private static readonly object s_devLock = new object();
 	private static readonly List<SSVDeviceInfo> s_devices = new List<SSVDeviceInfo>();
 	private static int s_devRefCount;
+	private static bool s_devLoaded;
 
 	internal static string SVDEV_ConfigFile
 	{
@@ -77,10 +78,13 @@ internal partial class Module1
 		return SV_OK;
 	}
 
+	/// <summary>Looks a device up in the registry (loading the config file when nothing has loaded it yet).</summary>
 	internal static bool SVDEV_FindDevice(string strDeviceID, out SSVDeviceInfo info)
 	{
 		lock (s_devLock)
 		{
+			if (!s_devLoaded)
+				SVDEV_LoadDeviceConfig();
 			int idx = s_devices.FindIndex(d => d.DeviceID == strDeviceID);
 			info = idx >= 0 ? s_devices[idx] : new SSVDeviceInfo();
 			return idx >= 0;
@@ -163,6 +167,7 @@ internal partial class Module1
 		{
 			s_devices.Clear();
 			s_devices.AddRange(list);
+			s_devLoaded = true;
 		}
 		return SV_OK;
 	}

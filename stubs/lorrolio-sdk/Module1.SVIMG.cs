@@ -294,16 +294,6 @@ internal partial class Module1
 		return SV_OK;
 	}
 
-	internal static int SVIMG_GetNofGOOs(long hImage, out int count)
-	{
-		count = 0;
-		SVImgObj img = Lookup<SVImgObj>(hImage);
-		if (img == null)
-			return SVERR_INVALID_HANDLE;
-		count = img.Goos.Count;
-		return SV_OK;
-	}
-
 	#endregion
 
 	#region Files
