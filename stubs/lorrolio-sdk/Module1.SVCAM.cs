@@ -22,7 +22,7 @@ internal sealed class SVCamObj
 	public string CachedFile;
 	public ushort[] CachedPixels;
 	public int CachedW, CachedH;
-	public uint SensorW = 1280, SensorH = 960;
+	public uint SensorW = 1392, SensorH = 1040;
 	public double ExposureMs = Module1.SVCAM_REF_EXPOSURE_MS;
 	public double Gain = 1.0;
 	public SSVRect Roi;
