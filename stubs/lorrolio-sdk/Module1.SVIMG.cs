@@ -126,7 +126,16 @@ internal partial class Module1
 			return SVERR_INVALID_PARAMETER;
 		lock (img)
 		{
-			return Allocate(img, MakeHeader(uiWidth, uiHeight, uiBitsPerChannel, uiNofChannels), bClear);
+			SSVImageHeader hdr = MakeHeader(uiWidth, uiHeight, uiBitsPerChannel, uiNofChannels);
+			// The same format again keeps the buffer and, unless cleared, its pixels (048's
+			// SVMorphology.Open/Close re-create their result with its own header between two steps).
+			if (img.Data != IntPtr.Zero && img.Header.Equals(hdr))
+			{
+				if (bClear)
+					ZeroMemory(img.Data, hdr.ullImageSizeBytes);
+				return SV_OK;
+			}
+			return Allocate(img, hdr, bClear);
 		}
 	}
 
