@@ -246,6 +246,12 @@ internal partial class Module1
 				{
 					lock (cam)
 					{
+						if (gen != cam.Generation)
+						{
+							// frozen or closed while the frame was computed
+							FreePixels(frame);
+							return;
+						}
 						info.llFrameID = cam.NextFrameID++;
 						info.ullTimeStamp = (ulong)DateTime.UtcNow.Ticks;
 						info.Header = frame.Header;
