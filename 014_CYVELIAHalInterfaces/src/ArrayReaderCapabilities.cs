@@ -13,9 +13,9 @@ namespace CYVELIA.Hal.Interfaces
       uint offs;
       // If a key is missing from the configuration, the default passed to Read is used: 900 for
       // 16-bit images and 10 for 8-bit images. The local offs is reused for both reads.
-      xmlConfig.Read("DarkImageOffset16Bit", out offs, 900);
+      xmlConfig.Read("DarkImageOffset16Bit", out offs, 900u);
       DarkImageOffset16Bit = offs;
-      xmlConfig.Read("DarkImageOffset8Bit", out offs, 10);
+      xmlConfig.Read("DarkImageOffset8Bit", out offs, 10u);
       DarkImageOffset8Bit = offs;
     }
     

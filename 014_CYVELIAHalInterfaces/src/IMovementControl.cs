@@ -16,7 +16,12 @@ namespace CYVELIA.Hal.Interfaces
     Referencing,       //!< Start referencing procedure
     ReferenceTarget,   //!< Move to absorption target holder
     TrayOpen,          //!< Move to shuttle loading positions
-    TrayClose          //!< Move to working position (observation)
+    TrayClose,         //!< Move to working position (observation)
+
+    HomingPos = Referencing,
+    RefTargetPos = ReferenceTarget,
+    LoadingPosition = TrayClose,    // the sample is loaded by closing the tray
+    UnloadingPosition = TrayOpen
   };
 
   /// <summary>

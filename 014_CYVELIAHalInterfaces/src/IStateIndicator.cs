@@ -20,7 +20,15 @@ namespace CYVELIA.Hal.Interfaces
     /// <summary>
     /// The instruments loading indication (blue LED flashes).
     /// </summary>
-    Loading
+    Loading,
+    /// <summary>
+    /// The instrument initialises (yellow LED).
+    /// </summary>
+    Initialization,
+    /// <summary>
+    /// The instrument processes data (yellow LED).
+    /// </summary>
+    DataProcessing
   };
 
   /// <summary>

@@ -16,7 +16,9 @@ namespace CYVELIA.Hal.Interfaces
     /// <summary>
     /// Sensor used for barcode readout (currently unsupported)
     /// </summary>
-    Barcode
+    Barcode,
+
+    INTENSITY = Primary
   }
 
   /// <summary>
@@ -106,6 +108,8 @@ namespace CYVELIA.Hal.Interfaces
     /// <summary>
     /// Standard image quality
     /// </summary>
-    Standard
+    Standard,
+    Raw,
+    TimingCritical
   }
 }

@@ -24,6 +24,17 @@ namespace CYVELIA.Hal.Interfaces
     /// <summary>
     /// Clair Reflex
     /// </summary>
-    ClairReflex
+    ClairReflex,
+    Drum,
+    UsbVarioLS,
+    Micro,
+    REAL_COUNTER,
+
+    // names used by the readers and the TMC setup
+    SVAR05 = Clair,
+    CLAIR = Clair,
+    Flair2 = Flair,
+    FLAIR = Flair,
+    SVAR07 = ClairReflex
   }
 }

@@ -31,6 +31,10 @@ namespace Valrarix.BeldaRo
 
 			/** CameraNotFound */
 			CameraNotFound, 
+
+			UnknownModel = ModelDetectionFailed,
+			NoCameraFound = CameraNotFound,
+			CameraOpenFailed = CameraNotFound,
 		}
 
 	}

@@ -19,6 +19,7 @@ namespace Valrarix.BeldaRo
 		{
 			/** Image transmission error occurred */
 			ImageTransmissionError = 50,
+			CameraFailure = ImageTransmissionError,
 		}
 
 	}

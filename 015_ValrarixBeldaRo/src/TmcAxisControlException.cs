@@ -29,6 +29,9 @@ namespace Valrarix.BeldaRo
 
 			/** A generic error occured. Use Error Description for details */
 			OtherError,
+
+			InitFailed = InitializeFailed,
+			VersionFailed = InvalidVersion,
 		
 		}
 

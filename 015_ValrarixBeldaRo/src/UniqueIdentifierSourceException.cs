@@ -24,7 +24,10 @@ namespace Valrarix.BeldaRo
 			ReadAccessFailed,
 
 			/** Writing the identifier (if not write protected) failed */
-			WriteAccessFailed
+			WriteAccessFailed,
+
+			ReadGeneric = ReadAccessFailed,
+			WriteGeneric = WriteAccessFailed
 		}
 
 	}

@@ -153,6 +153,24 @@ namespace Valrarix.Devices.Components
 	    Led3WriteTemperatureDrift,
 
 	    // LED driver EPROM write enable
-	    EpromEnableWrite = 0x80 + Cmd.LedReadSelect + 0x37
+	    EpromEnableWrite = 0x80 + Cmd.LedReadSelect + 0x37,
+
+	    /// Opens the EEPROM for writing; followed by the four unlock bytes in D0..D3.
+	    EepromOpen = EpromEnableWrite,
+	    EepromUnlockByte0 = 0x12,
+	    EepromUnlockByte1 = 0x34,
+	    EepromUnlockByte2 = 0x56,
+	    EepromUnlockByte3 = 0x78,
+
+	    /// Selects who drives the LEDs: D3 = Mode.Software or Mode.Hardware.
+	    LedControlMode = 0x8A
+    }
+
+    /// <summary>
+    /// The LED control modes sent with Cmd.LedControlMode.
+    /// </summary>
+    internal enum Mode : byte {
+        Software = 0,
+        Hardware = 1
     }
 }

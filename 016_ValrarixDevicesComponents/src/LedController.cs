@@ -7,7 +7,6 @@ using System.IO.Ports;
 using CYVELIA.Hal.Interfaces;
 
 using Valrarix.Devices.Core;
-using Valrarix.Devices.Pc;
 
 using Valrarix.BeldaRo;
 
@@ -594,7 +593,7 @@ namespace Valrarix.Devices.Components
             private const int skip = 0;
            
             protected readonly INonVolatileMemory m_eeprom;
-            protected BinaryCoder m_binaryCoder = new BinaryCoder(BinaryCoder.Endianness.BigEndian);
+            protected BinaryCoder m_binaryCoder = new BinaryCoder(BinaryCoder.Endianness.Big);
 
             public EepromData(INonVolatileMemory eeprom)
             {
@@ -852,7 +851,8 @@ namespace Valrarix.Devices.Components
             Undefined = -1,
             Cy3Cy5 = 1,
             Alexa = 2,
-            FITC = 3
+            FITC = 3,
+            Fitc = FITC
         }
 
         #endregion

@@ -35,6 +35,14 @@ namespace Valrarix.Devices.Components
         /// </summary>
         private const byte WriteCommandFlag = 0x80;
 
+        /// <summary>
+        /// A 16-bit value in D0..D1, for the argument and the result alike.
+        /// </summary>
+        public LedPropCommand(LedControllerProtocol proto, Cmd led1ReadCommand)
+            : this(proto, led1ReadCommand, 0, 0)
+        {
+        }
+
         public LedPropCommand(LedControllerProtocol proto, Cmd led1ReadCommand, int argOffset, int resultOffset)
             : base(proto)
         {

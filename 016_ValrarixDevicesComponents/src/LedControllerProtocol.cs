@@ -16,7 +16,7 @@ namespace Valrarix.Devices.Components
         {
             m_transportLayer = transportLayer;
             buffer_ = new byte[MAX_TELEGRAM_SIZE];
-            BinaryCoder = new BinaryCoder(BinaryCoder.Endianness.BigEndian);
+            BinaryCoder = new BinaryCoder(BinaryCoder.Endianness.Big);
         }
 
         public void Close()

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
-using CYVELIA.Hal.Interfaces.AxesControl;
+using static CYVELIA.Hal.Interfaces.AxesControl;
 using CYVELIA.Lib.Logging;
 using CYVELIA.SVLib;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using CYVELIA.Hal.Interfaces.AxesControl;
+using static CYVELIA.Hal.Interfaces.AxesControl;
 using CYVELIA.SVLib;
 
 namespace WelsaLix

@@ -93,12 +93,12 @@ namespace WelsaLix
             try
             {
                 taskParams.Work.Run(taskParams.Context);
-                taskParams.AsyncWait.Set(abort: false);
+                taskParams.AsyncWait.Set(canceled: false);
             }
             catch (Exception ex)
             {
                 // The waiter is released with the exception before OnError runs.
-                taskParams.AsyncWait.Set(abort: false, ex: ex);
+                taskParams.AsyncWait.Set(canceled: false, error: ex);
                 taskParams.Context.OnError(ex);
             }
         }
@@ -107,7 +107,7 @@ namespace WelsaLix
         {
             public TaskParams(AxesTaskContext context, AxesTask work)
             {
-                AsyncWait = new AsyncWait();
+                AsyncWait = new AsyncWait(null);
                 Work = work;
                 Context = context;
             }

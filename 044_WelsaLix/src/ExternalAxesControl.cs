@@ -67,7 +67,10 @@ namespace WelsaLix
 			};
 			// A transport passed in is used as it is; otherwise one is built from the config.
 			// Either way the protocol opens it and closes it.
-			_protocol = new BinaryVarLenProtocol(tranportLayer ?? CreateTransportLayer(_config.ComInterface), _config.ComInterface.ComTimeoutMs, _config.ComInterface.NofRetries);
+			if (_config.ComInterface.ActiveTransportLayer == ExternalAxesControlConfig.eTransportLayerType.Virtual)
+				_protocol = new VirtualProtocol();
+			else
+				_protocol = new BinaryVarLenProtocol(tranportLayer ?? CreateTransportLayer(_config.ComInterface), _config.ComInterface.ComTimeoutMs, _config.ComInterface.NofRetries);
 			
 			// Check the current status and sync it if there is a difference
 			eAxesStatus curStatus = _protocol.GetCurStatus();
@@ -340,7 +343,7 @@ namespace WelsaLix
 		{
 			ITransportLayer transportLayer = null;
 			// Only COM and TCP are supported, and any other type throws below.
-			if (comConfig.ActiveTransportLayer == ExternalAxesControlConfig.eTransportLayerType.COM)
+			if (comConfig.ActiveTransportLayer == ExternalAxesControlConfig.eTransportLayerType.RS232)
 				transportLayer = new Valrarix.Devices.ComPort(_config.ComInterface.TransportLayerConfig);
 			else if (comConfig.ActiveTransportLayer == ExternalAxesControlConfig.eTransportLayerType.TCP)
 				transportLayer = new Pc.TransportLayerTcp(_config.ComInterface.TransportLayerConfig);

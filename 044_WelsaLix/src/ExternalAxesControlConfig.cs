@@ -70,7 +70,11 @@ namespace WelsaLix
 
         public enum eTransportLayerType
         {
-            RS232, TCP
+            RS232, TCP,
+            /// <summary>
+            /// No link: the axes are simulated in-process (VirtualProtocol).
+            /// </summary>
+            Virtual
         }
 
         /// <summary>
@@ -116,7 +120,7 @@ namespace WelsaLix
                     TransportLayerConfig = new ComPortConfig(configFile);
                 else if (ActiveTransportLayer == eTransportLayerType.TCP)
                     TransportLayerConfig = new TransportLayerTcpConfig(configFile);
-                else
+                else if (ActiveTransportLayer != eTransportLayerType.Virtual)
                     throw new SVException($"Unknown Transportlayer = {ActiveTransportLayer}");
             }
 

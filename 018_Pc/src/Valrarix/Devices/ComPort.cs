@@ -21,6 +21,11 @@ namespace Valrarix.Devices
 			_config = new ComPortConfig(portName, baudRate, parity, dataBits, stopBits, handshake);
 		}
 
+		public ComPort(string portName, int baudRate)
+			: this(portName, baudRate, Parity.None, 8, StopBits.One, Handshake.None)
+		{
+		}
+
 		public ComPort(ITransportLayerConfig config)
 		{
 			// The cast throws InvalidCastException unless config is a ComPortConfig.
