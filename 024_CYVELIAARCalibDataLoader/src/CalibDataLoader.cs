@@ -13,6 +13,12 @@ namespace CYVELIA.AR.CalibDataLoader
     /// </summary>
     public class CalibDataLoader : ICalibDataLoader
     {
+        /// <summary>
+        /// The password of calibration archives, shared by DataContainerCreator (which packs them)
+        /// and both loaders (which unpack them).
+        /// </summary>
+        public const string ArchivePassword = "<ARCHIVE_PASSWORD>";
+
         private readonly ICalibDataValidator<IEnumerable<string>> m_dataValidator;
 
         public CalibDataLoader(ICalibDataValidator<IEnumerable<string>> validator)
@@ -65,7 +71,7 @@ namespace CYVELIA.AR.CalibDataLoader
                             {
                                 Directory.Delete(dataDir, true); //очищаем папку, оставшуюся ..
                             }
-                            SVZipFile.ExtractFile(zipFile, dataDir, "<archive-password>", null);
+                            SVZipFile.ExtractFile(zipFile, dataDir, ArchivePassword, null);
 
                             loadResult = new CalibDataLoadResult(dataDir, validationResult);
                         }

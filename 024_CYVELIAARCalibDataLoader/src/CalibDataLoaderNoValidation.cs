@@ -51,7 +51,7 @@ namespace CYVELIA.AR.CalibDataLoader
                         {
                             Directory.Delete(dataDir, true); //очищаем папку, оставшуюся ..
                         }
-                        SVZipFile.ExtractFile(zipFile, dataDir, "<archive-password>", null);
+                        SVZipFile.ExtractFile(zipFile, dataDir, CalibDataLoader.ArchivePassword, null);
 
                         loadResult = new CalibDataLoadResult(dataDir, validationResult);
                     }

@@ -40,7 +40,7 @@ namespace CYVELIA.AR.CalibDataManager
             {
                 destPath += ".zip";
                 string compressFile = SVZipFile.CompressFile(srcPath, destPath,
-                    SVZipFile.EArchiveFormat.Zip, "<ARCHIVE_PASSWORD>", null, true);
+                    SVZipFile.EArchiveFormat.Zip, CYVELIA.AR.CalibDataLoader.CalibDataLoader.ArchivePassword, null, true);
 
 
                 // generate hash code

@@ -1,5 +1,4 @@
 using System.IO;
-using CYVELIA.SVLib.SecureData;
 
 namespace CYVELIA.SVReader.CalibDataHandling.Interfaces
 {
