@@ -7,18 +7,16 @@ using System.Linq;
 using System.Threading;
 using Valrarix.ArrayReader;
 using Valrarix.BeldaRo;
-using CYVELIA.Hal.AR;
 using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
 using CYVELIA.HAL.Imaging;
 using CYVELIA.Lib.Logging;
 using CYVELIA.LORROLIO;
-using CYVELIA.WelsaLix;
+using WelsaLix;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.ImagingProxy;
-using SVLib;
-using SVVirtualAxesControl;
+using AxesControl = CYVELIA.Hal.Interfaces.AxesControl;
 
 namespace CYVELIA.Hal.ArrayReader
 {
@@ -107,8 +105,9 @@ namespace CYVELIA.Hal.ArrayReader
 				SVLogger.Debug(msg);
 			}
 
-			public void StepCompleted(string info, bool done, OperationResult result)
+			public void StepCompleted(string info, bool done = false, OperationResult result = null)
 			{
+				result = result ?? new OperationResult();
 				_initProgress(_step, info, done, result);
 				_step++;
 				Thread.Sleep(500);
@@ -478,7 +477,7 @@ namespace CYVELIA.Hal.ArrayReader
 
 			if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_SIMULATION_HW_ON || ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_SIMULATION)
 			{
-				AxesControl = new SVVirtualAxesControl.SVVirtualAxesControl();
+				AxesControl = new SVVirtualAxesControl();
 			}
 			else if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_EXTERNAL_AXES)
 			{
@@ -486,7 +485,7 @@ namespace CYVELIA.Hal.ArrayReader
 			}
 			else
 			{
-				AxesControl = new SVTMCAxesControl.SVTMCAxesControl(disableZ2);
+				AxesControl = new SVTMCAxesControl(disableZ2);
 
 				comPort = ArrayReaderModelInfo.ComPortDevice[ArrayReaderModelInfo.eComPortDevices.TMC_CONTROLLER].FirstOrDefault();
 			}	
@@ -782,7 +781,8 @@ namespace CYVELIA.Hal.ArrayReader
 				new AxesControlConfig.AxisConfig(axesCal.MmToFullStepFactor[2], axesCal.RefOffsetMm[2], 14),
 			};
 
-			var useTmcAxesControl = (ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES && ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES_HW_OFF);
+			var useTmcAxesControl = (ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES && ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES_HW_OFF &&
+				ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.SlaveApp);
 
 			if (useTmcAxesControl)
 				return new SVTMCAxesControlConfig(axesCfg, _halConfigFilePath);

@@ -87,7 +87,7 @@ namespace CYVELIA.Hal.ArrayReader
             PostInit();
             reporter.StepCompleted("Initialized axes control");
 
-            _model = Model.SVAR05;
+            _model = Model.SVAR07;
 
             ArrayReaderCapabilities.DarkImageCorrection = false;
         }

@@ -5,11 +5,6 @@ namespace CYVELIA.Hal.ArrayReader
     using Microsoft.Win32;
     using Valrarix.BeldaRo;
     using CYVELIA.Hal.Interfaces;
-    using CYVELIA.LORROLIO;
-    using CYVELIA.SVReader;
-    using SV.CarHal;
-    using SV.Portscanner;
-    using SV.CalibDataLoader;
 
     public static class Hal
     {
@@ -43,10 +38,11 @@ namespace CYVELIA.Hal.ArrayReader
 
             IArrayReader reader = null;
 
-            // Both virtual modes give simulated readers and return early; every other mode builds
-            // the hardware reader.
+            // The virtual modes (with virtual or external axes) give simulated readers and return
+            // early; every other mode builds the hardware reader.
             if (halMode == EArrayReaderHALMode.VIRTUAL || 
-                halMode == EArrayReaderHALMode.VIRTUAL_OFFLINE_CALIBRATED)
+                halMode == EArrayReaderHALMode.VIRTUAL_OFFLINE_CALIBRATED ||
+                halMode == EArrayReaderHALMode.SlaveApp)
             {
                 switch (modelInfo.Model)
                 {

@@ -10,8 +10,6 @@ using CYVELIA.Lib.Logging;
 using CYVELIA.LORROLIO;
 using CYVELIA.Hal.Interfaces;
 using CYVELIA.AR.PortScanner;
-using SVCmdLib;
-using SVTMCHw.AxesControl;
 
 namespace CYVELIA.Hal.ArrayReader
 {

@@ -2,12 +2,10 @@ using System;
 using System.Threading;
 using CYVELIA.Lib.Logging;
 using CYVELIA.LORROLIO;
-using SVCoordinateTransformation.Interface;
 using Valrarix.BeldaRo;
 using CYVELIA.Hal.Interfaces;
 using ZenlelioV5Automation.Hal;
 using Microsoft.Win32;
-using SV.MAT;
 
 namespace CYVELIA.Hal.ArrayReader
 {

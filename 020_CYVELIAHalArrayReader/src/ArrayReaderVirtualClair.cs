@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using CYVELIA.LORROLIO;
-using SVAPI;
 using CYVELIA.SVReader;
 using CYVELIA.SVCARHAL;
 using CYVELIA.Lib.Logging;
@@ -257,6 +256,20 @@ namespace CYVELIA.Hal.ArrayReader
                 _snapTimeoutTimer.Dispose();
             _snapTimeoutTimer = null;
         }
+        public override void StartSnap(AcquisitionDone done)
+        {
+            _done = done;
+
+            if (_snapTimeoutTimer != null)
+                _snapTimeoutTimer.Dispose();
+            // Setup the timer and kick off the frame
+            _snapTimeoutTimer = new Timer(OnSnapTimeout, null, SNAP_TIMEOUT, -1);
+
+            Camera.Freeze();
+            RegisterCameraEventHandlers();
+            Camera.StartSnap();
+        }
+
         public override void StartGrab(AcquisitionDone done)
         {
             _done = done;

@@ -197,6 +197,20 @@ namespace CYVELIA.Hal.ArrayReader
             _snapTimeoutTimer = null;
         }
 
+        public override void StartSnap(AcquisitionDone done)
+        {
+            done_ = done;
+
+            if (_snapTimeoutTimer != null)
+                _snapTimeoutTimer.Dispose();
+            // Setup the timer and kick off the frame
+            _snapTimeoutTimer = new Timer(OnSnapTimeout, null, SNAP_TIMEOUT, -1);
+
+            Camera.Freeze();
+            RegisterCameraEventHandlers();
+            Camera.StartSnap();
+        }
+
         /// <summary>
         /// done_ is replaced, so a later snap or grab takes over the completion callback.
         /// </summary>

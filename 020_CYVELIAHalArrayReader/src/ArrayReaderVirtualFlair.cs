@@ -4,7 +4,6 @@ using System.Drawing;
 using Valrarix.ArrayReader;
 using Valrarix.BeldaRo;
 using CYVELIA.LORROLIO;
-using SVAPI;
 using CYVELIA.SVReader;
 using CYVELIA.Hal.Interfaces;
 using IChannel = CYVELIA.Hal.Interfaces.IChannel;

@@ -1,5 +1,4 @@
 using CYVELIA.LORROLIO;
-using SVAPI;
 
 namespace CYVELIA.Hal.ArrayReader
 {

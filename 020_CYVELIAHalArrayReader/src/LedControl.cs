@@ -30,6 +30,8 @@ namespace CYVELIA.Hal.ArrayReader
             LED_YELLOW = 1,
             /** LED indicator RED ElroVelUSB */
             LED_RED = 2,
+            /** no LED */
+            INVALID_COLOR = 3,
         };
         #endregion
 

@@ -10,10 +10,11 @@ namespace CYVELIA.Hal.ArrayReader
         {
             tmcAxesControl_ = tmcAxesControl;
 
-            // Only yellow and red have outputs on bank 2; other colours are rejected in EnableLed.
+            // Only yellow and red have outputs on bank 2; other colours are ignored or rejected in
+            // EnableLed.
             led2DoutMap_ = new Dictionary<eLed,SVTMCAxesControl.eTypeOutputBank2>();
-            led2DoutMap_.Add(eLed.LED_YELLOW, SVTMCAxesControl.eTypeOutputBank2.DOUT04);
-            led2DoutMap_.Add(eLed.LED_RED, SVTMCAxesControl.eTypeOutputBank2.DOUT05);
+            led2DoutMap_.Add(eLed.LED_YELLOW, SVTMCAxesControl.eTypeOutputBank2.Dout4);
+            led2DoutMap_.Add(eLed.LED_RED, SVTMCAxesControl.eTypeOutputBank2.Dout5);
         }
 
         public override void Close()
@@ -24,8 +25,9 @@ namespace CYVELIA.Hal.ArrayReader
         {
             if (led2DoutMap_.ContainsKey(LedId) == false)
             {
-                // INVALID_COLOR is silently ignored rather than treated as an error.
-                if (LedId == eLed.INVALID_COLOR)
+                // INVALID_COLOR and green (which has no output on bank 2) are silently ignored
+                // rather than treated as an error.
+                if (LedId == eLed.INVALID_COLOR || LedId == eLed.LED_GREEN)
                 {
                     return;
                 }
@@ -39,7 +41,7 @@ namespace CYVELIA.Hal.ArrayReader
 
         public override bool IsLedEnabled(eLed LedId)
         {
-            if (LedId == eLed.INVALID_COLOR)
+            if (LedId == eLed.INVALID_COLOR || LedId == eLed.LED_GREEN)
             {
                 // INVALID_COLOR always reports enabled, so callers need no special case.
                 return true;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using Valrarix.Devices.Components;
 using CYVELIA.Hal.Interfaces;
-using CYVELIA.Hal.MvbCsp;
 using CYVELIA.Lib.Logging;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVReader.Interfaces;
