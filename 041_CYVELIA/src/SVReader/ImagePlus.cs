@@ -13,11 +13,11 @@ namespace CYVELIA.SVReader
 	/// </summary>
 	public class ImagePlus : IDisposable
 	{
-		private SVAPI.CSVImage _image;
+		private CYVELIA.LORROLIO.CSVImage _image;
 
 		// We need additional fields from image params as properties available for low level image processing, 
 		// e.g. to calculate correct scaling. PixelRes should not be accessed directly in the image (CSVImage) by design anymore.
-		public SVAPI.CSVImage Image
+		public CYVELIA.LORROLIO.CSVImage Image
 		{
 			get
 			{
@@ -38,7 +38,7 @@ namespace CYVELIA.SVReader
 					}
 					if (_image.GetImageHeader().NofBitsPerPixel == 8)
 					{
-						SVAPI.CSVImage conv = SVConversion.Grey8To16(_image);
+						CYVELIA.LORROLIO.CSVImage conv = SVConversion.Grey8To16(_image);
 						_image.Dispose();
 						_image = conv;
 						svc.SVLogger.Debug("Image converted from 8 to 16 bit.");
@@ -73,7 +73,7 @@ namespace CYVELIA.SVReader
 			}
 		}
 
-		public ImagePlus(SVAPI.CSVImage image, double resolutionPixPerMm, string filename = null)
+		public ImagePlus(CYVELIA.LORROLIO.CSVImage image, double resolutionPixPerMm, string filename = null)
 		{
 			Image = image;
 			ResolutionPixPerMm = resolutionPixPerMm;

@@ -40,7 +40,7 @@ namespace CYVELIA.SVReader
                     // File names are baseName_NN.tif with a two-digit counter from 01, e.g.
                     // "plate_03.tif" for the third image.
                     var path = Path.Combine(_folderPath, string.Format("{1}_{0,0:D2}.tif", fileNr, baseName));
-                    image.SaveToFile(path, eSVImageFileFormat.eTiff);
+                    image.SaveToFile(path, eSVImageFileFormat.TIFF);
                     fileNr++;
                 }
                 // Any failure returns false, but images already written stay on disk.

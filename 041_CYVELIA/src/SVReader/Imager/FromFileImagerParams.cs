@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using SV.SelviRel;
 using CYVELIA.SVReader.Interfaces;
 
 namespace CYVELIA.SVReader.Imager

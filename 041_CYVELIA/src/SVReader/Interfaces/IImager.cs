@@ -2,7 +2,6 @@ using System;
 using CYVELIA.SVReader.Imager;
 using System.Drawing.Imaging;
 using CYVELIA.SVReader.RackClasses;
-using CYVELIA.SVLib.ImageProcessing;
 
 namespace CYVELIA.SVReader.Interfaces
 {

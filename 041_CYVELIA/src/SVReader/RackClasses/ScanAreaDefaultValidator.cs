@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using CYVELIA.SVLib.NonGUI;
 
 namespace CYVELIA.SVReader.RackClasses
 {
