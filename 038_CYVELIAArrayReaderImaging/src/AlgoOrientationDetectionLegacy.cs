@@ -168,7 +168,7 @@ namespace CYVELIA.ArrayReaderImaging
         private void FitCandidateMarkersToReferencePattern(ref AlgoOrientationDetectionResult result, CSVImage resultImage, CSVImage inputImage)
         {
             FindByDistance(0, resultImage, ref result);
-            bool differentFittingMethod = m_algoSettings.RefPatternFittingMethod != RefPatternFittingMethod.BestGuess;
+            bool differentFittingMethod = m_algoSettings.RefPatternFittingMethod != ReferencePatternFittingMethod.Classic;
 
             if (!differentFittingMethod)
                 return;
@@ -401,7 +401,7 @@ namespace CYVELIA.ArrayReaderImaging
         /// <param name="distances"></param>
         private void RemoveOutliers(ref List<Point> objects, ref List<Point> nn, List<double> distances)
         {
-            SVOutlierDetector1D outlierDetect = new SVOutlierDetector1D(distances.ToArray(), eSVOutlierDetectionMethod.BRED);
+            SVOutlierDetector1D outlierDetect = new SVOutlierDetector1D(distances.ToArray(), eSVOutlierDetectionMethod.InterQuartileRange);
             List<Point> tempObjects = new List<Point>();
             List<Point> tempNN = new List<Point>();
             for (int i = 0; i < distances.Count; i++)
@@ -437,7 +437,7 @@ namespace CYVELIA.ArrayReaderImaging
         private void SetFoundMarkers(FoundRefPatternFit fit, List<Point> nearestNeighbors)
         {
             if (fit == null) { return; }
-            SVOutlierDetector1D outlierDetect = new SVOutlierDetector1D(fit.OrigDistances.ToArray(), eSVOutlierDetectionMethod.BRED);
+            SVOutlierDetector1D outlierDetect = new SVOutlierDetector1D(fit.OrigDistances.ToArray(), eSVOutlierDetectionMethod.InterQuartileRange);
             for (int i = 0; i < fit.Pairs.Count; i++)
             {
                 Point point = nearestNeighbors[fit.Pairs[i]];
@@ -565,7 +565,7 @@ namespace CYVELIA.ArrayReaderImaging
 
             CSVImage temp;
 
-            if (m_referencePattern.MarkerType == MicroArrayRefPattern2.Markers.LIGHT)
+            if (m_referencePattern.MarkerType == MicroArrayRefPattern2.Markers.BRIGHT)
                 SVArithmetic.Invert(Image, out temp);
             else
                 temp = Image;
@@ -597,8 +597,8 @@ namespace CYVELIA.ArrayReaderImaging
             {
                 if (MarkerAlreadyPresent(circle))
                     continue;
-                PointF contourCenter = circle.CenterOfGravity;
-                Rectangle ferret = circle.Ferret;
+                PointF contourCenter = (PointF)circle.CenterOfGravity;
+                Rectangle ferret = (Rectangle)circle.Ferret;
                 double width = ((double)(ferret.Width) / m_cameraResolutionPxPerMm);
                 double height = ((double)(((Rectangle)(circle.Ferret)).Height) / m_cameraResolutionPxPerMm);
                 MicroArrayRefPattern2.ShapePosition markerPosition = new MicroArrayRefPattern2.ShapePosition(maxId++,
@@ -636,7 +636,7 @@ namespace CYVELIA.ArrayReaderImaging
         private bool MarkerAlreadyPresent(CSVBlob marker)
         {
             bool result = false;
-            PointF point = marker.CenterOfGravity;
+            PointF point = (PointF)marker.CenterOfGravity;
             foreach (MicroArrayRefPattern2.ShapePosition candidate in m_markerCandidates)
             {
                 SVVec2D existingShapePosition = candidate.Position;
@@ -721,14 +721,14 @@ namespace CYVELIA.ArrayReaderImaging
                             //Set a marker    
                             if (blobImage != null)
                             {
-                                PointF contour = currentBlob.Center;
+                                PointF contour = (PointF)currentBlob.Center;
                                 // shifting text position to separate indices.
                                 contour.Y -= 3;
                                 contour.X += i * 6;
                                 blobImage.AddGOOText(contour, i.ToString() + ((MicroArrayRefPattern2.ShapeType)shape.Type).ToString().Substring(0, 2), 3, "Arial", Color.Blue, Color.Transparent);
                             }
                             //add all candidates                                    
-                            PointF myContour = currentBlob.CenterOfGravity;
+                            PointF myContour = (PointF)currentBlob.CenterOfGravity;
                             bool markerAlreadyPresent = false;
                             foreach (MicroArrayRefPattern2.ShapePosition markerCandidate in m_markerCandidates)
                             {

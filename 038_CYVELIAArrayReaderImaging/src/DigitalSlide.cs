@@ -101,7 +101,7 @@ namespace CYVELIA.ArrayReaderImaging
             }
             // The header is written before any row, so rows must go out strictly top to bottom
             // with the full slide width.
-            m_DstTIFF = new SVTIFFWriter(fileName, useLZWCompression ? SVTIFFWriter.eCompression.LZW : SVTIFFWriter.eCompression.None);
+            m_DstTIFF = new SVTIFFWriter(fileName, useLZWCompression ? SVTIFFWriter.eCompression.LZW : SVTIFFWriter.eCompression.NONE);
             m_DstTIFF.WriteTIFFHeader(m_SlideSizePixX, m_SlideSizePixY, (uint)bitsPerPixel, (float)resolutionPixPerMm,
                                       (float)resolutionPixPerMm);
             // The worker thread starts here, and images can be queued from now on.

@@ -57,8 +57,8 @@ namespace CYVELIA.ArrayReaderImaging
             {
                 // Lists centre of gravity, Feret size, area, eccentricity to five decimals and
                 // compactness to three.
-                string text = "CoG: " + Blob.CenterOfGravity + "\nF: " + Blob.Ferret.Width + "x" + Blob.Ferret.Height + "\nA: " + Blob.Area + "\nEx: " + Blob.Eccentricity.ToString("0.00000") + "\nCmp: " + Blob.Compactness.ToString("0.000");
-                Img.AddGOOText(Blob.Center, text, 3, "Arial", Color.Red, Color.Transparent);
+                string text = "CoG: " + Blob.CenterOfGravity + "\nF: " + ((Rectangle)Blob.Ferret).Width + "x" + ((Rectangle)Blob.Ferret).Height + "\nA: " + Blob.Area + "\nEx: " + Blob.Eccentricity.ToString("0.00000") + "\nCmp: " + Blob.Compactness.ToString("0.000");
+                Img.AddGOOText((PointF)Blob.Center, text, 3, "Arial", Color.Red, Color.Transparent);
             }
         }
 

@@ -5,7 +5,6 @@ using CYVELIA.Lib.Logging;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
 using CYVELIA.Imaging;
-using CYVELIA.Imaging.InPlace;
 using CYVELIA.Imaging.OpenCV;
 
 namespace CYVELIA.ArrayReaderImaging

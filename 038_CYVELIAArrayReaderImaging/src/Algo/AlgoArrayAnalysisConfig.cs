@@ -35,11 +35,11 @@ namespace CYVELIA.ArrayReaderImaging.Algo
     {
       get
       {
-        return (m_active) ? eActive.Active : eActive.Inactive;
+        return (m_active) ? eActive.Yes : eActive.No;
       }
       set
       {
-        m_active = (value == eActive.Active);
+        m_active = (value == eActive.Yes);
       } 
     }
 
@@ -161,11 +161,11 @@ namespace CYVELIA.ArrayReaderImaging.Algo
     {
       get
       {
-        return m_AutoAdjustAnalysisDiameter ? eActive.Active : eActive.Inactive;
+        return m_AutoAdjustAnalysisDiameter ? eActive.Yes : eActive.No;
       }
       set
       {
-        m_AutoAdjustAnalysisDiameter = (value == eActive.Active);
+        m_AutoAdjustAnalysisDiameter = (value == eActive.Yes);
       } 
     }
 

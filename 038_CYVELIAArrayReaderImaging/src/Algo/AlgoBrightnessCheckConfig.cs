@@ -89,11 +89,11 @@ namespace CYVELIA.ArrayReaderImaging.Algo
     {
       get
       {
-        return (m_active) ? eActive.Active : eActive.Inactive;
+        return (m_active) ? eActive.Yes : eActive.No;
       }
       set
       {
-        m_active = (value == eActive.Active);
+        m_active = (value == eActive.Yes);
       }
     }
 

@@ -1,19 +1,15 @@
 #region Using-Directives
 using System;
 
-using CYVELIA.Framework.Commons;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.ArrayReaderImaging.MicroArray;
-using CYVELIA.Command;
 using CYVELIA.Imaging.OpenCV;
 using System.Drawing;
 using CYVELIA.Imaging;
 using CYVELIA.LORROLIO;
-using CYVELIA.Imaging.TileReg;
 using CYVELIA.SVReader;
 using IImage = CYVELIA.LORROLIO.CSVImage;
 using CImage = CYVELIA.LORROLIO.CSVImage;
-using SVImageHeader = CYVELIA.SVImaging.SVCommon.CSVImageHeader;
 #endregion Using-Directives
 
 namespace CYVELIA.ArrayReaderImaging.Algo

@@ -196,10 +196,10 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 		[Description("Indicates whether the reference pattern detection and the spot analysis are enabled. If they are not, only raw images will be available.")]
 		public eActive AlgoActive {
 			get {
-				return (_active ? eActive.True : eActive.False);
+				return (_active ? eActive.Yes : eActive.No);
 			}
 			set {
-				_active = (value == eActive.True);
+				_active = (value == eActive.Yes);
 			}
 		}
 		
@@ -350,10 +350,10 @@ namespace CYVELIA.ArrayReaderImaging.Algo
         [Browsable(true)]
 		public eActive HoughCircleUsed {
 			get {
-				return (GetBlobMethodUsed(BlobMethod.HoughCircle) ? eActive.True : eActive.False);
+				return (GetBlobMethodUsed(BlobMethod.HoughCircle) ? eActive.Yes : eActive.No);
 			}
 			set {
-				SetBlobMethodUsed(BlobMethod.HoughCircle, (value == eActive.True));
+				SetBlobMethodUsed(BlobMethod.HoughCircle, (value == eActive.Yes));
 			}
 		}
 

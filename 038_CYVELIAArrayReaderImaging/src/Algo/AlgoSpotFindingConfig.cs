@@ -92,13 +92,13 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 			{
 				if (!this.m_active)
 				{
-					return eActive.eNot;
+					return eActive.No;
 				}
-				return eActive.eYes;
+				return eActive.Yes;
 			}
 			set
 			{
-				this.m_active = (value == eActive.eYes);
+				this.m_active = (value == eActive.Yes);
 			}
 		}
 
@@ -276,14 +276,14 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 			{
 				if (!this.BlobbingActive)
 				{
-					return eActive.eNot;
+					return eActive.No;
 				}
-				return eActive.eYes;
+				return eActive.Yes;
 			}
 			set
 			{
 				// Any value other than eYes turns blobbing off.
-				this.BlobbingActive = (value == eActive.eYes);
+				this.BlobbingActive = (value == eActive.Yes);
 			}
 		}
 
@@ -308,14 +308,14 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 			{
 				if (!this.m_CircleDetectionActive)
                 {
-					return eActive.eNot;
+					return eActive.No;
                 }
-				return eActive.eYes;
+				return eActive.Yes;
 			}
 			set
 			{
 				// Any value other than eYes turns circle detection off.
-				this.m_CircleDetectionActive = (value == eActive.eYes);
+				this.m_CircleDetectionActive = (value == eActive.Yes);
 			}
 		}
 
@@ -340,14 +340,14 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 			{
 				if (!this.m_MeanBeforeEdgeDetectionActive)
 				{
-					return eActive.eNot;
+					return eActive.No;
 				}
-				return eActive.eYes;
+				return eActive.Yes;
 			}
 			set
 			{
 				// Any value other than eYes turns the mean filter off.
-				this.m_MeanBeforeEdgeDetectionActive = (value == eActive.eYes);
+				this.m_MeanBeforeEdgeDetectionActive = (value == eActive.Yes);
 			}
 		}
 

@@ -6,6 +6,7 @@ using CYVELIA.ArrayReaderImaging;
 using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.Imaging;
 using CYVELIA.Imaging.OpenCV;
+using CYVELIA.LORROLIO;
 using Image = CYVELIA.LORROLIO.CSVImage;
 
 #endregion Using-Directives

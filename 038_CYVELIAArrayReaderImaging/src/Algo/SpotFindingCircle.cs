@@ -10,7 +10,6 @@ using CYVELIA.SVLib;
 using CYVELIA.SVReader;
 
 using CYVELIA.Imaging;
-using CYVELIA.Imaging.InPlace;
 using CYVELIA.Imaging.OpenCV;
 
 namespace CYVELIA.ArrayReaderImaging.Algo

@@ -1,5 +1,6 @@
 using CYVELIA.ArrayReaderImaging.ImageSink;
 using CYVELIA.ArrayReaderImaging.ImageSource;
+using CYVELIA.ArrayReaderImaging.Stitching.Cutter;
 
 namespace CYVELIA.ArrayReaderImaging.Stitching
 {

@@ -1,4 +1,5 @@
 using System.Drawing;
+using CYVELIA.ArrayReaderImaging.Stitching.Cutter;
 using CYVELIA.LORROLIO;
 
 namespace CYVELIA.ArrayReaderImaging.Stitching
@@ -13,6 +14,6 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
         /// </summary>
         /// <param name="tiles">Tile matrix.</param>
         /// <param name="resultImageSize">Aggregated size of all cutted tiles.</param>
-        CutterResult[,] Cut(CutterParameters cutterParams, Tile[,] tiles, out Size resultImageSize, bool BackgroundIsDark);
+        CutterResult[,] Cut(Size cutterAreaSize, Tile[,] tiles, out Size resultImageSize, bool BackgroundIsDark);
     }
 }

@@ -1,3 +1,4 @@
+using CYVELIA.ArrayReaderImaging.Stitching.Registration;
 using CYVELIA.LORROLIO;
 
 namespace CYVELIA.ArrayReaderImaging.Stitching

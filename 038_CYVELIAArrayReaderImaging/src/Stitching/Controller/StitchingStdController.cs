@@ -209,7 +209,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Controller
             {
                 CSVImageSink imageSink = result.ElementAt(index);
                 imageSink.CreateResultImage(globalStitchingImageSize, _tileParams.UserImageSize, _bitsPerChannel);
-                _composer.Compose(cutterResult, _tileMatrix[index], new ImageSource(_tilesFilePath[index].FilePath,
+                _composer.Compose(cutterResult, _tileMatrix[index], new ImageSource.FileImageSource(_tilesFilePath[index].FilePath,
                                                                         _tilesFilePath[index].FileNamePrefix), imageSink);
             }
             fullTileFileNames = _tileFileNames;

@@ -4,6 +4,7 @@ using System.Linq;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.SVReader;
 using CYVELIA.Lib.Logging;
+using SVAPI = CYVELIA.LORROLIO;
 
 namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
 {
