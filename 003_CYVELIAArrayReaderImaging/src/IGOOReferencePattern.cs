@@ -224,9 +224,9 @@ namespace CYVELIA.ArrayReaderImaging
                 // Draw the micro-array origo X
                 g.DrawLine(redPen, rect.Left, rect.Top, rect.Right, rect.Bottom);
                 g.DrawLine(redPen, rect.Right, rect.Top, rect.Left, rect.Bottom);
-                // OriGo spots are drawn as a circle with a cross; all other shapes as a square
+                // Circle spots are drawn as a circle with a cross; all other shapes as a square
                 // with a cross.
-                if (shapeType == MicroArrayRefPattern2.ShapeType.OriGo)
+                if (shapeType == MicroArrayRefPattern2.ShapeType.CIRCLE)
                 {
                     g.DrawEllipse(redPen, rect);
                 }

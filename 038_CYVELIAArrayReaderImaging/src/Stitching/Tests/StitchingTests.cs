@@ -2,6 +2,11 @@ using NUnit.Framework;
 using NUnit.Framework.Constraints;
 using CYVELIA.ArrayReaderImaging.ImageSink;
 using CYVELIA.ArrayReaderImaging.ImageSource;
+using CYVELIA.ArrayReaderImaging.Stitching.Composer;
+using CYVELIA.ArrayReaderImaging.Stitching.Controller;
+using CYVELIA.ArrayReaderImaging.Stitching.Cutter;
+using CYVELIA.ArrayReaderImaging.Stitching.Optimizer;
+using CYVELIA.ArrayReaderImaging.Stitching.Registration;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
@@ -14,7 +19,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
     /// come from TestBase.
     /// </summary>
     [TestFixture()]
-    internal class StitchingTests : TestBase
+    public class StitchingTests : TestBase
     {
         /// <summary>
         /// Carries no test attribute, so NUnit never runs it; the source must be set up by calling
@@ -37,22 +42,22 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
         {
             // The grid is 5 x 3, so the tile loop below must cover ids 0 to 14; changing the
             // counts without the loop leaves tiles missing or out of range.
-            StitchingController.TileParameters tileParameters = new StitchingController.TileParameters(
-                cameraId: 1,
-                countX: 5,
-                countY: 3,
-                dsc_ai_1_pos: 676,
-                dsc_ai_2_pos: 785,
-                tileSize: new Size(3693, 2557),
-                backgroundIsDark: true,
-                maxTileOffset: new Size(50, 50),
-                maxStagePositionError: new Size(50, 50),
-                maxDistanceDustParticle: new Size(130, 130),
-                globalFlatFieldFileName: "",
-                debugimagePath: "");
+            TileParameter tileParameters = new TileParameter
+            {
+                Channels = 1,
+                CountX = 5,
+                CountY = 3,
+                DistX = 676,
+                DistY = 785,
+                UserImageSize = new Size(3693, 2557),
+                BackgroundIsDark = true,
+                MaxDisplacement = new Size(50, 50),
+                MatchRegion = new Size(50, 50),
+                CutterAreaSize = new Size(130, 130)
+            };
             // Passing null as the last argument leaves that optional collaborator unset.
-            StitchingController stitchingController =
-                new StitchingController(
+            StitchingStdController stitchingController =
+                new StitchingStdController(
                     tileParameters,
                     new TMWithSobelAndDustFilter(),
                     new MinimumSpanningTreeOptimization(),
@@ -69,13 +74,9 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
                 stitchingController.AddTile(tileImages, i);
             }
 
-            CSVImage resultImage = new CSVImage();
-            List<ImageSink.IImageSink> imageSinks = new List<IImageSink>();
-            imageSinks.Add(new CSVImageSink(resultImage));
             Dictionary<int, List<string>> originalImages;
-            stitchingController.CreateResultImages(imageSinks, out originalImages);
-            // Absolute output path; the drive must exist on the machine running this.
-            resultImage.SaveToFile(@"D:\resultImage.tif", eSVImageFileFormat.SVIMAGEFILEFORMAT_TIFF);
+            CSVImage resultImage = stitchingController.CreateResultImages(out originalImages, "")[0].ResultImage;
+            resultImage.SaveToFile(System.IO.Path.Combine(_tempFolder, "resultImage.tif"), eSVImageFileFormat.TIFF);
             resultImage.Dispose();
         }
 
@@ -92,8 +93,8 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
         {
             // Built with the dark-background parameters although the tiles and expected image are
             // the bright ones.
-            StitchingController stitchingController =
-                new StitchingController(
+            StitchingStdController stitchingController =
+                new StitchingStdController(
                     _tileParametersDark,
                     _registrationAlgos[registrationIndex],
                     _optimizationsAlgos[optimizerIndex],
@@ -111,12 +112,9 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
                 stitchingController.AddTile(tileImages, id);
             }
 
-            using (CSVImage resultImage = new CSVImage())
+            Dictionary<int, List<string>> originalImages;
+            using (CSVImage resultImage = stitchingController.CreateResultImages(out originalImages, "")[0].ResultImage)
             {
-                List<ImageSink.IImageSink> imageSinks = new List<ImageSink.IImageSink>();
-                imageSinks.Add(new CSVImageSink(resultImage));
-                Dictionary<int, List<string>> originalImages;
-                stitchingController.CreateResultImages(imageSinks, out originalImages);
 
                 // The diff image takes the expected image's header, so it has the expected size
                 // and format.
@@ -157,8 +155,8 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
             [Values(2)] int registrationIndex, 
             [Values(1)] int optimizerIndex)
         {
-            StitchingController stitchingController =
-                 new StitchingController(
+            StitchingStdController stitchingController =
+                 new StitchingStdController(
                      _tileParametersDark,
                       _registrationAlgos[registrationIndex],
                       _optimizationsAlgos[optimizerIndex],
@@ -174,12 +172,9 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
                 stitchingController.AddTile(tileImages, id);
             }
 
-            using (CSVImage resultImage = new CSVImage())
+            Dictionary<int, List<string>> originalImages;
+            using (CSVImage resultImage = stitchingController.CreateResultImages(out originalImages, "")[0].ResultImage)
             {
-                List<ImageSink.IImageSink> imageSinks = new List<ImageSink.IImageSink>();
-                imageSinks.Add(new CSVImageSink(resultImage));
-                Dictionary<int, List<string>> originalImages;
-                stitchingController.CreateResultImages(imageSinks, out originalImages);
                 using (CSVImage diffImage = new CSVImage())
                 {
                     // The diff image takes the expected image's header, so both share size and

@@ -3,21 +3,24 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using CYVELIA.ArrayReaderImaging.ImageSource;
+using CYVELIA.ArrayReaderImaging.Stitching.Optimizer;
+using CYVELIA.ArrayReaderImaging.Stitching.Registration;
 using CYVELIA.LORROLIO;
 using NUnit.Framework;
 using CYVELIA.SVReader;
 
 namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
 {
-    class TestBase
+    public class TestBase
     {
         protected FileImageSource _fileImageSourceDark;
         protected List<Tuple<CSVImage, int, int>> _tilesDark;
         protected List<Tuple<CSVImage, int, int>> _tilesBright;
         protected CSVImage _expectedImageDark;
         protected CSVImage _expectedImageBright;
-        protected StitchingController.TileParameters _tileParametersDark;
-        protected StitchingController.TileParameters _tileParametersBright;
+        protected TileParameter _tileParametersDark;
+        protected TileParameter _tileParametersBright;
+        protected string _tempFolder;
         protected List<IRegistration> _registrationAlgos;
         protected List<ITilePositionOptimization> _optimizationsAlgos;
 
@@ -28,6 +31,8 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
         [SetUp]
         public void Init()
         {
+            _tempFolder = Path.Combine(Path.GetTempPath(), "StitchingTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_tempFolder);
             CreateExpectedImages();
             _tileParametersDark = CreateTiles(_expectedImageDark, true);
             _tileParametersBright = CreateTiles(_expectedImageBright, false);
@@ -74,6 +79,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
             {
                 image.Item1.DisposeIfNotNull();
             }
+            Directory.Delete(_tempFolder, true);
         }
 
         /// <summary>
@@ -81,19 +87,53 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
         /// </summary>
         public void CreateExpectedImages()
         {
+            GenerateImage(Path.Combine(_tempFolder, "imgBlack.tif"), true);
+            GenerateImage(Path.Combine(_tempFolder, "imgWhite.tif"), false);
+
             _expectedImageDark = new CSVImage();
 
-            _expectedImageDark.Create(@"\\fileserver.example\share\testdata\imgBlack.tif");
+            _expectedImageDark.Create(Path.Combine(_tempFolder, "imgBlack.tif"));
 
             _expectedImageBright = new CSVImage();
-            _expectedImageBright.Create(@"\\fileserver.example\share\testdata\imgWhite.tif");
+            _expectedImageBright.Create(Path.Combine(_tempFolder, "imgWhite.tif"));
+        }
+
+        /// <summary>
+        /// Writes a 16 bit 700 x 500 image: random discs on a dark or a bright background.
+        /// </summary>
+        public static unsafe void GenerateImage(string file, bool backgroundIsDark)
+        {
+            const int width = 700, height = 500;
+            var random = new Random(backgroundIsDark ? 1 : 2);
+            using (var img = new CSVImage())
+            {
+                img.Create(width, height, 16, 1, true);
+                using (CSVImageROI roi = img.GetROI())
+                {
+                    byte* data = roi.GetWriteAccess();
+                    uint lineBytes = roi.GetNextLineBytes();
+                    for (int y = 0; y < height; y++)
+                        for (int x = 0; x < width; x++)
+                            *(ushort*)(data + y * lineBytes + x * 2) = (ushort)((backgroundIsDark ? 2000 : 50000) + random.Next(500));
+                    for (int i = 0; i < 400; i++)
+                    {
+                        int cx = random.Next(width), cy = random.Next(height), r = random.Next(3, 12);
+                        ushort value = (ushort)(backgroundIsDark ? random.Next(15000, 50000) : random.Next(1000, 30000));
+                        for (int y = Math.Max(0, cy - r); y < Math.Min(height, cy + r); y++)
+                            for (int x = Math.Max(0, cx - r); x < Math.Min(width, cx + r); x++)
+                                if ((x - cx) * (x - cx) + (y - cy) * (y - cy) < r * r)
+                                    *(ushort*)(data + y * lineBytes + x * 2) = value;
+                    }
+                }
+                img.SaveToFile(file, eSVImageFileFormat.TIFF);
+            }
         }
 
         /// <summary>
         /// cutting an image in tileCountX * tileCountY pieces of width * height pixels with a pitch of tileWidth * tileHeight --> overlapping
         /// </summary>
         /// <param name="img">source image</param>
-        public StitchingController.TileParameters CreateTiles(CSVImage img, bool backgroundIsDark)
+        public TileParameter CreateTiles(CSVImage img, bool backgroundIsDark)
         {
             // A 300 px tile size with a 200 px pitch gives 100 px overlaps. Three by two tiles
             // cover 200*2+300 = 700 by 200+300 = 500, which matches the user image size below.
@@ -132,7 +172,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
                             _tilesBright.Add(new Tuple<CSVImage, int, int>(cutImage, x, y));
                         }
                         // Every tile is also written to a file named by its grid position.
-                        cutImage.SaveToFile("d:\\img_" + x + "_" + y + ".Tif", eSVImageFileFormat.Tif);
+                        cutImage.SaveToFile(Path.Combine(_tempFolder, "img_" + x + "_" + y + ".Tif"), eSVImageFileFormat.TIFF);
                     }
                     startPoint.X = startPoint.X + tileWidth;
                 }
@@ -141,8 +181,12 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
 
             // One channel is used, with the pitch as DistX/DistY. MaxDisplacement 20 and a match
             // region of 60 fit inside the 100 px overlap.
-            var tileParameters = new StitchingController.TileParameters(1, (int)tileCountX, (int)tileCountY, tileWidth, tileHeight,
-                new Size(700, 500), backgroundIsDark, new Size(20, 20), new Size(60, 60), new Size(50, 50),"","");
+            var tileParameters = new TileParameter
+            {
+                Channels = 1, CountX = (int)tileCountX, CountY = (int)tileCountY, DistX = tileWidth, DistY = tileHeight,
+                UserImageSize = new Size(700, 500), BackgroundIsDark = backgroundIsDark,
+                MaxDisplacement = new Size(20, 20), MatchRegion = new Size(60, 60), CutterAreaSize = new Size(50, 50)
+            };
 
             return tileParameters;
         }
