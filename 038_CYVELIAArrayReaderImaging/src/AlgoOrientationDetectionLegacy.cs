@@ -8,6 +8,7 @@ using CYVELIA.Imaging;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.ArrayReaderImaging.Algo;
+using SVStatistics = CYVELIA.Imaging.SVStatistics;
 
 namespace CYVELIA.ArrayReaderImaging
 {

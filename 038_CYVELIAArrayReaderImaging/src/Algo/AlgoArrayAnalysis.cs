@@ -9,6 +9,8 @@ using CYVELIA.SVLib;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.ImagingProxy;
 using CYVELIA.Lib.Logging;
+using SVGeometry = CYVELIA.Imaging.OpenCV.SVGeometry;
+using SVArithmetic = CYVELIA.SVReader.ImagingProxy.SVArithmetic;
 
 
 namespace CYVELIA.ArrayReaderImaging.Algo

@@ -10,6 +10,7 @@ using CYVELIA.SVLib;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.ImagingProxy;
 using CYVELIA.Imaging.OpenCV;
+using SVArithmetic = CYVELIA.SVReader.ImagingProxy.SVArithmetic;
 
 namespace CYVELIA.ArrayReaderImaging.Algo
 {

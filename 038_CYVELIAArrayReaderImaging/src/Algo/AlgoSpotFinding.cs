@@ -182,7 +182,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                     if (results[idx].BlobMask != null && results[idx].BlobScaling != 1)
                     {
                         CSVImage testImage = null;
-                        Geometry.Resize(results[idx].BlobMask, ref testImage, (1.0/results[idx].BlobScaling), eInterpolationMode.INTERPOLATION_MODE_CUBIC);
+                        Geometry.Resize(results[idx].BlobMask, out testImage, (1.0/results[idx].BlobScaling), eInterpolationMode.INTERPOLATION_MODE_CUBIC);
                         results[idx].BlobMask.Dispose();
                         results[idx].BlobMask = testImage;
                     }
@@ -233,7 +233,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 
             // Only BLOB spots are subsampled. For example, SpotImageSubSampling = 2 gives a work
             // scale of 0.5, so every later pixel size is halved.
-            var worksScale = (MicroArrayRefPattern2.ShapeType.BLOB == m_config.SpotShape) ? (1.0 / m_config.SpotImageSubSampling) : 1.0;
+            var worksScale = (MicroArrayRefPattern2.ShapeType.OUTLINE == m_config.SpotShape) ? (1.0 / m_config.SpotImageSubSampling) : 1.0;
 
             // Rotate by the negative grid angle and scale about the grid centre, then compose with
             // the grid view. The grid then becomes axis-aligned in the rotated work image,
@@ -287,7 +287,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                 imgCrop.Create(roi);
 
                 // Invert images with black markers on white background to bring the spot to the foreground.
-                if (m_markerType == MicroArrayRefPattern2.Markers.BLACK_ON_WHITE)
+                if (m_markerType == MicroArrayRefPattern2.Markers.DARK)
                 {
                     CSVImage tmp;
                     Arithmetic.Invert(imgCrop, out tmp);
@@ -540,7 +540,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                     };
 
                     // Contours are kept only for BLOB spots; other shapes leave BlobContour null.
-                    if (m_config.SpotShape == MicroArrayRefPattern2.ShapeType.BLOB)
+                    if (m_config.SpotShape == MicroArrayRefPattern2.ShapeType.OUTLINE)
                         newResult.BlobContour = blob.Contour;
 
                     // Candidates are grouped per cell; several detectors may add to the same cell.
@@ -579,7 +579,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             // AnyCorner mode requires both Feret corners inside the cell. Otherwise only the
             // centre of gravity is tested, so p1_mm is set equal to p_mm and both checks test that
             // one point.
-            var isFerretCornerValid = m_config.InsideGridRectCriteria == AlgoSpotFindingConfig.InsideGridRectMode.AnyCorner;
+            var isFerretCornerValid = m_config.InsideGridRectCriteria == AlgoSpotFindingConfig.SpotInsideGridRectCriteria.Rectangle;
             if (!isFerretCornerValid)
             {
                 // Compute the position of the spot (CoG) in microarray coords

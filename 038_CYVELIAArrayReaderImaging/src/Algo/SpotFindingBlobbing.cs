@@ -76,8 +76,8 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                         {
                             Area = (int)blob.Area,
                             Compactness = blob.Compactness,
-                            CenterOfGravity = blob.CenterOfGravity,
-                            Ferret = blob.Ferret,
+                            CenterOfGravity = (PointF)blob.CenterOfGravity,
+                            Ferret = (Rectangle)blob.Ferret,
                             Contour = blob.GetContour(),
                             ShapeTypes = m_refPattern.DetermineShape(blob),
                         };
@@ -108,7 +108,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             ImagingHelpers.Binarize(src, out bin, threshold, false);
             if (debugImages != null)
             {
-                debugImages.Add((idx + ": binary" + suffix + threshold.ToString("0.0")), bin);
+                debugImages.Add((idx + ": binary" + suffix + threshold.ToString("0.0")), bin, true);
             }
             binarized = bin;
             swBin.Stop();

@@ -105,7 +105,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                 {
                     if (debugImages != null)
                     {
-                        debugImages.Add("canny" + ColorCount, imgCanny);
+                        debugImages.Add("canny" + ColorCount, imgCanny, true);
                     }
 
 
@@ -151,8 +151,8 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                         {
                             Area = (int)blob.Area,
                             Compactness = blob.Compactness,
-                            CenterOfGravity = blob.CenterOfGravity,
-                            Ferret = blob.Ferret,
+                            CenterOfGravity = (PointF)blob.CenterOfGravity,
+                            Ferret = (Rectangle)blob.Ferret,
                             Contour = blob.GetContour(),
                             ShapeTypes = m_refPattern.DetermineShape(blob),
                         };

@@ -4,6 +4,7 @@ using System.Drawing;
 using CYVELIA.LORROLIO;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.SVReader;
+using ImagingProxy = CYVELIA.SVReader.ImagingProxy;
 using CYVELIA.Lib.Logging;
 using CYVELIA.ArrayReaderImaging.Stitching.Optimizer;
 using CYVELIA.ArrayReaderImaging.ImageSource;

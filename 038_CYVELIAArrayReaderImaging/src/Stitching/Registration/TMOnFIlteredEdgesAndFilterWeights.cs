@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.SVReader;
+using ImagingProxy = CYVELIA.SVReader.ImagingProxy;
 using CYVELIA.Lib.Logging;
 using SVAPI = CYVELIA.LORROLIO;
 

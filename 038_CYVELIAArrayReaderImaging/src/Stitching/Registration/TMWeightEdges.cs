@@ -8,6 +8,9 @@ using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.ImagingProxy;
 using SVBinarize = CYVELIA.SVReader.ImagingProxy.SVBinarize;
+using SVGeometry = CYVELIA.SVReader.ImagingProxy.SVGeometry;
+using SVFiltering = CYVELIA.SVReader.ImagingProxy.SVFiltering;
+using SVArithmetic = CYVELIA.SVReader.ImagingProxy.SVArithmetic;
 using ThresholdMode = CYVELIA.Imaging.OpenCV.SVBinarize.eThresholdMode;
 
 namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
@@ -99,8 +102,8 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
 
                         // Keeps edge values of 16 and above before counting; the score is the
                         // match quality times the mean edge count of the two areas.
-                        SVBinarize.Threshold(bpp1, out bpp1, 16, 255, ThresholdMode.eToZero);
-                        SVBinarize.Threshold(bpp2, out bpp2, 16, 255, ThresholdMode.eToZero);
+                        SVBinarize.Threshold(bpp1, out bpp1, 16, 255, ThresholdMode.TO_ZERO);
+                        SVBinarize.Threshold(bpp2, out bpp2, 16, 255, ThresholdMode.TO_ZERO);
 
                         // calculate final quality with edge ratio - 1 is better
                         int match1Edges = SVStatistics.CountNonZero(bpp1);

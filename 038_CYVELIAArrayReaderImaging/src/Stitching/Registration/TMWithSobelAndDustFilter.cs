@@ -8,6 +8,9 @@ using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.ImagingProxy;
 using SVBinarize = CYVELIA.SVReader.ImagingProxy.SVBinarize;
+using SVGeometry = CYVELIA.SVReader.ImagingProxy.SVGeometry;
+using SVFiltering = CYVELIA.SVReader.ImagingProxy.SVFiltering;
+using SVArithmetic = CYVELIA.SVReader.ImagingProxy.SVArithmetic;
 using ThresholdMode = CYVELIA.Imaging.OpenCV.SVBinarize.eThresholdMode;
 
 namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
@@ -60,12 +63,12 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                 SVGeometry.ConvertScale(image2, out gray2, 1, 0);
 
                 // perform dust filter
-                SVBinarize.Threshold(gray1, out dust1, 55000, 65535, ThresholdMode.eToZero);
+                SVBinarize.Threshold(gray1, out dust1, 55000, 65535, ThresholdMode.TO_ZERO);
                 SVFiltering.SmoothGaussian(dust1, out dust1, 9);
                 SVArithmetic.Sub(gray1, out gray1, dust1);
                 dust1.Dispose();
 
-                SVBinarize.Threshold(gray2, out dust2, 55000, 65535, ThresholdMode.eToZero);
+                SVBinarize.Threshold(gray2, out dust2, 55000, 65535, ThresholdMode.TO_ZERO);
                 SVFiltering.SmoothGaussian(dust2, out dust2, 9);
                 SVArithmetic.Sub(gray2, out gray2, dust2);
                 dust2.Dispose();
@@ -127,8 +130,8 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
 
                             // Counts only strong edges; the quality grows with the edge count, so
                             // it is not limited to the 0 to 1 range.
-                            SVBinarize.Threshold(match1, out match1, 32000.0, 65535.0, ThresholdMode.eToZero);
-                            SVBinarize.Threshold(match2, out match2, 32000.0, 65535.0, ThresholdMode.eToZero);
+                            SVBinarize.Threshold(match1, out match1, 32000.0, 65535.0, ThresholdMode.TO_ZERO);
+                            SVBinarize.Threshold(match2, out match2, 32000.0, 65535.0, ThresholdMode.TO_ZERO);
 
                             // calculate final quality with edge ratio - 1 is better
                             int match1Edges = SVStatistics.CountNonZero(match1);

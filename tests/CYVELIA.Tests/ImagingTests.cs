@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using CYVELIA.ArrayReaderImaging;
+using CYVELIA.ArrayReaderImaging.Algo;
+using CYVELIA.ArrayReaderImaging.MicroArray;
+using CYVELIA.ArrayReaderImaging.Stitching;
+using CYVELIA.ArrayReaderImaging.Stitching.Controller;
+using CYVELIA.ArrayReaderImaging.Stitching.Registration;
+using CYVELIA.Imaging;
+using CYVELIA.LORROLIO;
+using CYVELIA.SVLib;
+using NUnit.Framework;
+
+namespace CYVELIA.Tests
+{
+    /// <summary>
+    /// Image analysis (038): orientation detection, spot finding and array analysis, brightness
+    /// check and stitching, on generated images.
+    /// </summary>
+    [TestFixture]
+    public class ImagingTests
+    {
+        private string _folder;
+
+        [SetUp]
+        public void SetUp()
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "ImagingTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_folder);
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        private string WriteFile(string name, string content)
+        {
+            string file = Path.Combine(_folder, name);
+            File.WriteAllText(file, content);
+            return file;
+        }
+
+        private static unsafe void Fill(CSVImage img, Func<int, int, int> value)
+        {
+            using (CSVImageROI roi = img.GetROI())
+            {
+                byte* data = roi.GetWriteAccess();
+                uint line = roi.GetNextLineBytes(), bits = roi.GetNofBitsPerChannel();
+                for (int y = 0; y < (int)roi.GetHeight(); y++)
+                    for (int x = 0; x < (int)roi.GetWidth(); x++)
+                    {
+                        int v = value(x, y);
+                        if (bits == 8)
+                            data[y * line + x] = (byte)v;
+                        else
+                            *(ushort*)(data + y * line + x * 2) = (ushort)v;
+                    }
+            }
+        }
+
+        private static unsafe void Disc(CSVImage img, int cx, int cy, int r, int value)
+        {
+            using (CSVImageROI roi = img.GetROI())
+            {
+                byte* data = roi.GetWriteAccess();
+                uint line = roi.GetNextLineBytes();
+                for (int y = Math.Max(0, cy - r); y <= Math.Min((int)roi.GetHeight() - 1, cy + r); y++)
+                    for (int x = Math.Max(0, cx - r); x <= Math.Min((int)roi.GetWidth() - 1, cx + r); x++)
+                        if ((x - cx) * (x - cx) + (y - cy) * (y - cy) <= r * r)
+                        {
+                            if (roi.GetNofBitsPerChannel() == 8)
+                                data[y * line + x] = (byte)value;
+                            else
+                                *(ushort*)(data + y * line + x * 2) = (ushort)value;
+                        }
+            }
+        }
+
+        private static unsafe int Pixel(CSVImage img, int x, int y)
+        {
+            using (CSVImageROI roi = img.GetROI())
+            {
+                byte* data = roi.GetReadAccess();
+                uint line = roi.GetNextLineBytes();
+                return roi.GetNofBitsPerChannel() == 8 ? data[y * line + x] : *(ushort*)(data + y * line + x * 2);
+            }
+        }
+
+        [Test]
+        public void BrightnessCheck_RefusesDarkImage_AcceptsExposedOne()
+        {
+            string file = WriteFile("assay.xml",
+                "<Assay><BrightnessCheck><Settings Active=\"True\" MinimumBrightnessPercent=\"30\" MaximumBrightnessPercent=\"95\" " +
+                "HistogrammPercent=\"95\" OverrideMaximumPixelValue=\"0\" SubSampleX=\"1\" SubSampleY=\"1\" /></BrightnessCheck></Assay>");
+            var config = new AlgoBrightnessCheckConfig(new SVXMLConfigFile(file, "Assay"));
+            using (var img = new CSVImage())
+            {
+                img.Create(200, 100, 8, 1, true);
+                Fill(img, (x, y) => 20 + (x % 10));
+                var ex = Assert.Throws<AlgoBrightnessCheckException>(() => AlgoBrightnessCheck.Analyze(img, config));
+                StringAssert.Contains("too dark", ex.Message);
+
+                Fill(img, (x, y) => 150 + (x % 10));
+                AlgoBrightnessCheck.Analyze(img, config);
+
+                Fill(img, (x, y) => 250 + (x % 5));
+                Assert.Throws<AlgoBrightnessCheckException>(() => AlgoBrightnessCheck.Analyze(img, config));
+            }
+        }
+
+        /// <summary>
+        /// Tiles cut at displaced positions from one image are registered by the FFT controller
+        /// (through the factory, as the imager does) and composed back into that image.
+        /// </summary>
+        [Test]
+        public void Stitching_FftController_RestoresImageFromDisplacedTiles()
+        {
+            const int tile = 300, pitch = 220, md = 20;
+            var random = new Random(5);
+            using (var source = new CSVImage())
+            {
+                source.Create(800, 600, 16, 1, true);
+                Fill(source, (x, y) => 3000 + (x * 7 + y * 13) % 500);
+                for (int i = 0; i < 500; i++)
+                    Disc(source, random.Next(800), random.Next(600), random.Next(3, 12), random.Next(10000, 50000));
+
+                var tileParameter = new TileParameter
+                {
+                    Channels = 1, CountX = 3, CountY = 2, DistX = pitch, DistY = pitch,
+                    UserImageSize = new Size(560, 380), BackgroundIsDark = true,
+                    MaxDisplacement = new Size(md, md), MatchRegion = new Size(60, 60), CutterAreaSize = new Size(50, 50),
+                    RegistrationType = RegistrationType.Fft
+                };
+                var templates = new Dictionary<int, SVReader.DebugFileNameTemplate>
+                {
+                    { 0, new SVReader.DebugFileNameTemplate(Path.Combine(_folder, "tiles"), "T_", true) }
+                };
+                int[,] dx = { { 0, 4, -3 }, { 5, -2, 6 } }, dy = { { 0, -4, 3 }, { 2, 6, -5 } };
+                var positions = new Point[6];
+                using (StitchingControllerBase controller = StitchingControllerFactory.Create(tileParameter, templates))
+                {
+                    Assert.IsInstanceOf<StitchingFFTController>(controller);
+                    for (int y = 0; y < 2; y++)
+                        for (int x = 0; x < 3; x++)
+                        {
+                            int id = Tile.IdFromXY(x, y, 3);
+                            positions[id] = new Point(30 + x * pitch + dx[y, x], 30 + y * pitch + dy[y, x]);
+                            using (var roi = new CSVImageROI(positions[id], tile, tile, source))
+                            using (var img = new CSVImage())
+                            {
+                                img.Create(roi);
+                                controller.AddTile(new List<CSVImage> { img }, id);
+                            }
+                        }
+
+                    Dictionary<int, List<string>> files;
+                    var sinks = controller.CreateResultImages(out files, "A1");
+                    Assert.AreEqual(6, files[0].Count);
+                    CSVImage result = sinks[0].ResultImage;
+                    Assert.AreEqual(560, (int)result.GetWidth());
+                    Assert.AreEqual(380, (int)result.GetHeight());
+
+                    // stitched size: from the first tile's kept area to the farthest tile's
+                    var stitched = new Size(positions.Max(p => p.X) - positions[0].X + tile - 2 * md,
+                                            positions.Max(p => p.Y) - positions[0].Y + tile - 2 * md);
+                    var origin = new Point(positions[0].X + md + (stitched.Width - 560) / 2,
+                                           positions[0].Y + md + (stitched.Height - 380) / 2);
+                    int differing = 0;
+                    for (int y = 0; y < 380; y += 3)
+                        for (int x = 0; x < 560; x += 3)
+                            if (Pixel(result, x, y) != Pixel(source, origin.X + x, origin.Y + y))
+                                differing++;
+                    Assert.AreEqual(0, differing);
+                    result.Dispose();
+                }
+            }
+        }
+
+        private const double PxPerMm = 100;
+
+        private static readonly double[,] MarkersMm = { { 0, 0 }, { 2.5, 0 }, { 0, 1.6 }, { 1.8, 2.2 } };
+
+        private string WriteSlideConfig(string fittingMethod)
+        {
+            string shapes = "";
+            for (int i = 0; i < MarkersMm.GetLength(0); i++)
+                shapes += string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                    "<Shape{0} ShapeType=\"CIRCLE\" PosMm.X=\"{1}\" PosMm.Y=\"{2}\" DiameterMm=\"0.3\" />", i, MarkersMm[i, 0], MarkersMm[i, 1]);
+            return WriteFile("slide.xml",
+                "<MicroArray><ReferencePattern><Features MarkerType=\"DARK\" />" +
+                "<Tolerances ScalePercent=\"5\" RotationPercent=\"5\">" +
+                "<CIRCLE PositionMm=\"0.1\" SizePercent=\"30\" SimpleCompactnessMax=\"20\" EccentricityMax=\"0.8\" />" +
+                "<RECT PositionMm=\"0.1\" SizePercent=\"30\" SimpleCompactnessMin=\"0\" SimpleCompactnessMax=\"20\" EccentricityMin=\"0\" EccentricityMax=\"0.8\" />" +
+                "</Tolerances><Shapes>" + shapes + "</Shapes></ReferencePattern>" +
+                "<OrientationDetection><Settings Active=\"True\" BlobMethod=\"Classic\" RefPatternFittingMethod=\"" + fittingMethod + "\" " +
+                "AdvancedMaxMissingSpots=\"1\" BinThresholdPercent=\"50\" JoinRadius=\"0\" OpeningNeighborhoodSizeXY=\"3\" BlobAreaMin=\"100\" />" +
+                "</OrientationDetection></MicroArray>");
+        }
+
+        /// <summary>
+        /// Dark markers on a bright slide, rotated by 3 degrees about the first marker, which lies
+        /// at (150.5, 120.25) px.
+        /// </summary>
+        [TestCase("Classic")]
+        [TestCase("Advanced")]
+        public void OrientationDetection_FindsMarkersAtKnownRotationAndOffset(string fittingMethod)
+        {
+            var xml = new SVXMLConfigFile(WriteSlideConfig(fittingMethod), "MicroArray");
+            var refPattern = new MicroArrayRefPattern2(xml);
+            var config = new AlgoOrientationDetectionConfig(xml);
+            Assert.AreEqual(4, refPattern.NOfShapes);
+
+            double angle = 3 * Math.PI / 180;
+            var offset = new SVVec2D(150.5, 120.25);
+            var centres = new List<SVVec2D>();
+            for (int i = 0; i < MarkersMm.GetLength(0); i++)
+            {
+                double mx = MarkersMm[i, 0] * PxPerMm, my = MarkersMm[i, 1] * PxPerMm;
+                centres.Add(new SVVec2D(offset.X + Math.Cos(angle) * mx - Math.Sin(angle) * my,
+                                        offset.Y + Math.Sin(angle) * mx + Math.Cos(angle) * my));
+            }
+            using (var img = new CSVImage())
+            using (var debugImages = new SVImageBuffer())
+            {
+                img.Create(600, 500, 8, 1, true);
+                Fill(img, (x, y) =>
+                {
+                    foreach (var c in centres)
+                        if ((x - c.X) * (x - c.X) + (y - c.Y) * (y - c.Y) <= 15 * 15)
+                            return 30;
+                    return 200;
+                });
+
+                var result = new AlgoOrientationDetection(PxPerMm, refPattern, config).Analyze(img, debugImages, false);
+
+                Assert.Greater(result.NOfFoundPatterns, 0);
+                AlgoOrientationDetectionFoundPattern found = result.GetFoundPattern(0);
+                Assert.AreEqual(-3.0, found.RotationDeg, 0.3);
+                Assert.AreEqual(1.0, found.ScalingFactor, 0.01);
+                Assert.AreEqual(offset.X, found.PositionTL.X, 1.0);
+                Assert.AreEqual(offset.Y, found.PositionTL.Y, 1.0);
+            }
+        }
+    }
+}
