@@ -246,5 +246,73 @@ namespace CYVELIA.Tests
                 Assert.AreEqual(offset.Y, found.PositionTL.Y, 1.0);
             }
         }
+
+        /// <summary>
+        /// A 4 x 3 array of bright spots (0.5 mm pitch) with known intensities, some off their
+        /// nominal place: spot finding finds each spot, and the array analysis measures its mean
+        /// and the background's, as the experiment execution (001) joins them.
+        /// </summary>
+        [Test]
+        public void SpotFindingAndArrayAnalysis_GiveGeneratedSpotIntensities()
+        {
+            string file = WriteFile("assay.xml",
+                "<MicroArray><Layout NofSpotsX=\"4\" NofSpotsY=\"3\" SpotDistMmX=\"0.5\" SpotDistMmY=\"0.5\" />" +
+                "<ReferencePattern><Features MarkerType=\"BRIGHT\" /><Tolerances>" +
+                "<CIRCLE PositionMm=\"0.1\" SizePercent=\"30\" SimpleCompactnessMax=\"20\" EccentricityMax=\"0.8\" />" +
+                "<RECT PositionMm=\"0.1\" SizePercent=\"30\" SimpleCompactnessMin=\"0\" SimpleCompactnessMax=\"20\" EccentricityMin=\"0\" EccentricityMax=\"0.8\" />" +
+                "</Tolerances><Shapes /></ReferencePattern>" +
+                "<Spots><Spot Id=\"A\" Name=\"Control\" Number=\"0\" /></Spots>" +
+                "<SpotFinding><Settings Active=\"True\" /></SpotFinding>" +
+                "<MicroArrayAnalysis><Settings Active=\"True\" MinSpotSizeMm=\"0.1\" MaxSpotSizeMm=\"0.3\" /></MicroArrayAnalysis></MicroArray>");
+            var microArray = new MicroArray(file);
+            var xml = new SVXMLConfigFile(file, "MicroArray");
+            var spotFindingConfig = new AlgoSpotFindingConfig(xml);
+            var analysisConfig = new AlgoArrayAnalysisConfig(xml);
+            Assert.AreEqual("Control", microArray.Spots.List[0].Name);
+
+            var origin = new SVVec2D(100, 80);
+            SVMatrix2D tf = new SVMatrix2D(origin).Multiply(new SVMatrix2D(new SVVec2D(), 0, PxPerMm));
+            var nominal = new List<SVVec2D>();
+            foreach (SVVec2D p in microArray.Layout.SpotGrid.Points)
+                nominal.Add(tf.Transform(p));
+            Assert.AreEqual(12, nominal.Count);
+
+            var actual = new List<Point>();
+            using (var img = new CSVImage())
+            using (var debugImages = new SVImageBuffer())
+            {
+                img.Create(400, 300, 16, 1, true);
+                Fill(img, (x, y) => 2000);
+                for (int i = 0; i < nominal.Count; i++)
+                {
+                    actual.Add(new Point((int)nominal[i].X + (i % 3) - 1, (int)nominal[i].Y + (i % 2) * 2));
+                    Disc(img, actual[i].X, actual[i].Y, 9, 10000 + 3000 * i);
+                }
+                var image = new SVReader.ImagePlus(img, PxPerMm);
+
+                var spotFinding = new AlgoSpotFinding(spotFindingConfig, microArray.Layout, microArray.ReferencePattern,
+                                                      microArray.ReferencePattern.MarkerType, analysisConfig);
+                List<AlgoSpotFinding.Result> found = spotFinding.Analyze(new List<SVReader.ImagePlus> { image }, tf, null);
+
+                var positions = new List<SVVec2D>(nominal);
+                for (int i = 0; i < found.Count; i++)
+                {
+                    Assert.IsTrue(found[i].Found, "spot " + i);
+                    Assert.AreEqual(actual[i].X, found[i].Pos.X, 1.5, "spot " + i);
+                    Assert.AreEqual(actual[i].Y, found[i].Pos.Y, 1.5, "spot " + i);
+                    positions[i] = found[i].Pos;
+                }
+
+                var analysis = new AlgoArrayAnalysis(microArray.Layout, 0, PxPerMm, analysisConfig, spotFindingConfig.SpotShape);
+                List<AlgoArrayAnalysis.Result> results = analysis.Analyze(img, positions, found, false, debugImages);
+                Assert.AreEqual(12, results.Count);
+                // means are relative to the largest 16 bit value
+                for (int i = 0; i < results.Count; i++)
+                {
+                    Assert.AreEqual((10000 + 3000 * i) / 65535.0, results[i].SpotMean, 0.02 * (10000 + 3000 * i) / 65535.0, "spot " + i);
+                    Assert.AreEqual(2000 / 65535.0, results[i].BkgMean, 100 / 65535.0, "spot " + i);
+                }
+            }
+        }
     }
 }
