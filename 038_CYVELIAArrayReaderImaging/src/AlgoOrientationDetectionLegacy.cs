@@ -577,16 +577,16 @@ namespace CYVELIA.ArrayReaderImaging
             List<CSVBlob> circles;
             if (!m_algoSettings.HoughCircleSensitivitySliderUsed)
             {
-                circles = SVBlobberOpenCV.FindCircles(roi, null, m_algoSettings.HoughCircleScale, minRadius, m_algoSettings.HoughCircleCannyThresh, true, m_algoSettings.HoughCircleAccumThresh,
-                                                          minDist, maxRadius, m_algoSettings.HoughCircleSmoothRadius,
+                circles = SVBlobberOpenCV.FindCircles(roi, null, m_algoSettings.HoughCircleScale, minDist, m_algoSettings.HoughCircleCannyThresh, true, m_algoSettings.HoughCircleAccumThresh,
+                                                          minRadius, maxRadius, m_algoSettings.HoughCircleSmoothRadius,
                                                           m_algoSettings.HoughCircleDilationRadius,
                                                           m_algoSettings.HoughCircleGamma);
             }
             else
             {
                 circles = SVBlobberOpenCV.FindCircles(roi, null,
-                                                              m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Scale") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Scale"] : m_algoSettings.HoughCircleScale, minRadius, m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Canny") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Canny"] : m_algoSettings.HoughCircleCannyThresh, true, m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Accum") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Accum"] : m_algoSettings.HoughCircleAccumThresh,
-                                                              minDist, maxRadius, m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Smooth") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Smooth"] : m_algoSettings.HoughCircleSmoothRadius,
+                                                              m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Scale") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Scale"] : m_algoSettings.HoughCircleScale, minDist, m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Canny") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Canny"] : m_algoSettings.HoughCircleCannyThresh, true, m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Accum") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Accum"] : m_algoSettings.HoughCircleAccumThresh,
+                                                              minRadius, maxRadius, m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Smooth") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Smooth"] : m_algoSettings.HoughCircleSmoothRadius,
                                                               m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Dilation") ? (int)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Dilation"] : m_algoSettings.HoughCircleDilationRadius,
                                                               m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Gamma") ? (double)m_HoughCircleSensitivityValues[m_algoSettings.HoughCircleSensitivitySlider - 1]["Gamma"] : m_algoSettings.HoughCircleGamma);
             }

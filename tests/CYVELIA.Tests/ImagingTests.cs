@@ -185,7 +185,7 @@ namespace CYVELIA.Tests
 
         private static readonly double[,] MarkersMm = { { 0, 0 }, { 2.5, 0 }, { 0, 1.6 }, { 1.8, 2.2 } };
 
-        private string WriteSlideConfig(string fittingMethod)
+        private string WriteSlideConfig(string fittingMethod, string blobMethod)
         {
             string shapes = "";
             for (int i = 0; i < MarkersMm.GetLength(0); i++)
@@ -197,7 +197,7 @@ namespace CYVELIA.Tests
                 "<CIRCLE PositionMm=\"0.1\" SizePercent=\"30\" SimpleCompactnessMax=\"20\" EccentricityMax=\"0.8\" />" +
                 "<RECT PositionMm=\"0.1\" SizePercent=\"30\" SimpleCompactnessMin=\"0\" SimpleCompactnessMax=\"20\" EccentricityMin=\"0\" EccentricityMax=\"0.8\" />" +
                 "</Tolerances><Shapes>" + shapes + "</Shapes></ReferencePattern>" +
-                "<OrientationDetection><Settings Active=\"True\" BlobMethod=\"Classic\" RefPatternFittingMethod=\"" + fittingMethod + "\" " +
+                "<OrientationDetection><Settings Active=\"True\" BlobMethod=\"" + blobMethod + "\" RefPatternFittingMethod=\"" + fittingMethod + "\" " +
                 "AdvancedMaxMissingSpots=\"1\" BinThresholdPercent=\"50\" JoinRadius=\"0\" OpeningNeighborhoodSizeXY=\"3\" BlobAreaMin=\"100\" />" +
                 "</OrientationDetection></MicroArray>");
         }
@@ -206,11 +206,12 @@ namespace CYVELIA.Tests
         /// Dark markers on a bright slide, rotated by 3 degrees about the first marker, which lies
         /// at (150.5, 120.25) px.
         /// </summary>
-        [TestCase("Classic")]
-        [TestCase("Advanced")]
-        public void OrientationDetection_FindsMarkersAtKnownRotationAndOffset(string fittingMethod)
+        [TestCase("Classic", "Classic")]
+        [TestCase("Classic", "HoughCircle")]
+        [TestCase("Advanced", "Classic")]
+        public void OrientationDetection_FindsMarkersAtKnownRotationAndOffset(string fittingMethod, string blobMethod)
         {
-            var xml = new SVXMLConfigFile(WriteSlideConfig(fittingMethod), "MicroArray");
+            var xml = new SVXMLConfigFile(WriteSlideConfig(fittingMethod, blobMethod), "MicroArray");
             var refPattern = new MicroArrayRefPattern2(xml);
             var config = new AlgoOrientationDetectionConfig(xml);
             Assert.AreEqual(4, refPattern.NOfShapes);
