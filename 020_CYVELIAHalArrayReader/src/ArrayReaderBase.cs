@@ -46,7 +46,7 @@ namespace CYVELIA.Hal.ArrayReader
 				{
 					OnClosingCamera();
 					
-					Camera.SetCapCurrent((int) eSVCapTypes.SVC_TRIGGER_MODE, "Free running");
+					Camera.SetCapCurrent((int) eSVCameraCapID.TRIGGER_MODE, "Free running");
 
 					Camera.Close();
 				}
@@ -454,19 +454,19 @@ namespace CYVELIA.Hal.ArrayReader
 			
             // We start the grabbing AFTER a new calibration file is loaded to see preview image 
 			// also if the TMC connection fails! 
-			var expoCur = Camera.GetCapCurrent((int) eSVCapTypes.SVC_EXPOSURE_TIME);
+			var expoCur = Camera.GetCapCurrent((int) eSVCameraCapID.BASE_EXPOSURE);
 			var triggerModeCur = Camera.TriggerMode;
 			try
 			{
-				Camera.SetCapCurrent((int) eSVCapTypes.SVC_EXPOSURE_TIME, 1.0);
-				Camera.TriggerMode = eSVTriggerMode.SVTM_FREE_RUNNING;
+				Camera.SetCapCurrent((int) eSVCameraCapID.BASE_EXPOSURE, 1.0);
+				Camera.TriggerMode = eSVTriggerMode.TRIGGER_FREE_RUNNING;
 				Camera.StartGrab();
 				Thread.Sleep(500);
 				Camera.Freeze();
 			}
 			finally
 			{
-				Camera.SetCapCurrent((int) eSVCapTypes.SVC_EXPOSURE_TIME, expoCur);
+				Camera.SetCapCurrent((int) eSVCameraCapID.BASE_EXPOSURE, expoCur);
 				Camera.TriggerMode = triggerModeCur;
 			}
 		}
@@ -834,7 +834,7 @@ namespace CYVELIA.Hal.ArrayReader
 			var correctedTime = exposureTime_ms * CameraCalibration.ExposureTimeCorr;
 			SVLogger.Debug(string.Format("{0}.SetExposureTime(): exposureTime_ms= {1}ms ", GetType().FullName, correctedTime));
 
-			SetCameraCapCurrent((int)eSVCapTypes.SVC_EXPOSURE_TIME, correctedTime);
+			SetCameraCapCurrent((int)eSVCameraCapID.BASE_EXPOSURE, correctedTime);
 		}
 		#endregion
 

@@ -241,7 +241,7 @@ namespace CYVELIA.Hal.ArrayReader
             UnregisterCameraEventHandlers();
             // The camera is frozen only while it is still snapping, so a camera that has already
             // stopped is left alone.
-            if (Camera.GetStatus().Status == eSVCameraStatus.SVES_SNAPPING)
+            if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                 Camera.Freeze();
             _imgFromCamera = null;
             Camera.GetImage(ref e, out _imgFromCamera);
@@ -312,7 +312,7 @@ namespace CYVELIA.Hal.ArrayReader
 
         public override void AbortSnap()
         {
-            if (Camera != null && Camera.GetStatus().Status == eSVCameraStatus.SVES_SNAPPING)
+            if (Camera != null && Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                 Camera.Freeze();
             if (_snapTimeoutTimer != null)
                 _snapTimeoutTimer.Dispose();
@@ -333,7 +333,7 @@ namespace CYVELIA.Hal.ArrayReader
         /// </summary>
         public override void AbortGrab()
         {
-            if (Camera != null && Camera.GetStatus().Status == eSVCameraStatus.SVES_SNAPPING)
+            if (Camera != null && Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                 Camera.Freeze();
             UnregisterCameraEventHandlers();
         }

@@ -130,7 +130,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             //Hack to get the same orientation as in the init app
             CSVImage flippedStdOrientation = CSVImageFactory.Create();
-            ImagingProxy.SVGeometry.Flip(img, out flippedStdOrientation, SVGeometry.eFlipMode.BOTH);
+            CYVELIA.SVReader.ImagingProxy.SVGeometry.Flip(img, out flippedStdOrientation, CYVELIA.Imaging.OpenCV.SVGeometry.eFlipMode.FLIP_BOTH);
 
             cameraImg.Dispose();
             img.Dispose();

@@ -4,7 +4,6 @@ using CYVELIA.Lib.Logging;
 using CYVELIA.LORROLIO;
 using Valrarix.BeldaRo;
 using CYVELIA.Hal.Interfaces;
-using ZenlelioV5Automation.Hal;
 using Microsoft.Win32;
 
 namespace CYVELIA.Hal.ArrayReader
@@ -71,8 +70,8 @@ namespace CYVELIA.Hal.ArrayReader
             // Create and init camera object
             Camera = new CSVCamera();
             base.OpenCamera();
-            Camera.SetCapCurrent((int)eSVCameraCaps.eSVCameraCapFXDConversionTime, 50.0);   // ADC conversion, 50 us
-            Camera.TriggerMode = eSVTriggerMode.eSVTriggerModeExternal;                     // Use our trigger only
+            Camera.SetCapCurrent(2002, 50.0);   // ADC conversion (FXD conversion time cap), 50 us
+            Camera.TriggerMode = eSVTriggerMode.TRIGGER_EXTERN;                     // Use our trigger only
 
             Camera.EvFrameCaptured += OnCameraFrameCaptured;
             Camera.EvFrameCaptureError += OnCameraCaptureError;
@@ -169,7 +168,7 @@ namespace CYVELIA.Hal.ArrayReader
             m_curAcqMode = eAcqMode.Standby;
             m_timer.Change(Timeout.Infinite, Timeout.Infinite);
             // Freeze only a camera that is not already inactive.
-            if (Camera.GetStatus().Status != eSVCameraStatus.eSVCameraStatusInactive)
+            if (Camera.GetStatus().Status != eSVCameraStatus.READY)
             {
                 Camera.Freeze();
             }

@@ -7,6 +7,7 @@ using CYVELIA.SVCARHAL;
 using CYVELIA.Lib.Logging;
 using System.Threading;
 using CYVELIA.Hal.Interfaces;
+using AxesControl = CYVELIA.Hal.Interfaces.AxesControl;
 using IChannel = CYVELIA.Hal.Interfaces.IChannel;
 
 namespace CYVELIA.Hal.ArrayReader
@@ -149,7 +150,7 @@ namespace CYVELIA.Hal.ArrayReader
             }
 
             const int ioControl = 1;
-            SetCameraCapCurrent((int)eSVCameraCapability.eIlluminationIOControl, ioControl);
+            SetCameraCapCurrent(2000, ioControl);
 
             int value = (int)intensity;
             // The value is clamped to at least 1 because 0 would turn the LED off; range is 0 to
@@ -158,7 +159,7 @@ namespace CYVELIA.Hal.ArrayReader
                 value = 1; // [0..1000]    0==LED_OFF
             }
 
-            SetCameraCapCurrent((int)eSVCameraCapability.eIlluminationIoIntensity, value);
+            SetCameraCapCurrent(2001, value);
         }
 
         public void OnSnapTimeout(Object state)
@@ -189,7 +190,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             UnregisterCameraEventHandlers();
             
-            if (Camera.GetStatus().Status == eSVCameraStatus.eGrabbing)
+            if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                 Camera.Freeze();
 
             _imgFromCamera = null;
@@ -247,7 +248,7 @@ namespace CYVELIA.Hal.ArrayReader
 
         public override void AbortSnap()
         {
-            if ((Camera != null) && (Camera.GetStatus().Status == eSVCameraStatus.eGrabbing))
+            if ((Camera != null) && (Camera.GetStatus().Status == eSVCameraStatus.ACQ))
                 Camera.Freeze();
 
             UnregisterCameraEventHandlers();
@@ -281,7 +282,7 @@ namespace CYVELIA.Hal.ArrayReader
 
         public override void AbortGrab()
         {
-            if ((Camera != null) && (Camera.GetStatus().Status == eSVCameraStatus.eGrabbing))
+            if ((Camera != null) && (Camera.GetStatus().Status == eSVCameraStatus.ACQ))
                 Camera.Freeze();
 
             UnregisterCameraEventHandlers();

@@ -8,6 +8,7 @@ using System.Threading;
 using CYVELIA.SVReader;
 using System.Collections.Generic;
 using CYVELIA.Hal.Interfaces;
+using AxesControl = CYVELIA.Hal.Interfaces.AxesControl;
 
 #endregion usings
 
@@ -119,7 +120,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             // The camera is frozen if it is still grabbing, so a single snap does not leave
             // continuous acquisition running.
-            if (Camera.GetStatus().Status == eSVCameraStatus.CAMERA_STATUS_GRABBING)
+            if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                 Camera.Freeze();
 
             _imgFromCamera = null;
@@ -189,7 +190,7 @@ namespace CYVELIA.Hal.ArrayReader
         {
             if (Camera != null)
             {
-                if (Camera.GetStatus().Status == eSVCameraStatus.CAMERA_STATUS_GRABBING)
+                if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                     Camera.Freeze();
             }
             if (_snapTimeoutTimer != null)
@@ -225,7 +226,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             if (Camera != null)
             {
-                if (Camera.GetStatus().Status == eSVCameraStatus.CAMERA_STATUS_GRABBING)
+                if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                     Camera.Freeze();
             }
 

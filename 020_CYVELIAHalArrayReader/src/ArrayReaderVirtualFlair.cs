@@ -6,6 +6,7 @@ using Valrarix.BeldaRo;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
 using CYVELIA.Hal.Interfaces;
+using AxesControl = CYVELIA.Hal.Interfaces.AxesControl;
 using IChannel = CYVELIA.Hal.Interfaces.IChannel;
 
 namespace CYVELIA.Hal.ArrayReader
@@ -176,7 +177,7 @@ namespace CYVELIA.Hal.ArrayReader
                 const string swTrig = "Software trigger"; 
                 // Software trigger must be selected before StartGrab so the grab waits for
                 // DoTrigger.
-                Camera.SetCapCurrent((int)eSVCameraCapability.eTriggerMode, (Object)swTrig);
+                Camera.SetCapCurrent((int)eSVCameraCapID.TRIGGER_MODE, (Object)swTrig);
             }
 
             // setup for snap
@@ -261,7 +262,7 @@ namespace CYVELIA.Hal.ArrayReader
             const string freeTrigger = "Free running";
             // Free running mode replaces any software trigger left from a previous snap, so frames
             // arrive continuously.
-            Camera.SetCapCurrent((int)eSVCameraCapability.eTriggerMode, (Object)freeTrigger);
+            Camera.SetCapCurrent((int)eSVCameraCapID.TRIGGER_MODE, (Object)freeTrigger);
 
             Camera.StartGrab();
         }

@@ -1,6 +1,7 @@
 using System;
 using CYVELIA.SVLib;
 using Valrarix.BeldaRo;
+using Linear1dTransform = CYVELIA.SVLib.Linear1dTransform;
 using System.Drawing;
 using CYVELIA.Lib.Logging;
 

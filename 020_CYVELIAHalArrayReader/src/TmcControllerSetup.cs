@@ -335,21 +335,21 @@ namespace CYVELIA.Hal.ArrayReader
                 TmcAxis axisZ = new TmcAxis(AxesControl.eAxis.Z, m_Tmc, m_AxesResMmPerUStep[(int)eAxis.Z]);
 
                 //set Ref offset
-                axisX.SetParameter(TmcAxis.AxesParam.RefOffset, m_RefOffset[(int)eAxis.X]);
-                axisY.SetParameter(TmcAxis.AxesParam.RefOffset, m_RefOffset[(int)eAxis.Y]);
-                axisZ.SetParameter(TmcAxis.AxesParam.RefOffset, m_RefOffset[(int)eAxis.Z]);
+                axisX.SetParameter(TmcAxis.AxesParam.REF_OFFSET, m_RefOffset[(int)eAxis.X]);
+                axisY.SetParameter(TmcAxis.AxesParam.REF_OFFSET, m_RefOffset[(int)eAxis.Y]);
+                axisZ.SetParameter(TmcAxis.AxesParam.REF_OFFSET, m_RefOffset[(int)eAxis.Z]);
 
                 //set the target pos
-                axisX.SetParameter(TmcAxis.AxesParam.TargetPos, m_TargetPos[(int)eAxis.X]);
-                axisY.SetParameter(TmcAxis.AxesParam.TargetPos, m_TargetPos[(int)eAxis.Y]);
-                axisZ.SetParameter(TmcAxis.AxesParam.TargetPos, m_TargetPos[(int)eAxis.Z]);
+                axisX.SetParameter(TmcAxis.AxesParam.REF_TARGET_POS, m_TargetPos[(int)eAxis.X]);
+                axisY.SetParameter(TmcAxis.AxesParam.REF_TARGET_POS, m_TargetPos[(int)eAxis.Y]);
+                axisZ.SetParameter(TmcAxis.AxesParam.REF_TARGET_POS, m_TargetPos[(int)eAxis.Z]);
 
                 //set the trayOpenPos
-                axisX.SetParameter(TmcAxis.AxesParam.ZeroPos, m_TrayOpenPos[(int)eAxis.X]);
-                axisY.SetParameter(TmcAxis.AxesParam.ZeroPos, m_TrayOpenPos[(int)eAxis.Y]);
+                axisX.SetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS, m_TrayOpenPos[(int)eAxis.X]);
+                axisY.SetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS, m_TrayOpenPos[(int)eAxis.Y]);
                 // Z zero position is written only for FLAIR, consistent with ReadDefaults.
                 if (this.m_DeviceModel == Model.FLAIR)
-                    axisZ.SetParameter(TmcAxis.AxesParam.ZeroPos, m_TrayOpenPos[(int)eAxis.Z]);
+                    axisZ.SetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS, m_TrayOpenPos[(int)eAxis.Z]);
            
             }
             catch (Exception exc)
@@ -377,20 +377,20 @@ namespace CYVELIA.Hal.ArrayReader
                 TmcAxis axisZ = new TmcAxis(AxesControl.eAxis.Z, m_Tmc, m_AxesResMmPerUStep[(int)eAxis.Z]);
 
                 //get Ref offset
-                m_RefOffset[(int)eAxis.X] = axisX.GetParameter(TmcAxis.AxesParam.RefOffset);
-                m_RefOffset[(int)eAxis.Y] = axisY.GetParameter(TmcAxis.AxesParam.RefOffset);
-                m_RefOffset[(int)eAxis.Z] = axisZ.GetParameter(TmcAxis.AxesParam.RefOffset);
+                m_RefOffset[(int)eAxis.X] = axisX.GetParameter(TmcAxis.AxesParam.REF_OFFSET);
+                m_RefOffset[(int)eAxis.Y] = axisY.GetParameter(TmcAxis.AxesParam.REF_OFFSET);
+                m_RefOffset[(int)eAxis.Z] = axisZ.GetParameter(TmcAxis.AxesParam.REF_OFFSET);
 
                 //get the target pos
-                m_TargetPos[(int)eAxis.X] = axisX.GetParameter(TmcAxis.AxesParam.TargetPos);
-                m_TargetPos[(int)eAxis.Y] = axisY.GetParameter(TmcAxis.AxesParam.TargetPos);
-                m_TargetPos[(int)eAxis.Z] = axisZ.GetParameter(TmcAxis.AxesParam.TargetPos);
+                m_TargetPos[(int)eAxis.X] = axisX.GetParameter(TmcAxis.AxesParam.REF_TARGET_POS);
+                m_TargetPos[(int)eAxis.Y] = axisY.GetParameter(TmcAxis.AxesParam.REF_TARGET_POS);
+                m_TargetPos[(int)eAxis.Z] = axisZ.GetParameter(TmcAxis.AxesParam.REF_TARGET_POS);
 
                 //get the trayOpenPos
-                m_TrayOpenPos[(int)eAxis.X] = axisX.GetParameter(TmcAxis.AxesParam.ZeroPos);
-                m_TrayOpenPos[(int)eAxis.Y] = axisY.GetParameter(TmcAxis.AxesParam.ZeroPos);
+                m_TrayOpenPos[(int)eAxis.X] = axisX.GetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS);
+                m_TrayOpenPos[(int)eAxis.Y] = axisY.GetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS);
                 if (this.m_DeviceModel == Model.FLAIR)
-                    m_TrayOpenPos[(int)eAxis.Z] = axisZ.GetParameter(TmcAxis.AxesParam.ZeroPos);
+                    m_TrayOpenPos[(int)eAxis.Z] = axisZ.GetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS);
 
             }
             catch (Exception exc)
