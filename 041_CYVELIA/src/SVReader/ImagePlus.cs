@@ -47,7 +47,7 @@ namespace CYVELIA.SVReader
 
 				// Without a filename no reload is possible, so an empty image is returned with a
 				// warning.
-				if ((_image == null) || (_image.GetHandle() == (ulong)0))
+				if ((_image == null) || (_image.GetHandle() == 0))
 				{
 					svc.SVLogger.Warn(string.Format("ImagePlus.Get: Image still empty. Filename={0}", Filename));
 				}
@@ -68,7 +68,7 @@ namespace CYVELIA.SVReader
 		{
 			get
 			{
-				return (_image == null || _image.GetHandle() == (ulong)0)
+				return (_image == null || _image.GetHandle() == 0)
 					&& !String.IsNullOrWhiteSpace(Filename);
 			}
 		}
@@ -88,7 +88,7 @@ namespace CYVELIA.SVReader
 			// Already freed, so there is nothing to release again.
 			if (IsDisposed)
 			{
-				if (_image == null || _image.GetHandle() == (ulong)0)
+				if (_image == null || _image.GetHandle() == 0)
 				{
 					if (!String.IsNullOrWhiteSpace(Filename))
 					{
