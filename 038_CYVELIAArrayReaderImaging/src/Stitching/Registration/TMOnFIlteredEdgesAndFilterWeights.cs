@@ -3,7 +3,9 @@ using System.Drawing;
 using System.Linq;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.SVReader;
+using ImagingProxy = CYVELIA.SVReader.ImagingProxy;
 using CYVELIA.Lib.Logging;
+using SVAPI = CYVELIA.LORROLIO;
 
 namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
 {
