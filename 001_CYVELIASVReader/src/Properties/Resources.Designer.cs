@@ -52,6 +52,25 @@ namespace CYVELIA.SVReader.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
+        internal static System.Drawing.Bitmap _140128_Valrarix_Logo {
+            get {
+                object obj = ResourceManager.GetObject("140128_Valrarix_Logo", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the build date (dd.MM.yyyy HH:mm:ss,ff).
+        /// </summary>
+        internal static string BuildDate {
+            get {
+                return ResourceManager.GetString("BuildDate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
         internal static System.Drawing.Bitmap Accept_32x321 {
             get {
                 object obj = ResourceManager.GetObject("Accept_32x321", resourceCulture);

@@ -5,7 +5,6 @@ using CYVELIA.Hal.Interfaces;
 using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.Utils.Mode;
 using CYVELIA.SVReader.Controller;
-using CYVELIA.SVReader.Utils.Configuration;
 
 namespace CYVELIA.SVReader.UserControls
 {

@@ -35,6 +35,14 @@ namespace ArrayReaderRemoteControl
             MicroarrayDone = 0x05,
             InitDone = 0x06,
             ShutdownDownDone = 0x07,
+
+            // the names RemoteConnection raises the host events under
+            OnTrayClosed = SampleLoaded,
+            OnTrayOpened = SampleUnloaded,
+            OnScanDone = MethodDone,
+            OnScanAborted = MethodAborted,
+            OnExperimentDone = MicroarrayDone,
+            ShutdownDone = ShutdownDownDone,
             
             Error = 0x63,
 

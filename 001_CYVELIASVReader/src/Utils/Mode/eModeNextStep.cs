@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using CYVELIA.SVReader.DataLayer;
-using CYVELIA.SVReader.Experiment;
 using CYVELIA.AR.PlugIn;
 using CYVELIA.SVReader.Interfaces;
 

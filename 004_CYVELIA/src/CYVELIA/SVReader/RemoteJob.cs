@@ -48,8 +48,60 @@ namespace CYVELIA.SVReader
             bitdepth = (int)hdr.NofBitsPerPixel;
         }
 
+        /// <summary>
+        /// The pixels of a rectangle of a result image, row after row (NofBitsPerPixel/8 bytes a
+        /// pixel). The image stays open for further calls until one asks to release it.
+        /// </summary>
+        public byte[] GetImageData(string imageID, int offsetX, int offsetY, int width, int height, bool releaseData)
+        {
+            try
+            {
+                if (m_image == null || m_imageId != imageID)
+                {
+                    ReleaseImage();
+                    var filename = Path.Combine(DestFolder, imageID);
+                    if (!File.Exists(filename))
+                        throw new Exception("Invalid imageID");
+                    m_image = new CSVImage();
+                    m_image.Create(filename);
+                    m_imageId = imageID;
+                }
+                using (CSVImageROI roi = m_image.GetROI((uint)offsetX, (uint)offsetY, (uint)width, (uint)height))
+                {
+                    int pixelBytes = (int)roi.GetNextPixelBytes();
+                    int lineBytes = (int)roi.GetNextLineBytes();
+                    int rowBytes = (int)roi.GetWidth() * pixelBytes;
+                    var data = new byte[rowBytes * (int)roi.GetHeight()];
+                    unsafe
+                    {
+                        byte* src = roi.GetReadAccess();
+                        for (int y = 0; y < (int)roi.GetHeight(); y++)
+                            System.Runtime.InteropServices.Marshal.Copy((IntPtr)(src + (long)y * lineBytes), data, y * rowBytes, rowBytes);
+                    }
+                    return data;
+                }
+            }
+            finally
+            {
+                if (releaseData)
+                    ReleaseImage();
+            }
+        }
+
+        private void ReleaseImage()
+        {
+            if (m_image != null)
+                m_image.Dispose();
+            m_image = null;
+            m_imageId = null;
+        }
+
+        private CSVImage m_image;
+        private string m_imageId;
+
         public void Cleanup()
         {
+            ReleaseImage();
             DataLayer2.SetupEmptyDirectory(DestFolder);
             DataLayer2.RemoveDirectoryRecursive(DestFolder);
         }

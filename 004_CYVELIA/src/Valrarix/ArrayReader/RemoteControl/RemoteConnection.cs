@@ -11,6 +11,7 @@ using System.Threading;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.DataLayer;
+using VersionInfo = CYVELIA.Hal.Interfaces.VersionInfo;
 
 namespace Valrarix.ArrayReader.RemoteControl
 {
@@ -207,9 +208,10 @@ namespace Valrarix.ArrayReader.RemoteControl
 		{
 			using (IRemoteControlSerializer rcs = GetSerializer())
 			{
-				rcs.Serialize(experimentID);
+				// BinaryFormatter cannot serialize null: an empty text stands for none.
+				rcs.Serialize(experimentID ?? "");
 				rcs.Serialize(succeeded);
-				rcs.Serialize(experimentResultXML);
+				rcs.Serialize(experimentResultXML ?? "");
 				rcs.Serialize(progress);
 				m_protocol.Execute(Protocol.CmdId.OnExperimentDone, rcs.GetData());
 			}
@@ -218,8 +220,9 @@ namespace Valrarix.ArrayReader.RemoteControl
 		{
 			using (IRemoteControlSerializer rcs = GetSerializer())
 			{
-				rcs.Serialize(exc);
-				rcs.Serialize(scanResultXML);
+				// BinaryFormatter cannot serialize null: success is an exception with an empty message.
+				rcs.Serialize(exc ?? new Exception(""));
+				rcs.Serialize(scanResultXML ?? "");
 				m_protocol.Execute(Protocol.CmdId.OnScanDone, rcs.GetData());
 			}
 		}
@@ -421,7 +424,7 @@ namespace Valrarix.ArrayReader.RemoteControl
 						using (IRemoteControlSerializer rcs = GetSerializer())
 						{
 							rcs.Serialize(exc);
-							rcs.Serialize(img);
+							rcs.Serialize(img ?? new byte[0]);
 							response.Data = rcs.GetData();
 						}
 					}

@@ -1,0 +1,112 @@
+using System.IO;
+using CYVELIA.SVLib;
+
+namespace CYVELIA.SVReader.DataLayer
+{
+    /// <summary>
+    /// The reader's files: assays (experiments), racks, plate holders, scan jobs, teach-in data and
+    /// results, each kind in its folder. This part holds the folders and the directory helpers;
+    /// the file kinds come with the scan (issue 11).
+    /// </summary>
+    public partial class DataLayer2
+    {
+        public DataLayer2(string experimentPath, string rackPath, string plateHolderPath, string scanJobPath, string teachInPath, string resultsDestPath)
+        {
+            ExperimentPath = experimentPath;
+            RackPath = rackPath;
+            PlateHolderPath = plateHolderPath;
+            ScanJobPath = scanJobPath;
+            TeachInPath = teachInPath;
+            ResultsDestPath = resultsDestPath;
+        }
+
+        /// <summary>
+        /// All kinds in one folder, e.g. the Parameters folder stored with a scan job's results.
+        /// </summary>
+        public DataLayer2(string parametersFolder, string resultsDestPath)
+            : this(parametersFolder, parametersFolder, parametersFolder, parametersFolder, parametersFolder, resultsDestPath)
+        {
+        }
+
+        public string ExperimentPath { get; private set; }
+        public string RackPath { get; private set; }
+        public string PlateHolderPath { get; private set; }
+        public string ScanJobPath { get; private set; }
+        public string TeachInPath { get; private set; }
+        public string ResultsDestPath { get; private set; }
+
+        /// <summary>
+        /// Imports a method uploaded by the remote control (a zip of rack, assays and scan job); it
+        /// needs the file kinds of the scan (issue 11) and is refused until then.
+        /// </summary>
+        public void ImportRemoteMethod(string rackPath, string experimentPath, byte[] zip)
+        {
+            throw new SVException("Uploading a method is not available in this version.");
+        }
+
+        /// <summary>
+        /// Removes what ImportRemoteMethod brought in; nothing is imported in this version.
+        /// </summary>
+        public void CleanupRemoteMethod(string experimentPath)
+        {
+        }
+
+        /// <summary>
+        /// Creates the directory, or deletes everything in it.
+        /// </summary>
+        public static void SetupEmptyDirectory(string path)
+        {
+            if (Directory.Exists(path))
+            {
+                foreach (string file in Directory.GetFiles(path))
+                {
+                    File.Delete(file);
+                }
+                foreach (string dir in Directory.GetDirectories(path))
+                {
+                    Directory.Delete(dir, true);
+                }
+            }
+            else
+            {
+                Directory.CreateDirectory(path);
+            }
+        }
+
+        public static void RemoveDirectoryRecursive(string path)
+        {
+            RemoveDirectoryRecursive(path, null);
+        }
+
+        /// <summary>
+        /// Deletes the directory with all it holds; with keep, the entry of that name stays (and so
+        /// the directory).
+        /// </summary>
+        public static void RemoveDirectoryRecursive(string path, string keep)
+        {
+            if (!Directory.Exists(path))
+            {
+                return;
+            }
+            foreach (string entry in Directory.GetFileSystemEntries(path))
+            {
+                if (keep != null && Path.GetFileName(entry) == keep)
+                {
+                    continue;
+                }
+                if (Directory.Exists(entry))
+                {
+                    Directory.Delete(entry, true);
+                }
+                else
+                {
+                    File.Delete(entry);
+                }
+            }
+            if (keep == null)
+            {
+                Directory.Delete(path, false);
+            }
+        }
+    }
+}
