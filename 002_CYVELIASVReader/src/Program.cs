@@ -50,12 +50,16 @@ namespace CYVELIA.SVReader
                     FormBorderStyle = appConfig.BorderStyle,
                     WindowState = appConfig.WindowState
                 };
-                // The reader's events touch the window, so it starts once the window exists.
-                mainForm.Shown += (sender, e) =>
+                // The reader's events touch the window, so it starts once the window exists. The
+                // start page shows what the initialized HAL offers, so it comes after the init.
+                StartupFinishedHandlerEx initDone = null;
+                initDone = err =>
                 {
-                    reader.Start(false);
+                    reader.OnInitDoneEx -= initDone;
                     appController.Startup(false);
                 };
+                reader.OnInitDoneEx += initDone;
+                mainForm.Shown += (sender, e) => reader.Start(false);
                 Application.Run(mainForm);
                 return 0;
             }
