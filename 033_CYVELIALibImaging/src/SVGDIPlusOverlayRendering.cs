@@ -117,10 +117,22 @@ namespace CYVELIA.Lib.Imaging
 
         public void Rectangle(PointF a, PointF b, SVGOORenderingProperties properties)
         {
+            // a and b are opposite corners in any order.
+            RectangleF rect = ImgToGDICoord(RectangleF.FromLTRB(System.Math.Min(a.X, b.X), System.Math.Min(a.Y, b.Y),
+                System.Math.Max(a.X, b.X), System.Math.Max(a.Y, b.Y)));
+            if (properties.FillColor != Color.Transparent)
+            {
+                SolidBrush brush = new SolidBrush(properties.FillColor);
+                m_GDI.FillRectangle(brush, rect);
+            }
+            Pen pen = new Pen(properties.Color, (float) ZoomSize(properties.LineWidth));
+            m_GDI.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
         }
 
         public void Text(PointF location, string text, SVGOORenderingProperties properties)
         {
+            // Without a font the control's default font is used, at the same size on screen.
+            Text(location, text, SystemFonts.DefaultFont, false, properties);
         }
 
         public void Text(PointF location, string text, Font font, bool scale, SVGOORenderingProperties properties)

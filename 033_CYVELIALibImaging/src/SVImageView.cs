@@ -55,6 +55,18 @@ namespace CYVELIA.Lib.Imaging
 #endregion
 #region Mouse event
         private IGOOSelection m_selIGOO;
+        private MouseButtons m_IGOODragButtons = MouseButtons.Left | MouseButtons.Right | MouseButtons.Middle;
+        private MouseButtons m_panButtons = MouseButtons.None;
+        private MouseButtons m_zoomRectButtons = MouseButtons.None;
+        /// <summary>
+        /// Window point where a pan or zoom rectangle drag started; the button that drags is kept
+        /// in m_dragButton (None: no such drag).
+        /// </summary>
+        private Point m_dragStartWnd;
+        private Point m_dragCurWnd;
+        private Point m_panStartROI;
+        private MouseButtons m_dragButton = MouseButtons.None;
+        private bool m_dragIsPan;
         #endregion
         private System.Windows.Forms.ContextMenuStrip m_popupMenue;
         private System.Windows.Forms.ToolStripComboBox toolStripComboBox1;
@@ -232,6 +244,36 @@ namespace CYVELIA.Lib.Imaging
             {
                 m_zoomActive = value;
             }
+        }
+
+        /// <summary>
+        /// Buttons that drag the interactive points of IGOOs (all by default).
+        /// </summary>
+        [Category("SVImageView settings")]
+        public MouseButtons IGOODragButtons
+        {
+            get { return m_IGOODragButtons; }
+            set { m_IGOODragButtons = value; }
+        }
+
+        /// <summary>
+        /// Buttons that move the visible part of the image with the mouse.
+        /// </summary>
+        [Category("SVImageView settings")]
+        public MouseButtons PanButtons
+        {
+            get { return m_panButtons; }
+            set { m_panButtons = value; }
+        }
+
+        /// <summary>
+        /// Buttons that draw a rectangle to zoom into.
+        /// </summary>
+        [Category("SVImageView settings")]
+        public MouseButtons ZoomRectButtons
+        {
+            get { return m_zoomRectButtons; }
+            set { m_zoomRectButtons = value; }
         }
 
         private bool IsVScrollbarActive
@@ -473,6 +515,18 @@ namespace CYVELIA.Lib.Imaging
 
 
         /// <summary>
+        /// Back to fit-to-window: the whole image, as after a new image size.
+        /// </summary>
+        public void ZoomFit()
+        {
+            m_curZoomIdx = 0;
+            m_curOrgImageViewROI.X = 0;
+            m_curOrgImageViewROI.Y = 0;
+            CalcImageDrawingView(false);
+            Invalidate();
+        }
+
+        /// <summary>
         /// Returns the overlay's GOOID; duplicate IDs are not rejected, and RemoveIGOO then removes
         /// only the first match.
         /// </summary>
@@ -612,10 +666,9 @@ namespace CYVELIA.Lib.Imaging
                     DrawImgData(gdi, true);
                     DrawGOOs(gdi);
                     DrawIGOOs(gdi);
+                    DrawZoomRect(gdi);
 
-                    // Cursor.Position is in screen coordinates, not client coordinates, so this
-                    // status value differs from the one set in OnMouseMove.
-                    UpdateStatusLine(WndToImgCoord(Cursor.Position));
+                    UpdateStatusLine(WndToImgCoord(PointToClient(Cursor.Position)));
 
                     DrawScrollBarGap(gdi);
 
@@ -657,6 +710,11 @@ namespace CYVELIA.Lib.Imaging
             {
                 m_selIGOO = null;
             }
+            if (m_dragButton != MouseButtons.None)
+            {
+                m_dragButton = MouseButtons.None;
+                Invalidate();
+            }
         }
 
         private void OnMouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -675,7 +733,7 @@ namespace CYVELIA.Lib.Imaging
                 FireOnMouseInteraction(e, ModifierKeys, ptImgCoord);
 
                 //Do hit test with all graphical overlays
-                if (m_showIGOOs)
+                if (m_showIGOOs && (e.Button & m_IGOODragButtons) != 0)
                 {
                     SVIGOO IGOO = null;
                     int interactivePtIdx = -1;
@@ -685,7 +743,18 @@ namespace CYVELIA.Lib.Imaging
                         //Start drag interaction with this IGOO
                         m_selIGOO = new IGOOSelection(IGOO, interactivePtIdx);
                         FireOnIGOOInteraction(this, new IGOOInteractionArgs(IGOOInteractionArgs.eAction.START_DRAG, m_selIGOO.IGOO));
+                        return;
                     }
+                }
+
+                // Pan or zoom rectangle, when this button does one of them
+                if ((e.Button & (m_panButtons | m_zoomRectButtons)) != 0)
+                {
+                    m_dragButton = e.Button;
+                    m_dragIsPan = (e.Button & m_panButtons) != 0;
+                    m_dragStartWnd = ptWndCoord;
+                    m_dragCurWnd = ptWndCoord;
+                    m_panStartROI = m_curOrgImageViewROI.Location;
                 }
             }
             catch (System.Exception exc)
@@ -698,6 +767,17 @@ namespace CYVELIA.Lib.Imaging
             try
             {
                 Point ptWndCoord = new Point(e.X, e.Y);
+
+                if (m_dragButton != MouseButtons.None && e.Button == m_dragButton)
+                {
+                    m_dragButton = MouseButtons.None;
+                    if (!m_dragIsPan)
+                    {
+                        ZoomToWndRect(m_dragStartWnd, ptWndCoord);
+                    }
+                    Invalidate();
+                    return;
+                }
 
                 if (m_imgSrc == null || m_curImgHeader == null ||
                     !m_curImageDrawingArea.Contains(ptWndCoord))
@@ -757,6 +837,22 @@ namespace CYVELIA.Lib.Imaging
             {
                 Point ptWndCoord = new Point(e.X, e.Y);
 
+                if (m_dragButton != MouseButtons.None && m_curImgHeader != null)
+                {
+                    m_dragCurWnd = ptWndCoord;
+                    if (m_dragIsPan)
+                    {
+                        // The image follows the mouse: the section moves against the drag, kept
+                        // inside the image.
+                        int x = m_panStartROI.X - (int)((ptWndCoord.X - m_dragStartWnd.X) / m_curZoomFactor);
+                        int y = m_panStartROI.Y - (int)((ptWndCoord.Y - m_dragStartWnd.Y) / m_curZoomFactor);
+                        m_curOrgImageViewROI.X = Math.Max(0, Math.Min(x, m_curImgHeader.Width - m_curOrgImageViewROI.Width));
+                        m_curOrgImageViewROI.Y = Math.Max(0, Math.Min(y, m_curImgHeader.Height - m_curOrgImageViewROI.Height));
+                    }
+                    Invalidate();
+                    return;
+                }
+
                 if (m_imgSrc == null || m_curImgHeader == null ||
                     !m_curImageDrawingArea.Contains(ptWndCoord))
                 {
@@ -778,7 +874,7 @@ namespace CYVELIA.Lib.Imaging
                         int selInteractivePtIdx = -1;
                         HitTestIGOOs(ptWndCoord, out hitIGOO, out selInteractivePtIdx);
                         // Hand cursor over any hit overlay signals it can be dragged.
-                        Cursor = hitIGOO != null ? Cursors.Hand : Cursors.Default;
+                        Cursor = hitIGOO != null && m_IGOODragButtons != MouseButtons.None ? Cursors.Hand : Cursors.Default;
                     }
                     else
                     {
@@ -923,6 +1019,44 @@ namespace CYVELIA.Lib.Imaging
 
             gdi.Clip = oldRegion;
             gdi.SmoothingMode = oldSmoothingMode;
+        }
+
+        /// <summary>
+        /// The rectangle being drawn with a zoom rectangle button.
+        /// </summary>
+        private void DrawZoomRect(Graphics gdi)
+        {
+            if (m_dragButton == MouseButtons.None || m_dragIsPan)
+            {
+                return;
+            }
+            Rectangle rc = Rectangle.FromLTRB(Math.Min(m_dragStartWnd.X, m_dragCurWnd.X), Math.Min(m_dragStartWnd.Y, m_dragCurWnd.Y),
+                                              Math.Max(m_dragStartWnd.X, m_dragCurWnd.X), Math.Max(m_dragStartWnd.Y, m_dragCurWnd.Y));
+            using (Pen pen = new Pen(Color.Yellow, 1))
+            {
+                pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
+                gdi.DrawRectangle(pen, rc);
+            }
+        }
+
+        /// <summary>
+        /// Zooms so that the image part under the window rectangle fills the plot area. A
+        /// rectangle of less than 3 pixels a side is a click and does nothing.
+        /// </summary>
+        private void ZoomToWndRect(Point ptWnd1, Point ptWnd2)
+        {
+            if (m_imgSrc == null || m_curImgHeader == null ||
+                Math.Abs(ptWnd1.X - ptWnd2.X) < 3 || Math.Abs(ptWnd1.Y - ptWnd2.Y) < 3)
+            {
+                return;
+            }
+            Point img1 = WndToImgCoord(ptWnd1);
+            Point img2 = WndToImgCoord(ptWnd2);
+            Rectangle rcImg = Rectangle.FromLTRB(Math.Min(img1.X, img2.X), Math.Min(img1.Y, img2.Y),
+                                                 Math.Max(img1.X, img2.X) + 1, Math.Max(img1.Y, img2.Y) + 1);
+            float zoomFactor = Math.Min((float)m_imagePlotArea.Width / rcImg.Width, (float)m_imagePlotArea.Height / rcImg.Height);
+            zoomFactor = Math.Min(zoomFactor, m_aZOOM_FACTORS[m_aZOOM_FACTORS.Length - 1]);
+            Zoom(zoomFactor, new Point(rcImg.X + rcImg.Width / 2, rcImg.Y + rcImg.Height / 2));
         }
 
         private void DrawIGOOs(Graphics gdi)

@@ -291,6 +291,20 @@ internal partial class Module1
 		}
 	}
 
+	/// <summary>A copy of the image's GOO list, for a display that draws it (the ActiveX display read it natively).</summary>
+	internal static int SVIMG_GetGOOs(long hImage, out SVGooItem[] aGoos)
+	{
+		aGoos = new SVGooItem[0];
+		SVImgObj img = Lookup<SVImgObj>(hImage);
+		if (img == null)
+			return SVERR_INVALID_HANDLE;
+		lock (img)
+		{
+			aGoos = img.Goos.ToArray();
+		}
+		return SV_OK;
+	}
+
 	internal static int SVIMG_RemoveAllGOOs(long hImage)
 	{
 		SVImgObj img = Lookup<SVImgObj>(hImage);
