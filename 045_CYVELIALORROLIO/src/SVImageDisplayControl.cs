@@ -113,6 +113,9 @@ namespace CYVELIA.LORROLIO
 		private readonly NumericUpDown m_numMin;
 		private readonly NumericUpDown m_numMax;
 		private readonly ContextMenuStrip m_contextMenu;
+		// kept apart: Control.Visible reads false while the control is not shown
+		private bool m_showOptimizationCombo;
+		private bool m_showUserLimitEdits;
 
 		public event EventHandler<SVMouseEventArgs> MouseInteraction;
 		public event EventHandler<CSVEventIGOOInteraction> IGOOInteraction;
@@ -262,9 +265,10 @@ namespace CYVELIA.LORROLIO
 
 		public bool ShowOptimizationCombo
 		{
-			get { return m_cboOptimization.Visible; }
+			get { return m_showOptimizationCombo; }
 			set
 			{
+				m_showOptimizationCombo = value;
 				m_cboOptimization.Visible = value;
 				UpdateToolPanel();
 			}
@@ -275,9 +279,10 @@ namespace CYVELIA.LORROLIO
 		/// </summary>
 		public bool ShowUserLimitEdits
 		{
-			get { return m_numMin.Visible; }
+			get { return m_showUserLimitEdits; }
 			set
 			{
+				m_showUserLimitEdits = value;
 				foreach (Control ctrl in m_aUserLimitCtrls)
 					ctrl.Visible = value;
 				UpdateToolPanel();
@@ -354,7 +359,7 @@ namespace CYVELIA.LORROLIO
 
 		private void UpdateToolPanel()
 		{
-			m_toolPanel.Visible = m_cboOptimization.Visible || m_numMin.Visible;
+			m_toolPanel.Visible = m_showOptimizationCombo || m_showUserLimitEdits;
 		}
 
 		private void OnUserLimitChanged(object sender, EventArgs e)
