@@ -14,7 +14,9 @@ namespace CYVELIA.Hal.ArrayReader
             Unknown = 0,
             SVAR05 = 1,
             SVAR06 = 2,
-            SVAR07 = 3
+            SVAR07 = 3,
+
+            UNKNOWN = Unknown   // the name the calibration data manager uses
         }
 
         public enum eComPortDevices
