@@ -14,9 +14,7 @@ namespace CYVELIA.Hal.ArrayReader
             Unknown = 0,
             SVAR05 = 1,
             SVAR06 = 2,
-            SVAR07 = 3,
-
-            UNKNOWN = Unknown   // the name the calibration data manager uses
+            SVAR07 = 3
         }
 
         public enum eComPortDevices
