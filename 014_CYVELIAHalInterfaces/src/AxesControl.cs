@@ -18,12 +18,7 @@ namespace CYVELIA.Hal.Interfaces
     {
       X,
       Y,
-      Z,
-
-      // names used by the axes controls and the stage
-      Array_X = X, Array_Y = Y, Array_Z = Z,
-      AXIS_X = X, AXIS_Y = Y, AXIS_Z = Z,
-      Axis1 = X, Axis2 = Y, Axis3 = Z
+      Z
     }
 
     /// <summary>
@@ -48,18 +43,7 @@ namespace CYVELIA.Hal.Interfaces
       /// </summary>
       REF_TARGET_POS, //!!! never returned for GetStatus
       Undefined,
-      Warmup,
-
-      // names used by the axes controls and the stage
-      Ready = READY, STATUS_READY = READY, MoveDone = READY, Idle = READY,
-      Busy = MOVING, Moving = MOVING, StageMovingToRefTarget = MOVING,
-      Closing = TRAY_CLOSING,
-      Opening = TRAY_OPENING, TrayOpening = TRAY_OPENING,
-      TrayOpen = TRAY_OPEN, TRAY_IS_OPEN = TRAY_OPEN, TrayOpened = TRAY_OPEN,
-      Offline = POWER_OFF,
-      Error = AXES_ERROR, ERROR = AXES_ERROR, STATUS_ERROR = AXES_ERROR,
-      RefTargetPos = REF_TARGET_POS, AtRefTarget = REF_TARGET_POS, StageHasRefTarget = REF_TARGET_POS,
-      STATUS_UNDEFINED = Undefined
+      Warmup
     } ;
 
     #region HAL Interface Methods

@@ -14,17 +14,7 @@ namespace CYVELIA.Hal.Interfaces
     VirtualAxes,
     ExternalAxes,
     VirtualCamAndExternalAxes,
-    VirtualCamAndVirtualAxes,
-
-    // names used by the factory and the readers
-    VIRTUAL = Virtual,
-    VIRTUAL_OFFLINE_CALIBRATED = VirtualCamAndVirtualAxes,
-    HAL_SIMULATION = VirtualAxes,
-    HAL_SIMULATION_HW_ON = VirtualAxes,
-    HAL_EXTERNAL_AXES = ExternalAxes,
-    HAL_EXTERNAL_AXES_HW_OFF = ExternalAxes,
-    SlaveApp = VirtualCamAndExternalAxes,
-    External = VirtualCamAndExternalAxes
+    VirtualCamAndVirtualAxes
   };
 
   /// <summary>

@@ -16,12 +16,7 @@ namespace CYVELIA.Hal.Interfaces
     Referencing,       //!< Start referencing procedure
     ReferenceTarget,   //!< Move to absorption target holder
     TrayOpen,          //!< Move to shuttle loading positions
-    TrayClose,         //!< Move to working position (observation)
-
-    HomingPos = Referencing,
-    RefTargetPos = ReferenceTarget,
-    LoadingPosition = TrayClose,    // the sample is loaded by closing the tray
-    UnloadingPosition = TrayOpen
+    TrayClose          //!< Move to working position (observation)
   };
 
   /// <summary>

@@ -16,9 +16,7 @@ namespace CYVELIA.Hal.Interfaces
     /// <summary>
     /// Sensor used for barcode readout (currently unsupported)
     /// </summary>
-    Barcode,
-
-    INTENSITY = Primary
+    Barcode
   }
 
   /// <summary>

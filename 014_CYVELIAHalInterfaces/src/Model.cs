@@ -28,13 +28,6 @@ namespace CYVELIA.Hal.Interfaces
     Drum,
     UsbVarioLS,
     Micro,
-    REAL_COUNTER,
-
-    // names used by the readers and the TMC setup
-    SVAR05 = Clair,
-    CLAIR = Clair,
-    Flair2 = Flair,
-    FLAIR = Flair,
-    SVAR07 = ClairReflex
+    REAL_COUNTER
   }
 }

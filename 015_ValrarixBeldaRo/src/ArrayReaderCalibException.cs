@@ -21,10 +21,7 @@ namespace Valrarix.BeldaRo
 			CalibFileMissing = 400, //!< This error is returned if no calibration could be found in the eeprom
 
 			/** Some calibration parameter is missing */
-			CalibParameterMissing,
-
-			FILE_NOT_EXIST = CalibFileMissing,
-			FILE_READ_ERROR = CalibParameterMissing
+			CalibParameterMissing 
 		}
 
 	}

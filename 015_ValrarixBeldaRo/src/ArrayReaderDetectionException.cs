@@ -31,10 +31,6 @@ namespace Valrarix.BeldaRo
 
 			/** CameraNotFound */
 			CameraNotFound, 
-
-			UnknownModel = ModelDetectionFailed,
-			NoCameraFound = CameraNotFound,
-			CameraOpenFailed = CameraNotFound,
 		}
 
 	}

@@ -19,7 +19,6 @@ namespace Valrarix.BeldaRo
 		{
 			/** Image transmission error occurred */
 			ImageTransmissionError = 50,
-			CameraFailure = ImageTransmissionError,
 		}
 
 	}

@@ -29,9 +29,6 @@ namespace Valrarix.BeldaRo
 
 			/** A generic error occured. Use Error Description for details */
 			OtherError,
-
-			InitFailed = InitializeFailed,
-			VersionFailed = InvalidVersion,
 		
 		}
 

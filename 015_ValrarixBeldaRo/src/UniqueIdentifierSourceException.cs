@@ -24,10 +24,7 @@ namespace Valrarix.BeldaRo
 			ReadAccessFailed,
 
 			/** Writing the identifier (if not write protected) failed */
-			WriteAccessFailed,
-
-			ReadGeneric = ReadAccessFailed,
-			WriteGeneric = WriteAccessFailed
+			WriteAccessFailed
 		}
 
 	}

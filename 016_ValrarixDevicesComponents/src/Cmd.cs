@@ -155,8 +155,7 @@ namespace Valrarix.Devices.Components
 	    // LED driver EPROM write enable
 	    EpromEnableWrite = 0x80 + Cmd.LedReadSelect + 0x37,
 
-	    /// Opens the EEPROM for writing; followed by the four unlock bytes in D0..D3.
-	    EepromOpen = EpromEnableWrite,
+	    /// The four unlock bytes (D0..D3) that follow EpromEnableWrite.
 	    EepromUnlockByte0 = 0x12,
 	    EepromUnlockByte1 = 0x34,
 	    EepromUnlockByte2 = 0x56,

@@ -483,7 +483,7 @@ namespace Valrarix.Devices.Components
             void Unlock()
             {
                 LedControllerCommand cmd = new LedControllerCommand(m_proto,
-                    Cmd.EepromOpen,
+                    Cmd.EpromEnableWrite,
                     (byte)Cmd.EepromUnlockByte0,
                     (byte)Cmd.EepromUnlockByte1,
                     (byte)Cmd.EepromUnlockByte2,
@@ -851,8 +851,7 @@ namespace Valrarix.Devices.Components
             Undefined = -1,
             Cy3Cy5 = 1,
             Alexa = 2,
-            FITC = 3,
-            Fitc = FITC
+            FITC = 3
         }
 
         #endregion

@@ -17,11 +17,6 @@ namespace Valrarix.ArrayReader
             SVAR06_MB0004,
             SVAR07,
 
-            // names used by the readers
-            EType_Alexa = SVAR06_MB0001,
-            EType_Cy3Cy5 = SVAR06_MB0002,
-            EType_FitcPh = SVAR06_MB0004,
-            SVR07 = SVAR07,
         }
         public enum eRevision
         {

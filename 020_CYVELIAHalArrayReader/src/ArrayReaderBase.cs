@@ -181,7 +181,7 @@ namespace CYVELIA.Hal.ArrayReader
 
 			public ImageSensorType Type
 			{
-				get { return ImageSensorType.INTENSITY; }
+				get { return ImageSensorType.Primary; }
 			}
 
 			public PointF TransformPosToStage_mm(PointF pos2D_mm)
@@ -475,11 +475,11 @@ namespace CYVELIA.Hal.ArrayReader
 		{
 			ITransportLayer comPort = null;
 
-			if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_SIMULATION_HW_ON || ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_SIMULATION)
+			if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.VirtualAxes || ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.VirtualAxes)
 			{
 				AxesControl = new SVVirtualAxesControl();
 			}
-			else if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_EXTERNAL_AXES)
+			else if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.ExternalAxes)
 			{
 				AxesControl = new ExternalAxesControl();
 			}
@@ -531,7 +531,7 @@ namespace CYVELIA.Hal.ArrayReader
 			}
 			else
 			{
-				throw new ArrayReaderCalibException("Calibration file not found", ArrayReaderCalibException.ErrorCodes.FILE_NOT_EXIST);
+				throw new ArrayReaderCalibException("Calibration file not found", ArrayReaderCalibException.ErrorCodes.CalibFileMissing);
 			}
 
 			try
@@ -540,7 +540,7 @@ namespace CYVELIA.Hal.ArrayReader
 			}
 			catch (Exception e)
 			{
-				throw new ArrayReaderCalibException("Missing axes calibration", ArrayReaderCalibException.ErrorCodes.FILE_READ_ERROR, e);
+				throw new ArrayReaderCalibException("Missing axes calibration", ArrayReaderCalibException.ErrorCodes.CalibParameterMissing, e);
 			}
 		}
 
@@ -559,7 +559,7 @@ namespace CYVELIA.Hal.ArrayReader
 			}
 			else
 			{
-				throw new ArrayReaderCalibException("Calibration file not found", ArrayReaderCalibException.ErrorCodes.FILE_NOT_EXIST);
+				throw new ArrayReaderCalibException("Calibration file not found", ArrayReaderCalibException.ErrorCodes.CalibFileMissing);
 			}
 
 			try
@@ -568,7 +568,7 @@ namespace CYVELIA.Hal.ArrayReader
 			}
 			catch (Exception e)
 			{
-				throw new ArrayReaderCalibException("Missing camera calibration", ArrayReaderCalibException.ErrorCodes.FILE_READ_ERROR, e);
+				throw new ArrayReaderCalibException("Missing camera calibration", ArrayReaderCalibException.ErrorCodes.CalibParameterMissing, e);
 			}
 		}
 
@@ -586,7 +586,7 @@ namespace CYVELIA.Hal.ArrayReader
 				if (ArrayReaderModelInfo.Model == ArrayReaderModelInfo.eSupportedModels.SVAR07)
 				{
 					//fix only in this place as the logic uses the code in other places
-					prodCode = ((int)ProductInfo.eType.SVR07).ToString();
+					prodCode = ((int)ProductInfo.eType.SVAR07).ToString();
 				}
 
 				var prod = ProductInfo.TypeNames[(ProductInfo.eType)Int32.Parse(prodCode)];
@@ -781,8 +781,8 @@ namespace CYVELIA.Hal.ArrayReader
 				new AxesControlConfig.AxisConfig(axesCal.MmToFullStepFactor[2], axesCal.RefOffsetMm[2], 14),
 			};
 
-			var useTmcAxesControl = (ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES && ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES_HW_OFF &&
-				ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.SlaveApp);
+			var useTmcAxesControl = (ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.ExternalAxes && ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.ExternalAxes &&
+				ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.VirtualCamAndExternalAxes);
 
 			if (useTmcAxesControl)
 				return new SVTMCAxesControlConfig(axesCfg, _halConfigFilePath);
@@ -854,7 +854,7 @@ namespace CYVELIA.Hal.ArrayReader
 		protected virtual CSVImage GetImageStdOrientation(CSVImage cameraImg)
 		{
 			CSVImage imgLeftAligned;
-			if (Model == Model.SVAR07)
+			if (Model == Model.ClairReflex)
 			{
 				SVConversion.Grey16AlignToLeft(cameraImg, out imgLeftAligned, false);
 				CSVImageFactory.AddImage(imgLeftAligned);

@@ -106,7 +106,7 @@ namespace CYVELIA.Hal.ArrayReader
             PostInit();
             reporter.StepCompleted("Initialized axes control", true, new OperationResult());
 
-            _model = Model.SVAR05;
+            _model = Model.Clair;
             ArrayReaderCapabilities.DarkImageCorrection = false;
         }
         #endregion
@@ -178,7 +178,7 @@ namespace CYVELIA.Hal.ArrayReader
                 mgr.Scan();
                 CameraDev = mgr.GetDeviceInfos();
                 if (CameraDev.Length == 0)
-                    throw new ArrayReaderDetectionException("Camera not found", ArrayReaderDetectionException.ErrorCodes.NoCameraFound);
+                    throw new ArrayReaderDetectionException("Camera not found", ArrayReaderDetectionException.ErrorCodes.CameraNotFound);
             }
             Camera = new CSVCamera();
             base.OpenCamera();

@@ -87,7 +87,7 @@ namespace CYVELIA.Hal.ArrayReader
             PostInit();
             reporter.StepCompleted("Initialized axes control");
 
-            _model = Model.SVAR07;
+            _model = Model.ClairReflex;
 
             ArrayReaderCapabilities.DarkImageCorrection = false;
         }

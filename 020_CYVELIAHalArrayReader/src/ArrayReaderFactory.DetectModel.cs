@@ -70,14 +70,14 @@ namespace CYVELIA.Hal.ArrayReader
 
                 modelInfo.Model = ModelFromCalibration(modelInfo.CalibDataPath);
 
-                bool virtualCamera = halMode == EArrayReaderHALMode.VIRTUAL ||
-                    halMode == EArrayReaderHALMode.VIRTUAL_OFFLINE_CALIBRATED || halMode == EArrayReaderHALMode.SlaveApp;
+                bool virtualCamera = halMode == EArrayReaderHALMode.Virtual ||
+                    halMode == EArrayReaderHALMode.VirtualCamAndVirtualAxes || halMode == EArrayReaderHALMode.VirtualCamAndExternalAxes;
                 if (!virtualCamera && modelInfo.Model != ArrayReaderModelInfo.eSupportedModels.SVAR07)
                 {
                     // A ClairReflex is told only by its calibration; Clair and Flair by the camera.
                     ModelDetectionResult camera = Helpers.DetectModel();
                     if (camera.CouldNotDetect)
-                        throw new ArrayReaderDetectionException("Camera not found", ArrayReaderDetectionException.ErrorCodes.NoCameraFound);
+                        throw new ArrayReaderDetectionException("Camera not found", ArrayReaderDetectionException.ErrorCodes.CameraNotFound);
                     modelInfo.Model = camera.Name == "CLAIR"
                         ? ArrayReaderModelInfo.eSupportedModels.SVAR05
                         : ArrayReaderModelInfo.eSupportedModels.SVAR06;
@@ -100,7 +100,7 @@ namespace CYVELIA.Hal.ArrayReader
                 .OrderBy(f => Path.GetFileName(f) == "default.svcal")
                 .FirstOrDefault();
             if (calFile == null)
-                throw new ArrayReaderCalibException("Calibration file not found", ArrayReaderCalibException.ErrorCodes.FILE_NOT_EXIST);
+                throw new ArrayReaderCalibException("Calibration file not found", ArrayReaderCalibException.ErrorCodes.CalibFileMissing);
 
             var productId = (ProductInfo.eType)new SVXMLConfigFile(calFile, "Calibration").Read<int>("ProductID");
             switch (productId)
@@ -114,7 +114,7 @@ namespace CYVELIA.Hal.ArrayReader
                 case ProductInfo.eType.SVAR07:
                     return ArrayReaderModelInfo.eSupportedModels.SVAR07;
                 default:
-                    throw new ArrayReaderDetectionException("Unknown reader model", ArrayReaderDetectionException.ErrorCodes.UnknownModel);
+                    throw new ArrayReaderDetectionException("Unknown reader model", ArrayReaderDetectionException.ErrorCodes.ModelDetectionFailed);
             }
         }
     }

@@ -40,9 +40,9 @@ namespace CYVELIA.Hal.ArrayReader
 
             // The virtual modes (with virtual or external axes) give simulated readers and return
             // early; every other mode builds the hardware reader.
-            if (halMode == EArrayReaderHALMode.VIRTUAL || 
-                halMode == EArrayReaderHALMode.VIRTUAL_OFFLINE_CALIBRATED ||
-                halMode == EArrayReaderHALMode.SlaveApp)
+            if (halMode == EArrayReaderHALMode.Virtual || 
+                halMode == EArrayReaderHALMode.VirtualCamAndVirtualAxes ||
+                halMode == EArrayReaderHALMode.VirtualCamAndExternalAxes)
             {
                 switch (modelInfo.Model)
                 {
@@ -57,7 +57,7 @@ namespace CYVELIA.Hal.ArrayReader
                         break;
                     default:
                         throw new ArrayReaderDetectionException("Unknown reader model",
-                            ArrayReaderDetectionException.ErrorCodes.UnknownModel);
+                            ArrayReaderDetectionException.ErrorCodes.ModelDetectionFailed);
                 }
                 return reader;
             }
@@ -78,7 +78,7 @@ namespace CYVELIA.Hal.ArrayReader
                         break;
                     default:
                         throw new ArrayReaderDetectionException("Unknown reader model",
-                            ArrayReaderDetectionException.ErrorCodes.UnknownModel);
+                            ArrayReaderDetectionException.ErrorCodes.ModelDetectionFailed);
                 }
 
             return reader;

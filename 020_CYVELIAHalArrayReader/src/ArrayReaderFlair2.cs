@@ -26,7 +26,7 @@ namespace CYVELIA.Hal.ArrayReader
 		{
 			_zModeNormal = false;
 			IsVirtual = false;
-			_model = Model.Flair2;
+			_model = Model.Flair;
 			DefaultCalibrationConfigFile = Path.Combine(CalibrationDir, "default_FLAIR2.svcal");
 
 			var progressReporter = new InitProgressReporter(initProgress);
@@ -136,7 +136,7 @@ namespace CYVELIA.Hal.ArrayReader
 				channel = new Flair2Channel(1, "4", "Cy3/Cy5 Green", 100, 500);
 				_channels.Add(channel);
 			}
-			else if (_ledController.IllumType == LedController.ModuleType.Fitc)
+			else if (_ledController.IllumType == LedController.ModuleType.FITC)
 			{
 				//                                                   Ctrl.Index,  ID  Type
 				var channel = new Flair2Channel(0, "5", "FITC Red", 100, 500);

@@ -61,7 +61,7 @@ namespace CYVELIA.Hal.ArrayReader
                 // Without a device, fail before any camera object is created.
                 if (CameraDev.Length == 0)
                 {
-                    throw new ArrayReaderDetectionException("Camera not found", ArrayReaderDetectionException.ErrorCodes.CameraOpenFailed);
+                    throw new ArrayReaderDetectionException("Camera not found", ArrayReaderDetectionException.ErrorCodes.CameraNotFound);
                 }
             }
 
@@ -134,7 +134,7 @@ namespace CYVELIA.Hal.ArrayReader
                 m_acqDoneHandler(-1, new OperationResult(
                         false,
                         "Image acquisition error\n",
-                        new CameraException("USB Transfer Error. Please reduce Camera USB Speed!\n", CameraException.ErrorCodes.CameraFailure, ex)));
+                        new CameraException("USB Transfer Error. Please reduce Camera USB Speed!\n", CameraException.ErrorCodes.ImageTransmissionError, ex)));
             }
         }
 

@@ -57,7 +57,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             AxesControl axesControl;
             // In SlaveApp mode axes are driven by an external application rather than simulated.
-            if (modelInfo.HalMode != EArrayReaderHALMode.SlaveApp)
+            if (modelInfo.HalMode != EArrayReaderHALMode.VirtualCamAndExternalAxes)
             {
                 axesControl = new SVVirtualAxesControl();
             }

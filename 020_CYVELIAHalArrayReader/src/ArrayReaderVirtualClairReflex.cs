@@ -47,7 +47,7 @@ namespace CYVELIA.Hal.ArrayReader
             Camera = new CSVCamera();
             OpenCamera();
             // Any HAL mode other than External gets the virtual axes.
-            AxesControl = (modelInfo.HalMode != EArrayReaderHALMode.External)
+            AxesControl = (modelInfo.HalMode != EArrayReaderHALMode.VirtualCamAndExternalAxes)
                             ? (AxesControl)new SVVirtualAxesControl()
                             : new WelsaLix.ExternalAxesControl();
             // The same calibration feeds the stage range here and the axes Open call further down,

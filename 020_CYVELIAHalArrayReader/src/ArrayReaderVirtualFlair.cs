@@ -49,7 +49,7 @@ namespace CYVELIA.Hal.ArrayReader
 		    OpenCamera();
 
             AxesControl axesControl;
-            if (modelInfo.HalMode != EArrayReaderHALMode.SlaveApp)
+            if (modelInfo.HalMode != EArrayReaderHALMode.VirtualCamAndExternalAxes)
             {
                 axesControl = new SVVirtualAxesControl();
             } else
@@ -92,7 +92,7 @@ namespace CYVELIA.Hal.ArrayReader
             //  IllumType: "What is the color LED corresponding to the Led ID"
             //  Led Controller index: What is the index to select the correct LED , when sending cmd to change color intensity
             //
-            if (p == ProductInfo.eType.EType_Alexa)
+            if (p == ProductInfo.eType.SVAR06_MB0001)
             {
                 //                                                   Ctrl.Index,  ID  Type
                 var channel = new VirtualChannel(0, "1", "Alexa Red", 100, 500);
@@ -101,7 +101,7 @@ namespace CYVELIA.Hal.ArrayReader
                 channel = new VirtualChannel(1, "2", "Alexa Blue", 100, 500);
                 _channels.Add(channel);
             }
-            else if (p == ProductInfo.eType.EType_Cy3Cy5)
+            else if (p == ProductInfo.eType.SVAR06_MB0002)
             {
                 //                                                   Ctrl.Index,  ID  Type
                 var channel = new VirtualChannel(0, "3", "Cy3/Cy5 Red", 100, 500);
@@ -110,7 +110,7 @@ namespace CYVELIA.Hal.ArrayReader
                 channel = new VirtualChannel(1, "4", "Cy3/Cy5 Green", 100, 500);
                 _channels.Add(channel);
             }
-            else if (p == ProductInfo.eType.EType_FitcPh)
+            else if (p == ProductInfo.eType.SVAR06_MB0004)
             {
                 //                                                   Ctrl.Index,  ID  Type
                 var channel = new VirtualChannel(0, "5", "FITC Red", 100, 500);
@@ -133,7 +133,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             progressReporter.StepCompleted("Initialized Camera", true, new OperationResult());
 
-            _model = Model.Flair2;
+            _model = Model.Flair;
             ArrayReaderCapabilities.DarkImageCorrection = true;
         }
 

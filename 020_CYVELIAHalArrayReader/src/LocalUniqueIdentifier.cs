@@ -58,7 +58,7 @@ namespace CYVELIA.Hal.ArrayReader
             {
                 // Every failure, including file-not-found, is wrapped with the full exception text
                 // and a read error code.
-                throw new UniqueIdentifierSourceException(e.ToString(), UniqueIdentifierSourceException.ErrorCodes.ReadGeneric);
+                throw new UniqueIdentifierSourceException(e.ToString(), UniqueIdentifierSourceException.ErrorCodes.ReadAccessFailed);
             }
         }
 
@@ -80,7 +80,7 @@ namespace CYVELIA.Hal.ArrayReader
             catch (Exception e)
             {
                 // Any failure, including encoding, is wrapped with a write error code.
-                throw new UniqueIdentifierSourceException(e.ToString(), UniqueIdentifierSourceException.ErrorCodes.WriteGeneric);
+                throw new UniqueIdentifierSourceException(e.ToString(), UniqueIdentifierSourceException.ErrorCodes.WriteAccessFailed);
             }
         }
 

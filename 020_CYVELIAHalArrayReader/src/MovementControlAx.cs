@@ -114,7 +114,7 @@ namespace CYVELIA.Hal.ArrayReader
         public List<StageSpecialPosition> SpecialPositions { 
             get
             {
-                return new List<StageSpecialPosition>{ StageSpecialPosition.RefTargetPos};
+                return new List<StageSpecialPosition>{ StageSpecialPosition.ReferenceTarget};
             }
         }
 
@@ -128,12 +128,12 @@ namespace CYVELIA.Hal.ArrayReader
 
         public void StartLoad(MoveDone loadDone)
         {
-            _xyzStage.StartMoveSpecialPosition(StageSpecialPosition.LoadingPosition, loadDone);
+            _xyzStage.StartMoveSpecialPosition(StageSpecialPosition.TrayClose, loadDone);
         }
 
         public void StartUnload(MoveDone unloadDone)
         {
-            _xyzStage.StartMoveSpecialPosition(StageSpecialPosition.UnloadingPosition, unloadDone);
+            _xyzStage.StartMoveSpecialPosition(StageSpecialPosition.TrayOpen, unloadDone);
         }
        
 

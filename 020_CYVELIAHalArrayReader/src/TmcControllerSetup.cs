@@ -68,7 +68,7 @@ namespace CYVELIA.Hal.ArrayReader
             {
                 ITransportLayer transport=null;
 
-                if (this.m_DeviceModel == Model.FLAIR)
+                if (this.m_DeviceModel == Model.Flair)
                 {
                     transport = new Valrarix.Devices.ComPort(m_Port, baud, Parity.None, 8, StopBits.One, Handshake.None);
                 }
@@ -245,9 +245,9 @@ namespace CYVELIA.Hal.ArrayReader
         {
             string xmlBasePath = "";
 
-            if (this.m_DeviceModel == Model.FLAIR)
+            if (this.m_DeviceModel == Model.Flair)
                 xmlBasePath = "SVAR06/";
-            else if (this.m_DeviceModel == Model.CLAIR)
+            else if (this.m_DeviceModel == Model.Clair)
                 xmlBasePath = "SVAR05/";
             else if (this.m_DeviceModel == Model.CAR)
                 xmlBasePath = "SVAR01/";
@@ -299,7 +299,7 @@ namespace CYVELIA.Hal.ArrayReader
 
                         // Only the FLAIR model has a Z tray-open position; for others it stays at
                         // its previous value.
-                        if (this.m_DeviceModel == Model.FLAIR)
+                        if (this.m_DeviceModel == Model.Flair)
                             m_TrayOpenPos[(int)eAxis.Z] = xmlFile.Read<double>("TrayOpenPosZ", 0);
 
 
@@ -348,7 +348,7 @@ namespace CYVELIA.Hal.ArrayReader
                 axisX.SetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS, m_TrayOpenPos[(int)eAxis.X]);
                 axisY.SetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS, m_TrayOpenPos[(int)eAxis.Y]);
                 // Z zero position is written only for FLAIR, consistent with ReadDefaults.
-                if (this.m_DeviceModel == Model.FLAIR)
+                if (this.m_DeviceModel == Model.Flair)
                     axisZ.SetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS, m_TrayOpenPos[(int)eAxis.Z]);
            
             }
@@ -389,7 +389,7 @@ namespace CYVELIA.Hal.ArrayReader
                 //get the trayOpenPos
                 m_TrayOpenPos[(int)eAxis.X] = axisX.GetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS);
                 m_TrayOpenPos[(int)eAxis.Y] = axisY.GetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS);
-                if (this.m_DeviceModel == Model.FLAIR)
+                if (this.m_DeviceModel == Model.Flair)
                     m_TrayOpenPos[(int)eAxis.Z] = axisZ.GetParameter(TmcAxis.AxesParam.TRAY_OPEN_POS);
 
             }
@@ -433,8 +433,8 @@ namespace CYVELIA.Hal.ArrayReader
 
             switch (name)
             {
-            case "FLAIR": return Model.FLAIR;
-            case "CLAIR": return Model.CLAIR;
+            case "FLAIR": return Model.Flair;
+            case "CLAIR": return Model.Clair;
             case "CAR": return Model.CAR;
             default: throw new Exception("Unknown Name");
             }

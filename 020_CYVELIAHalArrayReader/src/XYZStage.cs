@@ -47,7 +47,7 @@ namespace CYVELIA.Hal.ArrayReader
             _moveDone = done;
             SVLogger.Debug(String.Format("{0}.StartMove(): Z={1};", GetType().FullName, zPosMm));
             _evMoving.Set();
-            _axesControl.StartMovePosAbs(AxesControl.eAxis.AXIS_Z, zPosMm);
+            _axesControl.StartMovePosAbs(AxesControl.eAxis.Z, zPosMm);
         }
 
         public void StartMoveXYZ(PointF xyPosMm, float zPosMm, MoveDone done)
@@ -75,7 +75,7 @@ namespace CYVELIA.Hal.ArrayReader
         {
             this.WaitReady(15000);
             SVLogger.Debug(String.Format("{0}.Move(): Z={1};", GetType().FullName, zPosMm));
-            _axesControl.MovePosAbs(AxesControl.eAxis.AXIS_Z, zPosMm);
+            _axesControl.MovePosAbs(AxesControl.eAxis.Z, zPosMm);
         }
 
         public void MoveXYZ(PointF xyPosMm, float zPosMm)
@@ -98,24 +98,24 @@ namespace CYVELIA.Hal.ArrayReader
             // or errored stage.
             switch (posId)
             {
-                case StageSpecialPosition.HomingPos:
+                case StageSpecialPosition.Referencing:
                     _axesControl.Abort();
                     _axesControl.MoveRef();
                     break;
                 // RefTarget reports done right after the blocking call returns; it does not wait
                 // for an event.
-                case StageSpecialPosition.RefTargetPos:
+                case StageSpecialPosition.ReferenceTarget:
                     this.WaitReady(15000);
                     _axesControl.MoveRefTarget();
                     if (done != null)
                         done(new OperationResult());
                     break;
                 // Loading does not wait for ready. done is then called by the tray-closed event.
-                case StageSpecialPosition.LoadingPosition:
+                case StageSpecialPosition.TrayClose:
                     _moveDone = done;
                     _axesControl.CloseTray(true);
                     break;
-                case StageSpecialPosition.UnloadingPosition:
+                case StageSpecialPosition.TrayOpen:
                     this.WaitReady(15000);
                     _moveDone = done;
                     _axesControl.OpenTray();
@@ -135,8 +135,8 @@ namespace CYVELIA.Hal.ArrayReader
         {
             get
             {
-                return new RectangleF(0, 0, (float)_axesControl.GetMaxPos(AxesControl.eAxis.AXIS_X),
-                    (float)_axesControl.GetMaxPos(AxesControl.eAxis.AXIS_Y));
+                return new RectangleF(0, 0, (float)_axesControl.GetMaxPos(AxesControl.eAxis.X),
+                    (float)_axesControl.GetMaxPos(AxesControl.eAxis.Y));
             }
         }
 
@@ -146,7 +146,7 @@ namespace CYVELIA.Hal.ArrayReader
             {
                 // Width holds the fixed minimum of -1 mm and Height holds the maximum Z from the
                 // axes.
-                return new SizeF(-1f, (float)_axesControl.GetMaxPos(AxesControl.eAxis.AXIS_Z));
+                return new SizeF(-1f, (float)_axesControl.GetMaxPos(AxesControl.eAxis.Z));
             }
         }
 
@@ -154,8 +154,8 @@ namespace CYVELIA.Hal.ArrayReader
         {
             get
             {
-                float x = (float)_axesControl.GetCurPos(AxesControl.eAxis.AXIS_X);
-                float y = (float)_axesControl.GetCurPos(AxesControl.eAxis.AXIS_Y);
+                float x = (float)_axesControl.GetCurPos(AxesControl.eAxis.X);
+                float y = (float)_axesControl.GetCurPos(AxesControl.eAxis.Y);
                 return new PointF(x, y);
             }
         }
@@ -164,7 +164,7 @@ namespace CYVELIA.Hal.ArrayReader
         {
             get
             {
-                float z = (float)_axesControl.GetCurPos(AxesControl.eAxis.AXIS_Z);
+                float z = (float)_axesControl.GetCurPos(AxesControl.eAxis.Z);
                 return z;
             }
         }
@@ -182,14 +182,14 @@ namespace CYVELIA.Hal.ArrayReader
             {
                 Stopwatch sw = new Stopwatch();
                 sw.Start();
-                if (_axesControl.GetStatus() ==AxesControl.eMotorControlStatus.STATUS_ERROR)
+                if (_axesControl.GetStatus() ==AxesControl.eMotorControlStatus.AXES_ERROR)
                     throw new MovementControlException("Axis not in ready state", 501);
 
-                if (_axesControl.GetStatus() == AxesControl.eMotorControlStatus.STATUS_UNDEFINED)
+                if (_axesControl.GetStatus() == AxesControl.eMotorControlStatus.Undefined)
                     _axesControl.MoveRef();
 
                 
-                while (_axesControl.GetStatus() != AxesControl.eMotorControlStatus.STATUS_READY || 
+                while (_axesControl.GetStatus() != AxesControl.eMotorControlStatus.READY || 
                     _evMoving.WaitOne(0))
                 {
                     if(sw.ElapsedMilliseconds >= timeout)

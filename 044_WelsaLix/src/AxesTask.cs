@@ -55,7 +55,7 @@ namespace WelsaLix
             }
             catch (Exception ex)
             {
-                context.Status.Set(eMotorControlStatus.Error, false);
+                context.Status.Set(eMotorControlStatus.AXES_ERROR, false);
                 context.OnError(ex);
                 throw;
             }
@@ -119,13 +119,13 @@ namespace WelsaLix
         {
             // This reports StageMovingToRefTarget, the same value used for the reference search,
             // while a plain position move is in progress.
-            context.Status.Set(eMotorControlStatus.StageMovingToRefTarget, true);
+            context.Status.Set(eMotorControlStatus.MOVING, true);
 
             // Starts the move without waiting; completion is detected only by polling for Ready.
             context.Protocol.BeginMoveToPos(_axisAndPoses);
             WaitUntilStatus(eAxesStatus.Ready, context);
 
-            context.Status.Set(eMotorControlStatus.Idle, true);
+            context.Status.Set(eMotorControlStatus.READY, true);
         }
     }
 
@@ -136,12 +136,12 @@ namespace WelsaLix
     {
         protected override void DoIt(AxesTaskContext context)
         {
-            context.Status.Set(eMotorControlStatus.StageMovingToRefTarget, true);
+            context.Status.Set(eMotorControlStatus.MOVING, true);
 
             context.Protocol.BeginMoveToSpecialPos(eSpecialPos.RefTarget);
             WaitUntilStatus(eAxesStatus.ReadyRefTarget, context);
 
-            context.Status.Set(eMotorControlStatus.StageHasRefTarget, true);
+            context.Status.Set(eMotorControlStatus.REF_TARGET_POS, true);
         }
     }
  
@@ -152,12 +152,12 @@ namespace WelsaLix
     {
         protected override void DoIt(AxesTaskContext context)
         {
-            context.Status.Set(eMotorControlStatus.TrayOpening, true);
+            context.Status.Set(eMotorControlStatus.TRAY_OPENING, true);
 
             context.Protocol.BeginMoveToSpecialPos(eSpecialPos.TrayOpen);
             WaitUntilStatus(eAxesStatus.ReadyTrayOpen, context);
 
-            context.Status.Set(eMotorControlStatus.TrayOpen, true);
+            context.Status.Set(eMotorControlStatus.TRAY_OPEN, true);
         }
     }    
 }

@@ -45,8 +45,8 @@ namespace WelsaLix
 			// Pairs MoveDone and TrayOpened with their events. AtRefTarget has no entry here.
 			Dictionary<HI.AxesControl.eMotorControlStatus, EventHandler> flagToEvent = new Dictionary<HI.AxesControl.eMotorControlStatus, EventHandler>
 			{
-				{ eMotorControlStatus.MoveDone, EventMoveDone },
-				{ eMotorControlStatus.TrayOpened, EventTrayOpened },
+				{ eMotorControlStatus.READY, EventMoveDone },
+				{ eMotorControlStatus.TRAY_OPEN, EventTrayOpened },
 			};
 			_status = new Status(flagToEvent);
 		}
@@ -61,9 +61,9 @@ namespace WelsaLix
 			_config = (ExternalAxesControlConfig)axisConfig;
 			_coordTransforms = new Dictionary<eAxis, AxisCoordTransform>
 			{
-				{ eAxis.Axis1, new AxisCoordTransform(_config.Axes[eAxis.Axis1]) },
-				{ eAxis.Axis2, new AxisCoordTransform(_config.Axes[eAxis.Axis2]) },
-				{ eAxis.Axis3, new AxisCoordTransform(_config.Axes[eAxis.Axis3]) },
+				{ eAxis.X, new AxisCoordTransform(_config.Axes[eAxis.X]) },
+				{ eAxis.Y, new AxisCoordTransform(_config.Axes[eAxis.Y]) },
+				{ eAxis.Z, new AxisCoordTransform(_config.Axes[eAxis.Z]) },
 			};
 			// A transport passed in is used as it is; otherwise one is built from the config.
 			// Either way the protocol opens it and closes it.
@@ -79,13 +79,13 @@ namespace WelsaLix
 			switch (curStatus)
 			{
 				case eAxesStatus.Ready:
-					_status.Current = eMotorControlStatus.MoveDone;
+					_status.Current = eMotorControlStatus.READY;
 					break;
 				case eAxesStatus.ReadyTrayOpen:
-					_status.Current = eMotorControlStatus.TrayOpened;
+					_status.Current = eMotorControlStatus.TRAY_OPEN;
 					break;
 				case eAxesStatus.ReadyRefTarget:
-					_status.Current = eMotorControlStatus.AtRefTarget;
+					_status.Current = eMotorControlStatus.REF_TARGET_POS;
 					break;
 				default:
 					throw new SVException(string.Format("Error initializing the axes system, axesStatus={0}", curStatus));
@@ -175,7 +175,7 @@ namespace WelsaLix
 		public override double GetCurPos(eAxis axis)
 		{	// Checks
 			CheckIfAxisIsAvailable(axis);
-			CheckIfInValidStatus(eMotorControlStatus.MoveDone, eMotorControlStatus.AtRefTarget);
+			CheckIfInValidStatus(eMotorControlStatus.READY, eMotorControlStatus.REF_TARGET_POS);
 
 			// Do
 			return _coordTransforms[axis].InvTransform(_protocol.GetCurPos()[(byte)axis], true);
@@ -184,7 +184,7 @@ namespace WelsaLix
 		public override void OpenTray()
 		{
 			// Checks
-			CheckIfInValidStatus(eMotorControlStatus.MoveDone);
+			CheckIfInValidStatus(eMotorControlStatus.READY);
 
 			// Do
 			BeginOpenTray(false);
@@ -197,7 +197,7 @@ namespace WelsaLix
 		public override void CloseTray(bool bDoReference)
 		{
 			// Checks
-			CheckIfInValidStatus(eMotorControlStatus.MoveDone, eMotorControlStatus.TrayOpened);
+			CheckIfInValidStatus(eMotorControlStatus.READY, eMotorControlStatus.TRAY_OPEN);
 
 			// Do
 			BeginMoveToHome(false);
@@ -206,7 +206,7 @@ namespace WelsaLix
 		public override void StartMoveRef() 
 		{
 			// Checks
-			CheckIfInValidStatus(eMotorControlStatus.MoveDone);
+			CheckIfInValidStatus(eMotorControlStatus.READY);
 
 			// Do
 			BeginMoveToRefTarget(false);
@@ -215,7 +215,7 @@ namespace WelsaLix
 		public override void MoveRef() 
 		{
 			// Checks
-			CheckIfInValidStatus(eMotorControlStatus.MoveDone);
+			CheckIfInValidStatus(eMotorControlStatus.READY);
 
 			// Do
 			BeginMoveToRefTarget(true);
@@ -277,7 +277,7 @@ namespace WelsaLix
 			SVLogger.Debug(string.Format("ExternalAxesControl.BeginMoveToPos() inPoses=({0})", string.Join("; ", axisAndPosMms.Select(item => string.Format("{0}={1:F3}", item.Key, item.Value)))));
 
 			// Checks
-			CheckIfInValidStatus(eMotorControlStatus.MoveDone);
+			CheckIfInValidStatus(eMotorControlStatus.READY);
 
 			// Convert to steps
 			Dictionary<byte, int> axesAndSteps = new Dictionary<byte, int>();

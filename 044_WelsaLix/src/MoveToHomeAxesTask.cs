@@ -10,10 +10,10 @@ namespace WelsaLix
         /// </summary>
         protected override void DoIt(AxesTaskContext context)
         {
-            context.Status.Set(context.Status.Current == AxesControl.eMotorControlStatus.Offline ? AxesControl.eMotorControlStatus.Warmup : AxesControl.eMotorControlStatus.Moving, true);
+            context.Status.Set(context.Status.Current == AxesControl.eMotorControlStatus.POWER_OFF ? AxesControl.eMotorControlStatus.Warmup : AxesControl.eMotorControlStatus.MOVING, true);
             context.Protocol.BeginMoveToSpecialPos(eSpecialPos.Home);
             WaitUntilStatus(eAxesStatus.Ready, context);
-            context.Status.Set(AxesControl.eMotorControlStatus.Ready, true);
+            context.Status.Set(AxesControl.eMotorControlStatus.READY, true);
         }
     }
 }

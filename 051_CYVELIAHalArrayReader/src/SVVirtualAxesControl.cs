@@ -220,9 +220,9 @@ namespace CYVELIA.Hal.ArrayReader
         case eStatus.TRAY_OPENING:
           return eMotorControlStatus.TRAY_OPENING;
         case eStatus.TRAY_IS_OPEN:
-          return eMotorControlStatus.TRAY_IS_OPEN;
+          return eMotorControlStatus.TRAY_OPEN;
         default:
-          return eMotorControlStatus.ERROR;
+          return eMotorControlStatus.AXES_ERROR;
       }
     }
 

@@ -73,7 +73,7 @@ namespace CYVELIA.Tests
             return m_root;
         }
 
-        private static IArrayReader CreateVirtual(string configFolder, EArrayReaderHALMode mode = EArrayReaderHALMode.VIRTUAL)
+        private static IArrayReader CreateVirtual(string configFolder, EArrayReaderHALMode mode = EArrayReaderHALMode.Virtual)
         {
             return ArrayReaderFactory.Create(configFolder, null, (step, info, done, result) => { }, mode);
         }
@@ -136,8 +136,8 @@ namespace CYVELIA.Tests
             return res;
         }
 
-        [TestCase(EArrayReaderHALMode.VIRTUAL)]
-        [TestCase(EArrayReaderHALMode.SlaveApp)]
+        [TestCase(EArrayReaderHALMode.Virtual)]
+        [TestCase(EArrayReaderHALMode.VirtualCamAndExternalAxes)]
         public void AxesMoveAndTrayOpenCloseThroughMovementControl(EArrayReaderHALMode mode)
         {
             using (IArrayReader reader = CreateVirtual(ConfigFolder(), mode))

@@ -104,13 +104,13 @@ namespace CYVELIA.Hal.ArrayReader
         // The blocker is reset so a later call does not think a synchronous command is still
         // waiting.
         m_CallBlocker.IsBlocking = false;
-        throw new TmcAxisControlException("Initialize failed: " + ex.Message, TmcAxisControlException.ErrorCodes.InitFailed);
+        throw new TmcAxisControlException("Initialize failed: " + ex.Message, TmcAxisControlException.ErrorCodes.InitializeFailed);
       }
 
       if (versionTmcController == 0)
       {
         m_CallBlocker.IsBlocking = false;
-        throw new TmcAxisControlException("Invalid version", TmcAxisControlException.ErrorCodes.VersionFailed);
+        throw new TmcAxisControlException("Invalid version", TmcAxisControlException.ErrorCodes.InvalidVersion);
       }
     }
 
@@ -184,14 +184,14 @@ namespace CYVELIA.Hal.ArrayReader
     private SVVec2D GetCurXyPosInStageCoordMm()
     {
       // TMCL-CMD: GetAxisParameter(eTypeAxisParameter.GetActualPosition)
-      return new SVVec2D(UStepsToMm(eAxis.Array_X, GetAxisPositionInternal(eAxis.Array_X)),
-                         UStepsToMm(eAxis.Array_Y, GetAxisPositionInternal(eAxis.Array_Y)));
+      return new SVVec2D(UStepsToMm(eAxis.X, GetAxisPositionInternal(eAxis.X)),
+                         UStepsToMm(eAxis.Y, GetAxisPositionInternal(eAxis.Y)));
     }
 
     private double GetCurZPosInStageCoordMm()
     {
       // TMCL-CMD: GetAxisParameter(eTypeAxisParameter.GetActualPosition)
-      return UStepsToMm(eAxis.Array_Z, GetAxisPositionInternal(eAxis.Array_Z));
+      return UStepsToMm(eAxis.Z, GetAxisPositionInternal(eAxis.Z));
     }
 
 
@@ -210,7 +210,7 @@ namespace CYVELIA.Hal.ArrayReader
     ///<param name="axis">Axis to check.</param>
     public override bool IsAxisAvailable(eAxis axis)
     {
-      if (axis == eAxis.Array_X || axis == eAxis.Array_Y || (axis == eAxis.Array_Z && m_Cfg.ZAxisActive))
+      if (axis == eAxis.X || axis == eAxis.Y || (axis == eAxis.Z && m_Cfg.ZAxisActive))
         return true;
       else
         return false;
@@ -231,37 +231,37 @@ namespace CYVELIA.Hal.ArrayReader
     ///Determines the internal status of the motor controller.
     ///</summary>
     ///<value><b>eMotorControlStatus.Undefined:</b> The controller is not initialized or is shut down.
-    ///<br /><b>eMotorControlStatus.Ready:</b> The controller is connected and works fine.
-    ///<br /><b>eMotorControlStatus.Busy:</b> The controller is moving or referencing the axes. Movements are prohibited.
-    ///<br /><b>eMotorControlStatus.Error:</b> A motor error occurred.
-    ///<br /><b>eMotorControlStatus.TrayOpen:</b> The tray is open, the array is accessible. Range of motion is restricted.
-    ///<br /><b>eMotorControlStatus.Opening:</b> Controller is performing tray open.
-    ///<br /><b>eMotorControlStatus.Closing:</b> Controller is performing tray close.
-    ///<br /><b>eMotorControlStatus.RefTargetPos:</b> The array is at the reference target position.</value>
+    ///<br /><b>eMotorControlStatus.READY:</b> The controller is connected and works fine.
+    ///<br /><b>eMotorControlStatus.MOVING:</b> The controller is moving or referencing the axes. Movements are prohibited.
+    ///<br /><b>eMotorControlStatus.AXES_ERROR:</b> A motor error occurred.
+    ///<br /><b>eMotorControlStatus.TRAY_OPEN:</b> The tray is open, the array is accessible. Range of motion is restricted.
+    ///<br /><b>eMotorControlStatus.TRAY_OPENING:</b> Controller is performing tray open.
+    ///<br /><b>eMotorControlStatus.TRAY_CLOSING:</b> Controller is performing tray close.
+    ///<br /><b>eMotorControlStatus.REF_TARGET_POS:</b> The array is at the reference target position.</value>
     public override eMotorControlStatus GetStatus()
     {
       switch (SystemState)
       {
         case eFSM.READY:
-          return eMotorControlStatus.Ready;
+          return eMotorControlStatus.READY;
         case eFSM.REF_TARGET_POS:
-          return eMotorControlStatus.RefTargetPos;
+          return eMotorControlStatus.REF_TARGET_POS;
         case eFSM.TRAY_CLOSING:
         case eFSM.START_CLOSE_TRAY:
-          return eMotorControlStatus.Closing;
+          return eMotorControlStatus.TRAY_CLOSING;
         case eFSM.TRAY_OPEN:
-          return eMotorControlStatus.TrayOpen;
+          return eMotorControlStatus.TRAY_OPEN;
         case eFSM.START_OPEN_TRAY:
         case eFSM.TRAY_OPENING:
-          return eMotorControlStatus.Opening;
+          return eMotorControlStatus.TRAY_OPENING;
         case eFSM.INIT:
         case eFSM.SHUTDOWN:
           return eMotorControlStatus.Undefined;
         case eFSM.MOTORERROR:
-          return eMotorControlStatus.Error;
+          return eMotorControlStatus.AXES_ERROR;
         default:
           // Every moving or referencing state reports Busy.
-          return eMotorControlStatus.Busy;
+          return eMotorControlStatus.MOVING;
       }
     }
 
@@ -413,7 +413,7 @@ namespace CYVELIA.Hal.ArrayReader
     {
       // Only Z can be moved alone through this call; X and Y keep their present corrected
       // positions.
-      if (axis != eAxis.Array_Z)
+      if (axis != eAxis.Z)
         throw new Exception("Not allowed. Bug");
       StartMovePosAbsInternalZ(newPosMm);
     }
@@ -485,7 +485,7 @@ namespace CYVELIA.Hal.ArrayReader
       if (aPosAbsMm[0] < 95 || aPosAbsMm[0] > 110)
         throw new System.Exception("Invalid tray open X position");
 
-      WriteDataToEEProm(TmcEepromMap.EepromReg.RR_TrayOpenPos_X, (int)MmToUSteps(eAxis.Array_X, aPosAbsMm[0]));
+      WriteDataToEEProm(TmcEepromMap.EepromReg.RR_TrayOpenPos_X, (int)MmToUSteps(eAxis.X, aPosAbsMm[0]));
 
       if (aPosAbsMm.Length > 1) // y position is available
       {
@@ -493,7 +493,7 @@ namespace CYVELIA.Hal.ArrayReader
         if (aPosAbsMm[1] > 205)
           throw new System.Exception("Invalid tray open Y position");
 
-        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_TrayOpenPos_Y, (int)MmToUSteps(eAxis.Array_Y, aPosAbsMm[1]));
+        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_TrayOpenPos_Y, (int)MmToUSteps(eAxis.Y, aPosAbsMm[1]));
       }
 
       if (aPosAbsMm.Length > 2) // z position is available
@@ -502,7 +502,7 @@ namespace CYVELIA.Hal.ArrayReader
         if (aPosAbsMm[2] > 10)
           throw new System.Exception("Invalid tray open Z position");
 
-        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_TrayOpenPos_Z, (int)MmToUSteps(eAxis.Array_Z, aPosAbsMm[2]));
+        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_TrayOpenPos_Z, (int)MmToUSteps(eAxis.Z, aPosAbsMm[2]));
       }
     }
 
@@ -514,7 +514,7 @@ namespace CYVELIA.Hal.ArrayReader
       if (cornerRefPos[0] > 105)
         throw new System.Exception("Invalid ref target position");
 
-      WriteDataToEEProm(TmcEepromMap.EepromReg.RR_RefTargetPos_X_Low, (int)MmToUSteps(eAxis.Array_X, cornerRefPos[0]));
+      WriteDataToEEProm(TmcEepromMap.EepromReg.RR_RefTargetPos_X_Low, (int)MmToUSteps(eAxis.X, cornerRefPos[0]));
 
       if (cornerRefPos.Length > 1) // y coordinate available
       {
@@ -522,11 +522,11 @@ namespace CYVELIA.Hal.ArrayReader
         if (cornerRefPos[1] > 95)
           throw new System.Exception("Invalid ref target position");
 
-        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_RefTargetPos_Y_Low, (int)MmToUSteps(eAxis.Array_Y, cornerRefPos[1]));
+        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_RefTargetPos_Y_Low, (int)MmToUSteps(eAxis.Y, cornerRefPos[1]));
       }
 
       if (cornerRefPos.Length > 2) // z coordinate available
-        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_RefTargetPos_Z, (int)MmToUSteps(eAxis.Array_Z, aPosAbsMm[2]));
+        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_RefTargetPos_Z, (int)MmToUSteps(eAxis.Z, aPosAbsMm[2]));
     }
 
     int ReadDataFromEEProm(TmcEepromMap.EepromReg addr)
@@ -549,8 +549,8 @@ namespace CYVELIA.Hal.ArrayReader
     {
       // X and Y are read back in caller coordinates, so that correcting all three together gives
       // the Z value that fits the present XY position.
-      var axesPos = new double[] { GetCurPos(eAxis.Array_X),
-                                   GetCurPos(eAxis.Array_Y),
+      var axesPos = new double[] { GetCurPos(eAxis.X),
+                                   GetCurPos(eAxis.Y),
                                    newZPosMm};
       var correctedAxesPos = m_axesPosCorrection.TransformXyz(axesPos);
       double backlashZPos = 0;
@@ -566,7 +566,7 @@ namespace CYVELIA.Hal.ArrayReader
 
       SVLogger.Debug(String.Format("SVTMCAxesControl.StartMovePosAbsInternalZ(): newZPosMm={0:F3}; corrZPosMm={1:F3}; backLashZPosMm={2:F3}", 
         newZPosMm, correctedAxesPos[2], backlashZPos));
-      ExecMoveAbsCmd(eAxis.Array_Z, backlashMvmt ? backlashZPos : correctedAxesPos[2]);
+      ExecMoveAbsCmd(eAxis.Z, backlashMvmt ? backlashZPos : correctedAxesPos[2]);
 
       SystemState = backlashMvmt ? eFSM.MOVING_BACKLASH : eFSM.MOVING;
     }
@@ -580,8 +580,8 @@ namespace CYVELIA.Hal.ArrayReader
       // Missing Y or Z entries are filled in with the current positions, so those axes stay where
       // they are after correction.
       double[] newPos = new double[]
-        {  newPosMm[0], newPosMm.Length < 2 ? GetCurPos(eAxis.Array_Y) : newPosMm[1],
-          newPosMm.Length < 3 ? GetCurPos(eAxis.Array_Z) : newPosMm[2] };
+        {  newPosMm[0], newPosMm.Length < 2 ? GetCurPos(eAxis.Y) : newPosMm[1],
+          newPosMm.Length < 3 ? GetCurPos(eAxis.Z) : newPosMm[2] };
 
       var correctedAxesPos = m_axesPosCorrection.TransformXyz(newPos);
 
@@ -605,9 +605,9 @@ namespace CYVELIA.Hal.ArrayReader
       lock (m_sync)
       {
         m_nextPosXYZInStageCoordMm = new double[] { correctedAxesPos[0], correctedAxesPos[1], correctedAxesPos[2] };
-        ExecMoveAbsCmd(eAxis.Array_X, backlashMvmt ? xyPosWithBacklash.X : correctedAxesPos[0]);
-        ExecMoveAbsCmd(eAxis.Array_Y, backlashMvmt ? xyPosWithBacklash.Y : correctedAxesPos[1]);
-        ExecMoveAbsCmd(eAxis.Array_Z, zBacklashMvmt ? backlashZPos : correctedAxesPos[2]);
+        ExecMoveAbsCmd(eAxis.X, backlashMvmt ? xyPosWithBacklash.X : correctedAxesPos[0]);
+        ExecMoveAbsCmd(eAxis.Y, backlashMvmt ? xyPosWithBacklash.Y : correctedAxesPos[1]);
+        ExecMoveAbsCmd(eAxis.Z, zBacklashMvmt ? backlashZPos : correctedAxesPos[2]);
 
 
         // One axis needing backlash sends all axes through MOVING_BACKLASH; the second leg sends
@@ -664,7 +664,7 @@ namespace CYVELIA.Hal.ArrayReader
     private void ExecMoveAbsCmd(eAxis axisId, double posMm)
     {
       // NaN entries mean no motion for that axis, and Z commands are ignored when Z is not active.
-      if (double.IsNaN(posMm) || (axisId == eAxis.Array_Z && !m_Cfg.ZAxisActive))
+      if (double.IsNaN(posMm) || (axisId == eAxis.Z && !m_Cfg.ZAxisActive))
         return;
       SVLogger.Debug(String.Format("SVTMCAxesControl.ExecMoveCmd(): Axis={0}; posMm={1}", axisId, posMm));
       m_TmcController.Execute(new SVTMCTelegram((byte)eTypeMotor.MVP, (byte)eTypeMoveToPosition.Absolute, (byte)axisId, (int)MmToUSteps(axisId, posMm)));
@@ -699,11 +699,11 @@ namespace CYVELIA.Hal.ArrayReader
     {
       // Update of current were we are:
       SVTMCTelegram positionResult;
-      if (axis == eAxis.Array_X)
+      if (axis == eAxis.X)
         positionResult = m_TmcController.Execute(new SVTMCTelegram((byte)eTypeGetProc.AP, (byte)eTypeAxisParameter.GetActualPosition, (byte)eMotorId.X));
-      else if (axis == eAxis.Array_Y)
+      else if (axis == eAxis.Y)
         positionResult = m_TmcController.Execute(new SVTMCTelegram((byte)eTypeGetProc.AP, (byte)eTypeAxisParameter.GetActualPosition, (byte)eMotorId.Y));
-      else if (axis == eAxis.Array_Z && m_Cfg.ZAxisActive)
+      else if (axis == eAxis.Z && m_Cfg.ZAxisActive)
         positionResult = m_TmcController.Execute(new SVTMCTelegram((byte)eTypeGetProc.AP, (byte)eTypeAxisParameter.GetActualPosition, (byte)eMotorId.Z));
       else
         throw new System.Exception("invalid axis: " + axis);
