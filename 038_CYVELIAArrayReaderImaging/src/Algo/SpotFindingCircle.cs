@@ -10,7 +10,6 @@ using CYVELIA.SVLib;
 using CYVELIA.SVReader;
 
 using CYVELIA.Imaging;
-using CYVELIA.Imaging.InPlace;
 using CYVELIA.Imaging.OpenCV;
 
 namespace CYVELIA.ArrayReaderImaging.Algo
@@ -106,7 +105,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                 {
                     if (debugImages != null)
                     {
-                        debugImages.Add("canny" + ColorCount, imgCanny);
+                        debugImages.Add("canny" + ColorCount, imgCanny, true);
                     }
 
 
@@ -152,8 +151,8 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                         {
                             Area = (int)blob.Area,
                             Compactness = blob.Compactness,
-                            CenterOfGravity = blob.CenterOfGravity,
-                            Ferret = blob.Ferret,
+                            CenterOfGravity = (PointF)blob.CenterOfGravity,
+                            Ferret = (Rectangle)blob.Ferret,
                             Contour = blob.GetContour(),
                             ShapeTypes = m_refPattern.DetermineShape(blob),
                         };
