@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 
 using CYVELIA.SVLib;
 using Valrarix.Devices.Components;
@@ -23,6 +24,10 @@ namespace LedControllerReader
 
         private static int Main(string[] args)
         {
+            // SVLogger's configuration: a log file beside the program.
+            log4net.Appender.FileAppender logFile = new log4net.Appender.FileAppender { File = "LedControllerReader.log", Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline") };
+            logFile.ActivateOptions();
+            log4net.Config.BasicConfigurator.Configure(logFile);
             string outputPath = ".";
             if (args.Length >= 1)
             {
@@ -48,7 +53,7 @@ namespace LedControllerReader
                     {
                         // An undetected camera gives an empty id, so the file is then named
                         // LED_.svcal.
-                        String fileName = outputPath + String.Format(@"\LED_{0}.svcal",GetCameraId());
+                        String fileName = Path.Combine(outputPath, String.Format("LED_{0}.svcal", GetCameraId()));
                         SVXMLConfigFile file = new SVXMLConfigFile(fileName,"LED",true);
 
                         file.Write<int>("ModuleType", (int)ledComponent.IllumType);
