@@ -39,6 +39,8 @@ namespace CYVELIA.AR.CalibDataManager
             try
             {
                 destPath += ".zip";
+                // The calibration folder may not exist yet on a fresh installation.
+                Directory.CreateDirectory(Path.GetDirectoryName(destPath));
                 string compressFile = SVZipFile.CompressFile(srcPath, destPath,
                     SVZipFile.EArchiveFormat.Zip, CYVELIA.AR.CalibDataLoader.CalibDataLoader.ArchivePassword, null, true);
 

@@ -41,12 +41,12 @@ namespace SystemInformation
             {
                 // SelectedItem holds a boxed enum value because the combo boxes are bound to
                 // Enum.GetValues, so this cast matches the binding.
-                if( (eUDISource)m_comBoxDataIdDest.SelectedItem == eUDISource.NON )
+                if( (eUDISource)m_comBoxDataIdDest.SelectedItem == eUDISource.undefined )
                 {
                     throw new System.Exception("Undefined Data-Id storage!");
                 }
 
-                if((ArrayReaderModelInfo.eSupportedModels)m_comBoxProductId.SelectedItem == ArrayReaderModelInfo.eSupportedModels.UNKNOWN)
+                if((ArrayReaderModelInfo.eSupportedModels)m_comBoxProductId.SelectedItem == ArrayReaderModelInfo.eSupportedModels.Unknown)
                 {
                     throw new System.Exception("Unknown ArrayReader type!");
                 } // if
@@ -101,7 +101,7 @@ namespace SystemInformation
             {
                 // Import checks only the identification storage; the product selection is not used
                 // here.
-                if ((eUDISource)m_comBoxDataIdDest.SelectedItem == eUDISource.NON)
+                if ((eUDISource)m_comBoxDataIdDest.SelectedItem == eUDISource.undefined)
                 {
                     throw new System.Exception("Undefined Data-Id storage!");
                 }
