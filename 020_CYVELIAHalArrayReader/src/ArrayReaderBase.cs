@@ -7,18 +7,16 @@ using System.Linq;
 using System.Threading;
 using Valrarix.ArrayReader;
 using Valrarix.BeldaRo;
-using CYVELIA.Hal.AR;
 using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
 using CYVELIA.HAL.Imaging;
 using CYVELIA.Lib.Logging;
 using CYVELIA.LORROLIO;
-using CYVELIA.WelsaLix;
+using WelsaLix;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.ImagingProxy;
-using SVLib;
-using SVVirtualAxesControl;
+using AxesControl = CYVELIA.Hal.Interfaces.AxesControl;
 
 namespace CYVELIA.Hal.ArrayReader
 {
@@ -48,7 +46,7 @@ namespace CYVELIA.Hal.ArrayReader
 				{
 					OnClosingCamera();
 					
-					Camera.SetCapCurrent((int) eSVCapTypes.SVC_TRIGGER_MODE, "Free running");
+					Camera.SetCapCurrent((int) eSVCameraCapID.TRIGGER_MODE, "Free running");
 
 					Camera.Close();
 				}
@@ -107,8 +105,9 @@ namespace CYVELIA.Hal.ArrayReader
 				SVLogger.Debug(msg);
 			}
 
-			public void StepCompleted(string info, bool done, OperationResult result)
+			public void StepCompleted(string info, bool done = false, OperationResult result = null)
 			{
+				result = result ?? new OperationResult();
 				_initProgress(_step, info, done, result);
 				_step++;
 				Thread.Sleep(500);
@@ -455,19 +454,19 @@ namespace CYVELIA.Hal.ArrayReader
 			
             // We start the grabbing AFTER a new calibration file is loaded to see preview image 
 			// also if the TMC connection fails! 
-			var expoCur = Camera.GetCapCurrent((int) eSVCapTypes.SVC_EXPOSURE_TIME);
+			var expoCur = Camera.GetCapCurrent((int) eSVCameraCapID.BASE_EXPOSURE);
 			var triggerModeCur = Camera.TriggerMode;
 			try
 			{
-				Camera.SetCapCurrent((int) eSVCapTypes.SVC_EXPOSURE_TIME, 1.0);
-				Camera.TriggerMode = eSVTriggerMode.SVTM_FREE_RUNNING;
+				Camera.SetCapCurrent((int) eSVCameraCapID.BASE_EXPOSURE, 1.0);
+				Camera.TriggerMode = eSVTriggerMode.TRIGGER_FREE_RUNNING;
 				Camera.StartGrab();
 				Thread.Sleep(500);
 				Camera.Freeze();
 			}
 			finally
 			{
-				Camera.SetCapCurrent((int) eSVCapTypes.SVC_EXPOSURE_TIME, expoCur);
+				Camera.SetCapCurrent((int) eSVCameraCapID.BASE_EXPOSURE, expoCur);
 				Camera.TriggerMode = triggerModeCur;
 			}
 		}
@@ -478,7 +477,7 @@ namespace CYVELIA.Hal.ArrayReader
 
 			if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_SIMULATION_HW_ON || ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_SIMULATION)
 			{
-				AxesControl = new SVVirtualAxesControl.SVVirtualAxesControl();
+				AxesControl = new SVVirtualAxesControl();
 			}
 			else if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.HAL_EXTERNAL_AXES)
 			{
@@ -486,7 +485,7 @@ namespace CYVELIA.Hal.ArrayReader
 			}
 			else
 			{
-				AxesControl = new SVTMCAxesControl.SVTMCAxesControl(disableZ2);
+				AxesControl = new SVTMCAxesControl(disableZ2);
 
 				comPort = ArrayReaderModelInfo.ComPortDevice[ArrayReaderModelInfo.eComPortDevices.TMC_CONTROLLER].FirstOrDefault();
 			}	
@@ -782,7 +781,8 @@ namespace CYVELIA.Hal.ArrayReader
 				new AxesControlConfig.AxisConfig(axesCal.MmToFullStepFactor[2], axesCal.RefOffsetMm[2], 14),
 			};
 
-			var useTmcAxesControl = (ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES && ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES_HW_OFF);
+			var useTmcAxesControl = (ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES && ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.HAL_EXTERNAL_AXES_HW_OFF &&
+				ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.SlaveApp);
 
 			if (useTmcAxesControl)
 				return new SVTMCAxesControlConfig(axesCfg, _halConfigFilePath);
@@ -834,7 +834,7 @@ namespace CYVELIA.Hal.ArrayReader
 			var correctedTime = exposureTime_ms * CameraCalibration.ExposureTimeCorr;
 			SVLogger.Debug(string.Format("{0}.SetExposureTime(): exposureTime_ms= {1}ms ", GetType().FullName, correctedTime));
 
-			SetCameraCapCurrent((int)eSVCapTypes.SVC_EXPOSURE_TIME, correctedTime);
+			SetCameraCapCurrent((int)eSVCameraCapID.BASE_EXPOSURE, correctedTime);
 		}
 		#endregion
 

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using CYVELIA.LORROLIO;
-using SVAPI;
 using CYVELIA.SVReader;
 using CYVELIA.SVCARHAL;
 using CYVELIA.Lib.Logging;
 using System.Threading;
 using CYVELIA.Hal.Interfaces;
+using AxesControl = CYVELIA.Hal.Interfaces.AxesControl;
 using IChannel = CYVELIA.Hal.Interfaces.IChannel;
 
 namespace CYVELIA.Hal.ArrayReader
@@ -150,7 +150,7 @@ namespace CYVELIA.Hal.ArrayReader
             }
 
             const int ioControl = 1;
-            SetCameraCapCurrent((int)eSVCameraCapability.eIlluminationIOControl, ioControl);
+            SetCameraCapCurrent(2000, ioControl);
 
             int value = (int)intensity;
             // The value is clamped to at least 1 because 0 would turn the LED off; range is 0 to
@@ -159,7 +159,7 @@ namespace CYVELIA.Hal.ArrayReader
                 value = 1; // [0..1000]    0==LED_OFF
             }
 
-            SetCameraCapCurrent((int)eSVCameraCapability.eIlluminationIoIntensity, value);
+            SetCameraCapCurrent(2001, value);
         }
 
         public void OnSnapTimeout(Object state)
@@ -190,7 +190,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             UnregisterCameraEventHandlers();
             
-            if (Camera.GetStatus().Status == eSVCameraStatus.eGrabbing)
+            if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                 Camera.Freeze();
 
             _imgFromCamera = null;
@@ -248,7 +248,7 @@ namespace CYVELIA.Hal.ArrayReader
 
         public override void AbortSnap()
         {
-            if ((Camera != null) && (Camera.GetStatus().Status == eSVCameraStatus.eGrabbing))
+            if ((Camera != null) && (Camera.GetStatus().Status == eSVCameraStatus.ACQ))
                 Camera.Freeze();
 
             UnregisterCameraEventHandlers();
@@ -257,6 +257,20 @@ namespace CYVELIA.Hal.ArrayReader
                 _snapTimeoutTimer.Dispose();
             _snapTimeoutTimer = null;
         }
+        public override void StartSnap(AcquisitionDone done)
+        {
+            _done = done;
+
+            if (_snapTimeoutTimer != null)
+                _snapTimeoutTimer.Dispose();
+            // Setup the timer and kick off the frame
+            _snapTimeoutTimer = new Timer(OnSnapTimeout, null, SNAP_TIMEOUT, -1);
+
+            Camera.Freeze();
+            RegisterCameraEventHandlers();
+            Camera.StartSnap();
+        }
+
         public override void StartGrab(AcquisitionDone done)
         {
             _done = done;
@@ -268,7 +282,7 @@ namespace CYVELIA.Hal.ArrayReader
 
         public override void AbortGrab()
         {
-            if ((Camera != null) && (Camera.GetStatus().Status == eSVCameraStatus.eGrabbing))
+            if ((Camera != null) && (Camera.GetStatus().Status == eSVCameraStatus.ACQ))
                 Camera.Freeze();
 
             UnregisterCameraEventHandlers();

@@ -8,6 +8,7 @@ using System.Threading;
 using CYVELIA.SVReader;
 using System.Collections.Generic;
 using CYVELIA.Hal.Interfaces;
+using AxesControl = CYVELIA.Hal.Interfaces.AxesControl;
 
 #endregion usings
 
@@ -119,7 +120,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             // The camera is frozen if it is still grabbing, so a single snap does not leave
             // continuous acquisition running.
-            if (Camera.GetStatus().Status == eSVCameraStatus.CAMERA_STATUS_GRABBING)
+            if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                 Camera.Freeze();
 
             _imgFromCamera = null;
@@ -189,12 +190,26 @@ namespace CYVELIA.Hal.ArrayReader
         {
             if (Camera != null)
             {
-                if (Camera.GetStatus().Status == eSVCameraStatus.CAMERA_STATUS_GRABBING)
+                if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                     Camera.Freeze();
             }
             if (_snapTimeoutTimer != null)
                 _snapTimeoutTimer.Dispose();
             _snapTimeoutTimer = null;
+        }
+
+        public override void StartSnap(AcquisitionDone done)
+        {
+            done_ = done;
+
+            if (_snapTimeoutTimer != null)
+                _snapTimeoutTimer.Dispose();
+            // Setup the timer and kick off the frame
+            _snapTimeoutTimer = new Timer(OnSnapTimeout, null, SNAP_TIMEOUT, -1);
+
+            Camera.Freeze();
+            RegisterCameraEventHandlers();
+            Camera.StartSnap();
         }
 
         /// <summary>
@@ -211,7 +226,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             if (Camera != null)
             {
-                if (Camera.GetStatus().Status == eSVCameraStatus.CAMERA_STATUS_GRABBING)
+                if (Camera.GetStatus().Status == eSVCameraStatus.ACQ)
                     Camera.Freeze();
             }
 

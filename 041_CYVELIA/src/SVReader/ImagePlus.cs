@@ -13,11 +13,11 @@ namespace CYVELIA.SVReader
 	/// </summary>
 	public class ImagePlus : IDisposable
 	{
-		private SVAPI.CSVImage _image;
+		private CYVELIA.LORROLIO.CSVImage _image;
 
 		// We need additional fields from image params as properties available for low level image processing, 
 		// e.g. to calculate correct scaling. PixelRes should not be accessed directly in the image (CSVImage) by design anymore.
-		public SVAPI.CSVImage Image
+		public CYVELIA.LORROLIO.CSVImage Image
 		{
 			get
 			{
@@ -38,7 +38,7 @@ namespace CYVELIA.SVReader
 					}
 					if (_image.GetImageHeader().NofBitsPerPixel == 8)
 					{
-						SVAPI.CSVImage conv = SVConversion.Grey8To16(_image);
+						CYVELIA.LORROLIO.CSVImage conv = SVConversion.Grey8To16(_image);
 						_image.Dispose();
 						_image = conv;
 						svc.SVLogger.Debug("Image converted from 8 to 16 bit.");
@@ -47,7 +47,7 @@ namespace CYVELIA.SVReader
 
 				// Without a filename no reload is possible, so an empty image is returned with a
 				// warning.
-				if ((_image == null) || (_image.GetHandle() == (ulong)0))
+				if ((_image == null) || (_image.GetHandle() == 0))
 				{
 					svc.SVLogger.Warn(string.Format("ImagePlus.Get: Image still empty. Filename={0}", Filename));
 				}
@@ -68,12 +68,12 @@ namespace CYVELIA.SVReader
 		{
 			get
 			{
-				return (_image == null || _image.GetHandle() == (ulong)0)
+				return (_image == null || _image.GetHandle() == 0)
 					&& !String.IsNullOrWhiteSpace(Filename);
 			}
 		}
 
-		public ImagePlus(SVAPI.CSVImage image, double resolutionPixPerMm, string filename = null)
+		public ImagePlus(CYVELIA.LORROLIO.CSVImage image, double resolutionPixPerMm, string filename = null)
 		{
 			Image = image;
 			ResolutionPixPerMm = resolutionPixPerMm;
@@ -88,7 +88,7 @@ namespace CYVELIA.SVReader
 			// Already freed, so there is nothing to release again.
 			if (IsDisposed)
 			{
-				if (_image == null || _image.GetHandle() == (ulong)0)
+				if (_image == null || _image.GetHandle() == 0)
 				{
 					if (!String.IsNullOrWhiteSpace(Filename))
 					{
