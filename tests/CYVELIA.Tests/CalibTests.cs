@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
 using CYVELIA.AR.CalibDataLoader;
+using CYVELIA.AR.CalibDataManager;
 using CYVELIA.AR.CalibDataValidator;
-using CYVELIA.Hal.Interfaces;
-using CYVELIA.Lib.SevenZipSharp;
-using CYVELIA.SVLib;
-using CYVELIA.SVReader;
+using CYVELIA.Hal.ArrayReader;
 using CYVELIA.SVReader.CalibDataHandling.Interfaces;
 using NUnit.Framework;
 
@@ -16,15 +13,7 @@ namespace CYVELIA.Tests
     [TestFixture]
     public class CalibDataTests
     {
-        private class MemoryUdiSource : IUniqueDataIdentifierSource
-        {
-            public byte[] Udi = new byte[0];
-            public byte[] ReadUDI() { return Udi; }
-            public void WriteUDI(byte[] udi) { Udi = udi; }
-        }
-
         private string m_root, m_src, m_calib;
-        private MemoryUdiSource m_udi;
 
         [SetUp]
         public void SetUp()
@@ -33,10 +22,8 @@ namespace CYVELIA.Tests
             m_src = Path.Combine(m_root, "src");
             m_calib = Path.Combine(m_root, "Calibration");
             Directory.CreateDirectory(Path.Combine(m_src, "Shading"));
-            Directory.CreateDirectory(m_calib);
             File.WriteAllText(Path.Combine(m_src, "calib.xml"), "<Calibration/>");
             File.WriteAllText(Path.Combine(m_src, "Shading", "ch1.csv"), "1;2;3");
-            m_udi = new MemoryUdiSource();
         }
 
         [TearDown]
@@ -45,22 +32,16 @@ namespace CYVELIA.Tests
             Directory.Delete(m_root, true);
         }
 
-        // Packs the source folder the way DataContainerCreator.Create does: password zip, MD5 as
-        // UDI, the hash in the archive's name.
+        // As the manager's Create Package button with destination "local file"; the calibration
+        // folder does not exist yet.
         private string CreatePackage()
         {
-            string zip = SVZipFile.CompressFile(m_src, Path.Combine(m_calib, "SVAR05_000001.zip"),
-                SVZipFile.EArchiveFormat.Zip, CalibDataLoader.ArchivePassword, null, true);
-            using (var fs = File.OpenRead(zip))
-                m_udi.WriteUDI(HashFromObjectUtil.GetHash<MD5CryptoServiceProvider>(fs));
-            string named = Path.Combine(m_calib, "SVAR05_000001_" + SVBinaryCoder.GetString(m_udi.ReadUDI()) + ".zip");
-            File.Move(zip, named);
-            return named;
+            return DataContainerCreator.Create(m_src, Path.Combine(m_calib, "SVAR05_000001"), eUDISource.LOCAL_FILE);
         }
 
         private ICalibDataResult Load()
         {
-            return new CalibDataLoader(new CalibDataValidator<IEnumerable<string>>(m_udi)).Load(m_calib);
+            return new CalibDataLoader(new CalibDataValidator<IEnumerable<string>>(new LocalUniqueIdentifier(m_calib))).Load(m_calib);
         }
 
         [Test]
@@ -68,6 +49,8 @@ namespace CYVELIA.Tests
         {
             string package = CreatePackage();
 
+            string udi = DataContainerCreator.GetUDIFromStorage(m_calib, eUDISource.LOCAL_FILE);
+            Assert.AreEqual(Path.Combine(m_calib, "SVAR05_000001_" + udi + ".zip"), package);
             ICalibDataResult result = Load();
 
             Assert.IsInstanceOf<ValidationResultSuccess>(result.Validation);
@@ -94,7 +77,7 @@ namespace CYVELIA.Tests
         public void NoArchiveWithTheDeviceUdiIsDataNotFound()
         {
             CreatePackage();
-            m_udi.WriteUDI(new byte[] { 0xAB, 0xCD });
+            new LocalUniqueIdentifier(m_calib).WriteUDI(new byte[] { 0xAB, 0xCD });
 
             ICalibDataResult result = Load();
 
