@@ -89,7 +89,6 @@ namespace Valrarix.Devices.Components
             byte[] reply = new byte[SVTMCTelegram.Length];
             lock (m_sync)
             {
-                m_transportLayer.Flush();
                 m_transportLayer.Write(telegram.Encode(m_address), TELEGRAM_TIMEOUT_MS);
                 m_transportLayer.Read(reply, 0, reply.Length, TELEGRAM_TIMEOUT_MS);
             }
