@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
+using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
 using CYVELIA.SVLib;
 using NUnit.Framework;
@@ -49,38 +49,30 @@ namespace CYVELIA.Tests
     [TestFixture]
     public class TmcTests
     {
-        private static int Busy(TmcController tmc)
-        {
-            return tmc.Execute(new SVTMCTelegram((byte)eTypeGetProc.GP, 0, 2, null)).DecodedData;
-        }
-
-        private static bool WaitFor(Func<bool> done, int timeoutMs)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!done())
-            {
-                if (sw.ElapsedMilliseconds > timeoutMs)
-                    return false;
-                Thread.Sleep(25);
-            }
-            return true;
-        }
-
         [Test]
-        public void ReferenceRunThenAbsoluteMove()
+        public void AxesControlReferencesOnOpenAndMovesAbsolute()
         {
-            using (StandInDevice device = new StandInDevice("tmc --ref-ms 300"))
-            using (TmcController tmc = new TmcController(device.Transport(), 1))
+            string configFile = Path.GetTempFileName();
+            File.WriteAllText(configFile, "<SystemConfig><TMCAxesConfig FineReferencingWaitMs=\"600\"/></SystemConfig>");
+            AxesControlConfig.AxisConfig axis = new AxesControlConfig.AxisConfig(0.005, 0, 100);
+            var axes = new CYVELIA.Hal.ArrayReader.SVTMCAxesControl();
+            try
             {
-                tmc.TryConnection();
-                tmc.Execute(new SVTMCTelegram((byte)TmcController.eInstruction.RunRoutine, 1, 0, 0));
-                Assert.AreEqual(1, Busy(tmc), "referencing");
-                Assert.IsTrue(WaitFor(() => Busy(tmc) == 0, 5000), "reference run did not end");
+                using (StandInDevice device = new StandInDevice("tmc --ref-ms 300"))
+                {
+                    axes.Open(device.Transport(), null, new SVTMCAxesControlConfig(new[] { axis, axis, axis }, configFile));
+                    Assert.AreEqual(AxesControl.eMotorControlStatus.READY, axes.GetStatus());
 
-                tmc.Execute(new SVTMCTelegram((byte)eTypeMotor.MVP, 0, 1, 12000));
-                Assert.IsTrue(WaitFor(() => tmc.Execute(new SVTMCTelegram((byte)eTypeGetProc.AP, 8, 1, null)).DecodedData == 1, 5000));
-                Assert.AreEqual(12000, tmc.Execute(new SVTMCTelegram((byte)eTypeGetProc.AP, 1, 1, null)).DecodedData);
-                Assert.AreEqual(0, tmc.Execute(new SVTMCTelegram((byte)eTypeGetProc.AP, 1, 0, null)).DecodedData);
+                    axes.MovePosAbs(new double[] { 10, 60, 2 });
+                    Assert.AreEqual(10, axes.GetCurPos(AxesControl.eAxis.X), 1e-9);
+                    Assert.AreEqual(60, axes.GetCurPos(AxesControl.eAxis.Y), 1e-9);
+                    Assert.AreEqual(2, axes.GetCurPos(AxesControl.eAxis.Z), 1e-9);
+                    axes.Close();
+                }
+            }
+            finally
+            {
+                File.Delete(configFile);
             }
         }
 
