@@ -2,6 +2,8 @@
 //   mono DeviceStandIns.exe tmc  (--tcp PORT | --pty ./COM5) [--eeprom-file F] [--ref-ms MS]
 //   mono DeviceStandIns.exe led  (--tcp PORT | --pty ./COM3) [--eeprom HEX] [--firmware N]
 //   mono DeviceStandIns.exe axes (--tcp PORT | --pty ./COM6)
+//   mono DeviceStandIns.exe sdk-registry DIR   (the camera SDK's install folder, registry key
+//                                               HKLM\Software\Valrarix\SVSDK 2\InstallDir)
 // On --tcp 0 a free port is taken. The line "listening <port or pty>" is printed when ready.
 using System;
 using System.Collections.Generic;
@@ -31,6 +33,10 @@ namespace DeviceStandIns
                 case "axes":
                     device = new AxesHostDevice();
                     break;
+                case "sdk-registry":
+                    using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Valrarix\SVSDK 2"))
+                        key.SetValue("InstallDir", System.IO.Path.GetFullPath(args[1]));
+                    return 0;
                 default:
                     Console.Error.WriteLine("usage: DeviceStandIns (tmc|led|axes) (--tcp PORT | --pty PATH) [options]");
                     return 2;
