@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CYVELIA.LORROLIO;
+using CYVELIA.SVLib;
 
 namespace CYVELIA.Imaging
 {
@@ -116,6 +117,14 @@ namespace CYVELIA.Imaging
             {
                 m_aImages.Add(name, image);
             }
+        }
+
+        /// <summary>
+        /// Adds an existing image, replacing (and disposing) an image of the same name.
+        /// </summary>
+        public void Add(string name, CSVImage image)
+        {
+            Add(name, image, true);
         }
 
         /// <summary>
