@@ -22,7 +22,7 @@ internal sealed class SVCamObj
 	public string CachedFile;
 	public ushort[] CachedPixels;
 	public int CachedW, CachedH;
-	public uint SensorW = 1280, SensorH = 960;
+	public uint SensorW = 1392, SensorH = 1040;
 	public double ExposureMs = Module1.SVCAM_REF_EXPOSURE_MS;
 	public double Gain = 1.0;
 	public SSVRect Roi;
@@ -246,6 +246,12 @@ internal partial class Module1
 				{
 					lock (cam)
 					{
+						if (gen != cam.Generation)
+						{
+							// frozen or closed while the frame was computed
+							FreePixels(frame);
+							return;
+						}
 						info.llFrameID = cam.NextFrameID++;
 						info.ullTimeStamp = (ulong)DateTime.UtcNow.Ticks;
 						info.Header = frame.Header;
