@@ -97,6 +97,11 @@ namespace CYVELIA.LORROLIO
 		{
 			m_DataPool = new SVDiagramDataPool();
 
+			// The axes exist before InitializeComponent: under Mono its ResumeLayout already
+			// scales and resizes the control, and OnResize places the axes.
+			m_XAxis = new SVDiagramAxisX();
+			m_YAxis = new SVDiagramAxisY();
+
 			InitializeComponent();
 
 			ContextMenuStrip = m_PopupMenu;
@@ -107,9 +112,6 @@ namespace CYVELIA.LORROLIO
 
 			m_PlotAreaColor1 = Color.White;
 			m_PlotAreaColor2 = Color.White;
-
-			m_XAxis = new SVDiagramAxisX();
-			m_YAxis = new SVDiagramAxisY();
 
 			m_XAxis.NumbersFont = new Font( "Arial", 8f );
 			m_YAxis.NumbersFont = new Font( "Arial", 8f );
