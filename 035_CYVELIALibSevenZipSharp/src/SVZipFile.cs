@@ -55,7 +55,7 @@ namespace CYVELIA.Lib.SevenZipSharp
 
             DirectoryInfo parent = Directory.GetParent(compressFilePath);
             SVLogger.Info(
-                String.Format("Compressing {0} to {1}", compressFilePath, parent));
+                String.Format("Compressing {0} to {1}", compressFilePath, outFilePath));
 
             SevenZipCompressor compressor = new SevenZipCompressor
             {
@@ -91,7 +91,7 @@ namespace CYVELIA.Lib.SevenZipSharp
 
             DirectoryInfo parent = Directory.GetParent(compressFilePath);
             SVLogger.Info(
-                String.Format("Compressing {0} to {1}", compressFilePath, parent));
+                String.Format("Compressing {0} to {1}", compressFilePath, outFilePath));
 
             SevenZipCompressor compressor = new SevenZipCompressor { ArchiveFormat = (OutArchiveFormat)fmt,CompressionMode=mode,PreserveDirectoryRoot = preserveDirectoryRoot};
             compressor.Compressing += statusHandler;
