@@ -26,13 +26,13 @@ namespace SelviRel.Imager
 
             switch (imagerParams.Type)
             {
-                case ImagerType.Array:
+                case ImagerType.SelviRelImager:
                     return new SelviRelImager(imagerParams, onError);
 
-                case ImagerType.FromFile:
+                case ImagerType.FromFileImager:
                     return new FromFileImager(imagerParams, onError);
 
-                case ImagerType.FromFileOrOther:
+                case ImagerType.FromFileOrOtherImager:
                     return new FromFileOrOtherImager(imagerParams, onError);
 
                 // Any ImagerType without a case here throws, so a new imager type has to be added

@@ -13,6 +13,7 @@ using SelviRel.Imager.Imaging;
 using CYVELIA.SVReader;
 using CYVELIA.Lib.Logging;
 using CYVELIA.SVLib;
+using Registration = CYVELIA.ArrayReaderImaging.Stitching.Registration;
 
 namespace SelviRel.Imager
 {
@@ -185,7 +186,7 @@ namespace SelviRel.Imager
             var res = new ImagerScanResult() { ScannedImages = _stitchedImages };
             if (_debugTilesFileNames != null)
             {
-                res.DebugImagesFileNames.Add(eImageType.Raw, _debugTilesFileNames);
+                res.DebugImagesFileNames.Add(eImageType.Tiles, _debugTilesFileNames);
             }
 
             return res;
@@ -309,9 +310,9 @@ namespace SelviRel.Imager
                         };
 
                     Dictionary<int, DebugFileNameTemplate> debugStitchedFileNames = null;
-                    if (_debugImagePathTemplate != null && _debugImagePathTemplate.FileNames.ContainsKey(eImageType.Raw))
+                    if (_debugImagePathTemplate != null && _debugImagePathTemplate.FileNames.ContainsKey(eImageType.Tiles))
                     {
-                        debugStitchedFileNames = _debugImagePathTemplate.FileNames[eImageType.Raw];
+                        debugStitchedFileNames = _debugImagePathTemplate.FileNames[eImageType.Tiles];
                     }
 
                     _algoStitching.StartInitAlgos(tileParameter, debugStitchedFileNames);
@@ -498,7 +499,7 @@ namespace SelviRel.Imager
                         try
                         {
                             // GetHandle or IsEmpty can throw on a handle that is no longer valid;
-                            // either way the rest of this tile's channels are skipped.
+                            // either way the tile is given up below.
                             if (_srcImage == null || _srcImage.GetHandle() == 0 || _srcImage.IsEmpty())
                             {
                                 SVLogger.Debug("SelviRelImager.TileAquisition, srcImage is empty", null);
@@ -530,6 +531,10 @@ namespace SelviRel.Imager
                         DisposeUtils.DisposeIfNotNull(_srcImage);
                         channelIdx++;
                     }
+                    // A channel without an image leaves its tile incomplete, and the scan would
+                    // wait for that tile's preprocessing forever.
+                    if (channelIdx < imagerParams.Channels.Count && !_abortScan)
+                        throw new SVException(String.Format("SelviRelImager: no image for tile {0}", _curTileId));
                 }
             }
         }

@@ -6,7 +6,7 @@ using CYVELIA.LORROLIO;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.RackClasses;
-using CYVELIA.Imaging.OpenCV.SVRemap;
+using static CYVELIA.Imaging.OpenCV.SVRemap;
 
 namespace SelviRel.Imager
 {
@@ -22,7 +22,7 @@ namespace SelviRel.Imager
                                          Dictionary<String, Properties> remapProps, 
                                          RackScanArea scanArea,
                                          IArrayReader arrayReader, 
-                                         AlgoRegistrationConfig algoRegistrationConfig)
+                                         AlgoRegistrationConfig algorithmCfg)
         {
             Channels = chanConfigs;
             ShadingCoeffs = shadingCoeffs;
@@ -32,14 +32,14 @@ namespace SelviRel.Imager
                 DarkImgCorrActive = arrayReader.ArrayReaderCapabilities.DarkImageCorrection;
             ScanArea = scanArea;
             ArrayReader = arrayReader;
-            AlgoRegistrationParams = algoRegistrationConfig;
+            AlgoRegistrationParams = algorithmCfg;
         }
 
         #region IImagerParams
 
         public ImagerType Type
         {
-            get { return ImagerType.sv_reader; }
+            get { return ImagerType.SelviRelImager; }
         }
         #endregion
 

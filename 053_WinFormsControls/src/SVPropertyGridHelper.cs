@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Reflection;
-using SVCommonTypes;
 
 namespace WinFormsControls
 {
@@ -13,6 +12,16 @@ namespace WinFormsControls
 		{
 			// Reaches the grid's non-public "gridView" field and its MoveSplitterTo method through
 			// reflection, so a missing member throws at run time rather than failing to compile.
+			// Mono's grid view has no MoveSplitterTo; its splitter is set as a share of the view's width.
+			FieldInfo monoGridView = typeof(PropertyGrid).GetField("property_grid_view", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (monoGridView != null)
+			{
+				Control view = (Control)monoGridView.GetValue(propertyGrid);
+				if (view.Width > 0)
+					view.GetType().GetProperty("SplitterPercent", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+						.SetValue(view, (double)x / view.Width, null);
+				return;
+			}
 			object gridView = typeof (PropertyGrid).InvokeMember("gridView", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetField, null, propertyGrid, null);
 			gridView.GetType().InvokeMember("MoveSplitterTo", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, gridView, new object[] { x });
 		}

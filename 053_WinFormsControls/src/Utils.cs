@@ -19,7 +19,9 @@ namespace WinFormsControls
 
             //get a reference to the private field that you want to change
             FieldInfo fld = browsableAttr.GetType().GetField("browsable", BindingFlags.Instance |
-                                                           BindingFlags.NonPublic);
+                                                           BindingFlags.NonPublic)
+                // Mono keeps the value in the auto property's backing field
+                ?? browsableAttr.GetType().GetField("<Browsable>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
 
             //change its value and you're done
             if (fld != null)
@@ -39,7 +41,8 @@ namespace WinFormsControls
             ReadOnlyAttribute roAttr = (ReadOnlyAttribute)attributes[typeof(ReadOnlyAttribute)];
 
             //get a reference to the private field that you want to change
-            FieldInfo fld = roAttr.GetType().GetField("isReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo fld = roAttr.GetType().GetField("isReadOnly", BindingFlags.Instance | BindingFlags.NonPublic)
+                ?? roAttr.GetType().GetField("<IsReadOnly>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
 
             //change its value and you're done
             if (fld != null)

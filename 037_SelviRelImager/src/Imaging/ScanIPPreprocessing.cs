@@ -7,6 +7,7 @@ using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.ImagingProxy;
 using SelviRel.Imager;
+using SVArithmetic = CYVELIA.SVReader.ImagingProxy.SVArithmetic;
 
 namespace SelviRel.Imager.Imaging
 {
@@ -159,18 +160,18 @@ namespace SelviRel.Imager.Imaging
                 shadingImg.Dispose();
 
                 // Flip image
-                if (_flipConfig.Direction == AlgoFlipConfig.eFlipMode.No)
+                if (_flipConfig.Direction == AlgoFlipConfig.eFlipMode.FLIP_NONE)
                     tmsImg = brightImg;
                 else    // NoThing or Vertical or Horizontal
                 {
-                    CYVELIA.SVReader.ImagingProxy.SVGeometry.Flip(brightImg, out tmsImg, _flipConfig.Direction);
+                    CYVELIA.SVReader.ImagingProxy.SVGeometry.Flip(brightImg, out tmsImg, (CYVELIA.Imaging.OpenCV.SVGeometry.eFlipMode)_flipConfig.Direction);
                     SVLogger.Debug("ScanIPPreprocessing: Flip image");
 
                     brightImg.Dispose();
                 }
 
                 // Rotate and store in processing ticket
-                if (_rotateConfig.RotateMode == AlgoRotateConfig.eRotateMode.NoThing)
+                if (_rotateConfig.RotateMode == AlgoRotateConfig.eRotateMode.ROTATE_NONE)
                     img = tmsImg;
                 else
                 {

@@ -145,10 +145,10 @@ namespace SelviRel.Imager.Imaging
                 CSVImage shadingCoeffs;
                 // Lookups use the channel's illumination id. A missing entry leaves null, which
                 // turns shading or remap off for that channel.
-                imagerParams.ShadingCoeffs.TryGetValue(imagerParams.Channels[c].IlluminationId.HalId2IllumId(), out shadingCoeffs);
+                imagerParams.ShadingCoeffs.TryGetValue(ChannelHelpers.HalId2IllumId(imagerParams.Channels[c].IlluminationId), out shadingCoeffs);
 
                 SVRemap.Properties remapProps;
-                imagerParams.RemapProps.TryGetValue(imagerParams.Channels[c].IlluminationId.HalId2IllumId(), out remapProps);
+                imagerParams.RemapProps.TryGetValue(ChannelHelpers.HalId2IllumId(imagerParams.Channels[c].IlluminationId), out remapProps);
 
                 uint darkImageOffset = 0;
                 if (darkImages != null)

@@ -12,7 +12,7 @@ namespace WinFormsControls.AreaSelection
 {
 	public abstract class BaseLayoutConfig
 	{
-		protected RackLayout.AreaTypeEnum _areaType = RackLayout.AreaTypeEnum.PLATE;
+		protected RackLayout.AreaTypeEnum _areaType = RackLayout.AreaTypeEnum.Rectangle;
 		protected Size _plateSizePixel;
 
 		protected double _mountSizeXMm;
@@ -105,13 +105,13 @@ namespace WinFormsControls.AreaSelection
                     if (layoutChanged)
                     {
                         Size areaSize = new Size((int) (areaSizeInPixels.Width), (int) (areaSizeInPixels.Height));
-					 // If _areaType is neither WELL nor PLATE, null is added to the list.
+					 // If _areaType is neither Circle nor Rectangle, null is added to the list.
 					 Area area = null;
-                         if (_areaType == RackLayout.AreaTypeEnum.WELL)
+                         if (_areaType == RackLayout.AreaTypeEnum.Circle)
                          {
 		                     area = new Well(id, center, areaSize);
 	       				}
-	   					else if (_areaType == RackLayout.AreaTypeEnum.PLATE)
+	   					else if (_areaType == RackLayout.AreaTypeEnum.Rectangle)
                          {
 		                     area = new Plate(id, center, areaSize);
 

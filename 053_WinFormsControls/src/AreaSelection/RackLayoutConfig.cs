@@ -12,6 +12,7 @@ namespace WinFormsControls.AreaSelection
         /// </summary>
         public RackLayoutConfig(Rack rack, PlateHolder plateHolder)
 		{
+			Rack = rack;
 			NofAreasX = rack.Config.RackLayout.NofAreasX;				
 			NofAreasY = rack.Config.RackLayout.NofAreasY;				
 
@@ -28,7 +29,7 @@ namespace WinFormsControls.AreaSelection
 
 			// Plates are rectangles; anything else is taken as a round well drawn in a square of
 			// its diameter.
-			if(_areaType == RackLayout.AreaTypeEnum.PLATE)
+			if(_areaType == RackLayout.AreaTypeEnum.Rectangle)
             {
 				_areaSizeXMm = rack.Config.RackLayout.AreaSizeXMm;				
 				_areaSizeYMm = rack.Config.RackLayout.AreaSizeYMm;
@@ -39,6 +40,10 @@ namespace WinFormsControls.AreaSelection
 				_areaSizeYMm = _areaSizeXMm;
 			}
 		}
- 
+
+		/// <summary>
+		/// The rack this layout was made from.
+		/// </summary>
+		public Rack Rack { get; private set; }
 	}
 }

@@ -112,7 +112,7 @@ namespace WinFormsControls.AreaSelection
 		{
 			// Every area is reset to INACTIV first, so areas not named here drop out of scanning.
 			// Requires a layout config to be set.
-			_layoutConfig.AreaList.ForEach(x => (x.ScanStatus = eAreaScanStatus.INACTIV));
+			_layoutConfig.AreaList.ForEach(x => x.ScanStatus = eAreaScanStatus.INACTIV);
 			
 			foreach (string areaName in areasToScan)
 			{
@@ -157,7 +157,7 @@ namespace WinFormsControls.AreaSelection
 			Match m1 = re.Match(areaId);
 			Match m2 = re.Match(areaIdComp);
 
-			if (m1.Groups.Count >= 3 && m2.Groups.Count >= 3)
+			if (m1.Success && m2.Success)
 			{
 				b = (m1.Groups[1].Value == m2.Groups[1].Value);
 				b &= (int.Parse(m1.Groups[2].Value) == int.Parse(m2.Groups[2].Value));
@@ -215,7 +215,7 @@ namespace WinFormsControls.AreaSelection
 							_layoutConfig.AreaList[ii + i * _layoutConfig.NofAreasX].Selected = select;
 						}
 					}
-                    _layoutConfig.HeaderItemsTopList.ForEach(x => (x.Selected = select));
+                    _layoutConfig.HeaderItemsTopList.ForEach(x => x.Selected = select);
 				}
 			}
 			Invalidate();
@@ -393,7 +393,7 @@ namespace WinFormsControls.AreaSelection
 			// already selected area selects it again instead of toggling it off.
 			if (SingleSelection)
 			{
-				_layoutConfig.AreaList.ForEach(x => (x.Selected = ((SingleSelection) ? false : x.Selected)));
+				_layoutConfig.AreaList.ForEach(x => x.Selected = ((SingleSelection) ? false : x.Selected));
 			}
 			foreach (Area area in _layoutConfig.AreaList)
 			{

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using CYVELIA.ArrayReaderImaging.Algo;
+using CYVELIA.Hal.ArrayReader;
+using CYVELIA.Hal.Interfaces;
+using CYVELIA.Imaging.OpenCV;
+using CYVELIA.LORROLIO;
+using CYVELIA.SVLib;
+using CYVELIA.SVReader;
+using CYVELIA.SVReader.Imager;
+using CYVELIA.SVReader.Interfaces;
+using CYVELIA.SVReader.PlateHolderClasses;
+using CYVELIA.SVReader.RackClasses;
+using NUnit.Framework;
+using SelviRel.Imager;
+
+namespace CYVELIA.Tests
+{
+    /// <summary>
+    /// The SelviRel imager (037) on the virtual reader of the shipped config, created the way
+    /// 001 SVScanJob2 creates it.
+    /// </summary>
+    [TestFixture]
+    public class ImagerTests
+    {
+        private string m_root;
+        private IArrayReader m_reader;
+
+        /// <summary>One channel of an assay (test double for IChannelConfig).</summary>
+        private class Channel : IChannelConfig
+        {
+            public void Save(SVXMLConfigFile xmlFile) { }
+            public string HalId { get { return ChannelHelpers.HalId2IllumId(IlluminationId); } }
+            public double ExposureTimeMs { get; set; }
+            public IlluminationId IlluminationId { get; set; }
+            public string Description { get; set; }
+            public double Intensity { get; set; }
+        }
+
+        [SetUp]
+        public void SetUp()
+        {
+            m_root = Path.Combine(Path.GetTempPath(), "imagertests_" + Guid.NewGuid().ToString("N"));
+            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                string dest = Path.Combine(m_root, file.Substring(shipped.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                File.Copy(file, dest);
+            }
+            m_reader = ArrayReaderFactory.Create(m_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            m_reader.Dispose();
+            Directory.Delete(m_root, true);
+        }
+
+        private IImager CreateImager(RectangleF areaMm, List<Exception> errors)
+        {
+            var mount = new PlateHolderMount(1, new RectangleF(10, 10, 80, 30), new AlgoRotateConfig());
+            var scanArea = new RackScanArea("A1", mount, areaMm, new AlgoFlipConfig(), 0, false, RackLayout.AreaTypeEnum.Rectangle);
+            var channels = new List<IChannelConfig>
+            {
+                new Channel { IlluminationId = IlluminationId.FITCTrueGreen, Intensity = 0.5, ExposureTimeMs = 10 }
+            };
+            var imgPars = new SelviRelImagerParams(
+                channels,
+                new Dictionary<string, CSVImage>(),
+                new Dictionary<string, SVRemap.Properties>(),
+                scanArea,
+                m_reader,
+                algorithmCfg: new AlgoRegistrationConfig());
+            return ImagerFactory.Create(imagerParams: imgPars, onError: ex => { lock (errors) errors.Add(ex); });
+        }
+
+        [Test]
+        public void ScansAnAreaTileByTileAndGivesTheStitchedImage()
+        {
+            var errors = new List<Exception>();
+            IImager imager = CreateImager(new RectangleF(2, 2, 8, 2), errors);
+            var tiles = new List<TileScanEventArgs>();
+            bool acqFinished = false;
+            imager.OnTileScanned += (s, e) => tiles.Add(e);
+            imager.OnImagerImageAcqFinished += () => acqFinished = true;
+
+            ImagerScanResult result = imager.DoScanArea();
+
+            Assert.That(errors, Is.Empty);
+            Assert.That(tiles.Count, Is.GreaterThan(1));
+            Assert.That(tiles.Select(t => t.CurrentTileNumber), Is.EqualTo(Enumerable.Range(0, tiles[0].TileCount)));
+            Assert.That(acqFinished);
+            // One image per channel, of the area's size at 200 pixels per mm.
+            CSVImage image = result.ScannedImages.Single();
+            Assert.That(image.GetWidth(), Is.EqualTo(1600));
+            Assert.That(image.GetHeight(), Is.EqualTo(400));
+        }
+    }
+}
