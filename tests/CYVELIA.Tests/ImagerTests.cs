@@ -16,6 +16,7 @@ using CYVELIA.SVReader.PlateHolderClasses;
 using CYVELIA.SVReader.RackClasses;
 using NUnit.Framework;
 using SelviRel.Imager;
+using WinFormsControls.AreaSelection;
 
 namespace CYVELIA.Tests
 {
@@ -99,6 +100,26 @@ namespace CYVELIA.Tests
             CSVImage image = result.ScannedImages.Single();
             Assert.That(image.GetWidth(), Is.EqualTo(1600));
             Assert.That(image.GetHeight(), Is.EqualTo(400));
+        }
+
+        [Test]
+        public void AreaSelectionMatchesIdsByRowAndNumberAndKeepsOneAreaSelected()
+        {
+            string svph = Path.Combine(m_root, "holder.svph");
+            File.WriteAllText(svph, "<PlateHolder><Layout OffsetXMm=\"0\" OffsetYMm=\"0\" NofMountsX=\"4\" NofMountsY=\"2\" " +
+                "MountDistXMm=\"30\" MountDistYMm=\"40\" MountSizeXMm=\"26\" MountSizeYMm=\"36\" /></PlateHolder>");
+            using (var control = new UcAreaSelection { Size = new Size(400, 300) })
+            {
+                control.UpdateLayoutConfig(new PlateholderLayoutConfig(new PlateHolder("holder", svph)));
+
+                control.SelectArea("B03");
+                Assert.That(control.GetSelectedAreas(), Is.EqualTo(new[] { "B3" }));
+                control.SelectArea("A1");
+                Assert.That(control.GetSelectedAreas(), Is.EqualTo(new[] { "A1" }));
+                // A name that is no area id matches none and selects nothing.
+                control.SelectArea("*");
+                Assert.That(control.GetSelectedAreas(), Is.Empty);
+            }
         }
     }
 }

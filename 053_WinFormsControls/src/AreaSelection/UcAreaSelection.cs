@@ -157,7 +157,7 @@ namespace WinFormsControls.AreaSelection
 			Match m1 = re.Match(areaId);
 			Match m2 = re.Match(areaIdComp);
 
-			if (m1.Success && m2.Success)
+			if (m1.Groups.Count >= 3 && m2.Groups.Count >= 3)
 			{
 				b = (m1.Groups[1].Value == m2.Groups[1].Value);
 				b &= (int.Parse(m1.Groups[2].Value) == int.Parse(m2.Groups[2].Value));
