@@ -128,6 +128,8 @@ namespace SelviRel.Imager
             // Tile ids start at zero for every scan; DoScanTiles overwrites this from the route,
             // and zero is the only id used when there is no route.
             _curTileId = 0;
+            // Set by the previous scan's stitching; a second scan must wait for its own.
+            _evAllTilesScanned.Reset();
 
             var imagerParams = ImagerParams as SelviRelImagerParams;
             _scanArea = imagerParams.ScanArea;

@@ -100,6 +100,9 @@ namespace CYVELIA.Tests
             CSVImage image = result.ScannedImages.Single();
             Assert.That(image.GetWidth(), Is.EqualTo(1600));
             Assert.That(image.GetHeight(), Is.EqualTo(400));
+
+            // The same imager scans again (as the assay teach-in does) and waits for its own stitching.
+            Assert.That(imager.DoScanArea().ScannedImages.Single().GetWidth(), Is.EqualTo(1600));
         }
 
         [Test]
