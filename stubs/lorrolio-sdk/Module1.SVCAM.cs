@@ -64,10 +64,13 @@ internal partial class Module1
 	internal static int SVCAM_Open(SSVDeviceInfo device, string strPropertyFile, out long hCamera)
 	{
 		hCamera = 0;
-		SSVDeviceInfo registered;
-		if (!string.IsNullOrEmpty(device.DeviceID) && SVDEV_FindDevice(device.DeviceID, out registered))
+		SSVDeviceInfo registered = device;
+		bool isRegistered = !string.IsNullOrEmpty(device.DeviceID) && SVDEV_FindDevice(device.DeviceID, out registered);
+		if (isRegistered)
 			device = registered;
-		if (device.TypeByName != "VIRTUAL")
+		// A device listed in the device config stands in for a camera of its type; any other
+		// opens only if it is virtual.
+		if (device.TypeByName != "VIRTUAL" && !isRegistered)
 			return SVERR_DEVICE_NOT_FOUND;
 
 		SVCamObj cam = new SVCamObj { Device = device, PropertyFile = strPropertyFile };

@@ -1,9 +1,16 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Security.Cryptography;
+using System.Threading;
+using CYVELIA.AR.CalibDataLoader;
 using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
+using CYVELIA.Lib.SevenZipSharp;
+using CYVELIA.LORROLIO;
 using CYVELIA.SVLib;
+using CYVELIA.SVReader;
+using AxesControl = CYVELIA.Hal.Interfaces.AxesControl;
 using NUnit.Framework;
 using Valrarix.BeldaRo;
 using Valrarix.Devices.Components;
@@ -30,8 +37,11 @@ namespace CYVELIA.Tests
             });
             string line = m_process.StandardOutput.ReadLine();
             Assert.That(line, Does.StartWith("listening "), "stand-in did not start");
-            File.WriteAllText(m_configFile, "<TCP HostName=\"127.0.0.1\" Port=\"" + line.Substring(10) + "\"/>");
+            Port = int.Parse(line.Substring(10));
+            File.WriteAllText(m_configFile, "<TCP HostName=\"127.0.0.1\" Port=\"" + Port + "\"/>");
         }
+
+        public int Port { get; private set; }
 
         public ITransportLayer Transport()
         {
@@ -143,5 +153,86 @@ namespace CYVELIA.Tests
                 Assert.AreEqual(LedControllerException.InvalidVersion, e.Id);
             }
         }
-    }
+    
+        /// <summary>
+        /// The real Clair as the factory makes it in Normal mode: its camera (SVLM01, the camera
+        /// SDK stand-in), the TMC controller found by the port scanner through the camera's
+        /// serial link (the USB board stand-in, bridged to the TMC stand-in), its user EEPROM and
+        /// LED control on the camera's FPGA; referenced on open, one snap, tray open and close.
+        /// </summary>
+        [Test]
+        public void RealClairIsCreatedAndSnapsOnTheStandIns()
+        {
+            const string ccm = "TMCTEST01";
+            string root = Path.Combine(Path.GetTempPath(), "tmctests_" + Guid.NewGuid().ToString("N"));
+            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                string dest = Path.Combine(root, file.Substring(shipped.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                File.Copy(file, dest);
+            }
+            string calib = Path.Combine(root, "Calibration");
+            foreach (string zip in Directory.GetFiles(calib, "*.zip"))
+                File.Delete(zip);
+            Directory.CreateDirectory(Path.Combine(root, "src"));
+            File.WriteAllText(Path.Combine(root, "src", "SVLM01_" + ccm + ".svcal"),
+                "<Calibration SerialNo=\"000011\" ProductID=\"2\" ProductVersion=\"1\" ProductionDate=\"2026-01-01\">" +
+                "<Camera SysResPixPerMm=\"200\" LightIntensityCorr=\"1.0\" ExposureTimeCorr=\"1.0\">" +
+                "<ROI StartX=\"0\" StartY=\"0\" Width=\"1392\" Height=\"1040\" /></Camera></Calibration>");
+            string archive = SVZipFile.CompressFile(Path.Combine(root, "src"), Path.Combine(calib, "clair.zip"),
+                SVZipFile.EArchiveFormat.Zip, CalibDataLoader.ArchivePassword, null, true);
+            byte[] md5;
+            using (FileStream fs = File.OpenRead(archive))
+                md5 = HashFromObjectUtil.GetHash<MD5CryptoServiceProvider>(fs);
+            new LocalUniqueIdentifier(calib).WriteUDI(md5);
+            File.Move(archive, Path.Combine(calib, "clair_" + SVBinaryCoder.GetString(md5) + ".zip"));
+
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Valrarix\SVSDK 2"))
+                key.SetValue("InstallDir", TestContext.CurrentContext.TestDirectory);
+            CSVDeviceManager devices = new CSVDeviceManager();
+            CSVDeviceInfo camera = new CSVDeviceInfo("Clair camera", "stand-in", "SVLM01", "SVLM01_" + ccm, "USB2", "", ccm, ccm, ccm, ccm, "1.0");
+            devices.AddDevice(camera);
+            try
+            {
+                using (StandInDevice tmc = new StandInDevice("tmc --ref-ms 300"))
+                {
+                    Environment.SetEnvironmentVariable("SVUSB2_RS232_PORT_" + ccm, tmc.Port.ToString());
+                    using (IArrayReader reader = ArrayReaderFactory.Create(root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Normal))
+                    {
+                        Assert.AreEqual(Model.Clair, reader.Model);
+                        Assert.AreEqual(128, reader.UserMemory.Size);
+                        IImageSensor sensor = reader.ImageSensors[0];
+                        ManualResetEvent snapped = new ManualResetEvent(false);
+                        long imageId = 0;
+                        OperationResult snapResult = null;
+                        sensor.StartSnap(10, new System.Collections.Generic.List<Illumination> { new Illumination { Id = "0", Intensity = 0.5 } },
+                            ImageQuality.Standard, null, (id, result) => { imageId = id; snapResult = result; snapped.Set(); });
+                        Assert.IsTrue(snapped.WaitOne(10000), "no image");
+                        Assert.IsTrue(snapResult.Ok);
+                        CSVImage image = sensor.GetImage(imageId);
+                        Assert.AreEqual(1040u, image.GetWidth());
+                        Assert.AreEqual(1392u, image.GetHeight());
+
+                        // tray open and closed again by the TMC application's routines
+                        foreach (Action<MoveDone> start in new Action<MoveDone>[] { reader.MovementControl.StartUnload, reader.MovementControl.StartLoad })
+                        {
+                            ManualResetEvent moved = new ManualResetEvent(false);
+                            OperationResult moveResult = null;
+                            start(r => { moveResult = r; moved.Set(); });
+                            Assert.IsTrue(moved.WaitOne(10000), "tray did not move");
+                            Assert.IsTrue(moveResult.Ok);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                devices.RemoveDevice(camera.DeviceID);
+                devices.Dispose();
+                Environment.SetEnvironmentVariable("SVUSB2_RS232_PORT_" + ccm, null);
+                Directory.Delete(root, true);
+            }
+        }
+}
 }
