@@ -27,6 +27,7 @@ internal sealed class SVCamObj
 	public double Gain = 1.0;
 	public SSVRect Roi;
 	public int TriggerMode = (int)eSVTriggerModes.SV_FREERUN;
+	public readonly Dictionary<int, double> ModelCaps = new Dictionary<int, double>();
 	public int Status = 1;
 	public int Generation;
 	public int PendingTriggers;
@@ -450,13 +451,22 @@ internal partial class Module1
 	#region Capabilities
 
 	private static readonly int[] s_camCaps = { 10, 11, 12, 50 };   // BASE_GAIN, BASE_EXPOSURE, BASE_ROI, TRIGGER_MODE
+	// Single-value caps of the camera models (a listed device that is not virtual): 2000 LED
+	// select and 2001 LED current (ints), 2002 ADC conversion time in us (double).
+	private static readonly int[] s_modelCaps = { 2000, 2001, 2002 };
+
+	private static bool IsModelCap(SVCamObj cam, int lCapID)
+	{
+		return cam.Device.TypeByName != "VIRTUAL" && s_modelCaps.Contains(lCapID);
+	}
 
 	internal static int SVCAM_IsCapSupported(long hCamera, int lCapID, out bool bSupported)
 	{
 		bSupported = false;
-		if (Lookup<SVCamObj>(hCamera) == null)
+		SVCamObj cam = Lookup<SVCamObj>(hCamera);
+		if (cam == null)
 			return SVERR_INVALID_HANDLE;
-		bSupported = s_camCaps.Contains(lCapID);
+		bSupported = s_camCaps.Contains(lCapID) || IsModelCap(cam, lCapID);
 		return SV_OK;
 	}
 
@@ -499,6 +509,19 @@ internal partial class Module1
 			return SVERR_INVALID_HANDLE;
 		lock (cam)
 		{
+			if (IsModelCap(cam, lCapID))
+			{
+				SSVCapOneValue* o = AllocCap<SSVCapOneValue>(0);
+				double v;
+				cam.ModelCaps.TryGetValue(lCapID, out v);
+				FillCapBase(&o->Base, 0, lCapID, lCapID == 2002 ? 0 : 1, lCapID == 2000 ? "LED select" : lCapID == 2001 ? "LED current" : "ADC conversion time [us]");
+				if (lCapID == 2002)
+					WriteDouble(&o->Value, v);
+				else
+					*(int*)o->Value.Data = (int)v;
+				pCap = &o->Base;
+				return SV_OK;
+			}
 			switch (lCapID)
 			{
 				case 10:
@@ -557,6 +580,13 @@ internal partial class Module1
 			return SVERR_INVALID_PARAMETER;
 		lock (cam)
 		{
+			if (IsModelCap(cam, pCap->lID))
+			{
+				if (pCap->lType != 0)
+					return SVERR_INVALID_PARAMETER;
+				cam.ModelCaps[pCap->lID] = ReadNumber(&((SSVCapOneValue*)pCap)->Value, pCap->lItemType);
+				return SV_OK;
+			}
 			switch (pCap->lID)
 			{
 				case 10:

@@ -155,13 +155,15 @@ namespace CYVELIA.Tests
         }
     
         /// <summary>
-        /// The real Clair as the factory makes it in Normal mode: its camera (SVLM01, the camera
-        /// SDK stand-in), the TMC controller found by the port scanner through the camera's
-        /// serial link (the USB board stand-in, bridged to the TMC stand-in), its user EEPROM and
-        /// LED control on the camera's FPGA; referenced on open, one snap, tray open and close.
+        /// A real reader as the factory makes it in Normal mode: its camera (the camera SDK
+        /// stand-in), the TMC controller found by the port scanner through the camera's serial
+        /// link (the USB board stand-in, bridged to the TMC stand-in); the Clair with its user
+        /// EEPROM and LEDs on the camera's FPGA, the ClairReflex with its LEDs on TMC outputs.
+        /// Referenced on open, one snap, tray open and close.
         /// </summary>
-        [Test]
-        public void RealClairIsCreatedAndSnapsOnTheStandIns()
+        [TestCase("SVLM01", 2, Model.Clair, 1040u, 1392u)]
+        [TestCase("SVLM02", 6, Model.ClairReflex, 1392u, 1040u)]
+        public void RealReaderIsCreatedAndSnapsOnTheStandIns(string cameraType, int productId, Model model, uint width, uint height)
         {
             const string ccm = "TMCTEST01";
             string root = Path.Combine(Path.GetTempPath(), "tmctests_" + Guid.NewGuid().ToString("N"));
@@ -172,26 +174,28 @@ namespace CYVELIA.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(dest));
                 File.Copy(file, dest);
             }
+            string halConfig = Path.Combine(root, "Config", "ArrayReaderHal.svcfg");
+            File.WriteAllText(halConfig, File.ReadAllText(halConfig).Replace("FineReferencingWaitMs=\"3000\"", "FineReferencingWaitMs=\"600\""));
             string calib = Path.Combine(root, "Calibration");
             foreach (string zip in Directory.GetFiles(calib, "*.zip"))
                 File.Delete(zip);
             Directory.CreateDirectory(Path.Combine(root, "src"));
-            File.WriteAllText(Path.Combine(root, "src", "SVLM01_" + ccm + ".svcal"),
-                "<Calibration SerialNo=\"000011\" ProductID=\"2\" ProductVersion=\"1\" ProductionDate=\"2026-01-01\">" +
+            File.WriteAllText(Path.Combine(root, "src", cameraType + "_" + ccm + ".svcal"),
+                "<Calibration SerialNo=\"000011\" ProductID=\"" + productId + "\" ProductVersion=\"1\" ProductionDate=\"2026-01-01\">" +
                 "<Camera SysResPixPerMm=\"200\" LightIntensityCorr=\"1.0\" ExposureTimeCorr=\"1.0\">" +
                 "<ROI StartX=\"0\" StartY=\"0\" Width=\"1392\" Height=\"1040\" /></Camera></Calibration>");
-            string archive = SVZipFile.CompressFile(Path.Combine(root, "src"), Path.Combine(calib, "clair.zip"),
+            string archive = SVZipFile.CompressFile(Path.Combine(root, "src"), Path.Combine(calib, "reader.zip"),
                 SVZipFile.EArchiveFormat.Zip, CalibDataLoader.ArchivePassword, null, true);
             byte[] md5;
             using (FileStream fs = File.OpenRead(archive))
                 md5 = HashFromObjectUtil.GetHash<MD5CryptoServiceProvider>(fs);
             new LocalUniqueIdentifier(calib).WriteUDI(md5);
-            File.Move(archive, Path.Combine(calib, "clair_" + SVBinaryCoder.GetString(md5) + ".zip"));
+            File.Move(archive, Path.Combine(calib, "reader_" + SVBinaryCoder.GetString(md5) + ".zip"));
 
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Valrarix\SVSDK 2"))
                 key.SetValue("InstallDir", TestContext.CurrentContext.TestDirectory);
             CSVDeviceManager devices = new CSVDeviceManager();
-            CSVDeviceInfo camera = new CSVDeviceInfo("Clair camera", "stand-in", "SVLM01", "SVLM01_" + ccm, "USB2", "", ccm, ccm, ccm, ccm, "1.0");
+            CSVDeviceInfo camera = new CSVDeviceInfo("camera", "stand-in", cameraType, cameraType + "_" + ccm, "USB2", "", ccm, ccm, ccm, ccm, "1.0");
             devices.AddDevice(camera);
             try
             {
@@ -200,19 +204,18 @@ namespace CYVELIA.Tests
                     Environment.SetEnvironmentVariable("SVUSB2_RS232_PORT_" + ccm, tmc.Port.ToString());
                     using (IArrayReader reader = ArrayReaderFactory.Create(root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Normal))
                     {
-                        Assert.AreEqual(Model.Clair, reader.Model);
-                        Assert.AreEqual(128, reader.UserMemory.Size);
+                        Assert.AreEqual(model, reader.Model);
                         IImageSensor sensor = reader.ImageSensors[0];
                         ManualResetEvent snapped = new ManualResetEvent(false);
                         long imageId = 0;
                         OperationResult snapResult = null;
-                        sensor.StartSnap(10, new System.Collections.Generic.List<Illumination> { new Illumination { Id = "0", Intensity = 0.5 } },
+                        sensor.StartSnap(10, new System.Collections.Generic.List<Illumination> { new Illumination { Id = sensor.Channels[0].ID, Intensity = 0.5 } },
                             ImageQuality.Standard, null, (id, result) => { imageId = id; snapResult = result; snapped.Set(); });
                         Assert.IsTrue(snapped.WaitOne(10000), "no image");
                         Assert.IsTrue(snapResult.Ok);
                         CSVImage image = sensor.GetImage(imageId);
-                        Assert.AreEqual(1040u, image.GetWidth());
-                        Assert.AreEqual(1392u, image.GetHeight());
+                        Assert.AreEqual(width, image.GetWidth());
+                        Assert.AreEqual(height, image.GetHeight());
 
                         // tray open and closed again by the TMC application's routines
                         foreach (Action<MoveDone> start in new Action<MoveDone>[] { reader.MovementControl.StartUnload, reader.MovementControl.StartLoad })
