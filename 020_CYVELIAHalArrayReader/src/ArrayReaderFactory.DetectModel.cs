@@ -96,7 +96,9 @@ namespace CYVELIA.Hal.ArrayReader
         /// </summary>
         private static ArrayReaderModelInfo.eSupportedModels ModelFromCalibration(string calibDataPath)
         {
+            // LED_<camera>.svcal beside it is the LED module's data (Flair2), not a calibration.
             string calFile = Directory.GetFiles(calibDataPath, "*.svcal")
+                .Where(f => !Path.GetFileName(f).StartsWith("LED_"))
                 .OrderBy(f => Path.GetFileName(f) == "default.svcal")
                 .FirstOrDefault();
             if (calFile == null)
