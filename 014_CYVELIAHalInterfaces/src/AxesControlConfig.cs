@@ -27,12 +27,12 @@ namespace CYVELIA.Hal.Interfaces
       string basePath = "Axes";
       axisConfigFile.XmlPath = basePath;
       // The number of child nodes under Axes sets the array length. Child i is read from the node
-      // named after axis i: "XAxis", "YAxis", "ZAxis" (eAxis names its values several ways, so its
-      // ToString is not used).
+      // named after eAxis i, for example "XAxis", "YAxis", "ZAxis". More than three children would
+      // produce numeric names such as "3Axis".
       m_aAxes = new AxisConfig[axisConfigFile.GetChildNodeNames().Length];
       for (int i = 0; i < m_aAxes.Length; i++)
       {
-        axisConfigFile.XmlPath = basePath + "/" + "XYZ"[i] + "Axis";
+        axisConfigFile.XmlPath = basePath + "/" + ((AxesControl.eAxis) i).ToString() + "Axis";
         m_aAxes[i] = new AxisConfig(axisConfigFile);
       };
     }
