@@ -48,7 +48,7 @@ namespace LedControllerReader
                     {
                         // An undetected camera gives an empty id, so the file is then named
                         // LED_.svcal.
-                        String fileName = outputPath + String.Format(@"\LED_{0}.svcal",GetCameraId());
+                        String fileName = System.IO.Path.Combine(outputPath, String.Format("LED_{0}.svcal", GetCameraId()));
                         SVXMLConfigFile file = new SVXMLConfigFile(fileName,"LED",true);
 
                         file.Write<int>("ModuleType", (int)ledComponent.IllumType);
