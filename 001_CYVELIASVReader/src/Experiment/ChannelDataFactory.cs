@@ -5,6 +5,7 @@ using CYVELIA.Lib.Logging;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVReader.ImagingProxy;
 using CYVELIA.SVReader.Interfaces;
+using SVConversion = CYVELIA.SVReader.ImagingProxy.SVConversion;
 
 namespace CYVELIA.SVReader.Experiment
 {

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using CYVELIA.SVReader.Halcon;
-using SVReader_ImagingDLL;
 using CYVELIA.SVReader.Modes.TeachIn;
-using CYVELIA.SVReader.Instrument;
 using CYVELIA.LORROLIO;
 using CYVELIA.Imaging;
-using CYVELIA.Lib.AcquisitionSerializer.Executions.Scanner;
-using CYVELIA.Lib.AcquisitionSerializer.Z;
 using CYVELIA.Lib.Logging;
 
 namespace CYVELIA.SVReader.Experiment

@@ -6,13 +6,13 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using CYVELIA.ArrayReaderImaging;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.Imaging;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVLib;
 using CYVELIA.Lib.Logging;
-using CYVELIA.SVReader.Calibration;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.Utils;
 using Valrarix.ArrayReader;
@@ -230,7 +230,7 @@ namespace CYVELIA.SVReader.Experiment
 
 
 
-			SVImageBuffer debugImages = Globals.SysConfig.UserRights == eUserRights.Expert
+			SVImageBuffer debugImages = Globals.SysConfig.UserRights == eUserRights.ADMIN
 				? channelDatas[0].Images
 				: null;
 			DoAnalysis(channelDatas, results, debugImages);
@@ -351,8 +351,8 @@ namespace CYVELIA.SVReader.Experiment
 				layout, cd.MicroArrayRotation, cd.PreProcImg.ResolutionPixPerMm,
 				Config.AlgoArrayAnalysisConfig, Config.AlgoSpotFindingConfig.SpotShape);
 
-			// Outlier removal is used only with Pattern2 markers.
-			bool useOutlierRemoval = Config.MicroArray.ReferencePattern.MarkerType == MicroArrayRefPattern2.Markers.Pattern2;
+			// Outlier removal is used only with Pattern2 markers, a marker type 038 does not have.
+			bool useOutlierRemoval = false;
 			var analysisResults = algoArrayAnalysis.Analyze(cd.PreProcImg.Image, posnominalPix, spotFindResults, useOutlierRemoval, debugImages);
 
 			AddAnalysisResults(result, cd, analysisResults, spotFindResults);

@@ -11,7 +11,7 @@ using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.ArrayReaderImaging.Algo;
 using HalIF = CYVELIA.Hal.Interfaces;
 using CYVELIA.SVReader.Interfaces;
-using CYVELIA.SVReader.DataLayer.DataLayer2;
+using static CYVELIA.SVReader.DataLayer.DataLayer2;
 
 namespace CYVELIA.SVReader.Experiment
 {
@@ -108,8 +108,8 @@ namespace CYVELIA.SVReader.Experiment
                 // Without a hardware abstraction (e.g. offline use) the marker type keeps whatever
                 // the array file set.
                 _microArray.ReferencePattern.MarkerType = Globals.HalArrayReader.Model == HalIF.Model.Drum
-                                                              ? MicroArrayRefPattern2.Markers.Drum
-                                                              : MicroArrayRefPattern2.Markers.Tower;
+                                                              ? MicroArrayRefPattern2.Markers.DARK
+                                                              : MicroArrayRefPattern2.Markers.BRIGHT;
             }
 
 
@@ -134,7 +134,7 @@ namespace CYVELIA.SVReader.Experiment
 
             // TIF is used when no system config is loaded; otherwise the system-wide format wins
             // over anything in the experiment file.
-            _imageFileFormat = eSVImageFileFormat.TIF;
+            _imageFileFormat = eSVImageFileFormat.TIFF;
             if (null != Globals.SysConfig)
             {
                 _imageFileFormat = Globals.SysConfig.ImageFileFormat;

@@ -55,7 +55,7 @@ namespace CYVELIA.SVReader.Experiment
                     flipDstImg.Create(remapImg);
                 }
 
-                if (rotateMode != AlgoRotateConfig.eRotateMode.eCenter0)
+                if (rotateMode != AlgoRotateConfig.eRotateMode.ROTATE_NONE)
                 {
                     // The enum value is cast straight to double and used as the rotation angle;
                     // nearest-neighbour interpolation keeps the original pixel values unblended.

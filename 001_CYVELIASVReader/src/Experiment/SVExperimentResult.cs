@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.IO;
-using CYVELIA.Lib.Logger;
 using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.SVLib;
 
@@ -273,8 +272,8 @@ namespace CYVELIA.SVReader.Experiment
 
             m_expChannelResults.Clear();
 
-            XMLHelper.GetAttributeFromNode(node, "ID", ref m_ExperimentID);
-            XMLHelper.GetAttributeFromNode(node, "Type", ref m_ExperimentName);
+            XMLHelper.GetAttributeFromNode(node, "ID", out m_ExperimentID);
+            XMLHelper.GetAttributeFromNode(node, "Type", out m_ExperimentName);
 
             // Read always the channel config. Than we know which features and how many feature values
             foreach (XmlNode item in xmlNode)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CYVELIA.SVReader.Plugin;
 using CYVELIA.SVReader.Experiment;
 using CYVELIA.Imaging;
 

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using CYVELIA.Hal.Interfaces;
+using CYVELIA.LORROLIO;
+using CYVELIA.SVCARCommon;
 using CYVELIA.SVLib;
 
 namespace CYVELIA.SVReader.Utils
@@ -28,6 +30,15 @@ namespace CYVELIA.SVReader.Utils
             TeachInPath = Folder(dataPath, file.Read("TeachIn", "TeachIn"));
             ResultsDestPath = Folder(resultsRootPath, file.Read("Results", "Results"));
             SelftestDestinationPath = Folder(resultsRootPath, file.Read("SelfTest", "SelfTest"));
+            WorkbooksPath = Folder(dataPath, file.Read("Workbooks", "Workbooks"));
+
+            file.XmlPath = "ScanJob";
+            ScanjobDefaultName = file.Read("DefaultName", "ScanJob_");
+            ScanjobNameIncrement = file.Read("NameIncrement", eActive.Yes);
+            ImageFileFormat = file.Read("ImageFileFormat", eSVImageFileFormat.TIFF);
+
+            file.XmlPath = "User";
+            UserRights = file.Read("Rights", eUserRights.NORMAL_USER);
 
             file.XmlPath = "Processing";
             NofCPUCores = file.Read("NofCPUCores", Environment.ProcessorCount);
@@ -45,6 +56,11 @@ namespace CYVELIA.SVReader.Utils
         public string TeachInPath { get; private set; }
         public string ResultsDestPath { get; private set; }
         public string SelftestDestinationPath { get; private set; }
+        public string WorkbooksPath { get; private set; }
+        public string ScanjobDefaultName { get; private set; }
+        public eActive ScanjobNameIncrement { get; private set; }
+        public eSVImageFileFormat ImageFileFormat { get; private set; }
+        public eUserRights UserRights { get; private set; }
         public int NofCPUCores { get; private set; }
         public bool RemoteControlDeleteScanJobs { get; private set; }
 
