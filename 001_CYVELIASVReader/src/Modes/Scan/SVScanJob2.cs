@@ -5,21 +5,14 @@ using SVLogger = CYVELIA.Lib.Logging.SVLogger;
 using System.ComponentModel.Composition;
 using System.IO;
 using CYVELIA.ArrayReaderImaging;
-using ImagingSpectra;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.Imaging;
 using CYVELIA.SVReader.DataLayer;
 using CYVELIA.SVReader.Experiment;
-using CYVELIA.SVReader.ReaderState;
-using CYVELIA.SVReader.Hardware;
 using CYVELIA.SVReader.Modes.Scan;
 using CYVELIA.SVReader.RackClasses;
-using CYVELIA.ArrayReaderImaging.Analysis;
-using CYVELIA.ArrayReaderImaging.Plugin;
-using CYVELIA.SVReader.Grid;
-using CYVELIA.SVReader.Experiment.Algorithm;
 using SelviRel.Imager;
 
 #region JobEx

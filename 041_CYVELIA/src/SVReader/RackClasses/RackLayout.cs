@@ -216,17 +216,17 @@ namespace CYVELIA.SVReader.RackClasses
 
                 var p = TypeDescriptor.GetProperties(GetType())["AreaDiameterMm"];
                 var attrib = (BrowsableAttribute) p.Attributes[typeof (BrowsableAttribute)];
-                var bField = attrib.GetType().GetField("browsable", BindingFlags.NonPublic | BindingFlags.Instance);
+                var bField = BrowsableField(attrib);
                 bField.SetValue(attrib, !(m_AreaType == AreaTypeEnum.Rectangle));
 
                 p = TypeDescriptor.GetProperties(GetType())["AreaSizeXMm"];
                 attrib = (BrowsableAttribute) p.Attributes[typeof (BrowsableAttribute)];
-                bField = attrib.GetType().GetField("browsable", BindingFlags.NonPublic | BindingFlags.Instance);
+                bField = BrowsableField(attrib);
                 bField.SetValue(attrib, !(m_AreaType == AreaTypeEnum.Circle));
 
                 p = TypeDescriptor.GetProperties(GetType())["AreaSizeYMm"];
                 attrib = (BrowsableAttribute) p.Attributes[typeof (BrowsableAttribute)];
-                bField = attrib.GetType().GetField("browsable", BindingFlags.NonPublic | BindingFlags.Instance);
+                bField = BrowsableField(attrib);
                 bField.SetValue(attrib, !(m_AreaType == AreaTypeEnum.Circle));
             }
         }
@@ -234,6 +234,15 @@ namespace CYVELIA.SVReader.RackClasses
         #endregion properties
 
         #region methods
+
+        /// <summary>
+        /// The attribute's value field: "browsable" in .NET, the auto-property's backing field in Mono.
+        /// </summary>
+        private static FieldInfo BrowsableField(BrowsableAttribute attrib)
+        {
+            return attrib.GetType().GetField("browsable", BindingFlags.NonPublic | BindingFlags.Instance)
+                ?? attrib.GetType().GetField("<Browsable>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
+        }
 
         /// <summary>
         /// Row 0 gives "A". Rows beyond 25 produce characters after 'Z'.
