@@ -108,6 +108,7 @@ namespace CYVELIA.Tests
                 var done = new ManualResetEvent(false);
                 job.OnScanJobError += (id, ex) => { errors.Add(ex); done.Set(); };
                 job.OnScanJobFinished += (id, result) => { jobResult = result; done.Set(); };
+                job.OnScanJobIntermediateResult += (id, progress, result, images) => SVExperiment2.DisposeImages(images);
                 job.Init(StdDataLayer(), "Job1", "ExampleSlide", new[] { "A1" }, 1, new Dictionary<string, string> { { "*", "Example" } }, dest);
                 job.Start();
 

@@ -14,7 +14,7 @@ namespace CYVELIA.SVReader.Controller
     /// release the instrument, OpenTray and CloseTray move the tray; each ends with its event. The
     /// remote control takes the reader with RequestControl and gives it back with ReleaseControl.
     /// </summary>
-    public class SVReader : IReader
+    public partial class SVReader : IReader
     {
         public enum InstrumentState
         {
@@ -137,36 +137,6 @@ namespace CYVELIA.SVReader.Controller
             {
                 DeviceTrayClosed(ex);
             }
-        }
-
-        /// <summary>
-        /// Nothing to abort unless a scan runs; an abort is reported by OnScanAborted.
-        /// </summary>
-        public void AbortScan()
-        {
-            SVLogger.Info("SVReader.AbortScan: no scan running");
-        }
-
-        public void StartScan(string jobId, string scanJobName, string destFolder)
-        {
-            ScanNotAvailable(jobId);
-        }
-
-        public void StartScan(string jobId, string rack, string[] positions, int mountId, Dictionary<string, string> experiments, string destFolder)
-        {
-            ScanNotAvailable(jobId);
-        }
-
-        /// <summary>
-        /// Scanning comes with the scan job engine (SVScanJob2); until then a scan request ends at
-        /// once with its error.
-        /// </summary>
-        private void ScanNotAvailable(string jobId)
-        {
-            var err = new Exception("Scan job " + jobId + ": scanning is not available in this version.");
-            EventError(-1, err.Message, err);
-            ScanDoneHandlerEx handler = OnScanDoneEx;
-            if (handler != null) handler(err, "");
         }
 
         public List<VersionInfo> GetVersionInfo()

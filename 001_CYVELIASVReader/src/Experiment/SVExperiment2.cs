@@ -101,6 +101,8 @@ namespace CYVELIA.SVReader.Experiment
             };
             _imager.OnTileScanned += tileScanned;
             _imager.OnImagerImageAcqFinished += acqFinished;
+            List<ChannelData> channelDatas = null;
+            bool handedOn = false;
             try
             {
                 ImagerScanResult scan = _imager.DoScanArea();
@@ -115,7 +117,7 @@ namespace CYVELIA.SVReader.Experiment
 
                 double resPixPerMm = Globals.HalArrayReader != null ? 1.0 / Globals.HalArrayReader.ImageSensors[0].AvailableResolutions[0] : 0;
                 var result = new SVExperimentResult(ID, _name);
-                List<ChannelData> channelDatas = ChannelDataFactory.Create(images, _config.Channels, resPixPerMm);
+                channelDatas = ChannelDataFactory.Create(images, _config.Channels, resPixPerMm);
                 for (int ch = 0; ch < channelDatas.Count; ch++)
                 {
                     result.Add(new SVExperimentChannelResult(ID, _name, (ch + 1).ToString())
@@ -140,6 +142,7 @@ namespace CYVELIA.SVReader.Experiment
                 var finished = OnFinished;
                 if (finished != null)
                 {
+                    handedOn = true;
                     finished(ID, result, channelDatas.Select(cd => cd.PreProcImg).ToList(), channelDatas.Select(cd => cd.Images).ToList());
                 }
             }
@@ -151,8 +154,32 @@ namespace CYVELIA.SVReader.Experiment
             }
             finally
             {
+                if (!handedOn && channelDatas != null)
+                {
+                    DisposeImages(channelDatas.Select(cd => cd.Images));
+                }
                 _imager.OnTileScanned -= tileScanned;
                 _imager.OnImagerImageAcqFinished -= acqFinished;
+            }
+        }
+
+        /// <summary>
+        /// Frees the images of image buffers (while they are valid: the buffers' finalizer must
+        /// not meet images the GC has freed before).
+        /// </summary>
+        public static void DisposeImages(IEnumerable<SVImageBuffer> buffers)
+        {
+            foreach (SVImageBuffer buffer in buffers.Where(b => b != null))
+            {
+                try
+                {
+                    buffer.Dispose();
+                }
+                catch (Exception ex)
+                {
+                    GC.SuppressFinalize(buffer);
+                    SVLogger.Warn("SVExperiment2: image buffer", ex);
+                }
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using CYVELIA.LORROLIO;
 
 namespace CYVELIA.SVReader.Utils
 {
@@ -14,6 +15,16 @@ namespace CYVELIA.SVReader.Utils
         {
             panel.BackgroundImage = Properties.Resources.Valrarix_logo_CMYK_5063;
             panel.BackgroundImageLayout = ImageLayout.Zoom;
+        }
+    
+        /// <summary>
+        /// The settings every image display of the program shares after its designer settings:
+        /// grey values from the image's minimum to its maximum (the camera gives 12-bit data in
+        /// 16-bit images, which look dark over the whole 16-bit range).
+        /// </summary>
+        public static void SetupImageDisplay(SVImageDisplayControl display)
+        {
+            display.OptimizationMode = SVImageDisplayControl.eOptimizationMode.LINEAR;
         }
     }
 }

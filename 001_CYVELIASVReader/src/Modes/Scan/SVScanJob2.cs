@@ -179,6 +179,24 @@ namespace CYVELIA.SVReader.Modes.Scan
             }
         }
 
+        /// <summary>The rack of the initialized job.</summary>
+        public string RackName
+        {
+            get { return _plate.Name; }
+        }
+
+        /// <summary>The plate holder of the job's rack.</summary>
+        public string PlateHolderName
+        {
+            get { return _plate.PlateHolderName; }
+        }
+
+        /// <summary>The assays the job's areas use, each once.</summary>
+        public IEnumerable<string> Assays
+        {
+            get { return _scanJobParams.Select(p => p.Experiment).Distinct(); }
+        }
+
         #endregion
         
         #region ExperimentEx Functions

@@ -76,7 +76,7 @@ namespace CYVELIA.SVReader.Modes.Scan
 
             // The repeat-scan box starts hidden and is only shown for administrators; nothing here
             // hides it again.
-            if (Globals.SysConfig.UserRights == eUserRights.Administrator)
+            if (Globals.SysConfig.UserRights == eUserRights.ADMIN)
             {
                 this._chkBoxRepeatScan.Visible = true;
             }
