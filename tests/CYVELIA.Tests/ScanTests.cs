@@ -93,6 +93,7 @@ namespace CYVELIA.Tests
                 Path.Combine(_root, "Slides", "ExampleSlide.png") + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
                 "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
             Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
+            using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
             IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
             try
             {
@@ -138,6 +139,82 @@ namespace CYVELIA.Tests
                 Globals.HalArrayReader = null;
                 reader.Dispose();
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
+                using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
+            }
+        }
+
+        /// <summary>
+        /// A scan job's result XML as the reader writes it, read back as the remote control and
+        /// the re-analysis read it: header, experiments, channel attributes and each feature in
+        /// the analysis' type.
+        /// </summary>
+        [Test]
+        public void ScanJobResult_XmlIsReadBack()
+        {
+            var channel = new SVExperimentChannelResult("B2", "Example", "1")
+            {
+                ChannelDescription = "FITCTrueGreen", ImageResolutionPixPerMm = 200, SystemImageResolutionPixPerMm = 200,
+                StoredImageFileName = "Job1_B2_ChannelConfig1.tif", ErrorID = 1, ErrorMessage = "Pattern not found"
+            };
+            channel.StoredImageFileNames["Original"] = new Dictionary<string, string> { { "Image_1", "Job1_B2_ChannelConfig1.tif" } };
+            foreach (string header in new[] { SVExperimentChannelResult.POS_X, SVExperimentChannelResult.SPOT_MEAN, SVExperimentChannelResult.SPOT_SUM,
+                                              SVExperimentChannelResult.FOUND, SVExperimentChannelResult.SPOT_NAME, SVExperimentChannelResult.RECT,
+                                              SVExperimentChannelResult.CONTOUR })
+                channel.AddResultItemsHeader(header);
+            var item = new SVExperimentResultItem("7");
+            item.Features.AddRange(new object[] { 351, 0.125, 4000u, true, "Control", new System.Drawing.Rectangle(340, 270, 21, 22),
+                                                  new System.Collections.ArrayList { new System.Drawing.Point(340, 280), new System.Drawing.Point(350, 270) } });
+            channel.AddResultItem(item);
+            var experiment = new SVExperimentResult("B2", "Example");
+            experiment.Add(channel);
+            var written = new SVScanJobResult("Job1", "ExampleSlide", new DateTime(2026, 12, 14, 1, 2, 3)) { FinishTime = new DateTime(2026, 12, 14, 1, 3, 4) };
+            written.ExperimentResults.Add(experiment);
+            string file = Path.Combine(_root, "Job1.xml");
+            written.SaveToXmlFile(file);
+
+            var read = new SVScanJobResult("", "", default(DateTime));
+            read.ReadHeaderFromXML(file);
+            read.ReadExperimentsFromXML(file);
+
+            Assert.AreEqual("Job1", read.ScanJobID);
+            Assert.AreEqual("ExampleSlide", read.RackName);
+            Assert.AreEqual(written.FinishTime, read.FinishTime);
+            var readExperiment = (SVExperimentResult)read.ExperimentResults.Single();
+            Assert.AreEqual("B2", readExperiment.ExperimentID);
+            Assert.AreEqual("Example", readExperiment.ExperimentName);
+            Assert.IsFalse(readExperiment.Succeeded());
+            SVExperimentChannelResult readChannel = readExperiment[0];
+            Assert.AreEqual("1", readChannel.ChannelID);
+            Assert.AreEqual("Pattern not found", readChannel.ErrorMessage);
+            Assert.AreEqual(200, readChannel.ImageResolutionPixPerMm);
+            Assert.AreEqual("Job1_B2_ChannelConfig1.tif", readChannel.StoredImageFileNames["Original"]["Image_1"]);
+            Assert.AreEqual(channel.ItemsHeader, readChannel.ItemsHeader);
+            Assert.AreEqual("7", readChannel.Items.Single().ID);
+            Assert.AreEqual(item.Features, readChannel.Items.Single().Features);
+        }
+
+        /// <summary>
+        /// R13: the backup of a scan job zips its result files and its parameters (not its
+        /// images) into &lt;job&gt;/.BACKUP.
+        /// </summary>
+        [Test]
+        public void BackupScanjob_ZipsResultsAndParameters()
+        {
+            Globals.SysConfig = new SystemConfig(_root, _root);
+            string job = Path.Combine(Globals.SysConfig.ResultsDestPath, "Job2");
+            Directory.CreateDirectory(Path.Combine(job, "Parameters", "Example"));
+            File.WriteAllText(Path.Combine(job, "Job2.xml"), "<ScanJobResult/>");
+            File.WriteAllText(Path.Combine(job, "Job2_A1_ChannelConfig1.csv"), "ID");
+            File.WriteAllText(Path.Combine(job, "Job2_A1_ChannelConfig1.tif"), "image");
+            File.WriteAllText(Path.Combine(job, "Parameters", "Example", "Example.svexp"), "<Assay/>");
+
+            BackupScanjob.Backup("Job2");
+
+            string zip = Directory.GetFiles(Path.Combine(job, ".BACKUP"), "Job2.#*#.zip").Single();
+            using (var archive = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
+            {
+                var names = archive.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Where(e => e.IsFile).Select(e => e.Name.Replace('\\', '/')).OrderBy(n => n);
+                Assert.That(names, Is.EqualTo(new[] { "Job2.xml", "Job2_A1_ChannelConfig1.csv", "Parameters/Example/Example.svexp" }));
             }
         }
     }
