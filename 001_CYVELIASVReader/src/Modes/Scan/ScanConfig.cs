@@ -45,7 +45,7 @@ namespace CYVELIA.SVReader.Modes.Scan
             _gui.OnSaveFile += Gui_OnSaveFile;
             _gui.OnAborted += Gui_OnAborted;
 
-            DataLayer2.ScanJobConfig last = _dataLayer.ScanJobConfigGet(LastScanConfigName);
+            DataLayer2.ScanJobConfig last = LastScanConfig();
             string assay;
             last.Experiments.TryGetValue("*", out assay);
             _gui.OnScanConfigStarted(_dataLayer, last.RackName, assay, last.ScanPositions ?? "A1", last.PlateHolderMountList);
@@ -68,6 +68,14 @@ namespace CYVELIA.SVReader.Modes.Scan
             }
         }
 
+        /// <summary>
+        /// The last choices (empty before the first scan).
+        /// </summary>
+        private DataLayer2.ScanJobConfig LastScanConfig()
+        {
+            return new DataLayer2.ScanJobConfig(new DataLayerFiles.ScanJobConfigFile(_dataLayer.ScanJobPath, LastScanConfigName).FilePath);
+        }
+
         private void Gui_OnAborted(object sender, ModeAbortedEventArgs e)
         {
             Abort();
@@ -78,7 +86,7 @@ namespace CYVELIA.SVReader.Modes.Scan
             try
             {
                 Directory.CreateDirectory(_dataLayer.ScanJobPath);
-                DataLayer2.ScanJobConfig config = _dataLayer.ScanJobConfigGet(LastScanConfigName);
+                DataLayer2.ScanJobConfig config = LastScanConfig();
                 config.RackName = rackName;
                 config.ScanPositions = scanPositionText;
                 config.PlateHolderMounts = selectedMountsText;
@@ -103,7 +111,7 @@ namespace CYVELIA.SVReader.Modes.Scan
             {
                 var method = new DataLayer2(Path.Combine(folder, "Experiments"), Path.Combine(folder, "Racks"), Path.Combine(folder, "PlateHolders"),
                                             Path.Combine(folder, "ScanJobs"), Path.Combine(folder, "TeachIn"), folder);
-                DataLayer2.ScanJobConfig config = _dataLayer.ScanJobConfigGet(LastScanConfigName);
+                DataLayer2.ScanJobConfig config = LastScanConfig();
                 Directory.CreateDirectory(method.RackPath);
                 Directory.CreateDirectory(method.PlateHolderPath);
                 Directory.CreateDirectory(method.ScanJobPath);
