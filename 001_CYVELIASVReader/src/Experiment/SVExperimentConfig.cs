@@ -84,9 +84,10 @@ namespace CYVELIA.SVReader.Experiment
         /// <param name="addDefaultChannel">Indicate if a default channel has to be added (only needed by workbooks)</param>
         public SVExperimentConfig(Assay assay, bool addDefaultChannel)
         {
-            // MEF fills _pluginConfigs here, before anything else runs; if no workbook assembly
-            // matches the pattern, the list may stay null, so later code checks it for null.
-            PluginComposer.ComposePlugins(@".\", "*Workbook*.dll", this);
+            // MEF fills _pluginConfigs here, before anything else runs, from the program's folder;
+            // if no workbook assembly matches the pattern, the list may stay null, so later code
+            // checks it for null.
+            PluginComposer.ComposePlugins(AppDomain.CurrentDomain.BaseDirectory, "*Workbook*.dll", this);
 
             _assay = assay;
 
@@ -211,10 +212,7 @@ namespace CYVELIA.SVReader.Experiment
         /// <param name="name">the name of the settings file without extension</param>
         public void Save(string path, string name)
         {
-            // Ensures exactly one trailing backslash, e.g. "C:\Data\\" and "C:\Data" both become
-            // "C:\Data\".
-            path = path.TrimEnd('\\') + "\\";
-            string expConfigFileName = path + name + ".svexp";
+            string expConfigFileName = Path.Combine(path, name + ".svexp");
 
             try
             {
