@@ -81,6 +81,38 @@ namespace CYVELIA.Tests
         }
     
         /// <summary>
+        /// A method (the zip the scan configuration exports) uploaded by the remote control: its
+        /// rack, plate holder and assay are stored, its scan job becomes the remote scan job.
+        /// </summary>
+        [Test]
+        public void DataLayer_ImportsAnUploadedMethod()
+        {
+            string method = Path.Combine(_root, "Method");
+            foreach (string kind in new[] { "Racks", "PlateHolders", "Experiments" })
+                foreach (string file in Directory.GetFiles(Path.Combine(_root, kind), "*", SearchOption.AllDirectories))
+                {
+                    string dest = Path.Combine(method, kind, file.Substring(Path.Combine(_root, kind).Length + 1)
+                        .Replace("ExampleSlide", "UploadedSlide").Replace("Example.svexp", "Uploaded.svexp").Replace("Example" + Path.DirectorySeparatorChar, "Uploaded" + Path.DirectorySeparatorChar));
+                    Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                    File.Copy(file, dest);
+                }
+            Directory.CreateDirectory(Path.Combine(method, "ScanJobs"));
+            File.WriteAllText(Path.Combine(method, "ScanJobs", "Method.svsjd"),
+                "<ScanJob RackName=\"UploadedSlide\" ScanPositions=\"A1;B2\" PlateHolderMounts=\"1\"><Experiments><Experiment1 Well=\"*\" Assay=\"Uploaded\" /></Experiments></ScanJob>");
+            string zip = Path.Combine(_root, "Method.zip");
+            CYVELIA.Lib.SevenZipSharp.SVZipFile.CompressFile(method, zip, CYVELIA.Lib.SevenZipSharp.SVZipFile.EArchiveFormat.Zip, "", null, true);
+
+            DataLayer2 std = StdDataLayer();
+            std.ImportRemoteMethod(std.RackPath, std.ExperimentPath, File.ReadAllBytes(zip));
+
+            DataLayer2.ScanJobConfig job = std.ScanJobConfigGet("Remote");
+            Assert.AreEqual(new[] { "A1", "B2" }, job.ScanPositionList);
+            Assert.AreEqual("Uploaded", job.Experiments["*"]);
+            Assert.AreEqual(6, std.RackGet(job.RackName).GetAreaIds("*").Length);
+            Assert.AreEqual(24, std.AssayGet("Uploaded").GetExperimentConfig().MicroArray.Layout.NofSpotsX * 4);
+        }
+
+        /// <summary>
         /// The virtual camera serves the shipped generated slide (named in the device config):
         /// one area of the example rack scanned with the example assay gives an experiment result
         /// in which every spot of the slide is found at its place.

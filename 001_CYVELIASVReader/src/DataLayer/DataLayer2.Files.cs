@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CYVELIA.ArrayReaderImaging.Algo;
+using CYVELIA.Lib.SevenZipSharp;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader.Experiment;
 using CYVELIA.SVReader.PlateHolderClasses;
@@ -345,6 +346,51 @@ namespace CYVELIA.SVReader.DataLayer
         public TeachInConfig TeachInConfigGet(string name)
         {
             return new TeachInConfig(new DataLayerFiles.TeachInConfigFile(TeachInPath, name).FilePath);
+        }
+
+        /// <summary>
+        /// Imports a method (the zip the scan configuration exports: Racks/, PlateHolders/,
+        /// Experiments/&lt;assay&gt;/, ScanJobs/): racks into rackPath, assays into experimentPath,
+        /// plate holders into this data layer's folder, and its scan job as the remote control's
+        /// scan job (RemoteScanJobName).
+        /// </summary>
+        public void ImportRemoteMethod(string rackPath, string experimentPath, byte[] zip)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "SVReaderImport_" + Guid.NewGuid().ToString("N"));
+            string zipFile = folder + ".zip";
+            try
+            {
+                File.WriteAllBytes(zipFile, zip);
+                SVZipFile.ExtractFile(zipFile, folder, "", null);
+                var method = new DataLayer2(Path.Combine(folder, "Experiments"), Path.Combine(folder, "Racks"), Path.Combine(folder, "PlateHolders"),
+                                            Path.Combine(folder, "ScanJobs"), Path.Combine(folder, "TeachIn"), folder);
+                var target = new DataLayer2(experimentPath, rackPath, PlateHolderPath, ScanJobPath, TeachInPath, ResultsDestPath);
+                CopyFiles(method.RackPath, "*" + DataLayerFiles.RackFile.Extension, rackPath, null);
+                CopyFiles(method.PlateHolderPath, "*" + DataLayerFiles.PlateHolderFile.Extension, PlateHolderPath, null);
+                CopyFiles(method.ScanJobPath, "*" + DataLayerFiles.ScanJobConfigFile.Extension, ScanJobPath, RemoteScanJobName + DataLayerFiles.ScanJobConfigFile.Extension);
+                foreach (AssayInfo assay in method.AssayGetAll(true))
+                {
+                    target.AssayCopyToDatalayer(method.AssayGet(assay.Name));
+                }
+            }
+            finally
+            {
+                RemoveDirectoryRecursive(folder);
+                if (File.Exists(zipFile)) File.Delete(zipFile);
+            }
+        }
+
+        /// <summary>The scan job the remote control's methods run (004 and 032 RemoteJob).</summary>
+        public const string RemoteScanJobName = "Remote";
+
+        private static void CopyFiles(string source, string pattern, string dest, string destName)
+        {
+            if (!Directory.Exists(source)) return;
+            Directory.CreateDirectory(dest);
+            foreach (string file in Directory.GetFiles(source, pattern))
+            {
+                File.Copy(file, Path.Combine(dest, destName ?? Path.GetFileName(file)), true);
+            }
         }
 
         #endregion

@@ -6,7 +6,7 @@ namespace CYVELIA.SVReader.DataLayer
     /// <summary>
     /// The reader's files: assays (experiments), racks, plate holders, scan jobs, teach-in data and
     /// results, each kind in its folder. This part holds the folders and the directory helpers;
-    /// the file kinds come with the scan (issue 11).
+    /// DataLayer2.Files.cs the file kinds.
     /// </summary>
     public partial class DataLayer2
     {
@@ -36,16 +36,8 @@ namespace CYVELIA.SVReader.DataLayer
         public string ResultsDestPath { get; private set; }
 
         /// <summary>
-        /// Imports a method uploaded by the remote control (a zip of rack, assays and scan job); it
-        /// needs the file kinds of the scan (issue 11) and is refused until then.
-        /// </summary>
-        public void ImportRemoteMethod(string rackPath, string experimentPath, byte[] zip)
-        {
-            throw new SVException("Uploading a method is not available in this version.");
-        }
-
-        /// <summary>
-        /// Removes what ImportRemoteMethod brought in; nothing is imported in this version.
+        /// Removes what ImportRemoteMethod brought in: the imported files replace or join the
+        /// stored ones and stay, so there is nothing to remove.
         /// </summary>
         public void CleanupRemoteMethod(string experimentPath)
         {
