@@ -11,7 +11,7 @@ using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.ArrayReaderImaging.Algo;
 using HalIF = CYVELIA.Hal.Interfaces;
 using CYVELIA.SVReader.Interfaces;
-using CYVELIA.SVReader.DataLayer.DataLayer2;
+using static CYVELIA.SVReader.DataLayer.DataLayer2;
 
 namespace CYVELIA.SVReader.Experiment
 {
@@ -84,9 +84,10 @@ namespace CYVELIA.SVReader.Experiment
         /// <param name="addDefaultChannel">Indicate if a default channel has to be added (only needed by workbooks)</param>
         public SVExperimentConfig(Assay assay, bool addDefaultChannel)
         {
-            // MEF fills _pluginConfigs here, before anything else runs; if no workbook assembly
-            // matches the pattern, the list may stay null, so later code checks it for null.
-            PluginComposer.ComposePlugins(@".\", "*Workbook*.dll", this);
+            // MEF fills _pluginConfigs here, before anything else runs, from the program's folder;
+            // if no workbook assembly matches the pattern, the list may stay null, so later code
+            // checks it for null.
+            PluginComposer.ComposePlugins(AppDomain.CurrentDomain.BaseDirectory, "*Workbook*.dll", this);
 
             _assay = assay;
 
@@ -108,8 +109,8 @@ namespace CYVELIA.SVReader.Experiment
                 // Without a hardware abstraction (e.g. offline use) the marker type keeps whatever
                 // the array file set.
                 _microArray.ReferencePattern.MarkerType = Globals.HalArrayReader.Model == HalIF.Model.Drum
-                                                              ? MicroArrayRefPattern2.Markers.Drum
-                                                              : MicroArrayRefPattern2.Markers.Tower;
+                                                              ? MicroArrayRefPattern2.Markers.DARK
+                                                              : MicroArrayRefPattern2.Markers.BRIGHT;
             }
 
 
@@ -134,7 +135,7 @@ namespace CYVELIA.SVReader.Experiment
 
             // TIF is used when no system config is loaded; otherwise the system-wide format wins
             // over anything in the experiment file.
-            _imageFileFormat = eSVImageFileFormat.TIF;
+            _imageFileFormat = eSVImageFileFormat.TIFF;
             if (null != Globals.SysConfig)
             {
                 _imageFileFormat = Globals.SysConfig.ImageFileFormat;
@@ -211,10 +212,7 @@ namespace CYVELIA.SVReader.Experiment
         /// <param name="name">the name of the settings file without extension</param>
         public void Save(string path, string name)
         {
-            // Ensures exactly one trailing backslash, e.g. "C:\Data\\" and "C:\Data" both become
-            // "C:\Data\".
-            path = path.TrimEnd('\\') + "\\";
-            string expConfigFileName = path + name + ".svexp";
+            string expConfigFileName = Path.Combine(path, name + ".svexp");
 
             try
             {
