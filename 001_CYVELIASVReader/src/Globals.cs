@@ -22,9 +22,9 @@ namespace CYVELIA.SVReader
         public static Dictionary<string, CSVImage> ShadingCorrectionCoeffs { get; set; }
         public static Dictionary<string, SVRemap.Properties> RemapProperties { get; set; }
         /// <summary>
-        /// The self-test settings; none loaded until the self-test exists (its start button stays
-        /// disabled while this is null).
+        /// The self-test settings the reader core loads; null when the data folder holds none (the
+        /// start page's self-test button stays disabled then).
         /// </summary>
-        public static object SelfTestConfig { get; set; }
+        public static Modes.SelfTest.SelfTestConfig SelfTestConfig { get; set; }
     }
 }

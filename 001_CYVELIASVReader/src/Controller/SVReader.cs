@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using CYVELIA.Hal.Interfaces;
 using CYVELIA.Lib.Logging;
 using CYVELIA.SVReader.HalPipeInterface.Arrayreader;
+using CYVELIA.SVReader.Modes.SelfTest;
 using CYVELIA.SVReader.Utils;
 
 namespace CYVELIA.SVReader.Controller
@@ -53,6 +54,7 @@ namespace CYVELIA.SVReader.Controller
             _deviceControl.TrayOpened = DeviceTrayOpened;
             _deviceControl.TrayClosed = DeviceTrayClosed;
             CurrentDeviceState = DeviceController.DeviceState.Uninitialized;
+            Globals.SelfTestConfig = SelfTestConfig.Load(systemConfig.HalConfigPath);
         }
 
         public HalDeviceControl HalDeviceControl

@@ -296,13 +296,13 @@ namespace CYVELIA.SVReader.Modes.SelfTest
       // m_ImageDisplay
       // 
       m_ImageDisplay.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-      m_ImageDisplay.FalseColorMode = SVImageDisplayControl.eFalseColorMode.None;
+      m_ImageDisplay.FalseColorMode = SVImageDisplayControl.eFalseColorMode.NONE;
       m_ImageDisplay.Location = new Point(3, 33);
-      m_ImageDisplay.MouseLBtnMode = SVImageDisplayControl.eMouseLBtnMode.None;
-      m_ImageDisplay.MouseRBtnMode = SVImageDisplayControl.eMouseRBtnMode.None;
-      m_ImageDisplay.MouseWheelMode = SVImageDisplayControl.eMouseWheelMode.Zoom;
+      m_ImageDisplay.MouseLBtnMode = SVImageDisplayControl.eMouseLBtnMode.NONE;
+      m_ImageDisplay.MouseRBtnMode = SVImageDisplayControl.eMouseRBtnMode.NONE;
+      m_ImageDisplay.MouseWheelMode = SVImageDisplayControl.eMouseWheelMode.ZOOM;
       m_ImageDisplay.Name = "m_ImageDisplay";
-      m_ImageDisplay.OptimizationMode = SVImageDisplayControl.eOptimizationMode.None;
+      m_ImageDisplay.OptimizationMode = SVImageDisplayControl.eOptimizationMode.NONE;
       m_ImageDisplay.ShowGOOs = true;
       m_ImageDisplay.ShowIGOOs = true;
       m_ImageDisplay.ShowInfoText = false;
