@@ -2,6 +2,8 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using CYVELIA.Hal.Interfaces;
+using CYVELIA.LORROLIO;
+using CYVELIA.SVCARCommon;
 using CYVELIA.SVLib;
 
 namespace CYVELIA.SVReader.Utils
@@ -44,6 +46,15 @@ namespace CYVELIA.SVReader.Utils
             TeachInPath = Folder(_dataPath, file.Read("TeachIn", "TeachIn"));
             ResultsDestPath = Folder(_resultsRootPath, file.Read("Results", "Results"));
             SelftestDestinationPath = Folder(_resultsRootPath, file.Read("SelfTest", "SelfTest"));
+            WorkbooksPath = Folder(_dataPath, file.Read("Workbooks", "Workbooks"));
+
+            file.XmlPath = "ScanJob";
+            ScanjobDefaultName = file.Read("DefaultName", "ScanJob_");
+            ScanjobNameIncrement = file.Read("NameIncrement", eActive.Yes);
+            ImageFileFormat = file.Read("ImageFileFormat", eSVImageFileFormat.TIFF);
+
+            file.XmlPath = "User";
+            UserRights = file.Read("Rights", eUserRights.NORMAL_USER);
 
             file.XmlPath = "Processing";
             NofCPUCores = file.Read("NofCPUCores", Environment.ProcessorCount);
@@ -71,6 +82,15 @@ namespace CYVELIA.SVReader.Utils
             file.Write("TeachIn", Relative(_dataPath, TeachInPath));
             file.Write("Results", Relative(_resultsRootPath, ResultsDestPath));
             file.Write("SelfTest", Relative(_resultsRootPath, SelftestDestinationPath));
+            file.Write("Workbooks", Relative(_dataPath, WorkbooksPath));
+
+            file.XmlPath = "ScanJob";
+            file.Write("DefaultName", ScanjobDefaultName);
+            file.Write("NameIncrement", ScanjobNameIncrement);
+            file.Write("ImageFileFormat", ImageFileFormat);
+
+            file.XmlPath = "User";
+            file.Write("Rights", UserRights);
 
             file.XmlPath = "Processing";
             file.Write("NofCPUCores", NofCPUCores);
@@ -126,6 +146,30 @@ namespace CYVELIA.SVReader.Utils
         [DisplayName("Delete scan jobs")]
         [Description("Whether the scan jobs that the remote control uploads are deleted after the scan.")]
         public bool RemoteControlDeleteScanJobs { get; set; }
+
+        [Category(PathsCategory)]
+        [DisplayName("Workbooks")]
+        public string WorkbooksPath { get; set; }
+
+        [Category("Scan job")]
+        [DisplayName("Default name")]
+        [Description("The name a new scan job starts with.")]
+        public string ScanjobDefaultName { get; set; }
+
+        [Category("Scan job")]
+        [DisplayName("Name increment")]
+        [Description("Whether a new scan job's name gets a running number.")]
+        public eActive ScanjobNameIncrement { get; set; }
+
+        [Category("Scan job")]
+        [DisplayName("Image file format")]
+        [Description("The format the scan's images are stored in.")]
+        public eSVImageFileFormat ImageFileFormat { get; set; }
+
+        [Category("User")]
+        [DisplayName("User rights")]
+        [ReadOnly(true)]
+        public eUserRights UserRights { get; set; }
 
         /// <summary>
         /// A new scan job id: the prefix and the time to the millisecond, e.g. Remote_20261213_235959_123.
