@@ -26,6 +26,8 @@ namespace CYVELIA.SVReader.Modes.SelfTest
         private Thread _thread;
         private IImageSensor _sensor;
         private SelfTestResult _result;
+        private volatile bool _stopping;
+        private readonly ManualResetEvent _snapDone = new ManualResetEvent(false);
 
         public event EventHandler<ModeAbortedEventArgs> OnAborted;
         public event EventHandler<ModeFinishedEventArgs> OnFinished;
@@ -75,11 +77,13 @@ namespace CYVELIA.SVReader.Modes.SelfTest
             }
             if (_thread != null && _thread.IsAlive)
             {
+                _stopping = true;
                 IImageSensor sensor = _sensor;
                 if (sensor != null)
                 {
                     sensor.AbortAcquisition();
                 }
+                _snapDone.Set();
                 _thread.Join(5000);
             }
             _thread = null;
@@ -117,6 +121,10 @@ namespace CYVELIA.SVReader.Modes.SelfTest
                     ImageFileName = _jobId + ".tif"
                 };
                 image = Snap(channel, config);
+                if (_stopping)
+                {
+                    return;
+                }
 
                 Directory.CreateDirectory(_destFolder);
                 image.SaveToFile(Path.Combine(_destFolder, result.ImageFileName), eSVImageFileFormat.TIFF);
@@ -137,6 +145,11 @@ namespace CYVELIA.SVReader.Modes.SelfTest
             }
             catch (Exception ex)
             {
+                if (_stopping)
+                {
+                    SVLogger.Info("SelfTest: ended while acquiring");
+                    return;
+                }
                 if (Globals.Reader != null)
                 {
                     Globals.Reader.EventError(-1, "Self-test failed: " + ex.Message, ex);
@@ -152,16 +165,20 @@ namespace CYVELIA.SVReader.Modes.SelfTest
 
         private CSVImage Snap(string channel, SelfTestConfig config)
         {
-            var done = new ManualResetEvent(false);
+            ManualResetEvent done = _snapDone;
             long imageId = 0;
             OperationResult snapResult = null;
             _sensor.StartSnap(config.ExposureMs, new List<Illumination> { new Illumination { Id = channel, Intensity = config.Intensity } },
                 ImageQuality.Standard, null, (id, r) => { imageId = id; snapResult = r; done.Set(); });
             // the acquisition takes the exposure time and the readout; a minute is far beyond both
-            if (!done.WaitOne(60000))
+            if (!done.WaitOne(60000) && !_stopping)
             {
                 _sensor.AbortAcquisition();
                 throw new SVException("The self-test acquisition did not end.");
+            }
+            if (_stopping)
+            {
+                return null;
             }
             if (snapResult == null || !snapResult.Ok)
             {
