@@ -16,11 +16,11 @@ namespace CYVELIA.SVReader.Utils
             panel.BackgroundImage = Properties.Resources.Valrarix_logo_CMYK_5063;
             panel.BackgroundImageLayout = ImageLayout.Zoom;
         }
-
+    
         /// <summary>
-        /// The display settings the image pages share, after their designer settings: the grey
-        /// values shown black..white are the image's min..max (the cameras' 12-bit data in 16-bit
-        /// images would look dark over the full range).
+        /// The settings every image display of the program shares after its designer settings:
+        /// grey values from the image's minimum to its maximum (the camera gives 12-bit data in
+        /// 16-bit images, which look dark over the whole 16-bit range).
         /// </summary>
         public static void SetupImageDisplay(SVImageDisplayControl display)
         {

@@ -5,21 +5,14 @@ using SVLogger = CYVELIA.Lib.Logging.SVLogger;
 using System.ComponentModel.Composition;
 using System.IO;
 using CYVELIA.ArrayReaderImaging;
-using ImagingSpectra;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.Imaging;
 using CYVELIA.SVReader.DataLayer;
 using CYVELIA.SVReader.Experiment;
-using CYVELIA.SVReader.ReaderState;
-using CYVELIA.SVReader.Hardware;
 using CYVELIA.SVReader.Modes.Scan;
 using CYVELIA.SVReader.RackClasses;
-using CYVELIA.ArrayReaderImaging.Analysis;
-using CYVELIA.ArrayReaderImaging.Plugin;
-using CYVELIA.SVReader.Grid;
-using CYVELIA.SVReader.Experiment.Algorithm;
 using SelviRel.Imager;
 
 #region JobEx
@@ -184,6 +177,24 @@ namespace CYVELIA.SVReader.Modes.Scan
             {
                 return _destFolder;
             }
+        }
+
+        /// <summary>The rack of the initialized job.</summary>
+        public string RackName
+        {
+            get { return _plate.Name; }
+        }
+
+        /// <summary>The plate holder of the job's rack.</summary>
+        public string PlateHolderName
+        {
+            get { return _plate.PlateHolderName; }
+        }
+
+        /// <summary>The assays the job's areas use, each once.</summary>
+        public IEnumerable<string> Assays
+        {
+            get { return _scanJobParams.Select(p => p.Experiment).Distinct(); }
         }
 
         #endregion
