@@ -6,6 +6,11 @@ using System.Linq;
 using CYVELIA.AR.PlugIn;
 using CYVELIA.AR.PlugIn.Workbook;
 using CYVELIA.SVLib;
+using CYVELIA.SVReader;
+using CYVELIA.SVReader.DataLayer;
+using CYVELIA.SVReader.Experiment;
+using CYVELIA.SVReader.Modes.Scan;
+using CYVELIA.SVReader.Utils;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using NUnit.Framework;
@@ -155,6 +160,65 @@ namespace CYVELIA.Tests
             Assert.AreEqual(8.0, Cell(Sheet(wb, "Input_Data"), "B3"));
             Assert.AreEqual(2.0, Cell(Sheet(wb, "prm"), "B1"));
             Assert.IsTrue(File.Exists(Path.Combine(_dir, "Job1", "Job1_Template_A1_ChannelConfig1.xlsx")));
+        }
+
+        /// <summary>
+        /// The reader's scan job finish (issue 18): the shipped example assay, whose workbook
+        /// analysis is active, gets its template filled from the job's wells and its channel's
+        /// settings; switched off, no workbook is made.
+        /// </summary>
+        [Test]
+        public void FinishedScanJobGetsTheExampleAssaysWorkbookWhenActive()
+        {
+            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "_CommonAppData");
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                string dest = Path.Combine(_dir, file.Substring(shipped.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                File.Copy(file, dest);
+            }
+            Globals.SysConfig = new SystemConfig(_dir, _dir);
+            var dataLayer = new DataLayer2(Path.Combine(_dir, "Experiments"), Path.Combine(_dir, "Results"));
+
+            string Finish(string jobId)
+            {
+                var channel = new SVExperimentChannelResult("A1", "Example", "1");
+                foreach (string header in new[] { "PosX", "BkgMean", "SpotMean", "Name" })
+                    channel.AddResultItemsHeader(header);
+                for (int k = 1; k <= 2; k++)
+                {
+                    var item = new SVExperimentResultItem(k.ToString());
+                    item.Features.AddRange(new object[] { 300 + k, 20.5 * k, 100.25 * k, "P" + k });
+                    channel.AddResultItem(item);
+                }
+                var well = new SVExperimentResult("A1", "Example");
+                well.Add(channel);
+                var result = new SVScanJobResult(jobId, "ExampleSlide", DateTime.Now);
+                result.ExperimentResults.Add(well);
+                // as the reader's scan job finish writes them
+                string folder = Path.Combine(Globals.SysConfig.ResultsDestPath, jobId);
+                Directory.CreateDirectory(folder);
+                result.SaveToXmlFile(Path.Combine(folder, jobId + ".xml"));
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScanJob.xsl"), Path.Combine(folder, jobId + ".xsl"));
+                ScanJobWorkbookContext.CreateWorkbooks(jobId, folder, result.ExperimentResults, dataLayer);
+                return Path.Combine(folder, jobId + "_Example.xlsx");
+            }
+
+            IWorkbook wb = Open(Finish("JobA"));
+            ISheet data = Sheet(wb, "Input_Data_A1");
+            Assert.AreEqual("ID", Cell(data, "A1"));
+            Assert.AreEqual("SpotMean", Cell(data, "D1"));
+            Assert.AreEqual(301.0, Cell(data, "B2"));
+            Assert.AreEqual(200.5, Cell(data, "D3"));
+            ISheet prm = Sheet(wb, "prm");
+            Assert.AreEqual("JobA", Cell(prm, "B1"));
+            Assert.AreEqual("ExposureTimeMs", Cell(prm, "A7"));
+            Assert.AreEqual(10.0, Cell(prm, "B7"));
+
+            var assay = new SVXMLConfigFile(Path.Combine(_dir, "Experiments", "Example", "Example.svexp"), "Assay");
+            assay.XmlPath = "WorkbookAnalysis";
+            assay.Write("Active", false);
+            Assert.IsFalse(File.Exists(Finish("JobB")));
         }
     }
 }

@@ -15,8 +15,9 @@ namespace CYVELIA.SVReader.Controller
     /// <summary>
     /// The reader's scans: a scan job (SVScanJob2) over the data layer of the system folders. At
     /// its end the job's result folder holds the results of each experiment (images, CSV, XML as
-    /// the assay asks), the job's result &lt;job&gt;.xml with ScanJob.xsl as &lt;job&gt;.xsl, and
-    /// the Parameters folder with the assays, rack and plate holder it used.
+    /// the assay asks), the job's result &lt;job&gt;.xml with ScanJob.xsl as &lt;job&gt;.xsl, the
+    /// Parameters folder with the assays, rack and plate holder it used, and the workbooks of the
+    /// assays whose workbook analysis is active.
     /// </summary>
     public partial class SVReader
     {
@@ -151,6 +152,8 @@ namespace CYVELIA.SVReader.Controller
                     File.Copy(xsl, Path.Combine(job.DestFolder, jobId + ".xsl"), true);
                 }
                 xml = result.ToXml();
+                ScanJobWorkbookContext.CreateWorkbooks(jobId, job.DestFolder, result.ExperimentResults,
+                    new DataLayer2(Path.Combine(job.DestFolder, "Parameters"), _systemConfig.ResultsDestPath));
             }
             catch (Exception ex)
             {
