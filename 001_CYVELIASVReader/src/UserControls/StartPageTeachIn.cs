@@ -1,27 +1,55 @@
+using System;
 using System.Windows.Forms;
-using CYVELIA.SVReader.Controller;
-using CYVELIA.SVReader.Modes;
+using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.Utils.Mode;
 
 namespace CYVELIA.SVReader.UserControls
 {
     /// <summary>
-    /// The teach-in selection page (assay, rack, GAL import); it comes with issues 14 to 16. Until
-    /// then it tells the user and returns to the start page.
+    /// The teach-in selection page: shows StartPageTeachInGUI and hands on its choice (assay
+    /// teach-in, rack teach-in, GAL import, or back to the start page).
     /// </summary>
-    public class StartPageTeachIn : ModeNotAvailable
+    public class StartPageTeachIn : IMode
     {
-        public StartPageTeachIn() : base("The teach-in", false)
+        private StartPageTeachInGUI _gui;
+
+        public event EventHandler<ModeAbortedEventArgs> OnAborted;
+        public event EventHandler<ModeFinishedEventArgs> OnFinished;
+        public event EventHandler<ModeErrorEventArgs> OnError;
+
+        public Type GUIType
         {
+            get { return typeof(StartPageTeachInGUI); }
         }
 
-        public override void Start(ModeParams modeParams, Control gui)
+        public void Start(ModeParams modeParams, Control gui)
         {
-            if (Globals.Reader != null)
+            _gui = gui as StartPageTeachInGUI;
+            if (_gui != null)
             {
-                Globals.Reader.EventError(-1, "The teach-in is not available in this version.", null);
+                _gui.OnFinished += Gui_OnFinished;
             }
-            Finish(new StartPageResult(eRuns.START_PAGE), eModeNextStep.FINISHED);
+        }
+
+        public void Abort()
+        {
+            var handler = OnAborted;
+            if (handler != null) handler(this, new ModeAbortedEventArgs());
+        }
+
+        public void Dispose()
+        {
+            if (_gui != null)
+            {
+                _gui.OnFinished -= Gui_OnFinished;
+                _gui = null;
+            }
+        }
+
+        private void Gui_OnFinished(object sender, ModeFinishedEventArgs e)
+        {
+            var handler = OnFinished;
+            if (handler != null) handler(this, e);
         }
     }
 }
