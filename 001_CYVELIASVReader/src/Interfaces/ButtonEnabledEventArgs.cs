@@ -3,7 +3,7 @@ using System;
 namespace CYVELIA.SVReader.Interfaces
 {
     /// <summary>
-    /// The new enabled state of a wizard button (back, next, accept, cancel).
+    /// Tells a wizard page's host whether one of its buttons (next, back, accept) is enabled.
     /// </summary>
     public class ButtonEnabledEventArgs : EventArgs
     {

@@ -34,6 +34,9 @@ namespace CYVELIA.SVReader.Utils
 
             file.XmlPath = "RemoteControl";
             RemoteControlDeleteScanJobs = file.Read("DeleteScanJobs", false);
+
+            file.XmlPath = "User";
+            UserRights = file.Read("Rights", eUserRights.NORMAL_USER);
         }
 
         public string HalConfigPath { get; private set; }
@@ -47,6 +50,7 @@ namespace CYVELIA.SVReader.Utils
         public string SelftestDestinationPath { get; private set; }
         public int NofCPUCores { get; private set; }
         public bool RemoteControlDeleteScanJobs { get; private set; }
+        public eUserRights UserRights { get; private set; }
 
         /// <summary>
         /// A new scan job id: the prefix and the time to the millisecond, e.g. Remote_20261213_235959_123.

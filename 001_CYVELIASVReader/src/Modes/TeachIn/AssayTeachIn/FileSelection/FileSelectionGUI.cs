@@ -100,7 +100,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
             m_dataLayer = dataLayer;
             // Only Init sets CONFIGURE. Once New is pressed, the mode stays NEW for every later
             // selection until Init runs again.
-            m_AssayFileEditMode = eFileEditMode.CONFIGURE;
+            m_AssayFileEditMode = eFileEditMode.EDIT_FILE;
 
             FillFileList();
         }
@@ -301,7 +301,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
             newItem.BeginEdit();
             // Selecting the new row makes it the item that Next and activation read.
             newItem.Selected = true;
-            m_AssayFileEditMode = eFileEditMode.NEW;
+            m_AssayFileEditMode = eFileEditMode.CREATE_FILE;
         }
 
         private void OnStripBtnDelete_Click(object sender, EventArgs e)

@@ -4,13 +4,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using CYVELIA.ArrayReaderImaging;
 using CYVELIA.ArrayReaderImaging.MicroArray;
-using CYVELIA.ArrayReaderImaging.MicroArrayImages;
-using CYVELIA.AR.PlugIn.FeatureDetection.Blob;
 using CYVELIA.Imaging;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader.Interfaces;
-using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern.Model;
 using CYVELIA.SVReader.Modes.TeachIn.Helper;
 using CYVELIA.SVReader.Modes.View;
 using CYVELIA.SVReader.Properties;
@@ -20,6 +17,9 @@ using WinFormsControls;
 
 namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern
 {
+    // inside the namespace, so that 001's RefPatternResult wins over 041's empty CYVELIA.SVReader.RefPatternResult
+    using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern.Model;
+
     /// <summary>
     /// Teach-in step in which the user sets the binarization threshold, reviews and deletes
     /// detected reference shapes and then places the microarray grid over the image. The control
@@ -424,7 +424,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern
                     if (_imageBuffer[imageLongName].GetHandle() > 0 && !_imageBuffer[imageLongName].IsEmpty())
                     {
                         // all other users only see the preprocessed and the marker detection image
-                        if (Globals.SysConfig.UserRights == eUserRights.SERVICE ||
+                        if (Globals.SysConfig.UserRights == eUserRights.ADMIN ||
                             imageLongName == ImageTypes.PREPROCESSED.ToString() ||
                             imageLongName == ImageTypes.MARKER_DETECTION.ToString())
                         {

@@ -7,15 +7,12 @@ using System.Windows.Forms;
 using CYVELIA.ArrayReaderImaging;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.ArrayReaderImaging.MicroArray;
-using CYVELIA.ArrayReaderImaging.MicroArray.MicroArrayRefPattern2;
+using static CYVELIA.ArrayReaderImaging.MicroArray.MicroArrayRefPattern2;
 using CYVELIA.Imaging;
-using CYVELIA.Lib.ToStringExt;
 using CYVELIA.SVLib;
-using CYVELIA.SVReader.DataLayer.DataLayer2;
+using static CYVELIA.SVReader.DataLayer.DataLayer2;
 using CYVELIA.SVReader.Experiment;
 using CYVELIA.SVReader.ImagingProxy;
-using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern.Gui.EventHandling;
-using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern.Model;
 using CYVELIA.SVReader.Modes.TeachIn.Helper;
 using CYVELIA.SVReader.RackClasses;
 using CYVELIA.Lib.Logging;
@@ -27,6 +24,9 @@ using System.Linq;
 
 namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern
 {
+    // inside the namespace, so that 001's RefPatternResult wins over 041's empty CYVELIA.SVReader.RefPatternResult
+    using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern.Model;
+
     internal class SVReferencePattern
     {
         // ------------------------------------------------------------------------
@@ -476,7 +476,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern
 
                 dbgTimestamps.Add("Microarray spot detection", stopwatch.ElapsedMilliseconds);
                 // Timing text is drawn onto the marker image only for SVAdmin_DEV rights.
-                if (Globals.SysConfig.UserRights == eUserRights.SVAdmin_DEV)
+                if (Globals.SysConfig.UserRights == eUserRights.ADMIN)
                 {
                     GOOHelper.AddTimestampsToImg(
                         _imgBuffer[ImageTypes.MARKER_DETECTION.ToString()],

@@ -338,14 +338,14 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
             this._imageDisplay.BackColor = System.Drawing.SystemColors.Control;
-            this._imageDisplay.FalseColorMode = CYVELIA.LORROLIO.SVImageDisplayControl.eFalseColorMode.StretchedImage;
+            this._imageDisplay.FalseColorMode = CYVELIA.LORROLIO.SVImageDisplayControl.eFalseColorMode.STRETCHED_IMAGE;
             this._imageDisplay.Location = new System.Drawing.Point(0, 36);
             this._imageDisplay.Margin = new System.Windows.Forms.Padding(6, 8, 6, 8);
-            this._imageDisplay.MouseLBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseLBtnMode.ZoomRect;
-            this._imageDisplay.MouseRBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseRBtnMode.Drag;
-            this._imageDisplay.MouseWheelMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseWheelMode.Zoom;
+            this._imageDisplay.MouseLBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseLBtnMode.ZOOM_RECT;
+            this._imageDisplay.MouseRBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseRBtnMode.PAN;
+            this._imageDisplay.MouseWheelMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseWheelMode.ZOOM;
             this._imageDisplay.Name = "_imageDisplay";
-            this._imageDisplay.OptimizationMode = CYVELIA.LORROLIO.SVImageDisplayControl.eOptimizationMode.Linear;
+            this._imageDisplay.OptimizationMode = CYVELIA.LORROLIO.SVImageDisplayControl.eOptimizationMode.LINEAR;
             this._imageDisplay.ShowGOOs = true;
             this._imageDisplay.ShowIGOOs = true;
             this._imageDisplay.ShowInfoText = false;

@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.Imaging;
 using CYVELIA.Lib.Logging;
-using CYVELIA.SVReader.ChannelCalibration;
-using CYVELIA.SVReader.Context;
 using CYVELIA.SVReader.DataLayer;
 using CYVELIA.SVReader.Experiment;
 using CYVELIA.SVReader.Imager;
@@ -19,20 +17,11 @@ using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model;
 using CYVELIA.SVReader.Modes.TeachIn.DialogForms;
 using CYVELIA.SVReader.Modes.View;
 using CYVELIA.SVReader.Properties;
-using CYVELIA.SVReader.Repositories;
-using CYVELIA.SVReader.Steps;
 using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.Utils.Grid;
 using CYVELIA.SVReader.Utils.Mode;
-using CYVELIA.SVReader.Utils.Rectangle;
-using CYVELIA.SVReader.Utils.Widgets.ImageDisplay;
-using CYVELIA.SVReader.Utils.Widgets.Logging;
-using CYVELIA.SVReader.Views.Widgets;
-using CYVELIA.SVReader.Views.Widgets.ToDo;
 using CYVELIA.LORROLIO;
-using CYVELIA.LORROLIO.Graphics;
 using WinFormsControls;
-using WinFormsControls.ChannelConfig;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Timer = System.Windows.Forms.Timer;
@@ -266,7 +255,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis
                 {                    
                     // Non-admin users see only the MICROARRAY image; admins see every non-empty
                     // image in the buffer.
-                    if (Globals.SysConfig.UserRights == eUserRights.Admin || 
+                    if (Globals.SysConfig.UserRights == eUserRights.ADMIN || 
                         name == SVExperiment2.eImages.MICROARRAY.ToString())
                     {
                         if (_imageBuffer[name].GetHandle() > 0 && !_imageBuffer[name].IsEmpty())
@@ -446,7 +435,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis
 
         private void m_ImageDisplay_MouseInteraction(object sender, SVImageDisplayControl.SVMouseEventArgs e)
         {
-            if (e.MouseBtn == (int)SVImageDisplayControl.eMouseBtn.Left)
+            if (e.MouseBtn == (int)SVImageDisplayControl.eMouseBtn.LEFT)
             {
                 var idx = HitTestIdx(e.MousePtImgCoords);
 

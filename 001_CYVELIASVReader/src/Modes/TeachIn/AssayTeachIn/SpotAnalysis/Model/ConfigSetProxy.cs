@@ -3,8 +3,8 @@ using System.Drawing.Design;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.SVCARCommon;
 using CYVELIA.SVReader.Modes.TeachIn.Helper;
-using BlobMethod = CYVELIA.ArrayReaderImaging.Algo.BlobMethod;
-using ReferencePatternFittingMethod = CYVELIA.ArrayReaderImaging.Algo.ReferencePatternFittingMethod;
+using BlobMethod = CYVELIA.ArrayReaderImaging.BlobMethod;
+using ReferencePatternFittingMethod = CYVELIA.ArrayReaderImaging.ReferencePatternFittingMethod;
 
 namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model
 {
@@ -87,7 +87,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model
                 // When neither method flag is set, this getter reports Object, so a config with
                 // both flags off shows Object and is only written back as Object if the user edits
                 // this property.
-                var objectUsed = _cfg.AlgoOrientationDetectionConfig.GetBlobMethodUsed(BlobMethod.Object);
+                var objectUsed = _cfg.AlgoOrientationDetectionConfig.GetBlobMethodUsed(BlobMethod.Classic);
                 var circleUsed = _cfg.AlgoOrientationDetectionConfig.GetBlobMethodUsed(BlobMethod.HoughCircle);
                 if (circleUsed)
                 {
@@ -104,7 +104,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model
                 // Each flag is derived from the selected value, so a setter call always leaves at
                 // least one method enabled; ObjectAndCircle sets both.
                 _cfg.AlgoOrientationDetectionConfig.SetBlobMethodUsed(BlobMethod.HoughCircle, value == EnumSpotDetectionMethod.Circle || value == EnumSpotDetectionMethod.ObjectAndCircle);
-                _cfg.AlgoOrientationDetectionConfig.SetBlobMethodUsed(BlobMethod.Object, value == EnumSpotDetectionMethod.Object || value == EnumSpotDetectionMethod.ObjectAndCircle);
+                _cfg.AlgoOrientationDetectionConfig.SetBlobMethodUsed(BlobMethod.Classic, value == EnumSpotDetectionMethod.Object || value == EnumSpotDetectionMethod.ObjectAndCircle);
             }
         }
 

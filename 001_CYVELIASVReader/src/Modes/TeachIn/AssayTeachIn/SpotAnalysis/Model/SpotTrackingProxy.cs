@@ -6,10 +6,12 @@ using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.SVReader.Modes.TeachIn.Helper;
 using SVCARCommon = CYVELIA.SVCARCommon;
 using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis;
-using Utils = WinFormsControls.Utils;
 
 namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model
 {
+	// inside the namespace, so that the alias wins over the namespace CYVELIA.SVReader.Utils
+	using Utils = WinFormsControls.Utils;
+
 	class SpotTrackingProxy
 	{
     /// <summary>
@@ -43,7 +45,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model
     {
       // Only service users see the expert properties listed below. Everyone else keeps the
       // Browsable(false) set on their attributes.
-      bool allFunctionsEnabled = (Globals.SysConfig.UserRights == eUserRights.SERVICE_USER);
+      bool allFunctionsEnabled = (Globals.SysConfig.UserRights == eUserRights.ADMIN);
 
       // While auto-adjust is on, the analysis diameter is shown read-only because its value is
       // adjusted automatically.
@@ -71,8 +73,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model
     public EnumIsActive AutomatedSpotTracking
     {
       // Any AlgoActive value other than ACTIVE is shown as Inactive.
-      get { return _cfg.AlgoSpotFindingConfigStd.AlgoActive == SVCARCommon.eActive.ACTIVE ? EnumIsActive.Active : EnumIsActive.Inactive; }
-      set { _cfg.AlgoSpotFindingConfigStd.AlgoActive = (value == EnumIsActive.Active ? SVCARCommon.eActive.ACTIVE : SVCARCommon.eActive.INACTIVE); }
+      get { return _cfg.AlgoSpotFindingConfigStd.AlgoActive == SVCARCommon.eActive.Yes ? EnumIsActive.Active : EnumIsActive.Inactive; }
+      set { _cfg.AlgoSpotFindingConfigStd.AlgoActive = (value == EnumIsActive.Active ? SVCARCommon.eActive.Yes : SVCARCommon.eActive.No); }
     }
 
     [DisplayName("Auto Adjust Spot Analysis Area")]
@@ -181,8 +183,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model
     {
       // Active is a bool in the config, so only ACTIVE maps to true and any other value stores
       // false.
-      get { return !_cfg.AlgoArrayAnalysisConfig.Active ? SVCARCommon.eActive.INACTIVE : SVCARCommon.eActive.ACTIVE; }
-      set { _cfg.AlgoArrayAnalysisConfig.Active = (value == SVCARCommon.eActive.ACTIVE); }
+      get { return !_cfg.AlgoArrayAnalysisConfig.Active ? SVCARCommon.eActive.No : SVCARCommon.eActive.Yes; }
+      set { _cfg.AlgoArrayAnalysisConfig.Active = (value == SVCARCommon.eActive.Yes); }
     }
 
     [Browsable(false)]
