@@ -53,12 +53,4 @@ namespace CYVELIA.SVReader.Experiment
             return Description;
         }
     }
-
-    /// <summary>
-    /// The channels of an assay as the teach-in's property grid edits them.
-    /// </summary>
-    [Serializable]
-    public class ChannelCollection : Collection<IChannelConfig>
-    {
-    }
 }

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using CYVELIA.ArrayReaderImaging;
 using CYVELIA.ArrayReaderImaging.MicroArray;
+using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader.Experiment;
@@ -152,7 +153,7 @@ namespace CYVELIA.SVReader.Modes {
                 Color spotFrameColorNotFound = Color.Red;
                 Color spotFrameColorFound = Color.Blue;
                 if (drawGridConfig.TransparentAreas) {
-                    if (microArray.ReferencePattern.MarkerType == MicroArrayRefPattern2.Markers.Circle)
+                    if (microArray.ReferencePattern.MarkerType == MicroArrayRefPattern2.Markers.DARK)
                     {
                         spotFrameColorNotFound = Color.FromArgb(50, spotFrameColorNotFound);
                         spotFrameColorFound = Color.FromArgb(30, spotFrameColorFound);
@@ -238,7 +239,7 @@ namespace CYVELIA.SVReader.Modes {
 
           switch (SpotShape)
           {
-            case MicroArrayRefPattern2.ShapeType.Round:
+            case MicroArrayRefPattern2.ShapeType.CIRCLE:
               if (spotFound)
               {
                 var points = new Point[spotContour.Count];
@@ -255,7 +256,7 @@ namespace CYVELIA.SVReader.Modes {
                 srcImage.AddGOOCircle(spotPosPix, (uint)minSpotSizePix / 2, spotFrameColor, 0, Color.Transparent);
               }
               break;
-            case MicroArrayRefPattern2.ShapeType.Square:
+            case MicroArrayRefPattern2.ShapeType.RECT:
               // The outer dark red square marks the largest allowed spot size.
               var maxRect = new Rectangle(spotPosPix.X - maxSpotSizePix / 2, spotPosPix.Y - maxSpotSizePix / 2, maxSpotSizePix, maxSpotSizePix);
               srcImage.AddGOORect(maxRect, Color.DarkRed, 1, Color.Transparent);

@@ -45,9 +45,6 @@ namespace CYVELIA.SVReader.Utils
 
             file.XmlPath = "RemoteControl";
             RemoteControlDeleteScanJobs = file.Read("DeleteScanJobs", false);
-
-            file.XmlPath = "User";
-            UserRights = file.Read("Rights", eUserRights.NORMAL_USER);
         }
 
         public string HalConfigPath { get; private set; }
@@ -66,7 +63,6 @@ namespace CYVELIA.SVReader.Utils
         public eUserRights UserRights { get; private set; }
         public int NofCPUCores { get; private set; }
         public bool RemoteControlDeleteScanJobs { get; private set; }
-        public eUserRights UserRights { get; private set; }
 
         /// <summary>
         /// A new scan job id: the prefix and the time to the millisecond, e.g. Remote_20261213_235959_123.

@@ -13,6 +13,7 @@ using CYVELIA.SVLib;
 using static CYVELIA.SVReader.DataLayer.DataLayer2;
 using CYVELIA.SVReader.Experiment;
 using CYVELIA.SVReader.ImagingProxy;
+using SVConversion = CYVELIA.SVReader.ImagingProxy.SVConversion;
 using CYVELIA.SVReader.Modes.TeachIn.Helper;
 using CYVELIA.SVReader.RackClasses;
 using CYVELIA.Lib.Logging;

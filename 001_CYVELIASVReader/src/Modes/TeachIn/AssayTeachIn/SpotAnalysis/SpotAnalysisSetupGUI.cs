@@ -18,7 +18,6 @@ using CYVELIA.SVReader.Modes.TeachIn.DialogForms;
 using CYVELIA.SVReader.Modes.View;
 using CYVELIA.SVReader.Properties;
 using CYVELIA.SVReader.Utils;
-using CYVELIA.SVReader.Utils.Grid;
 using CYVELIA.SVReader.Utils.Mode;
 using CYVELIA.LORROLIO;
 using WinFormsControls;
@@ -28,6 +27,9 @@ using Timer = System.Windows.Forms.Timer;
 
 namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis
 {
+    // inside the namespace, so that Utils.Grid's MicroarrayGridItem wins over the one of the enclosing namespace Modes
+    using CYVELIA.SVReader.Utils.Grid;
+
     /// <summary>
     /// View for spot analysis part in assay teach-in
     /// </summary>
