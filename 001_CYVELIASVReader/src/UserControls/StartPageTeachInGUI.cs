@@ -65,7 +65,6 @@ namespace CYVELIA.SVReader.UserControls
                 ForeColor = Color.MidnightBlue,
                 Location = new Point(300, top),
                 Size = new Size(200, 50),
-                Anchor = AnchorStyles.Top,
                 UseVisualStyleBackColor = true
             };
             button.Click += click;
@@ -89,7 +88,6 @@ namespace CYVELIA.SVReader.UserControls
             m_lblTitle.ForeColor = Color.MidnightBlue;
             m_lblTitle.Location = new Point(200, 50);
             m_lblTitle.Size = new Size(400, 40);
-            m_lblTitle.Anchor = AnchorStyles.Top;
             m_lblTitle.Name = "m_lblTitle";
             m_lblTitle.Text = "Setup";
             m_lblTitle.TextAlign = ContentAlignment.MiddleCenter;

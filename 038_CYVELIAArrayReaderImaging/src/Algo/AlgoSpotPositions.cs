@@ -65,7 +65,14 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             // A neighbourhood size of zero or less skips the opening and copies the binary image
             // unchanged.
             if (m_AlgoSettings.OpeningNeighborhoodSizeXY > 0)
-                ImagingHelpers.Opening(binaryImage, out MarkerDetection, (uint)m_AlgoSettings.OpeningNeighborhoodSizeXY);
+            {
+                // the opened image goes into the caller's image (an out parameter would only
+                // replace the local reference)
+                Image openedImage;
+                ImagingHelpers.Opening(binaryImage, out openedImage, (uint)m_AlgoSettings.OpeningNeighborhoodSizeXY);
+                MarkerDetection.Create(openedImage);
+                openedImage.Dispose();
+            }
             else
                 MarkerDetection.Create(binaryImage);
 

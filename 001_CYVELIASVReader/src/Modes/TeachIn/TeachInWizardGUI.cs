@@ -64,6 +64,15 @@ namespace CYVELIA.SVReader.Modes.TeachIn
             m_btnCancel.Click += OnBtnCancel_Click;
         }
 
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            base.OnLayout(e);
+            // the page fills the room above the wizard buttons (and below the step buttons)
+            int top = _pnlSteps.Visible ? _pnlSteps.Bottom + 3 : 3;
+            _pnlSteps.Width = ClientSize.Width - 6;
+            _pnlPage.SetBounds(3, top, ClientSize.Width - 6, Math.Max(0, m_btnBack.Parent.Top - top - 3));
+        }
+
         /// <summary>
         /// The page shown now (null before the first).
         /// </summary>
@@ -81,12 +90,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn
             button.Click += OnStepButton_Click;
             _stepButtons[step] = button;
             _pnlSteps.Controls.Add(button);
-            if (!_pnlSteps.Visible)
-            {
-                _pnlSteps.Visible = true;
-                _pnlPage.Top = _pnlSteps.Bottom + 3;
-                _pnlPage.Height = m_btnBack.Parent.Top - _pnlPage.Top - 3;
-            }
+            _pnlSteps.Visible = true;
+            PerformLayout();
         }
 
         public void SetStepEnabled(TeachInSteps step, bool enabled)

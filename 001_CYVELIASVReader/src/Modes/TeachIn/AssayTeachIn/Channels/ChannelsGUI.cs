@@ -59,6 +59,15 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.Channels
             UpdateView();
         }
 
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible && _settings != null)
+            {
+                SVPropertyGridHelper.MoveSplitterToLongestDisplayName(_propGridChannels, 30);
+            }
+        }
+
         public void DeInit()
         {
         }
@@ -112,7 +121,6 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.Channels
         {
             _propGridChannels.SelectedObject = _settings;
             _propGridChannels.ExpandAllGridItems();
-            SVPropertyGridHelper.MoveSplitterToLongestDisplayName(_propGridChannels, 30);
             _btnRemoveChannel.Enabled = _settings.Channels.Count > 1;
             _btnPosition.Text = string.Format("Rack: {0}{1}Mount Rack: {2}, Scan Position: {3}",
                 _result.RackName, Environment.NewLine, _result.PlateHolderMount, _result.ScanAreaId);
