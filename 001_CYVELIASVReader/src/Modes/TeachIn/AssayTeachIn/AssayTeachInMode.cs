@@ -278,9 +278,10 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             _analysisThread = null;
             if (_page != null)
             {
+                // DeInit releases the page's images; the pages' Dispose would release them once
+                // more, so a page that was de-initialised is only dropped
                 _wizard.RemovePage();
                 _page.DeInit();
-                ((Control)_page).Dispose();
                 _page = null;
             }
         }
@@ -557,6 +558,16 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
                         images.Select(img => new ImagePlus(img, resPixPerMm, null)).ToList(),
                         experimentConfig.Channels, result, resPixPerMm);
                     execution.ProcessChannels(channelDatas, result, resPixPerMm);
+                    // the page shows (and draws the grid on) the MICROARRAY image; the analysis
+                    // fills it only when array analysis is off
+                    foreach (var cd in channelDatas)
+                    {
+                        var microArrayImage = cd.Images[SVExperiment2.eImages.MICROARRAY.ToString()];
+                        if (microArrayImage.IsEmpty())
+                        {
+                            microArrayImage.Create(cd.PreProcImg.Image);
+                        }
+                    }
                     var buffers = channelDatas.Select(cd => cd.Images).ToList();
                     page.InvokeIfRequired(() => page.ApplyExperimentResult(result, buffers));
                 }
