@@ -334,7 +334,12 @@ namespace CYVELIA.SVReader.DataLayer
 
         public ScanJobConfig ScanJobConfigGet(string name)
         {
-            return new ScanJobConfig(new DataLayerFiles.ScanJobConfigFile(ScanJobPath, name).FilePath);
+            var file = new DataLayerFiles.ScanJobConfigFile(ScanJobPath, name);
+            if (!file.Exists)
+            {
+                throw new FileNotFoundException("Scan job '" + name + "' not found.", file.FilePath);
+            }
+            return new ScanJobConfig(file.FilePath);
         }
 
         public TeachInConfig TeachInConfigGet(string name)
