@@ -5,7 +5,6 @@ using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.Utils.Mode;
 using CYVELIA.SVReader.Modes.TeachIn.Helper;
-using CYVELIA.SVReader.Utils.GeoShapes;
 
 namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
 {

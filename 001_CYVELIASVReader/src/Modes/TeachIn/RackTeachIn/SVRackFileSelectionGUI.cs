@@ -5,7 +5,6 @@ using WinFormsControls;
 using CYVELIA.SVReader.Utils.Mode;
 using CYVELIA.SVReader.Interfaces;
 using System.Linq;
-using CYVELIA.SVReader.Base.Logging;
 
 namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
 {
@@ -111,7 +110,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             // Starting the step resets the mode to OPENED and rebuilds the list, so a new row that
             // was never finished is dropped.
             m_dataLayer = dataLayer;
-            m_RackFileEditMode = SVCARCommon.eFileEditMode.OPENED;
+            m_RackFileEditMode = SVCARCommon.eFileEditMode.EDIT_FILE;
             FillFileList();
    
 
@@ -276,7 +275,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             item.ListView.LabelEdit = true;
             item.BeginEdit();
             item.Selected = true;
-            m_RackFileEditMode = SVCARCommon.eFileEditMode.NEW;
+            m_RackFileEditMode = SVCARCommon.eFileEditMode.CREATE_FILE;
         }
 
         private void OnStripBtnDelete_Click(object sender, EventArgs e)

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Hal;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.PlateHolderClasses;
 using CYVELIA.SVReader.Utils.Mode;

@@ -115,13 +115,13 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             this._imageDisplay.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this._imageDisplay.FalseColorMode = CYVELIA.LORROLIO.SVImageDisplayControl.eFalseColorMode.No;
+            this._imageDisplay.FalseColorMode = CYVELIA.LORROLIO.SVImageDisplayControl.eFalseColorMode.NONE;
             this._imageDisplay.Location = new System.Drawing.Point(10, 41);
-            this._imageDisplay.MouseLBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseLBtnMode.mlbShowCoordinates;
-            this._imageDisplay.MouseRBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseRBtnMode.mrbShowCoordinates;
-            this._imageDisplay.MouseWheelMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseWheelMode.mwIn_Out;
+            this._imageDisplay.MouseLBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseLBtnMode.NONE;
+            this._imageDisplay.MouseRBtnMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseRBtnMode.NONE;
+            this._imageDisplay.MouseWheelMode = CYVELIA.LORROLIO.SVImageDisplayControl.eMouseWheelMode.ZOOM;
             this._imageDisplay.Name = "_imageDisplay";
-            this._imageDisplay.OptimizationMode = CYVELIA.LORROLIO.SVImageDisplayControl.eOptimizationMode.imaAreaOfInterest;
+            this._imageDisplay.OptimizationMode = CYVELIA.LORROLIO.SVImageDisplayControl.eOptimizationMode.AREA_OF_INTEREST;
             this._imageDisplay.ShowGOOs = true;
             this._imageDisplay.ShowIGOOs = true;
             this._imageDisplay.ShowInfoText = false;
@@ -416,7 +416,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         private System.Windows.Forms.ToolStripButton _btnZoomOut;
         private System.Windows.Forms.ToolStripButton _btnZoomIn;
         private System.Windows.Forms.ToolStripComboBox _cboImageToDisp;
-        private SVAPI.SVImageDisplayControl _imageDisplay;
+        private CYVELIA.LORROLIO.SVImageDisplayControl _imageDisplay;
         private System.Windows.Forms.ToolStripSeparator _toolStripSeparator4;
         private System.Windows.Forms.PropertyGrid _propConfig;
         private System.Windows.Forms.GroupBox _grpBoxZStage;

@@ -150,8 +150,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         public SVRackReferencePosGUI()
         {
             InitializeComponent();
-            _imageDisplay.MouseLBtnMode = SVImageDisplayControl.eMouseLBtnMode.mlbDrawGOO;
-            _imageDisplay.MouseRBtnMode = SVImageDisplayControl.eMouseRBtnMode.Off;
+            _imageDisplay.MouseLBtnMode = SVImageDisplayControl.eMouseLBtnMode.NONE;
+            _imageDisplay.MouseRBtnMode = SVImageDisplayControl.eMouseRBtnMode.NONE;
             
             Utils.Utils.SetupImageDisplay(_imageDisplay);
             _image = CSVImageFactory.Create();
@@ -179,7 +179,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
 
             // Intensity is hidden in every property grid showing RackAcquisitionConfig for
             // partial-service users. SetBrowsable acts on the type, not on this instance.
-            bool enableIntensity = Globals.SysConfig.UserRights != eUserRights.PartialService;
+            bool enableIntensity = Globals.SysConfig.UserRights != eUserRights.NORMAL_USER;
             WinFormsControls.Utils.SetBrowsable(typeof(RackAcquisitionConfig), "Intensity", enableIntensity);
             _lineProgressBarPanel.ProgressBar.Minimum = 0;
             _lineProgressBarPanel.ProgressBar.Maximum = 1000;
@@ -268,7 +268,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                 _xyTravelPadControl.UpdateDisplayPosition();
             }
 
-            if (axis == AxesControl.eAxis.ptAxesZ)
+            if (axis == AxesControl.eAxis.Z)
             {
                 _txtAxisZPosMm.Text = positionMm.ToString("0.00");
             }
@@ -281,9 +281,9 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         }
 
         #region tray open/close events
-        public event TrayActionHandler OnTrayOpened;
+        public event DialogForms.TrayActionHandler OnTrayOpened;
 
-        public event TrayActionHandler OnTrayClosed;
+        public event DialogForms.TrayActionHandler OnTrayClosed;
 
         #endregion
 
@@ -335,7 +335,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                     if (tempName.GetHandle() > 0 && !tempName.IsEmpty())
                     {
                         // do not display normal image in service mode by default
-                        if (Globals.SysConfig.UserRights == eUserRights.FullService ||
+                        if (Globals.SysConfig.UserRights == eUserRights.ADMIN ||
                             referenceName == ImageTypes.PREPROCESSED.ToString())
                         {
                             _cboImageToDisp.Items.Add(referenceName);
@@ -444,7 +444,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             if (OnPositionChanged != null)
             {
                 SetAxisBusyStatus(true);
-                OnPositionChanged(this, new PositionChangedEventArgs(AxesControl.eAxis.ptAxesZ, relMoveMm, ePosMode.Rel));
+                OnPositionChanged(this, new PositionChangedEventArgs(AxesControl.eAxis.Z, relMoveMm, ePosMode.Rel));
             }
         }
 
@@ -456,7 +456,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             if (OnPositionChanged != null)
             {
                 SetAxisBusyStatus(true);
-                OnPositionChanged(this, new PositionChangedEventArgs(AxesControl.eAxis.ptAxesZ, relMoveMm, ePosMode.Rel));
+                OnPositionChanged(this, new PositionChangedEventArgs(AxesControl.eAxis.Z, relMoveMm, ePosMode.Rel));
             }
         }
 
@@ -602,7 +602,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             {
                 double[] position = { args.XYPosition.X, args.XYPosition.Y };
                 OnPositionChanged(this,
-                    new PositionChangedEventArgs(AxesControl.eAxis.ptAxesRack, position, ePosMode.Abs));
+                    new PositionChangedEventArgs(AxesControl.eAxis.XY, position, ePosMode.Abs));
             }
         }
     }
