@@ -9,6 +9,7 @@ using CYVELIA.Hal.Interfaces;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.DataLayer;
+using CYVELIA.SVReader.Modes.TeachIn;
 using CYVELIA.SVReader.Modes.TeachIn.RackTeachIn;
 using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.Utils.Mode;
@@ -88,7 +89,7 @@ namespace CYVELIA.Tests
             using (var form = new Form { Width = 1000, Height = 700 })
             using (var mode = new SVRackTeachInMode())
             {
-                var gui = new SVRackTeachInGUI { Dock = DockStyle.Fill };
+                var gui = new TeachInWizardGUI { Dock = DockStyle.Fill };
                 form.Controls.Add(gui);
                 form.Show();
                 mode.OnFinished += (s, e) => finished = e;

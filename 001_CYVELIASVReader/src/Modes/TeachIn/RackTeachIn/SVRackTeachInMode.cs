@@ -35,7 +35,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         public event EventHandler<ModeFinishedEventArgs> OnFinished;
         public event EventHandler<ModeErrorEventArgs> OnError;
 
-        private SVRackTeachInGUI _gui;
+        private TeachInWizardGUI _gui;
+        private Control _page;
         private DataLayer2 _dataLayer;
         private RackTeachInSteps _step;
 
@@ -67,7 +68,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
 
         public Type GUIType
         {
-            get { return typeof(SVRackTeachInGUI); }
+            get { return typeof(TeachInWizardGUI); }
         }
 
         public void Init()
@@ -88,7 +89,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         public void Start(ModeParams modeParams, Control gui)
         {
             _dataLayer = modeParams.DataLayer;
-            _gui = gui as SVRackTeachInGUI;
+            _gui = gui as TeachInWizardGUI;
             if (_gui == null)
             {
                 RaiseError(new SVException("The rack teach-in has no window."));
@@ -134,7 +135,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             StopLive();
             _refPosGui = null;
             _step = RackTeachInSteps.RACK_FILE;
-            var page = _gui.ShowPage<SVRackFileSelectionGUI>(true, true, false);
+            var page = ShowPage(new SVRackFileSelectionGUI(), true, false);
             page.OnRackFileDelete += name => Try(() => File.Delete(RackFilePath(name)));
             page.OnRackCopy += (existing, newName) => Try(() =>
             {
@@ -172,7 +173,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             _refPosGui = null;
             _step = RackTeachInSteps.RACK_LAYOUT;
             MakeBackup();
-            var page = _gui.ShowPage<SVRackLayoutGUI>(true, true, true);
+            var page = ShowPage(new SVRackLayoutGUI(), true, true);
             page.SaveButtonClicked = SaveRack;
             page.Finished += (s, e) =>
             {
@@ -187,7 +188,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         {
             _step = RackTeachInSteps.REFERENCE_POSITION;
             MakeBackup();
-            var page = _gui.ShowPage<SVRackReferencePosGUI>(true, false, true);
+            var page = ShowPage(new SVRackReferencePosGUI(), false, true);
             _refPosGui = page;
             if (_refPosConfig == null)
             {
@@ -222,6 +223,25 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             _targetZMm = (float)_rack.Config.RackLayout.OffsetZMm;
             StartLive();
             Try(() => SelectArea(_areaId, _mountId));
+        }
+
+        /// <summary>
+        /// Shows the step's page in the wizard (the page before is de-initialised and disposed)
+        /// and which of Next and Accept the step offers.
+        /// </summary>
+        private T ShowPage<T>(T page, bool next, bool accept) where T : Control
+        {
+            var old = _page;
+            _gui.ShowPage(page as ITeachInModeGUI);
+            _page = page;
+            if (old != null)
+            {
+                ((IRunGui)old).DeInit();
+                old.Dispose();
+            }
+            _gui.NextButton(next);
+            _gui.AcceptButton(accept);
+            return page;
         }
 
         private void Finish(ModeFinishedEventArgs e)
