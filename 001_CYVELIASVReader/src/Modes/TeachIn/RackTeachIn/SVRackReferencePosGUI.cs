@@ -515,29 +515,23 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             try
             {
                 // Illumination and exposure changes go to the acquisition handler with the old
-                // value. Any other property counts as a layout change, and setting a property to
-                // its current value raises nothing.
+                // value. Any other property counts as a layout change. (The new value is not
+                // compared with OldValue: Mono's property grid hands the new value as OldValue.)
                 var illum = (args.ChangedItem.Label == "Illumination");
                 if (illum || (args.ChangedItem.Label == "ExposureTimeMs"))
                 {
                     if (OnAcquisitionConfigChanged != null)
                     {
-                        if (!args.ChangedItem.Value.Equals(args.OldValue))
-                        {
-                            OnAcquisitionConfigChanged(this, new AcquisitionConfigEventArgs(illum, args.OldValue));
-                        }
+                        OnAcquisitionConfigChanged(this, new AcquisitionConfigEventArgs(illum, args.OldValue));
                     }
                 }
                 else
                 {
                     if (OnLayoutConfigChanged != null)
                     {
-                        if (!args.ChangedItem.Value.Equals(args.OldValue))
-                        {
-                            var layoutConfig = ((RackReferencePosConfig)_propConfig.SelectedObject).LayoutConfig;
-                            layoutConfig.OffsetZMm = Convert.ToDouble(_txtAxisZPosMm.Text);
-                            OnLayoutConfigChanged(this, new LayoutConfigEventArgs(layoutConfig, _scanAreaId, _mountId));
-                        }
+                        var layoutConfig = ((RackReferencePosConfig)_propConfig.SelectedObject).LayoutConfig;
+                        layoutConfig.OffsetZMm = Convert.ToDouble(_txtAxisZPosMm.Text);
+                        OnLayoutConfigChanged(this, new LayoutConfigEventArgs(layoutConfig, _scanAreaId, _mountId));
                     }
                 }
             }

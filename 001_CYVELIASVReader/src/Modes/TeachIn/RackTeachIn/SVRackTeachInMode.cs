@@ -511,6 +511,17 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                 image.Dispose();
                 return;
             }
+            // sharpness of the image inside the rack's borders (a part of the width and height per
+            // side; the page draws that rectangle)
+            var sharpnessConfig = _rack.Config.SharpnessConfig;
+            int borderX = (int)(image.GetWidth() * sharpnessConfig.XBorderPercent);
+            int borderY = (int)(image.GetHeight() * sharpnessConfig.YBorderPercent);
+            var sharpnessRect = new Rectangle(borderX, borderY, (int)image.GetWidth() - 2 * borderX, (int)image.GetHeight() - 2 * borderY);
+            double sharpness;
+            using (CSVImageROI roi = image.GetROI((uint)sharpnessRect.X, (uint)sharpnessRect.Y, (uint)sharpnessRect.Width, (uint)sharpnessRect.Height))
+            {
+                sharpness = SVImageSharpness.ImageSharpnessAbsolute(roi);
+            }
             PostToPage(page =>
             {
                 if (_images == null)
@@ -519,7 +530,13 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                     return;
                 }
                 _images.Add(ImageTypes.PREPROCESSED.ToString(), image, true);
+                page.SharpnessRect = sharpnessRect;
                 page.UpdateImageDisplay(_images);
+                page.Sharpness = sharpness;
+                if (sharpness > page.MaxSharpness)
+                {
+                    page.MaxSharpness = sharpness;
+                }
             });
             // one image at a time: wait until it is shown
             _imageShown.WaitOne(SnapTimeoutMs);
