@@ -199,6 +199,13 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             {
                 StopLive();
                 RemoveBackup();
+                // the teach-in's last place: the assay teach-in starts at this rack's area
+                var result = (SVRackReferencePosResult)e.Result;
+                var teachInConfig = _dataLayer.TeachInConfigGet(TeachinConstants.TeachInCfgName);
+                teachInConfig.RackName = _rackName;
+                teachInConfig.AreaId = result.AreaId;
+                teachInConfig.PlateHolderMount = result.MountId;
+                teachInConfig.Save();
                 if (e.NextStep == eModeNextStep.BACK) ShowLayoutStep();
                 else Finish(e);
             };
@@ -218,7 +225,11 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
 
             if (_areaId == null)
             {
-                _areaId = _rack.GetAreaIds("*", _mountId)[0];
+                var teachInConfig = _dataLayer.TeachInConfigGet(TeachinConstants.TeachInCfgName);
+                bool lastPlace = teachInConfig.RackName == _rackName && teachInConfig.PlateHolderMount <= _rack.NofMounts
+                    && _rack.GetAreaIds("*", teachInConfig.PlateHolderMount).Contains(teachInConfig.AreaId);
+                _mountId = lastPlace ? teachInConfig.PlateHolderMount : 1;
+                _areaId = lastPlace ? teachInConfig.AreaId : _rack.GetAreaIds("*", _mountId)[0];
             }
             _targetZMm = (float)_rack.Config.RackLayout.OffsetZMm;
             StartLive();
