@@ -277,8 +277,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         }
 
         /// <summary>
-        /// A new rack starts as an empty rack file (the rack's defaults, no areas); the layout step
-        /// fills it in.
+        /// A new rack starts as a rack file of the rack's defaults (no areas yet; the layout step
+        /// fills them in) on a plate holder that has a plate holder file.
         /// </summary>
         private void LoadRack(string rackName, bool create)
         {
@@ -290,7 +290,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                 {
                     throw new SVException("The rack '" + rackName + "' exists already.");
                 }
-                File.WriteAllText(path, "<?xml version=\"1.0\"?>" + Environment.NewLine + "<Rack />" + Environment.NewLine);
+                WriteNewRack(path);
                 _rackCreated = true;
             }
             _rackName = rackName;
@@ -300,6 +300,29 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             _refPosConfig = null;
             _areaId = null;
             _mountId = 1;
+        }
+
+        private void WriteNewRack(string path)
+        {
+            var xml = new SVXMLConfigFile(path, "Rack", true);
+            xml.Write("Version", "2");
+            xml.XmlPath = "Reference";
+            xml.Write("RefPosXMm", 0.0);
+            xml.Write("RefPosYMm", 0.0);
+            xml.Write("XAxisInverted", false);
+            xml.Write("YAxisInverted", false);
+            var holder = new PlateHolderConfiguration();
+            PlateHolderConfiguration.HolderTypeEnum holderType;
+            foreach (string file in Directory.GetFiles(_dataLayer.PlateHolderPath, "*" + DataLayerFiles.PlateHolderFile.Extension))
+            {
+                if (Enum.TryParse(Path.GetFileNameWithoutExtension(file), out holderType))
+                {
+                    holder.HolderType = holderType;
+                    break;
+                }
+            }
+            holder.Save(xml);
+            new RackLayout().Save(xml);
         }
 
         /// <summary>
