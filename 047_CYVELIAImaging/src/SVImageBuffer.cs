@@ -155,7 +155,7 @@ namespace CYVELIA.Imaging
             // each, then the image is disposed anyway.
             foreach (CSVImage image in m_aImages.Values)
             {
-                if (image != null)
+                if (image != null && image.GetHandle() > 0) // an image disposed elsewhere has no handle left
                 {
 #pragma warning disable 168
                     try
