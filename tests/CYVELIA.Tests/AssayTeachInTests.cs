@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using CYVELIA.Hal.ArrayReader;
+using CYVELIA.Hal.Interfaces;
+using CYVELIA.Imaging.OpenCV;
+using CYVELIA.LORROLIO;
+using CYVELIA.SVReader;
+using CYVELIA.SVReader.DataLayer;
+using CYVELIA.SVReader.Interfaces;
+using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern;
+using CYVELIA.SVReader.Utils;
+using NUnit.Framework;
+using SelviRel.Imager;
+
+namespace CYVELIA.Tests
+{
+    /// <summary>
+    /// The assay teach-in (issue 14): the reference pattern step takes the slide's image on the
+    /// virtual reader, finds the assay's reference marks in it and saves the pattern at the place
+    /// found.
+    /// </summary>
+    [TestFixture]
+    public class AssayTeachInTests
+    {
+        private string _root;
+
+        [SetUp]
+        public void SetUp()
+        {
+            _root = Path.Combine(Path.GetTempPath(), "assayteachin_" + Guid.NewGuid().ToString("N"));
+            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                string dest = Path.Combine(_root, file.Substring(shipped.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                File.Copy(file, dest);
+            }
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Directory.Delete(_root, true);
+        }
+
+        /// <summary>
+        /// A slide as the virtual camera's sensor sees it (200 pixels per mm): the four bright
+        /// reference marks of the example assay (0.3 mm, at 0/0, 4.5/0, 0/3.2 and 3.6/3.8 mm from
+        /// the first) with the first at the given pixel.
+        /// </summary>
+        private static void GenerateSlide(string path, Point firstMark)
+        {
+            using (var bmp = new Bitmap(1392, 1040, PixelFormat.Format24bppRgb))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.FromArgb(17, 17, 17));
+                foreach (var markMm in new[] { new PointF(0, 0), new PointF(4.5f, 0), new PointF(0, 3.2f), new PointF(3.6f, 3.8f) })
+                {
+                    float x = firstMark.X + markMm.X * 200, y = firstMark.Y + markMm.Y * 200;
+                    g.FillEllipse(new SolidBrush(Color.FromArgb(230, 230, 230)), x - 30, y - 30, 60, 60);
+                }
+                bmp.Save(path, ImageFormat.Png);
+            }
+        }
+
+        [Test]
+        public void ReferencePattern_FindsTheMarksOfAGeneratedSlideAndSavesThem()
+        {
+            // the marks lie 0.25 mm right of and 0.15 mm below where the example assay has them
+            string slide = Path.Combine(_root, "Slides", "Shifted.png");
+            GenerateSlide(slide, new Point(200, 150));
+            string devices = Path.Combine(_root, "LorrolioDevices.xml");
+            File.WriteAllText(devices, "<Devices><Device Label=\"VirtualCamera1\" Type=\"VIRTUAL\" ID=\"VIRTUAL_VirtualCamera1\" ScanAddress=\"" +
+                slide + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
+                "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
+            Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
+            IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
+            var gui = new ReferencePatternGUI();
+            var referencePattern = new SVReferencePattern();
+            try
+            {
+                Globals.HalArrayReader = reader;
+                Globals.ShadingCorrectionCoeffs = new Dictionary<string, CSVImage>();
+                Globals.RemapProperties = new Dictionary<string, SVRemap.Properties>();
+                Globals.SysConfig = new SystemConfig(_root, _root);
+
+                string p(string name) => Path.Combine(_root, name);
+                var dataLayer = new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
+                DataLayer2.Assay assay = dataLayer.AssayGet("Example");
+                var experimentConfig = assay.GetExperimentConfig();
+                var rack = dataLayer.RackGet("ExampleSlide");
+                var imagerParams = new SelviRelImagerParams(experimentConfig.Channels, Globals.ShadingCorrectionCoeffs,
+                    Globals.RemapProperties, rack.GetScanArea("A1", 1), reader, algorithmCfg: assay.GetAlgoRegistrationConfig());
+                var errors = new List<Exception>();
+                IImager imager = ImagerFactory.Create(imagerParams, errors.Add);
+
+                // the page as the wizard shows it: its handle exists, the worker calls into it
+                bool? registerOk = null;
+                gui.NextButtonEnabledChanged += (s, e) => registerOk = e.Enabled;
+                gui.AcceptButtonEnabledChanged += (s, e) => { };
+                gui.CreateControl();
+                IntPtr handle = gui.Handle;
+
+                bool finished = false;
+                referencePattern.OnFinished += () => finished = true;
+                referencePattern.OnError += errors.Add;
+                referencePattern.Init(assay, gui, imager);
+                referencePattern.Start(rack.GetScanArea("A1", 1));
+                DateTime end = DateTime.Now.AddSeconds(60);
+                while (!finished && errors.Count == 0 && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.That(errors, Is.Empty);
+                Assert.IsTrue(finished, "reference pattern detection did not end");
+                Application.DoEvents();
+                Assert.AreEqual(true, registerOk, "the marks are not registered");
+
+                referencePattern.SaveReferencePattern();
+
+                // the saved pattern: four marks, the reference point at the first mark's place
+                var saved = dataLayer.AssayGet("Example").GetExperimentConfig().MicroArray.ReferencePattern;
+                Assert.AreEqual(4, saved.NOfShapes);
+                Assert.AreEqual(1.0, saved.ReferencePointOffsetMm.X, 0.02);
+                Assert.AreEqual(0.75, saved.ReferencePointOffsetMm.Y, 0.02);
+                var marks = Enumerable.Range(0, saved.NOfShapes).Select(i => saved.GetShape(i).ReferencePositionMm).OrderBy(v => v.X + 10 * v.Y).ToList();
+                Assert.AreEqual(0, marks[0].X, 0.02); Assert.AreEqual(0, marks[0].Y, 0.02);
+                Assert.AreEqual(4.5, marks[1].X, 0.02); Assert.AreEqual(0, marks[1].Y, 0.02);
+                Assert.AreEqual(0, marks[2].X, 0.02); Assert.AreEqual(3.2, marks[2].Y, 0.02);
+                Assert.AreEqual(3.6, marks[3].X, 0.02); Assert.AreEqual(3.8, marks[3].Y, 0.02);
+            }
+            finally
+            {
+                referencePattern.DeInit();
+                gui.Dispose();
+                Globals.HalArrayReader = null;
+                reader.Dispose();
+                Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
+            }
+        }
+    }
+}
