@@ -79,6 +79,7 @@ namespace CYVELIA.Tests
                 slide + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
                 "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
             Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
+            LoadDeviceConfig();
             IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
             var gui = new ReferencePatternGUI();
             var referencePattern = new SVReferencePattern();
@@ -142,6 +143,19 @@ namespace CYVELIA.Tests
                 Globals.HalArrayReader = null;
                 reader.Dispose();
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
+                LoadDeviceConfig();
+            }
+        }
+
+        /// <summary>
+        /// The device registry reads its config when it is first used; this reads it again (the
+        /// file that LORROLIO_DEVICE_CONFIG names, else the program's).
+        /// </summary>
+        private static void LoadDeviceConfig()
+        {
+            using (var devices = new CSVDeviceManager())
+            {
+                devices.LoadDeviceConfig();
             }
         }
     }
