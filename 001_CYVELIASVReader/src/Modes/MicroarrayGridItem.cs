@@ -6,7 +6,7 @@ namespace CYVELIA.SVReader.Modes
     /// <summary>
     /// Pairs a grid index with its rectangle and optional spot and background masks.
     /// </summary>
-    class MicroarrayGridItem
+    public class MicroarrayGridItem
     {
         private long m_idx;
         /// <summary>

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using CYVELIA.ArrayReaderImaging;
+using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVLib;
@@ -152,7 +153,7 @@ namespace CYVELIA.SVReader.Modes {
                 Color spotFrameColorNotFound = Color.Red;
                 Color spotFrameColorFound = Color.Blue;
                 if (drawGridConfig.TransparentAreas) {
-                    if (microArray.ReferencePattern.MarkerType == MicroArrayRefPattern2.Markers.Circle)
+                    if (microArray.ReferencePattern.MarkerType == MicroArrayRefPattern2.Markers.DARK)
                     {
                         spotFrameColorNotFound = Color.FromArgb(50, spotFrameColorNotFound);
                         spotFrameColorFound = Color.FromArgb(30, spotFrameColorFound);
@@ -238,7 +239,7 @@ namespace CYVELIA.SVReader.Modes {
 
           switch (SpotShape)
           {
-            case MicroArrayRefPattern2.ShapeType.Round:
+            case MicroArrayRefPattern2.ShapeType.OUTLINE:
               if (spotFound)
               {
                 var points = new Point[spotContour.Count];
@@ -255,7 +256,7 @@ namespace CYVELIA.SVReader.Modes {
                 srcImage.AddGOOCircle(spotPosPix, (uint)minSpotSizePix / 2, spotFrameColor, 0, Color.Transparent);
               }
               break;
-            case MicroArrayRefPattern2.ShapeType.Square:
+            case MicroArrayRefPattern2.ShapeType.RECT:
               // The outer dark red square marks the largest allowed spot size.
               var maxRect = new Rectangle(spotPosPix.X - maxSpotSizePix / 2, spotPosPix.Y - maxSpotSizePix / 2, maxSpotSizePix, maxSpotSizePix);
               srcImage.AddGOORect(maxRect, Color.DarkRed, 1, Color.Transparent);
@@ -272,7 +273,7 @@ namespace CYVELIA.SVReader.Modes {
               srcImage.AddGOORect(minRect, spotFrameColor, 0, Color.Transparent);
               break;
             default:
-              // MicroArrayRefPattern2.ShapeType.Circle
+              // MicroArrayRefPattern2.ShapeType.CIRCLE
 
               // paint max diameter first, so that the min. will be painted over
               srcImage.AddGOOCircle(spotPosPix, (uint)maxSpotSizePix / 2, Color.DarkRed, 1, Color.Transparent);

@@ -1,6 +1,6 @@
 using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.LORROLIO;
-using CYVELIA.ArrayReaderImaging.MicroArray.MicroArrayRefPattern2;
+using static CYVELIA.ArrayReaderImaging.MicroArray.MicroArrayRefPattern2;
 using System;
 using System.Collections;
 using System.Drawing;
@@ -10,6 +10,7 @@ using CYVELIA.LORROLIO;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.SVLib;
 using System.Collections.Generic;
+using CYVELIA.SVReader.Modes;
 
 namespace CYVELIA.SVReader.Utils.Grid
 {
@@ -85,7 +86,7 @@ namespace CYVELIA.SVReader.Utils.Grid
                 // Always true here, so the colour choice depends only on the marker type.
                 if (applyMicroarrayTransform)
                 {
-                    if (microArray.ReferencePattern.MarkerType == CYVELIA.ArrayReaderImaging.MicroArray.MicroArrayRefPattern2.Markers.MarkerA)
+                    if (microArray.ReferencePattern.MarkerType == CYVELIA.ArrayReaderImaging.MicroArray.MicroArrayRefPattern2.Markers.DARK)
                     {
                         freqColor = Color.FromArgb(50, freqColor);
                         fillColor = Color.FromArgb(30, fillColor);
@@ -181,7 +182,7 @@ namespace CYVELIA.SVReader.Utils.Grid
 
                 switch (SpotShape)
                 {
-                    case ShapeType.CIRCLE:
+                    case ShapeType.OUTLINE:
                         {
                             //draw full size circle
                             if (spotFound)
@@ -206,7 +207,7 @@ namespace CYVELIA.SVReader.Utils.Grid
                             }
                         }
                         break;
-                    case ShapeType.SQUARE:
+                    case ShapeType.RECT:
                         {
                             // Outer square of maximum spot size, centred on the spot position.
                             Rectangle sqrRect = new Rectangle(spotPosPix.X - (maxSpotSizePix / 2), spotPosPix.Y - (maxSpotSizePix / 2), maxSpotSizePix, maxSpotSizePix);
@@ -225,7 +226,7 @@ namespace CYVELIA.SVReader.Utils.Grid
                         }
                         break;
                     // Any unknown shape type is drawn like a circle with a square border.
-                    case ShapeType.CIRCLE_WITH_SQUARE_BORDER:
+                    case ShapeType.CIRCLE:
                     default:
                         {
                             //draw max size
