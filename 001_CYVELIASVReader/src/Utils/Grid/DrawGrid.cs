@@ -10,6 +10,7 @@ using CYVELIA.LORROLIO;
 using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.SVLib;
 using System.Collections.Generic;
+using CYVELIA.SVReader.Modes;
 
 namespace CYVELIA.SVReader.Utils.Grid
 {
@@ -181,7 +182,7 @@ namespace CYVELIA.SVReader.Utils.Grid
 
                 switch (SpotShape)
                 {
-                    case ShapeType.CIRCLE:
+                    case ShapeType.OUTLINE:
                         {
                             //draw full size circle
                             if (spotFound)
@@ -225,7 +226,7 @@ namespace CYVELIA.SVReader.Utils.Grid
                         }
                         break;
                     // Any unknown shape type is drawn like a circle with a square border.
-                    case ShapeType.OUTLINE:
+                    case ShapeType.CIRCLE:
                     default:
                         {
                             //draw max size
