@@ -5,8 +5,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using CYVELIA.ArrayReaderImaging;
-using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.ArrayReaderImaging.Algo;
+using CYVELIA.ArrayReaderImaging.MicroArray;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader.Experiment;
@@ -239,7 +239,7 @@ namespace CYVELIA.SVReader.Modes {
 
           switch (SpotShape)
           {
-            case MicroArrayRefPattern2.ShapeType.CIRCLE:
+            case MicroArrayRefPattern2.ShapeType.OUTLINE:
               if (spotFound)
               {
                 var points = new Point[spotContour.Count];
@@ -273,7 +273,7 @@ namespace CYVELIA.SVReader.Modes {
               srcImage.AddGOORect(minRect, spotFrameColor, 0, Color.Transparent);
               break;
             default:
-              // MicroArrayRefPattern2.ShapeType.Circle
+              // MicroArrayRefPattern2.ShapeType.CIRCLE
 
               // paint max diameter first, so that the min. will be painted over
               srcImage.AddGOOCircle(spotPosPix, (uint)maxSpotSizePix / 2, Color.DarkRed, 1, Color.Transparent);
