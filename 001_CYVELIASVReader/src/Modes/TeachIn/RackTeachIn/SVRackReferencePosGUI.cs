@@ -150,8 +150,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         public SVRackReferencePosGUI()
         {
             InitializeComponent();
-            _imageDisplay.MouseLBtnMode = SVImageDisplayControl.eMouseLBtnMode.mlbDrawGOO;
-            _imageDisplay.MouseRBtnMode = SVImageDisplayControl.eMouseRBtnMode.Off;
+            _imageDisplay.MouseLBtnMode = SVImageDisplayControl.eMouseLBtnMode.NONE;
+            _imageDisplay.MouseRBtnMode = SVImageDisplayControl.eMouseRBtnMode.NONE;
             
             Utils.Utils.SetupImageDisplay(_imageDisplay);
             _image = CSVImageFactory.Create();
@@ -179,7 +179,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
 
             // Intensity is hidden in every property grid showing RackAcquisitionConfig for
             // partial-service users. SetBrowsable acts on the type, not on this instance.
-            bool enableIntensity = Globals.SysConfig.UserRights != eUserRights.PartialService;
+            bool enableIntensity = Globals.SysConfig.UserRights != eUserRights.NORMAL_USER;
             WinFormsControls.Utils.SetBrowsable(typeof(RackAcquisitionConfig), "Intensity", enableIntensity);
             _lineProgressBarPanel.ProgressBar.Minimum = 0;
             _lineProgressBarPanel.ProgressBar.Maximum = 1000;
@@ -268,7 +268,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                 _xyTravelPadControl.UpdateDisplayPosition();
             }
 
-            if (axis == AxesControl.eAxis.ptAxesZ)
+            if (axis == AxesControl.eAxis.Z)
             {
                 _txtAxisZPosMm.Text = positionMm.ToString("0.00");
             }
@@ -281,9 +281,9 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         }
 
         #region tray open/close events
-        public event TrayActionHandler OnTrayOpened;
+        public event DialogForms.TrayActionHandler OnTrayOpened;
 
-        public event TrayActionHandler OnTrayClosed;
+        public event DialogForms.TrayActionHandler OnTrayClosed;
 
         #endregion
 
@@ -335,7 +335,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                     if (tempName.GetHandle() > 0 && !tempName.IsEmpty())
                     {
                         // do not display normal image in service mode by default
-                        if (Globals.SysConfig.UserRights == eUserRights.FullService ||
+                        if (Globals.SysConfig.UserRights == eUserRights.ADMIN ||
                             referenceName == ImageTypes.PREPROCESSED.ToString())
                         {
                             _cboImageToDisp.Items.Add(referenceName);
@@ -444,7 +444,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             if (OnPositionChanged != null)
             {
                 SetAxisBusyStatus(true);
-                OnPositionChanged(this, new PositionChangedEventArgs(AxesControl.eAxis.ptAxesZ, relMoveMm, ePosMode.Rel));
+                OnPositionChanged(this, new PositionChangedEventArgs(AxesControl.eAxis.Z, relMoveMm, ePosMode.Rel));
             }
         }
 
@@ -456,7 +456,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             if (OnPositionChanged != null)
             {
                 SetAxisBusyStatus(true);
-                OnPositionChanged(this, new PositionChangedEventArgs(AxesControl.eAxis.ptAxesZ, relMoveMm, ePosMode.Rel));
+                OnPositionChanged(this, new PositionChangedEventArgs(AxesControl.eAxis.Z, relMoveMm, ePosMode.Rel));
             }
         }
 
@@ -515,29 +515,23 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             try
             {
                 // Illumination and exposure changes go to the acquisition handler with the old
-                // value. Any other property counts as a layout change, and setting a property to
-                // its current value raises nothing.
+                // value. Any other property counts as a layout change. (The new value is not
+                // compared with OldValue: Mono's property grid hands the new value as OldValue.)
                 var illum = (args.ChangedItem.Label == "Illumination");
                 if (illum || (args.ChangedItem.Label == "ExposureTimeMs"))
                 {
                     if (OnAcquisitionConfigChanged != null)
                     {
-                        if (!args.ChangedItem.Value.Equals(args.OldValue))
-                        {
-                            OnAcquisitionConfigChanged(this, new AcquisitionConfigEventArgs(illum, args.OldValue));
-                        }
+                        OnAcquisitionConfigChanged(this, new AcquisitionConfigEventArgs(illum, args.OldValue));
                     }
                 }
                 else
                 {
                     if (OnLayoutConfigChanged != null)
                     {
-                        if (!args.ChangedItem.Value.Equals(args.OldValue))
-                        {
-                            var layoutConfig = ((RackReferencePosConfig)_propConfig.SelectedObject).LayoutConfig;
-                            layoutConfig.OffsetZMm = Convert.ToDouble(_txtAxisZPosMm.Text);
-                            OnLayoutConfigChanged(this, new LayoutConfigEventArgs(layoutConfig, _scanAreaId, _mountId));
-                        }
+                        var layoutConfig = ((RackReferencePosConfig)_propConfig.SelectedObject).LayoutConfig;
+                        layoutConfig.OffsetZMm = Convert.ToDouble(_txtAxisZPosMm.Text);
+                        OnLayoutConfigChanged(this, new LayoutConfigEventArgs(layoutConfig, _scanAreaId, _mountId));
                     }
                 }
             }
@@ -602,7 +596,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             {
                 double[] position = { args.XYPosition.X, args.XYPosition.Y };
                 OnPositionChanged(this,
-                    new PositionChangedEventArgs(AxesControl.eAxis.ptAxesRack, position, ePosMode.Abs));
+                    new PositionChangedEventArgs(AxesControl.eAxis.XY, position, ePosMode.Abs));
             }
         }
     }
