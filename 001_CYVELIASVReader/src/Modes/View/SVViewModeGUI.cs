@@ -43,6 +43,8 @@ namespace CYVELIA.SVReader.Modes.View
         public SVViewModeGUI()
         {
             InitializeComponent();
+
+            Utils.Utils.SetupImageDisplay(m_ImageDisplay);
         }
 
         private SVExperimentResult SelectedWell
@@ -361,7 +363,6 @@ namespace CYVELIA.SVReader.Modes.View
             m_ImageDisplay.MouseLBtnMode = SVImageDisplayControl.eMouseLBtnMode.NONE;
             m_ImageDisplay.MouseRBtnMode = SVImageDisplayControl.eMouseRBtnMode.CONTEXT_MENU;
             m_ImageDisplay.MouseWheelMode = SVImageDisplayControl.eMouseWheelMode.ZOOM;
-            m_ImageDisplay.OptimizationMode = SVImageDisplayControl.eOptimizationMode.LINEAR;
             m_ImageDisplay.FalseColorMode = SVImageDisplayControl.eFalseColorMode.NONE;
             m_ImageDisplay.ShowGOOs = true;
             m_ImageDisplay.ShowInfoText = true;
