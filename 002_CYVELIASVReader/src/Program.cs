@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using CYVELIA.AR.Remote.Base.Remoting;
+using CYVELIA.AR.Remote.Server;
 using CYVELIA.Lib.Logging;
+using CYVELIA.SVLib;
 using CYVELIA.SVReader.Controller;
 using CYVELIA.SVReader.Utils;
 using log4net.Appender;
@@ -44,6 +47,7 @@ namespace CYVELIA.SVReader
                 var appController = new AppController(reader, systemConfig);
                 ArrayReaderService.Start(systemConfig, reader, appConfig.RemoteControl.Interface,
                     appConfig.RemoteControl.Port, appConfig.RemoteControl.ExecutionTimeoutMs);
+                var arRemoteServer = StartARRemote(appConfig, systemConfig, reader);
 
                 var mainForm = new MainForm(reader, appController)
                 {
@@ -61,6 +65,10 @@ namespace CYVELIA.SVReader
                 reader.OnInitDoneEx += initDone;
                 mainForm.Shown += (sender, e) => reader.Start(false);
                 Application.Run(mainForm);
+                if (arRemoteServer != null)
+                {
+                    arRemoteServer.Stop();
+                }
                 return 0;
             }
             catch (Exception ex)
@@ -68,6 +76,31 @@ namespace CYVELIA.SVReader
                 SVLogger.Fatal("SVReader", ex);
                 MessageBox.Show(ex.ToString(), "SVReader");
                 return 2;
+            }
+        }
+
+        /// <summary>
+        /// The AR remote server (032 over .NET Remoting) on the address of App.svcfg's section
+        /// ARRemote; the program runs on without it when it cannot start (logged).
+        /// </summary>
+        private static RemoteServer StartARRemote(AppConfig appConfig, SystemConfig systemConfig, Controller.SVReader reader)
+        {
+            var config = new AppConfig.RemoteControlConfig(
+                new SVXMLConfigFile(Path.Combine(appConfig.ConfigPath, "App.svcfg"), "AppConfig") { XmlPath = "ARRemote" });
+            try
+            {
+                var server = new RemoteServer(new ArrayreaderRemote(reader, systemConfig),
+                    () => new ScanMode(reader, systemConfig),
+                    () => new SetupMode(systemConfig),
+                    () => new LibraryMode(systemConfig));
+                server.Start(config.Interface, config.Port);
+                SVLogger.Info(string.Format("AR remote server on {0}:{1}", config.Interface, config.Port));
+                return server;
+            }
+            catch (Exception ex)
+            {
+                SVLogger.Error(string.Format("AR remote server on {0}:{1} not started", config.Interface, config.Port), ex);
+                return null;
             }
         }
 

@@ -73,7 +73,7 @@ namespace CYVELIA.AR.Remote.Server
             {
                 try
                 {
-                    return _reader.GetInstrumentState();
+                    return (InstrumentStatus)_reader.GetInstrumentState();
                 }
                 catch (Exception e)
                 {
@@ -93,15 +93,15 @@ namespace CYVELIA.AR.Remote.Server
 
                 var versions = new Dictionary<string, string>();
                 var readerVersions = _reader.GetVersionInfo();
-                // HAL versions are included only when the reader returns versions. Add throws on a
-                // component name that appears twice across both lists.
+                // HAL versions are included only when the reader returns versions. A component
+                // that both lists name (the reader core also lists the HAL's) is listed once.
                 if (readerVersions != null)
                 {
                     foreach (var halVersion in _reader.HalDeviceControl.ReaderHal.VersionInfo)
-                        versions.Add(halVersion.Component, halVersion.Version);
+                        versions[halVersion.Component] = halVersion.Version;
 
                     foreach (var readerVersion in readerVersions)
-                        versions.Add(readerVersion.Component, readerVersion.Version);
+                        versions[readerVersion.Component] = readerVersion.Version;
                 }
 
                 return versions;

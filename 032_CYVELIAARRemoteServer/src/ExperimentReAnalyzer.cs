@@ -43,13 +43,13 @@ namespace CYVELIA.AR.Remote.Server
             // the stored results lives.
             var dataLayer = new DataLayer2(Path.Combine(_systemConfig.ResultsDestPath, scanJobId, "Parameters"), _systemConfig.ResultsDestPath);
 
-            var scanJoBResultFolder = dataLayer.ResultsDestPath + "\\" + scanJobId;
+            var scanJoBResultFolder = Path.Combine(dataLayer.ResultsDestPath, scanJobId);
             if (!Directory.Exists(scanJoBResultFolder))
             {
                 throw new Exception("Selected Scanjob not available");
             }
             
-            var xmlFile = scanJoBResultFolder + "\\" + scanJobId + ".xml";
+            var xmlFile = Path.Combine(scanJoBResultFolder, scanJobId + ".xml");
             var scanJobResult = new SVScanJobResult("", "", default(DateTime));
             scanJobResult.ReadHeaderFromXML(xmlFile);
             scanJobResult.ReadExperimentsFromXML(xmlFile);
@@ -93,8 +93,8 @@ namespace CYVELIA.AR.Remote.Server
                         onProgressCb(r.ExperimentID, percentagePerStep);
                 }
             }
-            var scanJobFolder = _systemConfig.ResultsDestPath.TrimEnd('\\') + "\\" + scanJobResult.ScanJobID + "\\";
-            var resultFile = scanJobFolder + scanJobResult.ScanJobID + ".xml";
+            var scanJobFolder = Path.Combine(_systemConfig.ResultsDestPath, scanJobResult.ScanJobID);
+            var resultFile = Path.Combine(scanJobFolder, scanJobResult.ScanJobID + ".xml");
             scanJobResult.SaveToXmlFile(resultFile);
             if (onProgressCb != null)
                 onProgressCb("", 100);
@@ -147,7 +147,7 @@ namespace CYVELIA.AR.Remote.Server
             public ReAnalysisData(DataLayer2 dataLayer, SVScanJobResult scanJobResult, SVExperimentResult expResult, string destPath)
             {
                 Experiment = new SVExperiment2();
-                var srcJobFolder = Path.Combine(destPath.TrimEnd('\\'), scanJobResult.ScanJobID);
+                var srcJobFolder = Path.Combine(destPath, scanJobResult.ScanJobID);
                 var assay = dataLayer.AssayGet(expResult.ExperimentName);
                 // Images come from files, so no camera is needed for re-analysis.
                 IImagerParams imagerParams = new FromFileImagerParams("");
@@ -171,7 +171,7 @@ namespace CYVELIA.AR.Remote.Server
                     // disposed once converted.
                     if (img.GetImageHeader().NofBitsPerChannel == 8)
                     {
-                        var grey16 = ImagingProxy.SVConversion.Grey8To16(img);
+                        var grey16 = CYVELIA.SVReader.ImagingProxy.SVConversion.Grey8To16(img);
                         SrcImages.Add(new ImagePlus(grey16, expResult[i].ImageResolutionPixPerMm, fileName));
                         img.Dispose();
                     }

@@ -8,7 +8,7 @@ using System.Diagnostics;
 using CYVELIA.AR.Remote.Base;
 using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.Utils.Mode;
-using CYVELIA.SVReader.Globals;
+using static CYVELIA.SVReader.Globals;
 using CYVELIA.AR.Remote.Base.Interfaces;
 using CYVELIA.SVReader.Controller;
 
@@ -342,12 +342,12 @@ namespace CYVELIA.AR.Remote.Server
         private void OnImageAcquired(object sender, SetupController.ImageAcquiredEvArgs e)
         {
             if (CameraImageAquiredDone != null)
-                    CameraImageAquiredDone(new AsyncStatus(e.Error), e.ImageId);
+                    CameraImageAquiredDone(new AsyncStatus(Wrap(e.Error)), e.ImageId);
         }
         private void OnError(object sender, ModeErrorEventArgs e)
         {
             if (Error != null)
-                Error(new AsyncStatus(e.Error));
+                Error(new AsyncStatus(Wrap(e.Error)));
         }
         private void OnAborted(object sender, ModeAbortedEventArgs e)
         {
@@ -358,12 +358,12 @@ namespace CYVELIA.AR.Remote.Server
         private void OnMovedXY(object sender, SetupController.MoveDoneEvArgs args)
         {
             if (StartMoveWithinScanAreaDone != null)
-                StartMoveWithinScanAreaDone(new AsyncStatus(args.Error));
+                StartMoveWithinScanAreaDone(new AsyncStatus(Wrap(args.Error)));
         }
         private void OnMovedZ(object sender, SetupController.MoveDoneEvArgs args)
         {
             if (StartMoveZDone != null)
-                StartMoveZDone(new AsyncStatus(args.Error));
+                StartMoveZDone(new AsyncStatus(Wrap(args.Error)));
         }
         /// <summary>
         /// Well moves are reported as StartMoveToScanAreaDone.
@@ -371,7 +371,7 @@ namespace CYVELIA.AR.Remote.Server
         private void OnMovedWell(object sender, SetupController.MoveDoneEvArgs args)
         {
             if (StartMoveToScanAreaDone != null)
-                StartMoveToScanAreaDone(new AsyncStatus(args.Error));
+                StartMoveToScanAreaDone(new AsyncStatus(Wrap(args.Error)));
         }
 
         /// <summary>

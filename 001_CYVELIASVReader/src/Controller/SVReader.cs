@@ -93,6 +93,9 @@ namespace CYVELIA.SVReader.Controller
             {
                 SetState(DeviceController.DeviceState.Uninitialized, InstrumentState.NotInitialized);
                 done.Set();
+                // A waiting caller (Close, the AR remote's init and shutdown) sees the end itself;
+                // the completion events end the program (MainForm closes on OnShutdownCompleted).
+                if (wait) return;
                 ShutdownCompletedHandlerEx handlerEx = OnShutdownCompletedEx;
                 if (handlerEx != null) handlerEx(err);
                 ShutdownCompletedHandler handler = OnShutdownCompleted;

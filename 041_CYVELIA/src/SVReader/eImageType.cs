@@ -13,6 +13,11 @@ namespace CYVELIA.SVReader
         /// <summary>
         /// microarray image
         /// </summary>
-        Microarray
+        Microarray,
+
+        /// <summary>
+        /// stored source image of a re-analysed result (032 ExperimentReAnalyzer)
+        /// </summary>
+        Original
     }
 }
