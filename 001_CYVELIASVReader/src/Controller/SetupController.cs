@@ -32,7 +32,7 @@ namespace CYVELIA.SVReader.Controller
             public Exception Error { get; set; }
         }
 
-        private const int NofKeptImages = 4;
+        private const int NofKeptImages = 16;
         private const string UploadedRackName = "Uploaded";
 
         private readonly SystemConfig _systemConfig;
@@ -236,13 +236,12 @@ namespace CYVELIA.SVReader.Controller
         }
 
         /// <summary>
-        /// Takes effect at once on a running live camera.
+        /// Takes effect at once on a running live camera; a time outside the camera's range takes
+        /// the nearest limit.
         /// </summary>
         public void SetExposureTime(float exposureTimeMs)
         {
-            if (exposureTimeMs < ExposureTimeRangeMinMs || exposureTimeMs > ExposureTimeRangeMaxMs)
-                throw new ArgumentOutOfRangeException("exposureTimeMs", exposureTimeMs, "Exposure time out of range");
-            _exposureTimeMs = exposureTimeMs;
+            _exposureTimeMs = Math.Max(ExposureTimeRangeMinMs, Math.Min(ExposureTimeRangeMaxMs, exposureTimeMs));
             if (_cameraRunning)
                 Sensor.SetIllumination(_exposureTimeMs, Illuminations());
         }
