@@ -208,11 +208,11 @@ namespace CYVELIA.Tests
                     client.Execute(Protocol.CmdId.LoadSample);
                     next(Protocol.CmdId.SampleLoaded);
 
-                    // A scan cannot run yet: it ends at once with its error (MethodDone with an
-                    // exception, after the error event).
+                    // A method whose scan job was never uploaded ends at once with its error
+                    // (MethodDone with an exception, after the error event).
                     client.Execute(Protocol.CmdId.StartMethod, Serialize("m1", false));
                     next(Protocol.CmdId.Error);
-                    Assert.That(Read<Exception>(next(Protocol.CmdId.MethodDone), 2).Single().Message, Does.Contain("not available"));
+                    Assert.That(Read<Exception>(next(Protocol.CmdId.MethodDone), 2).Single().Message, Does.Contain("Scan job 'Remote' not found"));
 
                     Assert.That(() => client.Execute(Protocol.CmdId.ProtocolVersion), Throws.Exception.With.Message.EqualTo("NAK"));
                     Assert.That(() => client.Execute((Protocol.CmdId)0x50), Throws.Exception.With.Message.EqualTo("NAK"));
