@@ -47,7 +47,9 @@ namespace CYVELIA.SVReader
                 var appController = new AppController(reader, systemConfig);
                 ArrayReaderService.Start(systemConfig, reader, appConfig.RemoteControl.Interface,
                     appConfig.RemoteControl.Port, appConfig.RemoteControl.ExecutionTimeoutMs);
-                var arRemoteServer = StartARRemote(appConfig, systemConfig, reader);
+                var arRemote = new AppConfig.RemoteControlConfig(
+                    new SVXMLConfigFile(Path.Combine(appConfig.ConfigPath, "App.svcfg"), "AppConfig") { XmlPath = "ARRemote" });
+                var arRemoteServer = StartARRemote(arRemote.Interface, arRemote.Port, systemConfig, reader);
 
                 var mainForm = new MainForm(reader, appController)
                 {
@@ -80,26 +82,24 @@ namespace CYVELIA.SVReader
         }
 
         /// <summary>
-        /// The AR remote server (032 over .NET Remoting) on the address of App.svcfg's section
-        /// ARRemote; the program runs on without it when it cannot start (logged).
+        /// The AR remote server (032 over .NET Remoting) on ip:port (App.svcfg's section ARRemote);
+        /// the program runs on without it when it cannot start (logged).
         /// </summary>
-        private static RemoteServer StartARRemote(AppConfig appConfig, SystemConfig systemConfig, Controller.SVReader reader)
+        internal static RemoteServer StartARRemote(string ip, int port, SystemConfig systemConfig, Controller.SVReader reader)
         {
-            var config = new AppConfig.RemoteControlConfig(
-                new SVXMLConfigFile(Path.Combine(appConfig.ConfigPath, "App.svcfg"), "AppConfig") { XmlPath = "ARRemote" });
             try
             {
                 var server = new RemoteServer(new ArrayreaderRemote(reader, systemConfig),
                     () => new ScanMode(reader, systemConfig),
                     () => new SetupMode(systemConfig),
                     () => new LibraryMode(systemConfig));
-                server.Start(config.Interface, config.Port);
-                SVLogger.Info(string.Format("AR remote server on {0}:{1}", config.Interface, config.Port));
+                server.Start(ip, port);
+                SVLogger.Info(string.Format("AR remote server on {0}:{1}", ip, port));
                 return server;
             }
             catch (Exception ex)
             {
-                SVLogger.Error(string.Format("AR remote server on {0}:{1} not started", config.Interface, config.Port), ex);
+                SVLogger.Error(string.Format("AR remote server on {0}:{1} not started", ip, port), ex);
                 return null;
             }
         }
