@@ -80,6 +80,8 @@ namespace CYVELIA.AR.Remote.Server
                 using (var result = new RemoteScanJob(resultId, _systemConfig))
                 {
                     result.Cleanup();
+                    // Cleanup leaves the job folder, which would still be listed as a result.
+                    CYVELIA.SVReader.DataLayer.DataLayer2.RemoveDirectoryRecursive(result.DestFolder);
                 }
             }
             catch (Exception e)
@@ -180,6 +182,8 @@ namespace CYVELIA.AR.Remote.Server
             {
                 // Each start replaces the source that AbortReAnalysis cancels.
                 _asyncCancellation = new CancellationTokenSource();
+                // The task keeps its token, the source may be disposed by an abort meanwhile.
+                var token = _asyncCancellation.Token;
                 // Passing the token means a cancellation made before the task begins keeps the
                 // task from running, so no callback is made.
                 Task.Factory.StartNew(() =>
@@ -191,7 +195,7 @@ namespace CYVELIA.AR.Remote.Server
                                                   reanalyzer.DoReanalyze(
                                                       resultId,
                                                       assayName,
-                                                      _asyncCancellation.Token,
+                                                      token,
                                                       (wellId, progress) =>
                                                           {
                                                               // Runs on the worker thread, once per progress
@@ -215,7 +219,7 @@ namespace CYVELIA.AR.Remote.Server
                                                           new ReanalyzeResult
                                                               {WellId = "", Progress = 0, Status = new AsyncStatus(e.Message)});
                                               }
-                                          }, _asyncCancellation.Token);
+                                          }, token);
             }
             catch (AggregateException ae)
             {
@@ -241,6 +245,7 @@ namespace CYVELIA.AR.Remote.Server
                 _asyncCancellation.Cancel();
             if (_asyncCancellation != null)
                 _asyncCancellation.Dispose();
+            _asyncCancellation = null;
         }
     }
 }

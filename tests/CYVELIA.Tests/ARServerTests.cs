@@ -104,6 +104,8 @@ namespace CYVELIA.Tests
 
                 var library = client.StartMode<ILibraryMode>();
                 CollectionAssert.Contains(library.QueryScanjobResultIds.ToArray(), "RJ_1");
+                library.DeleteScanjobResult("RJ_1");
+                CollectionAssert.DoesNotContain(library.QueryScanjobResultIds.ToArray(), "RJ_1");
                 client.StopMode();
             });
         }
