@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using CYVELIA.AR.Remote.Base.Remoting;
+using CYVELIA.AR.Remote.Server;
 using CYVELIA.Lib.Logging;
+using CYVELIA.SVLib;
 using CYVELIA.SVReader.Controller;
 using CYVELIA.SVReader.Utils;
 using log4net.Appender;
@@ -44,6 +47,9 @@ namespace CYVELIA.SVReader
                 var appController = new AppController(reader, systemConfig);
                 ArrayReaderService.Start(systemConfig, reader, appConfig.RemoteControl.Interface,
                     appConfig.RemoteControl.Port, appConfig.RemoteControl.ExecutionTimeoutMs);
+                var arRemote = new AppConfig.RemoteControlConfig(
+                    new SVXMLConfigFile(Path.Combine(appConfig.ConfigPath, "App.svcfg"), "AppConfig") { XmlPath = "ARRemote" });
+                var arRemoteServer = StartARRemote(arRemote.Interface, arRemote.Port, systemConfig, reader);
 
                 var mainForm = new MainForm(reader, appController)
                 {
@@ -61,6 +67,10 @@ namespace CYVELIA.SVReader
                 reader.OnInitDoneEx += initDone;
                 mainForm.Shown += (sender, e) => reader.Start(false);
                 Application.Run(mainForm);
+                if (arRemoteServer != null)
+                {
+                    arRemoteServer.Stop();
+                }
                 return 0;
             }
             catch (Exception ex)
@@ -68,6 +78,29 @@ namespace CYVELIA.SVReader
                 SVLogger.Fatal("SVReader", ex);
                 MessageBox.Show(ex.ToString(), "SVReader");
                 return 2;
+            }
+        }
+
+        /// <summary>
+        /// The AR remote server (032 over .NET Remoting) on ip:port (App.svcfg's section ARRemote);
+        /// the program runs on without it when it cannot start (logged).
+        /// </summary>
+        internal static RemoteServer StartARRemote(string ip, int port, SystemConfig systemConfig, Controller.SVReader reader)
+        {
+            try
+            {
+                var server = new RemoteServer(new ArrayreaderRemote(reader, systemConfig),
+                    () => new ScanMode(reader, systemConfig),
+                    () => new SetupMode(systemConfig),
+                    () => new LibraryMode(systemConfig));
+                server.Start(ip, port);
+                SVLogger.Info(string.Format("AR remote server on {0}:{1}", ip, port));
+                return server;
+            }
+            catch (Exception ex)
+            {
+                SVLogger.Error(string.Format("AR remote server on {0}:{1} not started", ip, port), ex);
+                return null;
             }
         }
 
