@@ -396,9 +396,18 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             _assayCreated = !_dataLayer.AssayExists(fileResult.AssayName);
             if (_assayCreated)
             {
-                // a new assay: its folder with the settings of a default channel
+                // a new assay: its folder with the settings of the reader's default channel (the
+                // settings need a micro array file, which only a copied assay brings along)
                 Directory.CreateDirectory(assay.Folder);
-                new SVExperimentConfig(assay, true).Save();
+                try
+                {
+                    new SVExperimentConfig(assay, true).Save();
+                }
+                catch
+                {
+                    _dataLayer.AssayDelete(assay.Name);
+                    throw;
+                }
             }
             else
             {
