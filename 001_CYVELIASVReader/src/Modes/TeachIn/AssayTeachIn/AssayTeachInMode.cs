@@ -84,7 +84,11 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
 
         public void DeInit()
         {
-            ClosePage();
+            // the controller calls this on its own thread; the pages belong to the GUI thread
+            if (_wizard != null && !_wizard.IsDisposed)
+            {
+                _wizard.InvokeIfRequired(ClosePage);
+            }
             DeInitImager();
             FromFileOrOtherImager.DeleteTemporaryFiles(ImageCacheFolder);
             DeleteBackup();
