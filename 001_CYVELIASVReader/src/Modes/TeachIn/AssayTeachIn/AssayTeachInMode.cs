@@ -84,7 +84,11 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
 
         public void DeInit()
         {
-            ClosePage();
+            // the controller calls this on its own thread; the pages belong to the GUI thread
+            if (_wizard != null && !_wizard.IsDisposed)
+            {
+                _wizard.InvokeIfRequired(ClosePage);
+            }
             DeInitImager();
             FromFileOrOtherImager.DeleteTemporaryFiles(ImageCacheFolder);
             DeleteBackup();
@@ -396,9 +400,18 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             _assayCreated = !_dataLayer.AssayExists(fileResult.AssayName);
             if (_assayCreated)
             {
-                // a new assay: its folder with the settings of a default channel
+                // a new assay: its folder with the settings of the reader's default channel (the
+                // settings need a micro array file, which only a copied assay brings along)
                 Directory.CreateDirectory(assay.Folder);
-                new SVExperimentConfig(assay, true).Save();
+                try
+                {
+                    new SVExperimentConfig(assay, true).Save();
+                }
+                catch
+                {
+                    _dataLayer.AssayDelete(assay.Name);
+                    throw;
+                }
             }
             else
             {
