@@ -66,20 +66,7 @@ namespace CYVELIA.SVReader
                     m_image.Create(filename);
                     m_imageId = imageID;
                 }
-                using (CSVImageROI roi = m_image.GetROI((uint)offsetX, (uint)offsetY, (uint)width, (uint)height))
-                {
-                    int pixelBytes = (int)roi.GetNextPixelBytes();
-                    int lineBytes = (int)roi.GetNextLineBytes();
-                    int rowBytes = (int)roi.GetWidth() * pixelBytes;
-                    var data = new byte[rowBytes * (int)roi.GetHeight()];
-                    unsafe
-                    {
-                        byte* src = roi.GetReadAccess();
-                        for (int y = 0; y < (int)roi.GetHeight(); y++)
-                            System.Runtime.InteropServices.Marshal.Copy((IntPtr)(src + (long)y * lineBytes), data, y * rowBytes, rowBytes);
-                    }
-                    return data;
-                }
+                return CYVELIA.AR.Remote.Server.RemoteScanJob.GetRawData(m_image, (uint)offsetX, (uint)offsetY, (uint)width, (uint)height);
             }
             finally
             {
