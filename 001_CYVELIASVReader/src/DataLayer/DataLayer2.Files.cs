@@ -278,7 +278,11 @@ namespace CYVELIA.SVReader.DataLayer
             CopyFolder(source.Folder, AssayGet(newName).Folder, name + AssayExtension, newName + AssayExtension);
         }
 
-        private static void CopyFolder(string source, string dest, string renameFrom, string renameTo)
+        /// <summary>
+        /// Copies a folder with its subfolders; a file named renameFrom (top level only) is copied
+        /// as renameTo.
+        /// </summary>
+        internal static void CopyFolder(string source, string dest, string renameFrom, string renameTo)
         {
             Directory.CreateDirectory(dest);
             foreach (string file in Directory.GetFiles(source))

@@ -416,7 +416,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             else
             {
                 _backupFolder = Path.Combine(Path.GetTempPath(), "SVReader.AssayBackup." + Guid.NewGuid().ToString("N"));
-                CopyFolder(assay.Folder, _backupFolder);
+                DataLayer2.CopyFolder(assay.Folder, _backupFolder, null, null);
             }
             _assay = assay;
         }
@@ -444,7 +444,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             else if (_backupFolder != null && Directory.Exists(_backupFolder))
             {
                 _dataLayer.AssayDelete(_assay.Name);
-                CopyFolder(_backupFolder, _assay.Folder);
+                DataLayer2.CopyFolder(_backupFolder, _assay.Folder, null, null);
             }
             DeleteBackup();
             _assay = null;
@@ -457,19 +457,6 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
                 Directory.Delete(_backupFolder, true);
             }
             _backupFolder = null;
-        }
-
-        private static void CopyFolder(string source, string dest)
-        {
-            Directory.CreateDirectory(dest);
-            foreach (string file in Directory.GetFiles(source))
-            {
-                File.Copy(file, Path.Combine(dest, Path.GetFileName(file)), true);
-            }
-            foreach (string dir in Directory.GetDirectories(source))
-            {
-                CopyFolder(dir, Path.Combine(dest, Path.GetFileName(dir)));
-            }
         }
 
         #endregion
