@@ -38,7 +38,7 @@ namespace CYVELIA.AR.Remote.Base.Remoting
         private readonly RemoteEvent<Action<AsyncStatus>> _unloadDone, _loadDone, _initDone, _shutdownDone;
         private readonly object _modeLock = new object();
         private IModeRemote _mode;
-        private MarshalByRefObject _modeFacade;
+        private ModeFacade _modeFacade;
         private TcpChannel _channel;
 
         public RemoteServer(IArrayreaderRemote reader, Func<IScanModeRemote> scanMode,
@@ -145,7 +145,7 @@ namespace CYVELIA.AR.Remote.Base.Remoting
                     _modeFacade = new SetupModeFacade((ISetupModeRemote) mode, _relay);
                 else
                     _modeFacade = new LibraryModeFacade((ILibraryModeRemote) mode, _relay);
-                return (IModeRemote) _modeFacade;
+                return _modeFacade;
             }
         }
 
@@ -161,7 +161,7 @@ namespace CYVELIA.AR.Remote.Base.Remoting
                 _modeFacade = null;
                 try
                 {
-                    ((IDisposable) facade).Dispose();
+                    facade.Dispose();
                     RemotingServices.Disconnect(facade);
                     mode.Stop();
                 }
