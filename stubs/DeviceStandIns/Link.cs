@@ -75,13 +75,11 @@ namespace DeviceStandIns
             }
             public override void Write(byte[] buffer, int offset, int count)
             {
-                byte[] tmp = new byte[count];
-                Buffer.BlockCopy(buffer, offset, tmp, 0, count);
                 int done = 0;
                 while (done < count)
                 {
                     byte[] rest = new byte[count - done];
-                    Buffer.BlockCopy(tmp, done, rest, 0, rest.Length);
+                    Buffer.BlockCopy(buffer, offset + done, rest, 0, rest.Length);
                     int n = write(m_fd, rest, (IntPtr)rest.Length).ToInt32();
                     if (n < 0)
                         throw new IOException("pty write failed");
