@@ -46,13 +46,10 @@ namespace SevenZip
 
     public class SevenZipCompressor
     {
-        /// <summary>No native engine is loaded: the path is only kept.</summary>
+        /// <summary>No native engine is loaded: the path is not used.</summary>
         public static void SetLibraryPath(string libraryPath)
         {
-            LibraryPath = libraryPath;
         }
-
-        internal static string LibraryPath { get; private set; }
 
         public OutArchiveFormat ArchiveFormat { get; set; } = OutArchiveFormat.SevenZip;
         public CompressionMode CompressionMode { get; set; } = CompressionMode.Create;
