@@ -1,5 +1,5 @@
-// Stand-in for SevenZipSharp (namespace SevenZip), which no registry serves and which needs
-// Windows' native 7z.dll. It holds only the members that 035 SVZipFile and 001 BackupScanjob call
+// Stand-in for SevenZipSharp (namespace SevenZip): no registry serves it under that name (its fork
+// SharpSevenZip has another namespace), and both need the native 7z library, which is not here. It holds only the members that 035 SVZipFile and 001 BackupScanjob call
 // and hands the work to SharpZipLib: zip archives only, optional password (ZipCrypto), create and
 // append mode.
 using System;
