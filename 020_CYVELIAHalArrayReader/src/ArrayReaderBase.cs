@@ -475,7 +475,7 @@ namespace CYVELIA.Hal.ArrayReader
 		{
 			ITransportLayer comPort = null;
 
-			if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.VirtualAxes || ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.VirtualAxes)
+			if (ArrayReaderModelInfo.HalMode == EArrayReaderHALMode.VirtualAxes)
 			{
 				AxesControl = new SVVirtualAxesControl();
 			}
@@ -781,7 +781,7 @@ namespace CYVELIA.Hal.ArrayReader
 				new AxesControlConfig.AxisConfig(axesCal.MmToFullStepFactor[2], axesCal.RefOffsetMm[2], 14),
 			};
 
-			var useTmcAxesControl = (ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.ExternalAxes && ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.ExternalAxes &&
+			var useTmcAxesControl = (ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.ExternalAxes &&
 				ArrayReaderModelInfo.HalMode != EArrayReaderHALMode.VirtualCamAndExternalAxes);
 
 			if (useTmcAxesControl)
