@@ -169,7 +169,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 
             var resX = idx.Select(i => candidates[bestPairs[i]].X - transform(refPoints[i]).X).ToArray();
             var resY = idx.Select(i => candidates[bestPairs[i]].Y - transform(refPoints[i]).Y).ToArray();
-            double std = StdDev(resX) + StdDev(resY);
+            double std = SVStatistics.StdDev(resX) + SVStatistics.StdDev(resY);
 
             SVVec2D first = transform(refPoints[0]);
             result.Angle = -NormDeg(angle);
@@ -223,12 +223,6 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             while (deg <= -180)
                 deg += 360;
             return deg;
-        }
-
-        private static double StdDev(double[] values)
-        {
-            double mean = values.Average();
-            return Math.Sqrt(values.Sum(v => (v - mean) * (v - mean)) / values.Length);
         }
     }
 }
