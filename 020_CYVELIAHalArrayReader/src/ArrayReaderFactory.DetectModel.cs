@@ -70,9 +70,7 @@ namespace CYVELIA.Hal.ArrayReader
 
                 modelInfo.Model = ModelFromCalibration(modelInfo.CalibDataPath);
 
-                bool virtualCamera = halMode == EArrayReaderHALMode.Virtual ||
-                    halMode == EArrayReaderHALMode.VirtualCamAndVirtualAxes || halMode == EArrayReaderHALMode.VirtualCamAndExternalAxes;
-                if (!virtualCamera && modelInfo.Model != ArrayReaderModelInfo.eSupportedModels.SVAR07)
+                if (!IsVirtualCamera(halMode) && modelInfo.Model != ArrayReaderModelInfo.eSupportedModels.SVAR07)
                 {
                     // A ClairReflex is told only by its calibration; Clair and Flair by the camera.
                     ModelDetectionResult camera = Helpers.DetectModel();
@@ -89,6 +87,15 @@ namespace CYVELIA.Hal.ArrayReader
             }
 
             return modelInfo;
+        }
+
+        /// <summary>
+        /// The modes with a simulated camera (and virtual or external axes).
+        /// </summary>
+        private static bool IsVirtualCamera(EArrayReaderHALMode halMode)
+        {
+            return halMode == EArrayReaderHALMode.Virtual ||
+                halMode == EArrayReaderHALMode.VirtualCamAndVirtualAxes || halMode == EArrayReaderHALMode.VirtualCamAndExternalAxes;
         }
 
         /// <summary>

@@ -40,9 +40,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             // The virtual modes (with virtual or external axes) give simulated readers and return
             // early; every other mode builds the hardware reader.
-            if (halMode == EArrayReaderHALMode.Virtual || 
-                halMode == EArrayReaderHALMode.VirtualCamAndVirtualAxes ||
-                halMode == EArrayReaderHALMode.VirtualCamAndExternalAxes)
+            if (IsVirtualCamera(halMode))
             {
                 switch (modelInfo.Model)
                 {
