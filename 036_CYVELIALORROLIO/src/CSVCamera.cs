@@ -312,16 +312,9 @@ namespace CYVELIA.LORROLIO
 		{
             get
             {
-                if (!IsOpen())
-                {
-                    throw new CSVException(E_CAM_NOT_OPENED, CSVUtils.FormatErrorString(E_CAM_NOT_OPENED));
-                }
+                CheckOpen();
                 eSVTriggerModes mode;
-                int lErrorRes = Module1.SVCAM_GetTriggerMode(m_hCamera, out mode);
-                if (lErrorRes != SVSTATUS_NO_ERROR)
-                {
-                    throw new CSVException(lErrorRes, CSVUtils.FormatErrorString(lErrorRes));
-                }
+                Check(Module1.SVCAM_GetTriggerMode(m_hCamera, out mode));
                 switch (mode)
                 {
                     case eSVTriggerModes.SV_EXTERN:
