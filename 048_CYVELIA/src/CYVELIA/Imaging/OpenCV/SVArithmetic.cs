@@ -10,7 +10,7 @@ namespace CYVELIA.Imaging.OpenCV {
     /// </summary> <!-- SVArithmetic -->
     public partial class SVArithmetic : IDisposable
     {
-        private const int OP_ADD = 0, OP_SUB = 1, OP_AND = 2;
+        internal const int OP_ADD = 0, OP_SUB = 1, OP_AND = 2;
 
         /// <summary> <!-- Add -->
         /// dst = src + value

@@ -24,7 +24,7 @@ namespace CYVELIA.Imaging.OpenCV
             {
                 masked.Create(RoiSrc.GetWidth(), RoiSrc.GetHeight(), RoiSrc.GetNofBitsPerChannel(), RoiSrc.GetNofChannels(), false);
                 SvCv.SvImg src = SvCv.From(RoiSrc), mask = SvCv.From(ImgMask), dst = SvCv.From(masked);
-                SvCv.Check(SvCv.svcv_arith(2, ref src, ref mask, ref dst, 1));
+                SvCv.Check(SvCv.svcv_arith(SVArithmetic.OP_AND, ref src, ref mask, ref dst, 1));
                 return Label(masked.GetROI(), uiMinArea, uint.MaxValue);
             }
         }

@@ -44,7 +44,7 @@ namespace CYVELIA.Imaging.OpenCV
                 if (ImgMask != null)
                 {
                     SvCv.SvImg mask = SvCv.From(ImgMask);
-                    SvCv.Check(SvCv.svcv_arith(2, ref dst, ref mask, ref dst, 1));
+                    SvCv.Check(SvCv.svcv_arith(SVArithmetic.OP_AND, ref dst, ref mask, ref dst, 1));
                 }
             }
         }
