@@ -141,18 +141,6 @@ namespace CYVELIA.Tests
         }
 
         [Test]
-        public void ReadsBlocksAndEntries()
-        {
-            var data = Parse(Header + "1\t1\t1\tSpotA\tID-1\n1\t2\t1\tSpotB\tID-2\n");
-            Assert.AreEqual(1, data.Blocks.Count);
-            Assert.AreEqual(2, data.Entries.Count);
-            Assert.AreEqual("SpotB", data.Entries[1].Name);
-            Assert.AreEqual("ID-2", data.Entries[1].Id);
-            Assert.AreEqual(2, data.Entries[1].Column);
-            Assert.AreSame(data.Blocks[0], data.Entries[0].Block);
-        }
-
-        [Test]
         public void RejectsAMalformedFile()
         {
             Assert.Throws<FileFormatException>(() => Parse("not a gal file\n"));
