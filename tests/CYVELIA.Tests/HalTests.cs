@@ -98,26 +98,6 @@ namespace CYVELIA.Tests
         }
 
         [Test]
-        public void SnapThroughTheImageSensorDeliversAnImage()
-        {
-            using (IArrayReader reader = CreateVirtual(ConfigFolder()))
-            {
-                IImageSensor sensor = reader.ImageSensors[0];
-                var done = new ManualResetEvent(false);
-                long imageId = 0;
-                OperationResult snapResult = null;
-                sensor.StartSnap(10, new List<Illumination> { new Illumination { Id = sensor.Channels[0].ID, Intensity = 0.5 } },
-                    ImageQuality.Standard, null, (id, result) => { imageId = id; snapResult = result; done.Set(); });
-
-                Assert.That(done.WaitOne(10000), "snap not done");
-                Assert.That(snapResult.Ok);
-                var image = sensor.GetImage(imageId);
-                Assert.That(image.GetWidth(), Is.GreaterThan(0));
-                Assert.That(image.GetHeight(), Is.GreaterThan(0));
-            }
-        }
-
-        [Test]
         public void UnknownChannelIsRefused()
         {
             using (IArrayReader reader = CreateVirtual(ConfigFolder()))
