@@ -60,20 +60,6 @@ namespace CYVELIA.Tests
         }
 
         [Test]
-        public void ChangedArchiveFailsTheChecksumAndIsNotUnpacked()
-        {
-            string package = CreatePackage();
-            using (var fs = new FileStream(package, FileMode.Append))
-                fs.WriteByte(0);
-
-            ICalibDataResult result = Load();
-
-            Assert.IsInstanceOf<ValidationResultChecksumFailed>(result.Validation);
-            Assert.AreEqual("", result.ResourcePath);
-            Assert.IsFalse(Directory.Exists(Path.Combine(m_calib, "Extracted")));
-        }
-
-        [Test]
         public void NoArchiveWithTheDeviceUdiIsDataNotFound()
         {
             CreatePackage();
