@@ -52,18 +52,20 @@ namespace CYVELIA.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(dest));
                 File.Copy(file, dest);
             }
-            m_reader = ArrayReaderFactory.Create(m_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
         }
 
         [TearDown]
         public void TearDown()
         {
-            m_reader.Dispose();
+            if (m_reader != null)
+                m_reader.Dispose();
+            m_reader = null;
             Directory.Delete(m_root, true);
         }
 
         private IImager CreateImager(RectangleF areaMm, List<Exception> errors)
         {
+            m_reader = ArrayReaderFactory.Create(m_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
             var mount = new PlateHolderMount(1, new RectangleF(10, 10, 80, 30), new AlgoRotateConfig());
             var scanArea = new RackScanArea("A1", mount, areaMm, new AlgoFlipConfig(), 0, false, RackLayout.AreaTypeEnum.Rectangle);
             var channels = new List<IChannelConfig>
