@@ -39,13 +39,7 @@ namespace CYVELIA.Tests
         public void SetUp()
         {
             _root = Path.Combine(Path.GetTempPath(), "arservertests_" + Guid.NewGuid().ToString("N"));
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(_root, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(_root);
             // the virtual camera serves the shipped example slide
             string devices = Path.Combine(_root, "LorrolioDevices.xml");
             File.WriteAllText(devices, "<Devices><Device Label=\"VirtualCamera1\" Type=\"VIRTUAL\" ID=\"VIRTUAL_VirtualCamera1\" ScanAddress=\"" +

@@ -44,13 +44,7 @@ namespace CYVELIA.Tests
         /// </summary>
         private string ConfigFolder(int? productId = null)
         {
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(m_root, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(m_root);
             string calib = Path.Combine(m_root, "Calibration");
             if (productId != null)
             {

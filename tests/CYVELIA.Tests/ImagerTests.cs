@@ -45,13 +45,7 @@ namespace CYVELIA.Tests
         public void SetUp()
         {
             m_root = Path.Combine(Path.GetTempPath(), "imagertests_" + Guid.NewGuid().ToString("N"));
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(m_root, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(m_root);
         }
 
         [TearDown]

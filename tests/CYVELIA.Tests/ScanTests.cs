@@ -30,13 +30,7 @@ namespace CYVELIA.Tests
         public void SetUp()
         {
             _root = Path.Combine(Path.GetTempPath(), "scantests_" + Guid.NewGuid().ToString("N"));
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(_root, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(_root);
         }
 
         [TearDown]

@@ -167,13 +167,7 @@ namespace CYVELIA.Tests
         {
             const string ccm = "TMCTEST01";
             string root = Path.Combine(Path.GetTempPath(), "tmctests_" + Guid.NewGuid().ToString("N"));
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(root, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(root);
             string halConfig = Path.Combine(root, "Config", "ArrayReaderHal.svcfg");
             File.WriteAllText(halConfig, File.ReadAllText(halConfig).Replace("FineReferencingWaitMs=\"3000\"", "FineReferencingWaitMs=\"600\""));
             string calib = Path.Combine(root, "Calibration");

@@ -28,13 +28,7 @@ namespace CYVELIA.Tests
         {
             _root = Path.Combine(Path.GetTempPath(), "viewtests_" + Guid.NewGuid().ToString("N"));
             _results = Path.Combine(_root, "Results");
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData", "Experiments");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(_root, "Experiments", file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(_root, "Experiments");
         }
 
         [TearDown]

@@ -170,13 +170,7 @@ namespace CYVELIA.Tests
         [Test]
         public void FinishedScanJobGetsTheExampleAssaysWorkbookWhenActive()
         {
-            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "_CommonAppData");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(_dir, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(_dir);
             Globals.SysConfig = new SystemConfig(_dir, _dir);
             var dataLayer = new DataLayer2(Path.Combine(_dir, "Experiments"), Path.Combine(_dir, "Results"));
 
