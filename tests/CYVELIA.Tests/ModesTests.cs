@@ -91,7 +91,8 @@ namespace CYVELIA.Tests
                 Assert.That(new FileInfo(image).Length, Is.GreaterThan(0));
             }
         }
-            /// <summary>
+
+        /// <summary>
         /// A GAL file of two blocks (3 x 2 spots each, 200 um apart); block 2 names its spots B*.
         /// </summary>
         private const string GalFile =

@@ -73,7 +73,7 @@ namespace CYVELIA.Tests
             Assert.IsFalse(parameters.AssayExists("Example"));
             Assert.IsTrue(std.AssayExists("Example"));
         }
-    
+
         /// <summary>
         /// A method (the zip the scan configuration exports) uploaded by the remote control: its
         /// rack, plate holder and assay are stored, its scan job becomes the remote scan job.

@@ -153,7 +153,7 @@ namespace CYVELIA.Tests
                 Assert.AreEqual(LedControllerException.InvalidVersion, e.Id);
             }
         }
-    
+
         /// <summary>
         /// A real reader as the factory makes it in Normal mode: its camera (the camera SDK
         /// stand-in), the TMC controller found by the port scanner through the camera's serial
@@ -231,5 +231,5 @@ namespace CYVELIA.Tests
                 Directory.Delete(root, true);
             }
         }
-}
+    }
 }
