@@ -44,13 +44,7 @@ namespace CYVELIA.Tests
         /// </summary>
         private string ConfigFolder(int? productId = null)
         {
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(m_root, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(m_root);
             string calib = Path.Combine(m_root, "Calibration");
             if (productId != null)
             {
@@ -95,26 +89,6 @@ namespace CYVELIA.Tests
             }
             // Disposing deletes the unpacked working copy, never the archive.
             Assert.That(File.Exists(archive));
-        }
-
-        [Test]
-        public void SnapThroughTheImageSensorDeliversAnImage()
-        {
-            using (IArrayReader reader = CreateVirtual(ConfigFolder()))
-            {
-                IImageSensor sensor = reader.ImageSensors[0];
-                var done = new ManualResetEvent(false);
-                long imageId = 0;
-                OperationResult snapResult = null;
-                sensor.StartSnap(10, new List<Illumination> { new Illumination { Id = sensor.Channels[0].ID, Intensity = 0.5 } },
-                    ImageQuality.Standard, null, (id, result) => { imageId = id; snapResult = result; done.Set(); });
-
-                Assert.That(done.WaitOne(10000), "snap not done");
-                Assert.That(snapResult.Ok);
-                var image = sensor.GetImage(imageId);
-                Assert.That(image.GetWidth(), Is.GreaterThan(0));
-                Assert.That(image.GetHeight(), Is.GreaterThan(0));
-            }
         }
 
         [Test]

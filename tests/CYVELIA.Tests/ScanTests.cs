@@ -30,13 +30,7 @@ namespace CYVELIA.Tests
         public void SetUp()
         {
             _root = Path.Combine(Path.GetTempPath(), "scantests_" + Guid.NewGuid().ToString("N"));
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(_root, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest);
-            }
+            ShippedData.CopyTo(_root);
         }
 
         [TearDown]
@@ -79,7 +73,7 @@ namespace CYVELIA.Tests
             Assert.IsFalse(parameters.AssayExists("Example"));
             Assert.IsTrue(std.AssayExists("Example"));
         }
-    
+
         /// <summary>
         /// A method (the zip the scan configuration exports) uploaded by the remote control: its
         /// rack, plate holder and assay are stored, its scan job becomes the remote scan job.
