@@ -23,13 +23,14 @@ namespace CYVELIA.Examples
         private ControlsExample(string[] args)
         {
             Text = "Controls example";
-            Size = new Size(900, 700);
+            Size = new Size(900, 800);
             TabControl tabs = new TabControl { Dock = DockStyle.Fill };
             Controls.Add(tabs);
 
             AxesControlGUI axes = new AxesControlGUI { Dock = DockStyle.Fill };
             tabs.TabPages.Add(Page("Axes", axes));
-            tabs.TabPages.Add(Page("Devices", new SVDeviceManagerControl { Dock = DockStyle.Fill }));
+            SVDeviceManagerControl devices = new SVDeviceManagerControl { Dock = DockStyle.Fill };
+            tabs.TabPages.Add(Page("Devices", devices));
 
             SVCameraCapsControl caps = new SVCameraCapsControl { Dock = DockStyle.Left, Width = 340 };
             Button snap = new Button { Text = "Snap", Dock = DockStyle.Top };
@@ -45,6 +46,7 @@ namespace CYVELIA.Examples
             caps.Camera = m_camera;
             snap.Click += (s, e) => m_camera.StartSnap();
 
+            devices.Scan();
             if (args.Length > 0)
                 axes.ConnectDevice(args[0], "PC", args.Length > 1 ? args[1] : "");
         }
