@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using CYVELIA.ArrayReaderImaging.Algo;
 using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
 using CYVELIA.Imaging.OpenCV;
@@ -13,6 +14,7 @@ using CYVELIA.SVReader;
 using CYVELIA.SVReader.DataLayer;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern;
+using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model;
 using CYVELIA.SVReader.Utils;
 using NUnit.Framework;
 using SelviRel.Imager;
@@ -139,6 +141,26 @@ namespace CYVELIA.Tests
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
                 LoadDeviceConfig();
             }
+        }
+
+        [Test]
+        public void SpotAnalysis_SaveKeepsTheSettingsOfEverySection()
+        {
+            // the page's settings as the spot analysis step joins them, all from one assay
+            string p(string name) => Path.Combine(_root, name);
+            var dataLayer = new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
+            var experimentConfig = dataLayer.AssayGet("Example").GetExperimentConfig();
+            var configSet = new SpotAnalysisConfigSet(experimentConfig.MicroArray.Layout,
+                experimentConfig.AlgoBrightnessCheckConfig, experimentConfig.AlgoOrientationDetectionConfig,
+                experimentConfig.AlgoArrayAnalysisConfig, new AlgoSpotFindingConfigStd(experimentConfig.AlgoSpotFindingConfig));
+            configSet.AlgoSpotFindingConfigStd.MinMatchQuality = 0.35;
+            configSet.AlgoArrayAnalysisConfig.MaxSpotSizeMm = 0.45;
+
+            configSet.Save();
+
+            var saved = dataLayer.AssayGet("Example").GetExperimentConfig();
+            Assert.AreEqual(0.35, saved.AlgoSpotFindingConfig.MinMatchQuality);
+            Assert.AreEqual(0.45, saved.AlgoArrayAnalysisConfig.MaxSpotSizeMm);
         }
 
         /// <summary>

@@ -38,6 +38,7 @@ namespace CYVELIA.SVReader.DataLayer
         {
             private string _arrayName;
             private string _algoName;
+            private SVXMLConfigFile _algoFile;
 
             public Assay(string name, string folder)
             {
@@ -76,9 +77,13 @@ namespace CYVELIA.SVReader.DataLayer
                 return new SVExperimentConfig(this, false);
             }
 
+            /// <summary>
+            /// The algorithm file, one for all of this assay's algorithm configs, so a config's save
+            /// does not write back a stale copy of the others' sections.
+            /// </summary>
             private SVXMLConfigFile AlgoFile()
             {
-                return new SVXMLConfigFile(AlgoFilePath, "Algorithm");
+                return _algoFile ?? (_algoFile = new SVXMLConfigFile(AlgoFilePath, "Algorithm"));
             }
 
             public AlgoOrientationDetectionConfig GetAlgoOrientationDetectionConfig() { return new AlgoOrientationDetectionConfig(AlgoFile()); }
