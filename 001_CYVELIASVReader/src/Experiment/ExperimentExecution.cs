@@ -351,8 +351,8 @@ namespace CYVELIA.SVReader.Experiment
 				layout, cd.MicroArrayRotation, cd.PreProcImg.ResolutionPixPerMm,
 				Config.AlgoArrayAnalysisConfig, Config.AlgoSpotFindingConfig.SpotShape);
 
-			// Outlier removal is used only with Pattern2 markers, a marker type 038 does not have.
-			bool useOutlierRemoval = false;
+			// Outlier removal is used only with Pattern2 markers.
+			bool useOutlierRemoval = Config.MicroArray.ReferencePattern.MarkerType == MicroArrayRefPattern2.Markers.Pattern2;
 			var analysisResults = algoArrayAnalysis.Analyze(cd.PreProcImg.Image, posnominalPix, spotFindResults, useOutlierRemoval, debugImages);
 
 			AddAnalysisResults(result, cd, analysisResults, spotFindResults);

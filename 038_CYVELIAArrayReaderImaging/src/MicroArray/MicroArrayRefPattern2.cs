@@ -29,7 +29,7 @@ namespace CYVELIA.ArrayReaderImaging.MicroArray
         /// <summary>
         /// Read from Features/MarkerType with DARK as the default.
         /// </summary>
-        public enum Markers { DARK, BRIGHT };
+        public enum Markers { DARK, BRIGHT, Pattern2 };
 
         #region Public Types
 
