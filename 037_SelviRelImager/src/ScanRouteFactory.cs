@@ -31,11 +31,11 @@ namespace SelviRel.Imager
         {
             SVScanRoute scanRoute = null;
 
-            // A route is only built for areas wider or higher than 6 mm. Otherwise null is
-            // returned, and the caller has to handle it.
+            // A route is only built for areas wider or higher than 6 mm that are not Pose areas.
+            // Otherwise null is returned, and the caller has to handle it.
             if (scanArea.AreaMm.Width > SCAN_AREA_STITCHING_LIMIT_MM || scanArea.AreaMm.Height > SCAN_AREA_STITCHING_LIMIT_MM)
             {
-                // Both area types of the rack layout (Circle, Rectangle) get a route.
+                if (scanArea.Type != RackLayout.AreaTypeEnum.Pose)
                 {
                     // The focus is fixed for the whole route with no autofocus, and every tile
                     // uses the same value.

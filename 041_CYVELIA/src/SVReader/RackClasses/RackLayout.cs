@@ -267,7 +267,8 @@ namespace CYVELIA.SVReader.RackClasses
         public enum AreaTypeEnum
         {
             Circle,
-            Rectangle
+            Rectangle,
+            Pose
         };
 
         #endregion enums
