@@ -66,6 +66,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         private int _mountId;
         private PointF _centerPosMm;
         private RackLayoutConfig _rackLayoutConfig;
+        // the grid item's value when it was selected or last changed: Mono's property grid hands the new value as OldValue
+        private object _selectedValue;
 
         #endregion
 
@@ -176,6 +178,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             _propConfig.Visible = true;
 
             _xyTravelPadControl.OnMovementChanged += OnXYMovementChanged;
+            _propConfig.SelectedGridItemChanged += (s, e) => _selectedValue = e.NewSelection?.Value;
 
             // Intensity is hidden in every property grid showing RackAcquisitionConfig for
             // partial-service users. SetBrowsable acts on the type, not on this instance.
@@ -515,23 +518,31 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             try
             {
                 // Illumination and exposure changes go to the acquisition handler with the old
-                // value. Any other property counts as a layout change. (The new value is not
-                // compared with OldValue: Mono's property grid hands the new value as OldValue.)
+                // value. Any other property counts as a layout change, and setting a property to
+                // its current value raises nothing.
+                if (Equals(args.OldValue, args.ChangedItem.Value)) args = new PropertyValueChangedEventArgs(args.ChangedItem, _selectedValue);
+                _selectedValue = args.ChangedItem.Value;
                 var illum = (args.ChangedItem.Label == "Illumination");
                 if (illum || (args.ChangedItem.Label == "ExposureTimeMs"))
                 {
                     if (OnAcquisitionConfigChanged != null)
                     {
-                        OnAcquisitionConfigChanged(this, new AcquisitionConfigEventArgs(illum, args.OldValue));
+                        if (!args.ChangedItem.Value.Equals(args.OldValue))
+                        {
+                            OnAcquisitionConfigChanged(this, new AcquisitionConfigEventArgs(illum, args.OldValue));
+                        }
                     }
                 }
                 else
                 {
                     if (OnLayoutConfigChanged != null)
                     {
-                        var layoutConfig = ((RackReferencePosConfig)_propConfig.SelectedObject).LayoutConfig;
-                        layoutConfig.OffsetZMm = Convert.ToDouble(_txtAxisZPosMm.Text);
-                        OnLayoutConfigChanged(this, new LayoutConfigEventArgs(layoutConfig, _scanAreaId, _mountId));
+                        if (!args.ChangedItem.Value.Equals(args.OldValue))
+                        {
+                            var layoutConfig = ((RackReferencePosConfig)_propConfig.SelectedObject).LayoutConfig;
+                            layoutConfig.OffsetZMm = Convert.ToDouble(_txtAxisZPosMm.Text);
+                            OnLayoutConfigChanged(this, new LayoutConfigEventArgs(layoutConfig, _scanAreaId, _mountId));
+                        }
                     }
                 }
             }
