@@ -5,6 +5,7 @@ using CYVELIA.Hal.Interfaces;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
 using CYVELIA.Imaging.OpenCV;
+using ImagingProxy = CYVELIA.SVReader.ImagingProxy;
 
 namespace CYVELIA.Hal.ArrayReader
 {
@@ -130,7 +131,7 @@ namespace CYVELIA.Hal.ArrayReader
 
             //Hack to get the same orientation as in the init app
             CSVImage flippedStdOrientation = CSVImageFactory.Create();
-            CYVELIA.SVReader.ImagingProxy.SVGeometry.Flip(img, out flippedStdOrientation, CYVELIA.Imaging.OpenCV.SVGeometry.eFlipMode.FLIP_BOTH);
+            ImagingProxy.SVGeometry.Flip(img, out flippedStdOrientation, SVGeometry.eFlipMode.BOTH);
 
             cameraImg.Dispose();
             img.Dispose();
