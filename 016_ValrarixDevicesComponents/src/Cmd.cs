@@ -155,13 +155,13 @@ namespace Valrarix.Devices.Components
 	    // LED driver EPROM write enable
 	    EpromEnableWrite = 0x80 + Cmd.LedReadSelect + 0x37,
 
-	    /// The four unlock bytes (D0..D3) that follow EpromEnableWrite.
+	    // The four unlock bytes (D0..D3) that follow EpromEnableWrite.
 	    EepromUnlockByte0 = 0x12,
 	    EepromUnlockByte1 = 0x34,
 	    EepromUnlockByte2 = 0x56,
 	    EepromUnlockByte3 = 0x78,
 
-	    /// Selects who drives the LEDs: D3 = Mode.Software or Mode.Hardware.
+	    // Selects who drives the LEDs: D3 = Mode.Software or Mode.Hardware.
 	    LedControlMode = 0x8A
     }
 

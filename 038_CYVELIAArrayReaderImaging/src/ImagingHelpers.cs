@@ -3,7 +3,7 @@ namespace CYVELIA.ArrayReaderImaging
     using CYVELIA.Imaging.OpenCV;
     using CYVELIA.LORROLIO;
     using CYVELIA.SVReader;
-using ImagingProxy = CYVELIA.SVReader.ImagingProxy;
+    using ImagingProxy = CYVELIA.SVReader.ImagingProxy;
     using System;
     using System.Collections.Generic;
 

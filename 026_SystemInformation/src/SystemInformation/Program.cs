@@ -12,7 +12,11 @@ namespace SystemInformation
         static void Main()
         {
             // SVLogger's configuration: a log file beside the program.
-            log4net.Appender.FileAppender logFile = new log4net.Appender.FileAppender { File = "CalibDataManager.log", Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline") };
+            log4net.Appender.FileAppender logFile = new log4net.Appender.FileAppender
+            {
+                File = "CalibDataManager.log",
+                Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline")
+            };
             logFile.ActivateOptions();
             log4net.Config.BasicConfigurator.Configure(logFile);
             Application.EnableVisualStyles();

@@ -40,7 +40,7 @@ namespace WinFormsControls.AreaSelection
 				_areaSizeYMm = _areaSizeXMm;
 			}
 		}
-
+ 
 		/// <summary>
 		/// The rack this layout was made from.
 		/// </summary>

@@ -4,7 +4,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
     using CYVELIA.LORROLIO;
     using CYVELIA.SVLib;
     using CYVELIA.SVReader;
-using ImagingProxy = CYVELIA.SVReader.ImagingProxy;
+    using ImagingProxy = CYVELIA.SVReader.ImagingProxy;
     using System;
     using System.Drawing;
     using System.Linq;
