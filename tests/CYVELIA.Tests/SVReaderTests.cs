@@ -168,6 +168,8 @@ namespace CYVELIA.Tests
         [Test]
         public void RemoteClientDrivesTheReaderAndUnknownCommandsAreRefused()
         {
+            ShippedData.CopyTo(m_root, "Racks");
+            ShippedData.CopyTo(m_root, "Experiments");
             ReaderCore reader = CreateReader();
             int port = ServicePort(reader, new SystemConfig(m_root, m_root));
             var events = new BlockingCollection<Telegram>();
@@ -217,9 +219,18 @@ namespace CYVELIA.Tests
                     Assert.That(() => client.Execute(Protocol.CmdId.ProtocolVersion), Throws.Exception.With.Message.EqualTo("NAK"));
                     Assert.That(() => client.Execute((Protocol.CmdId)0x50), Throws.Exception.With.Message.EqualTo("NAK"));
 
+                    // An upload replaces what the one before added; releasing control removes it.
+                    var config = new SystemConfig(m_root, m_root);
+                    Func<string[]> stored = () => Directory.GetFiles(config.RackPath).Concat(Directory.GetDirectories(config.ExperimentPath)).Select(Path.GetFileName).ToArray();
+                    string[] shipped = stored();
+                    Assert.That(client.Execute(Protocol.CmdId.UploadMethod, MethodZip("M1")).Data, Is.Empty);
+                    Assert.That(client.Execute(Protocol.CmdId.UploadMethod, MethodZip("M2")).Data, Is.Empty);
+                    Assert.That(stored(), Is.EquivalentTo(shipped.Concat(new[] { "M2.svmpd", "M2" })));
+
                     client.Execute(Protocol.CmdId.StartShutdown);
                     Assert.That(Read<Exception>(next(Protocol.CmdId.ShutdownDownDone), 1).Single(), Is.TypeOf<Exception>());
                     client.Execute(Protocol.CmdId.ReleaseControl);
+                    Assert.That(stored(), Is.EquivalentTo(shipped));
                 }
                 finally
                 {
@@ -231,6 +242,23 @@ namespace CYVELIA.Tests
                 transport.Dispose();
                 if (reader.HalDeviceControl.ReaderHal != null) reader.DeInit(true);
             }
+        }
+
+        /// <summary>
+        /// A method as the scan configuration exports it: the shipped rack and assay under the name.
+        /// </summary>
+        private byte[] MethodZip(string name)
+        {
+            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
+            string method = Path.Combine(m_root, "Method" + name);
+            Directory.CreateDirectory(Path.Combine(method, "Racks"));
+            File.Copy(Path.Combine(shipped, "Racks", "ExampleSlide.svmpd"), Path.Combine(method, "Racks", name + ".svmpd"));
+            Directory.CreateDirectory(Path.Combine(method, "Experiments", name));
+            foreach (string file in Directory.GetFiles(Path.Combine(shipped, "Experiments", "Example")))
+                File.Copy(file, Path.Combine(method, "Experiments", name, Path.GetFileName(file).Replace("Example.svexp", name + ".svexp")));
+            string zip = method + ".zip";
+            CYVELIA.Lib.SevenZipSharp.SVZipFile.CompressFile(method, zip, CYVELIA.Lib.SevenZipSharp.SVZipFile.EArchiveFormat.Zip, "", null, true);
+            return File.ReadAllBytes(zip);
         }
 
         private static byte[] Serialize(string s, bool b)

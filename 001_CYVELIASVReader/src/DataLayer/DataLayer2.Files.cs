@@ -356,10 +356,13 @@ namespace CYVELIA.SVReader.DataLayer
         /// Imports a method (the zip the scan configuration exports: Racks/, PlateHolders/,
         /// Experiments/&lt;assay&gt;/, ScanJobs/): racks into rackPath, assays into experimentPath,
         /// plate holders into this data layer's folder, and its scan job as the remote control's
-        /// scan job (RemoteScanJobName).
+        /// scan job (RemoteScanJobName). What it adds (files and folders that were not there) is
+        /// listed in experimentPath's RemoteMethodListName for CleanupRemoteMethod.
         /// </summary>
         public void ImportRemoteMethod(string rackPath, string experimentPath, byte[] zip)
         {
+            string[] targets = { rackPath, PlateHolderPath, ScanJobPath, experimentPath };
+            var existing = new HashSet<string>(FolderEntries(targets));
             string folder = Path.Combine(Path.GetTempPath(), "SVReaderImport_" + Guid.NewGuid().ToString("N"));
             string zipFile = folder + ".zip";
             try
@@ -381,7 +384,13 @@ namespace CYVELIA.SVReader.DataLayer
             {
                 RemoveDirectoryRecursive(folder);
                 if (File.Exists(zipFile)) File.Delete(zipFile);
+                File.WriteAllLines(Path.Combine(experimentPath, RemoteMethodListName), FolderEntries(targets).Where(e => !existing.Contains(e)).ToArray());
             }
+        }
+
+        private static IEnumerable<string> FolderEntries(string[] folders)
+        {
+            return folders.Where(Directory.Exists).SelectMany(Directory.GetFileSystemEntries);
         }
 
         /// <summary>The scan job the remote control's methods run (004 and 032 RemoteJob).</summary>

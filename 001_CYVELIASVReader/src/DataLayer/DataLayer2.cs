@@ -36,11 +36,33 @@ namespace CYVELIA.SVReader.DataLayer
         public string ResultsDestPath { get; private set; }
 
         /// <summary>
-        /// Removes what ImportRemoteMethod brought in: the imported files replace or join the
-        /// stored ones and stay, so there is nothing to remove.
+        /// The list of what the last ImportRemoteMethod added, one path a line, in the assay folder.
+        /// </summary>
+        public const string RemoteMethodListName = "RemoteMethod.lst";
+
+        /// <summary>
+        /// Removes what the last ImportRemoteMethod added (the files and folders of its list); the
+        /// stored files it replaced stay as imported.
         /// </summary>
         public void CleanupRemoteMethod(string experimentPath)
         {
+            string list = Path.Combine(experimentPath, RemoteMethodListName);
+            if (!File.Exists(list))
+            {
+                return;
+            }
+            foreach (string entry in File.ReadAllLines(list))
+            {
+                if (Directory.Exists(entry))
+                {
+                    Directory.Delete(entry, true);
+                }
+                else if (File.Exists(entry))
+                {
+                    File.Delete(entry);
+                }
+            }
+            File.Delete(list);
         }
 
         /// <summary>
