@@ -181,12 +181,14 @@ namespace CYVELIA.AR.Remote.Server
 
         private void ReaderOnTrayOpened()
         {
+            IsSampleLoaded = false;
             if (StartUnloadSampleDone != null)
                 StartUnloadSampleDone(new AsyncStatus());
         }
 
         private void ReaderOnTrayClosed()
         {
+            IsSampleLoaded = true;
             if (StartLoadSampleDone != null)
                 StartLoadSampleDone(new AsyncStatus());
         }

@@ -75,7 +75,12 @@ namespace CYVELIA.Tests
                 Assert.AreEqual(InstrumentStatus.Idle, client.CurInstrumentStatus);
                 Assert.AreEqual(serialNo, client.InstrumentId);
                 Assert.That(client.VersionInfo.Keys, Does.Contain("SVReader").And.Contain("ProductId"));
+                // the server's IsSampleLoaded follows the tray (the client library does not offer it)
+                var server = (IRemoteServer)Activator.GetObject(typeof(IRemoteServer), "tcp://127.0.0.1:" + _port + "/" + RemoteServer.ObjectUri);
+                Assert.IsNull(Callback(done => client.StartLoadSample(done)).Exception);
+                Assert.IsTrue(server.IsSampleLoaded);
                 Assert.IsNull(Callback(done => client.StartUnloadSample(done)).Exception);
+                Assert.IsFalse(server.IsSampleLoaded);
                 Assert.IsNull(Callback(done => client.StartLoadSample(done)).Exception);
 
                 // a scan of one area of the example rack with the example assay
