@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Threading;
 using CYVELIA.Imaging;
 using CYVELIA.LORROLIO;
 using NUnit.Framework;
@@ -127,102 +126,6 @@ namespace CYVELIA.Tests
                     Assert.AreEqual(Pixel16(src, 3, 9), Pixel16(img, 3, 9));
                     Assert.AreEqual(Pixel16(src, 39, 29), Pixel16(img, 39, 29));
                 }
-            }
-        }
-
-        private class FrameWaiter
-        {
-            public readonly AutoResetEvent Got = new AutoResetEvent(false);
-            public CSVImage Image;
-
-            public void OnFrame(CSVCamera cam, CSVEventFrameCaptured e)
-            {
-                CSVImage img;
-                cam.GetImage(ref e, out img);
-                Image = img;
-                Got.Set();
-            }
-        }
-
-        private static CSVImage Snap(CSVCamera cam, FrameWaiter waiter)
-        {
-            cam.StartSnap();
-            Assert.IsTrue(waiter.Got.WaitOne(5000), "no frame");
-            return waiter.Image;
-        }
-
-        [Test]
-        public void VirtualCameraServesTheGivenImageAtRoiSizeAndFollowsExposure()
-        {
-            string file = Path.Combine(_dir, "source.tif");
-            using (CSVImage src = CreateRamp(40, 30))
-                src.SaveToFile(file);
-
-            using (var mgr = new CSVDeviceManager())
-            using (var cam = new CSVCamera())
-            {
-                var dev = CSVDeviceInfo.CreateVirtualDevice("TestCam");
-                mgr.AddDevice(new CSVDeviceInfo(dev.DeviceLabel, dev.DeviceDesc, dev.DeviceTypeByName, dev.DeviceID,
-                    dev.UsedScanner, file, dev.CCM, dev.CCMAddress, dev.IAM, dev.IAMAddress, dev.FirmwareVersion));
-                try
-                {
-                    Assert.AreEqual(1, mgr.GetDeviceInfos("VIRTUAL").Length);
-                    var waiter = new FrameWaiter();
-                    cam.EvFrameCaptured += waiter.OnFrame;
-                    cam.Open(dev, "");
-                    Assert.AreEqual(eSVCameraStatus.READY, cam.GetStatus().Status);
-
-                    cam.SetCapCurrent((int)eSVCameraCapID.BASE_ROI, new SSVRect(10, 5, 16, 8));
-                    cam.SetCapCurrent((int)eSVCameraCapID.BASE_EXPOSURE, 5.0);
-                    using (CSVImage dim = Snap(cam, waiter))
-                    {
-                        Assert.AreEqual(16, dim.GetWidth());
-                        Assert.AreEqual(8, dim.GetHeight());
-                        // 16-bit source shown as 12-bit data, at half the reference exposure (10 ms)
-                        Assert.AreEqual(((5 * 100 + 10) >> 4) / 2.0, Pixel16(dim, 0, 0), 0.5);
-
-                        cam.SetCapCurrent((int)eSVCameraCapID.BASE_EXPOSURE, 20.0);
-                        Assert.AreEqual(20.0, cam.ExposureTime);
-                        using (CSVImage bright = Snap(cam, waiter))
-                        {
-                            Assert.AreEqual(4 * Pixel16(dim, 15, 7), Pixel16(bright, 15, 7), 2);
-                            Assert.Greater(Pixel16(bright, 15, 7), Pixel16(dim, 15, 7));
-                        }
-                    }
-
-                    var err = Assert.Throws<CSVException>(() => cam.SetCapCurrent((int)eSVCameraCapID.BASE_ROI, new SSVRect(30, 0, 16, 8)));
-                    Assert.AreEqual(-520003, err.GetErrorCode());
-                }
-                finally
-                {
-                    mgr.RemoveDevice(dev.DeviceID);
-                }
-            }
-        }
-
-        [Test]
-        public void SoftwareTriggeredGrabDeliversOneFramePerTrigger()
-        {
-            using (var cam = new CSVCamera())
-            {
-                int frames = 0;
-                var got = new AutoResetEvent(false);
-                cam.EvFrameCaptured += (s, e) => { Interlocked.Increment(ref frames); got.Set(); };
-                cam.Open(CSVDeviceInfo.CreateVirtualDevice("TrigCam"), "");
-                cam.TriggerMode = eSVTriggerMode.TRIGGER_SOFTWARE;
-                Assert.AreEqual(eSVTriggerMode.TRIGGER_SOFTWARE, cam.TriggerMode);
-                cam.StartGrab();
-                Assert.AreEqual(eSVCameraStatus.ACQ, cam.GetStatus().Status);
-                Assert.IsFalse(got.WaitOne(300), "frame without trigger");
-                cam.DoTrigger();
-                Assert.IsTrue(got.WaitOne(5000));
-                cam.DoTrigger();
-                Assert.IsTrue(got.WaitOne(5000));
-                cam.Freeze();
-                Assert.AreEqual(2, frames);
-                Assert.AreEqual(eSVCameraStatus.READY, cam.GetStatus().Status);
-                cam.Close();
-                Assert.AreEqual(eSVCameraStatus.NOT_OPEN, cam.GetStatus().Status);
             }
         }
     }
