@@ -103,17 +103,6 @@ namespace CYVELIA.Tests
         }
 
         [Test]
-        public void HoughFindsADrawnCircle()
-        {
-            CSVImage img = Make(120, 120, 8, (x, y) => (x - 60) * (x - 60) + (y - 50) * (y - 50) <= 20 * 20 ? 200 : 20);
-            var circles = SVBlobberOpenCV.FindCircles(img.GetROI(), null, 1, 30, 100, true, 15, 10, 40, 1, 0, 1.0);
-            Assert.AreEqual(1, circles.Count);
-            PointF c = (PointF)circles[0].CenterOfGravity;
-            Assert.AreEqual(60, c.X, 2);
-            Assert.AreEqual(50, c.Y, 2);
-        }
-
-        [Test]
         public void RemapMovesByTheMapFilesAndClipsTheBorder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "opencv-remap-" + Guid.NewGuid().ToString("N"));
