@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -13,14 +12,15 @@ using NUnit.Framework;
 namespace CYVELIA.Tests
 {
     /// <summary>
-    /// The AR remote client against a RemoteServer in another AppDomain, over TCP on loopback:
-    /// calls, results, server events back to the client, and a mode started on demand.
+    /// The AR remote client against a RemoteServer in another AppDomain, over TCP on loopback: what
+    /// the reader's own server (ARServerTests) does not reach, a server-side error with its stack
+    /// trace, a mode stopped on the server, a lost or missing server.
     /// </summary>
     [TestFixture]
     public class RemoteTests
     {
         [Test]
-        public void ClientReadsStatusMovesTheTrayAndListsResultsOverTcp()
+        public void InitErrorModeStopAndLostServerReachTheClientOverTcp()
         {
             var port = FreePort();
             var domain = AppDomain.CreateDomain("ar remote server", null, AppDomain.CurrentDomain.SetupInformation);
@@ -33,21 +33,13 @@ namespace CYVELIA.Tests
                 var shutdown = new ManualResetEvent(false);
                 using (var client = ClientFactory.Connect("127.0.0.1", port, 5000, ex => { }, () => shutdown.Set()))
                 {
-                    Assert.AreEqual(InstrumentStatus.Idle, client.CurInstrumentStatus);
-                    Assert.AreEqual("AR-0001", client.InstrumentId);
-                    Assert.AreEqual("1.2", client.VersionInfo["Reader"]);
-
-                    var trayOpened = Callback(done => client.StartUnloadSample(done));
-                    Assert.IsNull(trayOpened.Exception);
-                    Assert.IsNull(Callback(done => client.StartLoadSample(done)).Exception);
-
                     // a failing init reaches the client with message and server stack trace
                     var init = (ServerSideException) Callback(done => client.StartInit(done)).Exception;
                     Assert.AreEqual("camera missing", init.Message);
                     Assert.AreEqual("at Camera.Open()", init.PreviousStacktrace);
 
-                    var library = client.StartMode<ILibraryMode>();
-                    CollectionAssert.AreEqual(new[] {"job1", "job2"}, library.QueryScanjobResultIds.ToArray());
+                    // the client's StopMode stops the mode on the server
+                    client.StartMode<ILibraryMode>();
                     client.StopMode();
                     Assert.IsTrue(host.LibraryStopped);
 
@@ -120,32 +112,16 @@ namespace CYVELIA.Tests
 
     internal class TestReader : IArrayreaderRemote
     {
-        public event Action<AsyncStatus> StartUnloadSampleDone;
-        public event Action<AsyncStatus> StartLoadSampleDone;
+        public event Action<AsyncStatus> StartUnloadSampleDone { add { } remove { } }
+        public event Action<AsyncStatus> StartLoadSampleDone { add { } remove { } }
         public event Action<AsyncStatus> StartInitDone;
-        public event Action<AsyncStatus> StartShutdownDone;
+        public event Action<AsyncStatus> StartShutdownDone { add { } remove { } }
 
-        public InstrumentStatus CurInstrumentStatus
-        {
-            get { return InstrumentStatus.Idle; }
-        }
-
-        public Dictionary<string, string> VersionInfo
-        {
-            get { return new Dictionary<string, string> {{"Reader", "1.2"}}; }
-        }
-
-        public Dictionary<string, string> SystemFolders
-        {
-            get { return new Dictionary<string, string>(); }
-        }
-
-        public string InstrumentId
-        {
-            get { return "AR-0001"; }
-        }
-
-        public bool IsSampleLoaded { get; private set; }
+        public InstrumentStatus CurInstrumentStatus { get { throw new NotSupportedException(); } }
+        public Dictionary<string, string> VersionInfo { get { throw new NotSupportedException(); } }
+        public Dictionary<string, string> SystemFolders { get { throw new NotSupportedException(); } }
+        public string InstrumentId { get { throw new NotSupportedException(); } }
+        public bool IsSampleLoaded { get { throw new NotSupportedException(); } }
 
         // like the reader, completion comes later on a thread of its own
         public void StartInit()
@@ -153,20 +129,9 @@ namespace CYVELIA.Tests
             ThreadPool.QueueUserWorkItem(_ => StartInitDone(new AsyncStatus(new ServerSideException("camera missing", "at Camera.Open()"))));
         }
 
-        public void StartShutdown()
-        {
-            ThreadPool.QueueUserWorkItem(_ => StartShutdownDone(new AsyncStatus()));
-        }
-
-        public void StartUnloadSample()
-        {
-            ThreadPool.QueueUserWorkItem(_ => StartUnloadSampleDone(new AsyncStatus()));
-        }
-
-        public void StartLoadSample()
-        {
-            ThreadPool.QueueUserWorkItem(_ => StartLoadSampleDone(new AsyncStatus()));
-        }
+        public void StartShutdown() { throw new NotSupportedException(); }
+        public void StartUnloadSample() { throw new NotSupportedException(); }
+        public void StartLoadSample() { throw new NotSupportedException(); }
 
         public void Dispose()
         {
@@ -190,12 +155,7 @@ namespace CYVELIA.Tests
         {
         }
 
-        public IEnumerable<string> QueryScanjobResultIds
-        {
-            // a lazy sequence, as LibraryMode's would be without its ToList
-            get { return new[] {"job1", "job2"}.Select(id => id); }
-        }
-
+        public IEnumerable<string> QueryScanjobResultIds { get { throw new NotSupportedException(); } }
         public void DeleteScanjobResult(string resultId) { throw new NotSupportedException(); }
         public ScanResult GetScanjobResult(string resultId) { throw new NotSupportedException(); }
         public ImageInfo OpenImage(string resultId, string imageId) { throw new NotSupportedException(); }
