@@ -46,8 +46,9 @@ namespace CYVELIA.Tests
                 Assert.AreEqual(-1, RunReader(workDir, outDir), "no port answers");
                 Assert.IsEmpty(Directory.GetFiles(outDir));
 
-                // Alexa module, EEPROM version 1, tolerances 300/301/302, drifts 100/200/300.
-                device = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "DeviceStandIns.exe") + "\" led --pty ./COM3 --firmware 9 --eeprom 00010200012C012D012E006400C8012C")
+                // The stand-in's module: FITC, EEPROM version 2, firmware 7, tolerances 650/651/652,
+                // drifts 3000/1000/1000.
+                device = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "DeviceStandIns.exe") + "\" led --pty ./COM3")
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
@@ -58,10 +59,10 @@ namespace CYVELIA.Tests
                 Assert.AreEqual(0, RunReader(workDir, outDir));
                 XElement led = XDocument.Load(Path.Combine(outDir, "LED_4711.svcal")).Root;
                 Assert.AreEqual("LED", led.Name.LocalName);
-                Assert.AreEqual(new[] { "2", "1", "9" }, new[] { (string)led.Attribute("ModuleType"), (string)led.Attribute("Version"), (string)led.Attribute("FirmwareVersion") });
+                Assert.AreEqual(new[] { "3", "2", "7" }, new[] { (string)led.Attribute("ModuleType"), (string)led.Attribute("Version"), (string)led.Attribute("FirmwareVersion") });
                 XElement tol = led.Element("ManufacturerTolerance"), drift = led.Element("TemperatureDrift");
-                Assert.AreEqual(new[] { "300", "301", "302" }, new[] { (string)tol.Attribute("LED1"), (string)tol.Attribute("LED2"), (string)tol.Attribute("LED3") });
-                Assert.AreEqual(new[] { "100", "200", "300" }, new[] { (string)drift.Attribute("LED1"), (string)drift.Attribute("LED2"), (string)drift.Attribute("LED3") });
+                Assert.AreEqual(new[] { "650", "651", "652" }, new[] { (string)tol.Attribute("LED1"), (string)tol.Attribute("LED2"), (string)tol.Attribute("LED3") });
+                Assert.AreEqual(new[] { "3000", "1000", "1000" }, new[] { (string)drift.Attribute("LED1"), (string)drift.Attribute("LED2"), (string)drift.Attribute("LED3") });
             }
             finally
             {
