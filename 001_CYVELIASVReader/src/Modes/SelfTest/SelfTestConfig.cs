@@ -32,7 +32,7 @@ namespace CYVELIA.SVReader.Modes.SelfTest
             return new SelfTestConfig
             {
                 Channel = file.Read("Channel", ""),
-                Intensity = file.Read("Intensity", 0.5),
+                Intensity = file.Read("Intensity", 50.0),
                 ExposureMs = file.Read("ExposureMs", 10.0)
             };
         }
