@@ -13,9 +13,13 @@ using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.DataLayer;
 using CYVELIA.SVReader.Interfaces;
+using CYVELIA.SVReader.Modes.TeachIn;
+using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn;
+using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection;
 using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern;
 using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model;
 using CYVELIA.SVReader.Utils;
+using CYVELIA.SVReader.Utils.Mode;
 using NUnit.Framework;
 using SelviRel.Imager;
 
@@ -140,6 +144,46 @@ namespace CYVELIA.Tests
                 reader.Dispose();
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
                 LoadDeviceConfig();
+            }
+        }
+
+        [Test]
+        public void New_StartsFromTheShippedNewAssayFilesAndCancelRemovesIt()
+        {
+            IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
+            var wizard = new TeachInWizardGUI();
+            var mode = new AssayTeachInMode();
+            var errors = new List<Exception>();
+            mode.OnError += (s, e) => errors.Add(e.Error);
+            try
+            {
+                Globals.HalArrayReader = reader;
+                Globals.SysConfig = new SystemConfig(_root, _root);
+                string p(string name) => Path.Combine(_root, name);
+                var dataLayer = new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
+                wizard.CreateControl();
+                mode.Start(new ModeParams(dataLayer), wizard);
+
+                // the first page as a user works it: New, a name, Next
+                var page = (FileSelectionGUI)wizard.Controls.Find("FileSelectionGUI", true)[0];
+                var list = (ListView)page.Controls.Find("m_listAssayFiles", true)[0];
+                ((ToolStrip)page.Controls.Find("m_toolStripArrayLayout", true)[0]).Items["m_stripBtnNew"].PerformClick();
+                list.SelectedItems[0].Text = "Fresh";
+                page.OnButtonNextClicked(null, EventArgs.Empty);
+
+                Assert.That(errors, Is.Empty);
+                var experimentConfig = dataLayer.AssayGet("Fresh").GetExperimentConfig();
+                Assert.AreEqual(6, experimentConfig.MicroArray.Layout.NofSpotsX);
+
+                mode.Abort();
+                Assert.IsFalse(Directory.Exists(p("Experiments/Fresh")), "Cancel leaves the new assay");
+            }
+            finally
+            {
+                mode.Dispose();
+                wizard.Dispose();
+                Globals.HalArrayReader = null;
+                reader.Dispose();
             }
         }
 

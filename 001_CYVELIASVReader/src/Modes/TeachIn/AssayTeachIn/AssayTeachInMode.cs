@@ -46,6 +46,11 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
         private ITeachInModeGUI _page;
         private TeachInSteps _step;
 
+        /// <summary>
+        /// The folder under Config that holds the files a new assay starts from.
+        /// </summary>
+        private const string NewAssayFolder = "NewAssay";
+
         private Assay _assay;
         private string _backupFolder;
         private bool _assayCreated;
@@ -400,9 +405,10 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             _assayCreated = !_dataLayer.AssayExists(fileResult.AssayName);
             if (_assayCreated)
             {
-                // a new assay: its folder with the settings of the reader's default channel (the
-                // settings need a micro array file, which only a copied assay brings along)
-                Directory.CreateDirectory(assay.Folder);
+                // a new assay: the default assay files of Config/NewAssay, the experiment file
+                // under the new name, with the settings of the reader's default channel
+                DataLayer2.CopyFolder(Path.Combine(Globals.SysConfig.HalConfigPath, "Config", NewAssayFolder), assay.Folder,
+                    NewAssayFolder + AssayExtension, assay.Name + AssayExtension);
                 try
                 {
                     new SVExperimentConfig(assay, true).Save();
