@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using CYVELIA.AR.Remote.Base;
 using CYVELIA.AR.Remote.Base.Remoting;
@@ -46,7 +44,7 @@ namespace CYVELIA.Tests
                 Path.Combine(_root, "Slides", "ExampleSlide.png") + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
                 "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
             Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
-            _port = FreePort();
+            _port = Loopback.FreePort();
             _domain = AppDomain.CreateDomain("SVReader", null, AppDomain.CurrentDomain.SetupInformation);
             _host = (ReaderHost)_domain.CreateInstanceAndUnwrap(typeof(ReaderHost).Assembly.FullName, typeof(ReaderHost).FullName);
             _serialNo = _host.Start(_root, _port);
@@ -77,11 +75,11 @@ namespace CYVELIA.Tests
                 Assert.That(client.VersionInfo.Keys, Does.Contain("SVReader").And.Contain("ProductId"));
                 // the server's IsSampleLoaded follows the tray (the client library does not offer it)
                 var server = (IRemoteServer)Activator.GetObject(typeof(IRemoteServer), "tcp://127.0.0.1:" + _port + "/" + RemoteServer.ObjectUri);
-                Assert.IsNull(Callback(done => client.StartLoadSample(done)).Exception);
+                Assert.IsNull(Loopback.Callback(done => client.StartLoadSample(done)).Exception);
                 Assert.IsTrue(server.IsSampleLoaded);
-                Assert.IsNull(Callback(done => client.StartUnloadSample(done)).Exception);
+                Assert.IsNull(Loopback.Callback(done => client.StartUnloadSample(done)).Exception);
                 Assert.IsFalse(server.IsSampleLoaded);
-                Assert.IsNull(Callback(done => client.StartLoadSample(done)).Exception);
+                Assert.IsNull(Loopback.Callback(done => client.StartLoadSample(done)).Exception);
 
                 // a scan of one area of the example rack with the example assay
                 var scan = client.StartMode<IScanMode>();
@@ -122,9 +120,9 @@ namespace CYVELIA.Tests
                 setup.Init("ExampleSlide");
                 CollectionAssert.AreEqual(new[] { 1 }, setup.AvailableMounts);
                 CollectionAssert.AreEquivalent(new[] { "A1", "A2", "A3", "B1", "B2", "B3" }, setup.AvailableScanAreas);
-                Assert.IsNull(Callback(done => setup.StartMoveToScanArea(1, "B2", done)).Exception);
+                Assert.IsNull(Loopback.Callback(done => setup.StartMoveToScanArea(1, "B2", done)).Exception);
                 var area = setup.ScanAreaMm;
-                Assert.IsNull(Callback(done => setup.StartMoveWithinScanArea(new PointF(area.X + area.Width / 2, area.Y + area.Height / 2), done)).Exception);
+                Assert.IsNull(Loopback.Callback(done => setup.StartMoveWithinScanArea(new PointF(area.X + area.Width / 2, area.Y + area.Height / 2), done)).Exception);
 
                 setup.SetExposureTime(10);
                 var image = setup.SingleImageAcquisiton(TimeSpan.FromSeconds(5));
@@ -171,28 +169,6 @@ namespace CYVELIA.Tests
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
                 using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
             }
-        }
-
-        private static AsyncStatus Callback(Action<Action<AsyncStatus>> start)
-        {
-            AsyncStatus status = null;
-            var done = new ManualResetEvent(false);
-            start(s =>
-            {
-                status = s;
-                done.Set();
-            });
-            Assert.IsTrue(done.WaitOne(10000), "no callback");
-            return status;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using CYVELIA.AR.Remote.Base;
 using CYVELIA.AR.Remote.Base.Interfaces;
@@ -22,7 +20,7 @@ namespace CYVELIA.Tests
         [Test]
         public void InitErrorModeStopAndLostServerReachTheClientOverTcp()
         {
-            var port = FreePort();
+            var port = Loopback.FreePort();
             var domain = AppDomain.CreateDomain("ar remote server", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
@@ -34,7 +32,7 @@ namespace CYVELIA.Tests
                 using (var client = ClientFactory.Connect("127.0.0.1", port, 5000, ex => { }, () => shutdown.Set()))
                 {
                     // a failing init reaches the client with message and server stack trace
-                    var init = (ServerSideException) Callback(done => client.StartInit(done)).Exception;
+                    var init = (ServerSideException) Loopback.Callback(done => client.StartInit(done), 5000).Exception;
                     Assert.AreEqual("camera missing", init.Message);
                     Assert.AreEqual("at Camera.Open()", init.PreviousStacktrace);
 
@@ -58,30 +56,8 @@ namespace CYVELIA.Tests
         public void ConnectToAPortWithoutServerFails()
         {
             // Mono reports the refused connection as RemotingException, .NET as SocketException
-            var ex = Assert.Catch(() => ClientFactory.Connect("127.0.0.1", FreePort(), 5000, e => { }, () => { }));
+            var ex = Assert.Catch(() => ClientFactory.Connect("127.0.0.1", Loopback.FreePort(), 5000, e => { }, () => { }));
             StringAssert.Contains("refused", ex.Message);
-        }
-
-        private static AsyncStatus Callback(Action<Action<AsyncStatus>> start)
-        {
-            AsyncStatus status = null;
-            var done = new ManualResetEvent(false);
-            start(s =>
-            {
-                status = s;
-                done.Set();
-            });
-            Assert.IsTrue(done.WaitOne(5000), "no callback from the server");
-            return status;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint) listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 

@@ -150,10 +150,7 @@ namespace CYVELIA.Tests
         {
             if (s_port == 0)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                s_port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                s_port = Loopback.FreePort();
                 ArrayReaderService.Start(config, reader, "127.0.0.1", s_port, 5000);
             }
             return s_port;
