@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Threading;
-using CYVELIA.AR.CalibDataLoader;
+using CYVELIA.AR.CalibDataManager;
 using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
-using CYVELIA.Lib.SevenZipSharp;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader;
 using NUnit.Framework;
@@ -56,13 +54,7 @@ namespace CYVELIA.Tests
                     "<Calibration SerialNo=\"000007\" ProductID=\"" + productId + "\" ProductVersion=\"1\" ProductionDate=\"2026-01-01\">" +
                     "<Camera SysResPixPerMm=\"200\" LightIntensityCorr=\"1.0\" ExposureTimeCorr=\"1.0\">" +
                     "<ROI StartX=\"0\" StartY=\"0\" Width=\"1392\" Height=\"1040\" /></Camera></Calibration>");
-                string archive = SVZipFile.CompressFile(src, Path.Combine(calib, "P" + productId + ".zip"),
-                    SVZipFile.EArchiveFormat.Zip, CalibDataLoader.ArchivePassword, null, true);
-                byte[] md5;
-                using (var fs = File.OpenRead(archive))
-                    md5 = HashFromObjectUtil.GetHash<MD5CryptoServiceProvider>(fs);
-                new LocalUniqueIdentifier(calib).WriteUDI(md5);
-                File.Move(archive, Path.Combine(calib, "P" + productId + "_" + SVBinaryCoder.GetString(md5) + ".zip"));
+                DataContainerCreator.Create(src, Path.Combine(calib, "P" + productId), eUDISource.LOCAL_FILE);
             }
             return m_root;
         }

@@ -1,12 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Security.Cryptography;
 using System.Threading;
-using CYVELIA.AR.CalibDataLoader;
+using CYVELIA.AR.CalibDataManager;
 using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
-using CYVELIA.Lib.SevenZipSharp;
 using CYVELIA.LORROLIO;
 using CYVELIA.SVLib;
 using CYVELIA.SVReader;
@@ -178,13 +176,7 @@ namespace CYVELIA.Tests
                 "<Calibration SerialNo=\"000011\" ProductID=\"" + productId + "\" ProductVersion=\"1\" ProductionDate=\"2026-01-01\">" +
                 "<Camera SysResPixPerMm=\"200\" LightIntensityCorr=\"1.0\" ExposureTimeCorr=\"1.0\">" +
                 "<ROI StartX=\"0\" StartY=\"0\" Width=\"1392\" Height=\"1040\" /></Camera></Calibration>");
-            string archive = SVZipFile.CompressFile(Path.Combine(root, "src"), Path.Combine(calib, "reader.zip"),
-                SVZipFile.EArchiveFormat.Zip, CalibDataLoader.ArchivePassword, null, true);
-            byte[] md5;
-            using (FileStream fs = File.OpenRead(archive))
-                md5 = HashFromObjectUtil.GetHash<MD5CryptoServiceProvider>(fs);
-            new LocalUniqueIdentifier(calib).WriteUDI(md5);
-            File.Move(archive, Path.Combine(calib, "reader_" + SVBinaryCoder.GetString(md5) + ".zip"));
+            DataContainerCreator.Create(Path.Combine(root, "src"), Path.Combine(calib, "reader"), eUDISource.LOCAL_FILE);
 
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Valrarix\SVSDK 2"))
                 key.SetValue("InstallDir", TestContext.CurrentContext.TestDirectory);
