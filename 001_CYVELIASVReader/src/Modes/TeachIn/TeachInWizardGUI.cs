@@ -13,8 +13,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn
     /// The host of a teach-in run: shows one ITeachInModeGUI page at a time above the wizard
     /// buttons, routes Back, Next, Accept and Cancel to the page, and sets the buttons as the page
     /// asks. The optional step buttons on top jump to another step (after the page's
-    /// OnChangeTeachInModeClicked). The page's Finished is handed on as PageFinished, the Cancel
-    /// button as the wizard's Aborted; the run decides what follows.
+    /// OnChangeTeachInModeClicked). The page's Finished is handed on as the wizard's Finished, the
+    /// Cancel button as the wizard's Aborted; the run decides what follows.
     /// </summary>
     internal class TeachInWizardGUI : WizardBaseForm
     {
@@ -22,11 +22,6 @@ namespace CYVELIA.SVReader.Modes.TeachIn
         private readonly FlowLayoutPanel _pnlSteps;
         private readonly Dictionary<TeachInSteps, Button> _stepButtons = new Dictionary<TeachInSteps, Button>();
         private ITeachInModeGUI _page;
-
-        /// <summary>
-        /// The page shown has finished (its result and next step).
-        /// </summary>
-        public event EventHandler<ModeFinishedEventArgs> PageFinished;
 
         /// <summary>
         /// The user chose another step with the step buttons.
@@ -174,8 +169,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn
 
         private void OnPageFinished(object sender, ModeFinishedEventArgs e)
         {
-            var handler = PageFinished;
-            if (handler != null) handler(this, e);
+            OnFinished(e);
         }
 
         private void OnBtnCancel_Click(object sender, EventArgs e)

@@ -118,7 +118,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
                 _wizard.AddStepButton(TeachInSteps.CHANNELS, "Channels");
                 _wizard.AddStepButton(TeachInSteps.REFERENCE_PATTERN, "Reference Pattern");
                 _wizard.AddStepButton(TeachInSteps.SPOT_ANALYSIS, "Spot Analysis");
-                _wizard.PageFinished += OnPageFinished;
+                _wizard.Finished += OnPageFinished;
                 _wizard.Aborted += OnWizardAborted;
                 _wizard.StepSelected += OnStepSelected;
                 ShowStep(TeachInSteps.ASSAY_FILE);
@@ -144,7 +144,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
         {
             if (_wizard != null)
             {
-                _wizard.PageFinished -= OnPageFinished;
+                _wizard.Finished -= OnPageFinished;
                 _wizard.Aborted -= OnWizardAborted;
                 _wizard.StepSelected -= OnStepSelected;
             }
