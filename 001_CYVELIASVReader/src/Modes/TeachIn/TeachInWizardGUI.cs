@@ -69,14 +69,6 @@ namespace CYVELIA.SVReader.Modes.TeachIn
         }
 
         /// <summary>
-        /// The page shown now (null before the first).
-        /// </summary>
-        public ITeachInModeGUI Page
-        {
-            get { return _page; }
-        }
-
-        /// <summary>
         /// Adds a button that jumps to a step; the buttons appear in the order added.
         /// </summary>
         public void AddStepButton(TeachInSteps step, string text)
