@@ -209,7 +209,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
         {
             var page = new ChannelsGUI();
             var experimentConfig = _assay.GetExperimentConfig();
-            page.NewChannel = () => NewChannel(experimentConfig);
+            page.NewChannel = NewChannel;
             page.PositionClicked = ChoosePosition;
             ShowPage(page);
             page.Init(experimentConfig.Channels, _rackName, _plateHolderMount, _scanAreaId);
@@ -469,7 +469,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
 
         #region instrument
 
-        private IChannelConfig NewChannel(SVExperimentConfig experimentConfig)
+        private IChannelConfig NewChannel()
         {
             var halChannel = Globals.HalArrayReader.ImageSensors[0].Channels[0];
             return new ChannelConfig(halChannel.ID, halChannel.Intensity, halChannel.ExposureTimeMs);
