@@ -252,18 +252,18 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             _spotAnalysisConfig.ValidateAndCorrectToDefaults();
 
             page.SaveButtonClicked = () => _spotAnalysisConfig.Save();
-            page.AnalyzeClicked = () => StartSpotAnalysis(page, experimentConfig, false);
+            page.AnalyzeClicked = () => StartSpotAnalysis(page, experimentConfig);
             page.AreaClicked = () =>
             {
                 var arImagerParams = (SelviRelImagerParams)_imagerParams.OtherImager.ImagerParams;
                 _plateHolderMount = arImagerParams.PlateHolderMount;
                 _scanAreaId = arImagerParams.ScanAreaId;
                 arImagerParams.ScanArea = arImagerParams.Rack.GetScanArea(_scanAreaId, _plateHolderMount);
-                StartSpotAnalysis(page, experimentConfig, true);
+                StartSpotAnalysis(page, experimentConfig);
             };
             page.ScanCanceled += (s, e) => { if (_imager != null) _imager.AbortScan(); };
             page.Init(_dataLayer, _imagerParams, new ConfigSetProxy(_spotAnalysisConfig));
-            StartSpotAnalysis(page, experimentConfig, true);
+            StartSpotAnalysis(page, experimentConfig);
         }
 
         private void ShowPage(ITeachInModeGUI page)
@@ -540,7 +540,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
         /// Takes the images (from the imager's cache unless the position changed) and runs the
         /// experiment's analysis with the settings of the page, on a worker thread.
         /// </summary>
-        private void StartSpotAnalysis(SpotAnalysisSetupGUI page, SVExperimentConfig experimentConfig, bool showProgress)
+        private void StartSpotAnalysis(SpotAnalysisSetupGUI page, SVExperimentConfig experimentConfig)
         {
             if (_analysisThread != null && _analysisThread.IsAlive)
             {
