@@ -107,9 +107,13 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             _rackName = teachInConfig.RackName;
             _plateHolderMount = teachInConfig.PlateHolderMount;
             _scanAreaId = teachInConfig.AreaId;
-            if (string.IsNullOrEmpty(_rackName) && _dataLayer.RackGetAll().Count > 0)
+            if (string.IsNullOrEmpty(_rackName))
             {
-                _rackName = _dataLayer.RackGetAll()[0].Name;
+                var racks = _dataLayer.RackGetAll();
+                if (racks.Count > 0)
+                {
+                    _rackName = racks[0].Name;
+                }
             }
             _wizard.InvokeIfRequired(() =>
             {
