@@ -218,8 +218,6 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                 _targetZMm = (float)e.LayoutConfig.OffsetZMm;
                 SelectArea(e.AreaId, e.MountId);
             };
-            // The acquisition settings are read for every live image, so a change needs nothing here.
-            page.OnAcquisitionConfigChanged += (s, e) => { };
             page.OnTrayClosed += () => RequestMove(_lastXYMm, _targetZMm);
             page.OnTeachInStepStarted(_plateHolder, _refPosConfig, _layoutConfig);
 
