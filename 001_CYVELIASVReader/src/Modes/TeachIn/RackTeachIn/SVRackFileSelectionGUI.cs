@@ -107,8 +107,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         /// </summary>
         public void OnRackTeachInStepStarted(DataLayer2 dataLayer)
         {
-            // Starting the step resets the mode to OPENED and rebuilds the list, so a new row that
-            // was never finished is dropped.
+            // Starting the step resets the mode to EDIT_FILE and rebuilds the list, so a new row
+            // that was never finished is dropped.
             m_dataLayer = dataLayer;
             m_RackFileEditMode = SVCARCommon.eFileEditMode.EDIT_FILE;
             FillFileList();

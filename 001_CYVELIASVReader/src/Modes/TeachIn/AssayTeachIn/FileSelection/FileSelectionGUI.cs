@@ -98,8 +98,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
         public void Init(DataLayer2 dataLayer)
         {
             m_dataLayer = dataLayer;
-            // Only Init sets CONFIGURE. Once New is pressed, the mode stays NEW for every later
-            // selection until Init runs again.
+            // Only Init sets EDIT_FILE. Once New is pressed, the mode stays CREATE_FILE for every
+            // later selection until Init runs again.
             m_AssayFileEditMode = eFileEditMode.EDIT_FILE;
 
             FillFileList();

@@ -476,7 +476,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern
                     dbgImgBuffer);
 
                 dbgTimestamps.Add("Microarray spot detection", stopwatch.ElapsedMilliseconds);
-                // Timing text is drawn onto the marker image only for SVAdmin_DEV rights.
+                // Timing text is drawn onto the marker image only for ADMIN rights.
                 if (Globals.SysConfig.UserRights == eUserRights.ADMIN)
                 {
                     GOOHelper.AddTimestampsToImg(

@@ -43,7 +43,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model
     /// </summary>
     private void UpdateDependencies()
     {
-      // Only service users see the expert properties listed below. Everyone else keeps the
+      // Only ADMIN users see the expert properties listed below. Everyone else keeps the
       // Browsable(false) set on their attributes.
       bool allFunctionsEnabled = (Globals.SysConfig.UserRights == eUserRights.ADMIN);
 
