@@ -7,7 +7,6 @@ using System.Threading;
 using CYVELIA.AR.Remote.Base;
 using CYVELIA.AR.Remote.Base.Remoting;
 using CYVELIA.AR.Remote.Client;
-using CYVELIA.LORROLIO;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.Utils;
 using NUnit.Framework;
@@ -39,11 +38,7 @@ namespace CYVELIA.Tests
             _root = Path.Combine(Path.GetTempPath(), "arservertests_" + Guid.NewGuid().ToString("N"));
             ShippedData.CopyTo(_root);
             // the virtual camera serves the shipped example slide
-            string devices = Path.Combine(_root, "LorrolioDevices.xml");
-            File.WriteAllText(devices, "<Devices><Device Label=\"VirtualCamera1\" Type=\"VIRTUAL\" ID=\"VIRTUAL_VirtualCamera1\" ScanAddress=\"" +
-                Path.Combine(_root, "Slides", "ExampleSlide.png") + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
-                "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
-            Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
+            ShippedData.UseVirtualCamera(_root, Path.Combine(_root, "Slides", "ExampleSlide.png"));
             _port = Loopback.FreePort();
             _domain = AppDomain.CreateDomain("SVReader", null, AppDomain.CurrentDomain.SetupInformation);
             _host = (ReaderHost)_domain.CreateInstanceAndUnwrap(typeof(ReaderHost).Assembly.FullName, typeof(ReaderHost).FullName);
@@ -150,7 +145,7 @@ namespace CYVELIA.Tests
 
             public string Start(string root, int port)
             {
-                using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
+                ShippedData.LoadDeviceConfig();
                 var systemConfig = new SystemConfig(root, root);
                 _reader = new ReaderCore(systemConfig);
                 Globals.Reader = _reader;
@@ -167,7 +162,7 @@ namespace CYVELIA.Tests
                 if (_server != null) _server.Stop();
                 _reader.DeInit(true);
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
-                using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
+                ShippedData.LoadDeviceConfig();
             }
         }
     }

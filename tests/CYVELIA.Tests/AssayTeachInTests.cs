@@ -74,12 +74,8 @@ namespace CYVELIA.Tests
             // the marks lie 0.25 mm right of and 0.15 mm below where the example assay has them
             string slide = Path.Combine(_root, "Slides", "Shifted.png");
             GenerateSlide(slide, new Point(200, 150));
-            string devices = Path.Combine(_root, "LorrolioDevices.xml");
-            File.WriteAllText(devices, "<Devices><Device Label=\"VirtualCamera1\" Type=\"VIRTUAL\" ID=\"VIRTUAL_VirtualCamera1\" ScanAddress=\"" +
-                slide + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
-                "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
-            Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
-            LoadDeviceConfig();
+            ShippedData.UseVirtualCamera(_root, slide);
+            ShippedData.LoadDeviceConfig();
             IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
             var gui = new ReferencePatternGUI();
             var referencePattern = new SVReferencePattern();
@@ -143,7 +139,7 @@ namespace CYVELIA.Tests
                 Globals.HalArrayReader = null;
                 reader.Dispose();
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
-                LoadDeviceConfig();
+                ShippedData.LoadDeviceConfig();
             }
         }
 
@@ -205,18 +201,6 @@ namespace CYVELIA.Tests
             var saved = dataLayer.AssayGet("Example").GetExperimentConfig();
             Assert.AreEqual(0.35, saved.AlgoSpotFindingConfig.MinMatchQuality);
             Assert.AreEqual(0.45, saved.AlgoArrayAnalysisConfig.MaxSpotSizeMm);
-        }
-
-        /// <summary>
-        /// The device registry reads its config when it is first used; this reads it again (the
-        /// file that LORROLIO_DEVICE_CONFIG names, else the program's).
-        /// </summary>
-        private static void LoadDeviceConfig()
-        {
-            using (var devices = new CSVDeviceManager())
-            {
-                devices.LoadDeviceConfig();
-            }
         }
     }
 }

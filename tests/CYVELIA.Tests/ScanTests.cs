@@ -114,12 +114,8 @@ namespace CYVELIA.Tests
         [Test]
         public void ScanJob_OnVirtualReader_FindsTheGeneratedSlidesSpots()
         {
-            string devices = Path.Combine(_root, "LorrolioDevices.xml");
-            File.WriteAllText(devices, "<Devices><Device Label=\"VirtualCamera1\" Type=\"VIRTUAL\" ID=\"VIRTUAL_VirtualCamera1\" ScanAddress=\"" +
-                Path.Combine(_root, "Slides", "ExampleSlide.png") + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
-                "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
-            Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
-            using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
+            ShippedData.UseVirtualCamera(_root, Path.Combine(_root, "Slides", "ExampleSlide.png"));
+            ShippedData.LoadDeviceConfig();
             IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
             try
             {
@@ -165,7 +161,7 @@ namespace CYVELIA.Tests
                 Globals.HalArrayReader = null;
                 reader.Dispose();
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
-                using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
+                ShippedData.LoadDeviceConfig();
             }
         }
 

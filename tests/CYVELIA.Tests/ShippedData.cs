@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using CYVELIA.LORROLIO;
 using NUnit.Framework;
 
 namespace CYVELIA.Tests
@@ -21,6 +23,31 @@ namespace CYVELIA.Tests
                 string dest = Path.Combine(root, folder, file.Substring(shipped.Length + 1));
                 Directory.CreateDirectory(Path.GetDirectoryName(dest));
                 File.Copy(file, dest);
+            }
+        }
+
+        /// <summary>
+        /// The virtual camera serves the given image: root/LorrolioDevices.xml names it as the one
+        /// device, and LORROLIO_DEVICE_CONFIG names that file (read at the next LoadDeviceConfig).
+        /// </summary>
+        public static void UseVirtualCamera(string root, string image)
+        {
+            string devices = Path.Combine(root, "LorrolioDevices.xml");
+            File.WriteAllText(devices, "<Devices><Device Label=\"VirtualCamera1\" Type=\"VIRTUAL\" ID=\"VIRTUAL_VirtualCamera1\" ScanAddress=\"" +
+                image + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
+                "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
+            Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
+        }
+
+        /// <summary>
+        /// The device registry reads its config when it is first used; this reads it again (the
+        /// file that LORROLIO_DEVICE_CONFIG names, else the program's), in the calling AppDomain.
+        /// </summary>
+        public static void LoadDeviceConfig()
+        {
+            using (var devices = new CSVDeviceManager())
+            {
+                devices.LoadDeviceConfig();
             }
         }
     }
