@@ -86,8 +86,7 @@ namespace CYVELIA.Tests
                 Globals.RemapProperties = new Dictionary<string, SVRemap.Properties>();
                 Globals.SysConfig = new SystemConfig(_root, _root);
 
-                string p(string name) => Path.Combine(_root, name);
-                var dataLayer = new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
+                var dataLayer = ShippedData.StdDataLayer(_root);
                 DataLayer2.Assay assay = dataLayer.AssayGet("Example");
                 var experimentConfig = assay.GetExperimentConfig();
                 var rack = dataLayer.RackGet("ExampleSlide");
@@ -156,7 +155,7 @@ namespace CYVELIA.Tests
                 Globals.HalArrayReader = reader;
                 Globals.SysConfig = new SystemConfig(_root, _root);
                 string p(string name) => Path.Combine(_root, name);
-                var dataLayer = new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
+                var dataLayer = ShippedData.StdDataLayer(_root);
                 wizard.CreateControl();
                 mode.Start(new ModeParams(dataLayer), wizard);
 
@@ -187,8 +186,7 @@ namespace CYVELIA.Tests
         public void SpotAnalysis_SaveKeepsTheSettingsOfEverySection()
         {
             // the page's settings as the spot analysis step joins them, all from one assay
-            string p(string name) => Path.Combine(_root, name);
-            var dataLayer = new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
+            var dataLayer = ShippedData.StdDataLayer(_root);
             var experimentConfig = dataLayer.AssayGet("Example").GetExperimentConfig();
             var configSet = new SpotAnalysisConfigSet(experimentConfig.MicroArray.Layout,
                 experimentConfig.AlgoBrightnessCheckConfig, experimentConfig.AlgoOrientationDetectionConfig,

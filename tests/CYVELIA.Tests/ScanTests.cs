@@ -39,16 +39,10 @@ namespace CYVELIA.Tests
             Directory.Delete(_root, true);
         }
 
-        private DataLayer2 StdDataLayer()
-        {
-            string p(string name) => Path.Combine(_root, name);
-            return new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
-        }
-
         [Test]
         public void DataLayer_CopiesAssayIntoAJobsParametersAndDeletesIt()
         {
-            DataLayer2 std = StdDataLayer();
+            DataLayer2 std = ShippedData.StdDataLayer(_root);
             Assert.That(std.AssayGetAll().Select(a => a.Name), Is.EqualTo(new[] { "Example" }));
             Assert.That(std.RackGetAll().Select(r => r.Name), Is.EqualTo(new[] { "ExampleSlide" }));
 
@@ -96,7 +90,7 @@ namespace CYVELIA.Tests
             string zip = Path.Combine(_root, "Method.zip");
             CYVELIA.Lib.SevenZipSharp.SVZipFile.CompressFile(method, zip, CYVELIA.Lib.SevenZipSharp.SVZipFile.EArchiveFormat.Zip, "", null, true);
 
-            DataLayer2 std = StdDataLayer();
+            DataLayer2 std = ShippedData.StdDataLayer(_root);
             std.ImportRemoteMethod(std.RackPath, std.ExperimentPath, File.ReadAllBytes(zip));
 
             DataLayer2.ScanJobConfig job = std.ScanJobConfigGet("Remote");
@@ -132,7 +126,7 @@ namespace CYVELIA.Tests
                 job.OnScanJobError += (id, ex) => { errors.Add(ex); done.Set(); };
                 job.OnScanJobFinished += (id, result) => { jobResult = result; done.Set(); };
                 job.OnScanJobIntermediateResult += (id, progress, result, images) => SVExperiment2.DisposeImages(images);
-                job.Init(StdDataLayer(), "Job1", "ExampleSlide", new[] { "A1" }, 1, new Dictionary<string, string> { { "*", "Example" } }, dest);
+                job.Init(ShippedData.StdDataLayer(_root), "Job1", "ExampleSlide", new[] { "A1" }, 1, new Dictionary<string, string> { { "*", "Example" } }, dest);
                 job.Start();
 
                 Assert.IsTrue(done.WaitOne(120000), "scan job did not end");

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using CYVELIA.LORROLIO;
+using CYVELIA.SVReader.DataLayer;
 using NUnit.Framework;
 
 namespace CYVELIA.Tests
@@ -24,6 +25,15 @@ namespace CYVELIA.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(dest));
                 File.Copy(file, dest);
             }
+        }
+
+        /// <summary>
+        /// The data layer over the standard folders under root, results in root/Results.
+        /// </summary>
+        public static DataLayer2 StdDataLayer(string root)
+        {
+            string p(string name) => Path.Combine(root, name);
+            return new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
         }
 
         /// <summary>

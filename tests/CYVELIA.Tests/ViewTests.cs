@@ -39,8 +39,7 @@ namespace CYVELIA.Tests
 
         private ViewModeEnvironment Environment(string jobId)
         {
-            string p(string name) => Path.Combine(_root, name);
-            var std = new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), _results);
+            var std = ShippedData.StdDataLayer(_root);
             var parameters = new DataLayer2(Path.Combine(_results, jobId, "Parameters"), _results);
             return new ViewModeEnvironment(std, parameters, 1);
         }
