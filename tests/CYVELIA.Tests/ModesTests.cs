@@ -44,18 +44,9 @@ namespace CYVELIA.Tests
         /// </summary>
         private string DataFolder()
         {
-            string shipped = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData");
             string data = Path.Combine(m_root, "data");
-            foreach (string file in Directory.GetFiles(Path.Combine(shipped, "Config")))
-            {
-                Directory.CreateDirectory(Path.Combine(data, "Config"));
-                File.Copy(file, Path.Combine(data, "Config", Path.GetFileName(file)));
-            }
-            foreach (string file in Directory.GetFiles(Path.Combine(shipped, "Calibration")))
-            {
-                Directory.CreateDirectory(Path.Combine(data, "Calibration"));
-                File.Copy(file, Path.Combine(data, "Calibration", Path.GetFileName(file)));
-            }
+            ShippedData.CopyTo(data, "Config");
+            ShippedData.CopyTo(data, "Calibration");
             return data;
         }
 
@@ -111,10 +102,7 @@ namespace CYVELIA.Tests
         private ImportStart StartImport(out DataLayer2 dataLayer)
         {
             string experiments = Path.Combine(m_root, "Experiments");
-            string example = Path.Combine(TestContext.CurrentContext.TestDirectory, "_CommonAppData", "Experiments", "Example");
-            Directory.CreateDirectory(Path.Combine(experiments, "Example"));
-            foreach (string file in Directory.GetFiles(example))
-                File.Copy(file, Path.Combine(experiments, "Example", Path.GetFileName(file)));
+            ShippedData.CopyTo(m_root, "Experiments");
             dataLayer = new DataLayer2(experiments, m_root, m_root, m_root, m_root, m_root);
             var import = new ImportStart();
             import.Init();
