@@ -8,8 +8,8 @@ using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.LORROLIO;
-using CYVELIA.SVLib;
 using CYVELIA.SVReader;
+using CYVELIA.SVReader.Experiment;
 using CYVELIA.SVReader.Imager;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.PlateHolderClasses;
@@ -29,17 +29,6 @@ namespace CYVELIA.Tests
     {
         private string m_root;
         private IArrayReader m_reader;
-
-        /// <summary>One channel of an assay (test double for IChannelConfig).</summary>
-        private class Channel : IChannelConfig
-        {
-            public void Save(SVXMLConfigFile xmlFile) { }
-            public string HalId { get { return ChannelHelpers.HalId2IllumId(IlluminationId); } }
-            public double ExposureTimeMs { get; set; }
-            public IlluminationId IlluminationId { get; set; }
-            public string Description { get; set; }
-            public double Intensity { get; set; }
-        }
 
         [SetUp]
         public void SetUp()
@@ -64,7 +53,7 @@ namespace CYVELIA.Tests
             var scanArea = new RackScanArea("A1", mount, areaMm, new AlgoFlipConfig(), 0, false, RackLayout.AreaTypeEnum.Rectangle);
             var channels = new List<IChannelConfig>
             {
-                new Channel { IlluminationId = IlluminationId.FITCTrueGreen, Intensity = 0.5, ExposureTimeMs = 10 }
+                new ChannelConfig(ChannelHelpers.HalId2IllumId(IlluminationId.FITCTrueGreen), 0.5, 10)
             };
             var imgPars = new SelviRelImagerParams(
                 channels,
