@@ -39,16 +39,10 @@ namespace CYVELIA.Tests
             Directory.Delete(_root, true);
         }
 
-        private DataLayer2 StdDataLayer()
-        {
-            string p(string name) => Path.Combine(_root, name);
-            return new DataLayer2(p("Experiments"), p("Racks"), p("PlateHolders"), p("ScanJobs"), p("TeachIn"), p("Results"));
-        }
-
         [Test]
         public void DataLayer_CopiesAssayIntoAJobsParametersAndDeletesIt()
         {
-            DataLayer2 std = StdDataLayer();
+            DataLayer2 std = ShippedData.StdDataLayer(_root);
             Assert.That(std.AssayGetAll().Select(a => a.Name), Is.EqualTo(new[] { "Example" }));
             Assert.That(std.RackGetAll().Select(r => r.Name), Is.EqualTo(new[] { "ExampleSlide" }));
 
@@ -96,7 +90,7 @@ namespace CYVELIA.Tests
             string zip = Path.Combine(_root, "Method.zip");
             CYVELIA.Lib.SevenZipSharp.SVZipFile.CompressFile(method, zip, CYVELIA.Lib.SevenZipSharp.SVZipFile.EArchiveFormat.Zip, "", null, true);
 
-            DataLayer2 std = StdDataLayer();
+            DataLayer2 std = ShippedData.StdDataLayer(_root);
             std.ImportRemoteMethod(std.RackPath, std.ExperimentPath, File.ReadAllBytes(zip));
 
             DataLayer2.ScanJobConfig job = std.ScanJobConfigGet("Remote");
@@ -114,12 +108,8 @@ namespace CYVELIA.Tests
         [Test]
         public void ScanJob_OnVirtualReader_FindsTheGeneratedSlidesSpots()
         {
-            string devices = Path.Combine(_root, "LorrolioDevices.xml");
-            File.WriteAllText(devices, "<Devices><Device Label=\"VirtualCamera1\" Type=\"VIRTUAL\" ID=\"VIRTUAL_VirtualCamera1\" ScanAddress=\"" +
-                Path.Combine(_root, "Slides", "ExampleSlide.png") + "\" Desc=\"Virtual camera\" Scanner=\"VIRTUAL\" CCM=\"VIRTUAL\" " +
-                "CCMAddress=\"VirtualCamera1\" IAM=\"VIRTUAL\" IAMAddress=\"VirtualCamera1\" FirmwareVersion=\"1.0.0\"/></Devices>");
-            Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", devices);
-            using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
+            ShippedData.UseVirtualCamera(_root, Path.Combine(_root, "Slides", "ExampleSlide.png"));
+            ShippedData.LoadDeviceConfig();
             IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
             try
             {
@@ -136,7 +126,7 @@ namespace CYVELIA.Tests
                 job.OnScanJobError += (id, ex) => { errors.Add(ex); done.Set(); };
                 job.OnScanJobFinished += (id, result) => { jobResult = result; done.Set(); };
                 job.OnScanJobIntermediateResult += (id, progress, result, images) => SVExperiment2.DisposeImages(images);
-                job.Init(StdDataLayer(), "Job1", "ExampleSlide", new[] { "A1" }, 1, new Dictionary<string, string> { { "*", "Example" } }, dest);
+                job.Init(ShippedData.StdDataLayer(_root), "Job1", "ExampleSlide", new[] { "A1" }, 1, new Dictionary<string, string> { { "*", "Example" } }, dest);
                 job.Start();
 
                 Assert.IsTrue(done.WaitOne(120000), "scan job did not end");
@@ -165,7 +155,7 @@ namespace CYVELIA.Tests
                 Globals.HalArrayReader = null;
                 reader.Dispose();
                 Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
-                using (var deviceManager = new CSVDeviceManager()) deviceManager.LoadDeviceConfig();
+                ShippedData.LoadDeviceConfig();
             }
         }
 
