@@ -65,11 +65,6 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             {
                 blobs = new AlgoSpotExtraction(extractionConfig).Run(work, resultImages).ToList();
             }
-            if (!needMarkerDetectionImage && resultImages.Contains("DebugAODMorphed"))
-            {
-                resultImages["DebugAODMorphed"].Dispose();
-                resultImages.Remove("DebugAODMorphed");
-            }
             result.FoundBlobs = blobs;
 
             // only blobs that fit one of the pattern's shapes are candidates
