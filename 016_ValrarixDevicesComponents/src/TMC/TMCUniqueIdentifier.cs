@@ -1,6 +1,7 @@
 using System;
 using CYVELIA.Hal.Interfaces;
 using Valrarix.BeldaRo;
+using Valrarix.Devices.Core;
 
 namespace Valrarix.Devices.Components.TMC
 {
@@ -12,6 +13,7 @@ namespace Valrarix.Devices.Components.TMC
     public class TMCUniqueIdentifier : IUniqueDataIdentifierSource
     {
         private const int UdiLength = 16;
+        private static readonly BinaryCoder s_coder = new BinaryCoder(BinaryCoder.Endianness.Big);
         private readonly ITransportLayer m_transportLayer;
         private readonly int m_address;
 
@@ -31,8 +33,7 @@ namespace Valrarix.Devices.Components.TMC
                     for (int i = 0; i < UdiLength / 4; i++)
                     {
                         int cell = tmc.ReadDataFromEEProm((byte)((int)TmcEepromMap.EepromReg.UDI0 + i));
-                        for (int b = 0; b < 4; b++)
-                            udi[i * 4 + b] = (byte)(cell >> (24 - 8 * b));
+                        s_coder.Encode(cell, udi, i * 4);
                     }
                 }
                 return udi;
@@ -53,7 +54,7 @@ namespace Valrarix.Devices.Components.TMC
                 {
                     for (int i = 0; i < UdiLength / 4; i++)
                     {
-                        int cell = (UDI[i * 4] << 24) | (UDI[i * 4 + 1] << 16) | (UDI[i * 4 + 2] << 8) | UDI[i * 4 + 3];
+                        int cell = s_coder.Decode<int>(UDI, i * 4);
                         tmc.WriteDataToEEProm((byte)((int)TmcEepromMap.EepromReg.UDI0 + i), cell);
                     }
                 }
