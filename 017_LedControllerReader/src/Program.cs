@@ -24,14 +24,7 @@ namespace LedControllerReader
 
         private static int Main(string[] args)
         {
-            // SVLogger's configuration: a log file beside the program.
-            log4net.Appender.FileAppender logFile = new log4net.Appender.FileAppender
-            {
-                File = "LedControllerReader.log",
-                Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline")
-            };
-            logFile.ActivateOptions();
-            log4net.Config.BasicConfigurator.Configure(logFile);
+            CYVELIA.Lib.Logging.SVLogger.ConfigureFile("LedControllerReader.log");
             string outputPath = ".";
             if (args.Length >= 1)
             {

@@ -11,14 +11,7 @@ namespace SystemInformation
         [STAThread]
         static void Main()
         {
-            // SVLogger's configuration: a log file beside the program.
-            log4net.Appender.FileAppender logFile = new log4net.Appender.FileAppender
-            {
-                File = "CalibDataManager.log",
-                Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline")
-            };
-            logFile.ActivateOptions();
-            log4net.Config.BasicConfigurator.Configure(logFile);
+            CYVELIA.Lib.Logging.SVLogger.ConfigureFile("CalibDataManager.log");
             Application.EnableVisualStyles();
             // Must run before any window is created in this application.
             Application.SetCompatibleTextRenderingDefault(false);

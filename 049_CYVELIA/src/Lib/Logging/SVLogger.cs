@@ -18,6 +18,21 @@ namespace CYVELIA.Lib.Logging
         }
 
         /// <summary>
+        /// Configure log4net to write to a log file beside the program
+        /// </summary>
+        /// <param name="file">Name of the log file</param>
+        public static void ConfigureFile(string file)
+        {
+            log4net.Appender.FileAppender logFile = new log4net.Appender.FileAppender
+            {
+                File = file,
+                Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline")
+            };
+            logFile.ActivateOptions();
+            log4net.Config.BasicConfigurator.Configure(logFile);
+        }
+
+        /// <summary>
         /// Check if logging is enabled for level "debug"
         /// </summary>
         public static bool IsDebugEnabled
