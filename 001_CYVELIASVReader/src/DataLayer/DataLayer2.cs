@@ -53,14 +53,7 @@ namespace CYVELIA.SVReader.DataLayer
             }
             foreach (string entry in File.ReadAllLines(list))
             {
-                if (Directory.Exists(entry))
-                {
-                    Directory.Delete(entry, true);
-                }
-                else if (File.Exists(entry))
-                {
-                    File.Delete(entry);
-                }
+                DeleteEntry(entry);
             }
             File.Delete(list);
         }
@@ -72,13 +65,9 @@ namespace CYVELIA.SVReader.DataLayer
         {
             if (Directory.Exists(path))
             {
-                foreach (string file in Directory.GetFiles(path))
+                foreach (string entry in Directory.GetFileSystemEntries(path))
                 {
-                    File.Delete(file);
-                }
-                foreach (string dir in Directory.GetDirectories(path))
-                {
-                    Directory.Delete(dir, true);
+                    DeleteEntry(entry);
                 }
             }
             else
@@ -108,18 +97,26 @@ namespace CYVELIA.SVReader.DataLayer
                 {
                     continue;
                 }
-                if (Directory.Exists(entry))
-                {
-                    Directory.Delete(entry, true);
-                }
-                else
-                {
-                    File.Delete(entry);
-                }
+                DeleteEntry(entry);
             }
             if (keep == null)
             {
                 Directory.Delete(path, false);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the folder with all it holds, or else the file; an entry that is not there is left.
+        /// </summary>
+        private static void DeleteEntry(string entry)
+        {
+            if (Directory.Exists(entry))
+            {
+                Directory.Delete(entry, true);
+            }
+            else if (File.Exists(entry))
+            {
+                File.Delete(entry);
             }
         }
     }
