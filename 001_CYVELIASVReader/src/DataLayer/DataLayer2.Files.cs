@@ -374,8 +374,7 @@ namespace CYVELIA.SVReader.DataLayer
             {
                 File.WriteAllBytes(zipFile, zip);
                 SVZipFile.ExtractFile(zipFile, folder, "", null);
-                var method = new DataLayer2(Path.Combine(folder, "Experiments"), Path.Combine(folder, "Racks"), Path.Combine(folder, "PlateHolders"),
-                                            Path.Combine(folder, "ScanJobs"), Path.Combine(folder, "TeachIn"), folder);
+                DataLayer2 method = MethodLayout(folder);
                 var target = new DataLayer2(experimentPath, rackPath, PlateHolderPath, ScanJobPath, TeachInPath, ResultsDestPath);
                 CopyFiles(method.RackPath, "*" + DataLayerFiles.RackFile.Extension, rackPath, null);
                 CopyFiles(method.PlateHolderPath, "*" + DataLayerFiles.PlateHolderFile.Extension, PlateHolderPath, null);
@@ -391,6 +390,16 @@ namespace CYVELIA.SVReader.DataLayer
                 if (File.Exists(zipFile)) File.Delete(zipFile);
                 File.WriteAllLines(Path.Combine(experimentPath, RemoteMethodListName), FolderEntries(targets).Where(e => !existing.Contains(e)).ToArray());
             }
+        }
+
+        /// <summary>
+        /// The folders of a method zip unpacked in folder (Experiments/, Racks/, PlateHolders/,
+        /// ScanJobs/, TeachIn/): the layout the scan configuration exports and ImportRemoteMethod reads.
+        /// </summary>
+        public static DataLayer2 MethodLayout(string folder)
+        {
+            return new DataLayer2(Path.Combine(folder, "Experiments"), Path.Combine(folder, "Racks"), Path.Combine(folder, "PlateHolders"),
+                                  Path.Combine(folder, "ScanJobs"), Path.Combine(folder, "TeachIn"), folder);
         }
 
         private static IEnumerable<string> FolderEntries(string[] folders)

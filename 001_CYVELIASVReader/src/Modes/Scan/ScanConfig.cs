@@ -109,8 +109,7 @@ namespace CYVELIA.SVReader.Modes.Scan
             string folder = Path.Combine(Path.GetTempPath(), "SVReaderMethod_" + Guid.NewGuid().ToString("N"));
             try
             {
-                var method = new DataLayer2(Path.Combine(folder, "Experiments"), Path.Combine(folder, "Racks"), Path.Combine(folder, "PlateHolders"),
-                                            Path.Combine(folder, "ScanJobs"), Path.Combine(folder, "TeachIn"), folder);
+                DataLayer2 method = DataLayer2.MethodLayout(folder);
                 DataLayer2.ScanJobConfig config = LastScanConfig();
                 Directory.CreateDirectory(method.RackPath);
                 Directory.CreateDirectory(method.PlateHolderPath);
