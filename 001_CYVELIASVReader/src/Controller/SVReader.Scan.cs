@@ -104,15 +104,7 @@ namespace CYVELIA.SVReader.Controller
         private void CopyParameters(SVScanJob2 job, DataLayer2 dataLayer)
         {
             var parameters = new DataLayer2(Path.Combine(job.DestFolder, "Parameters"), _systemConfig.ResultsDestPath);
-            Directory.CreateDirectory(parameters.ExperimentPath);
-            foreach (string assay in job.Assays)
-            {
-                parameters.AssayCopyToDatalayer(dataLayer.AssayGet(assay));
-            }
-            File.Copy(new DataLayerFiles.RackFile(dataLayer.RackPath, job.RackName).FilePath,
-                      new DataLayerFiles.RackFile(parameters.RackPath, job.RackName).FilePath, true);
-            File.Copy(new DataLayerFiles.PlateHolderFile(dataLayer.PlateHolderPath, job.PlateHolderName).FilePath,
-                      new DataLayerFiles.PlateHolderFile(parameters.PlateHolderPath, job.PlateHolderName).FilePath, true);
+            dataLayer.CopyMethodTo(parameters, job.RackName, job.PlateHolderName, job.Assays);
         }
 
         private void ScanJobProgress(double progress)

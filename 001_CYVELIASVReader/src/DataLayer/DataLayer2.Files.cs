@@ -393,6 +393,24 @@ namespace CYVELIA.SVReader.DataLayer
         }
 
         /// <summary>
+        /// Copies the rack, its plate holder and the assays into target (a method's or a scan job's
+        /// parameters); what is there already is replaced.
+        /// </summary>
+        public void CopyMethodTo(DataLayer2 target, string rackName, string plateHolderName, IEnumerable<string> assays)
+        {
+            Directory.CreateDirectory(target.RackPath);
+            Directory.CreateDirectory(target.PlateHolderPath);
+            File.Copy(new DataLayerFiles.RackFile(RackPath, rackName).FilePath,
+                      new DataLayerFiles.RackFile(target.RackPath, rackName).FilePath, true);
+            File.Copy(new DataLayerFiles.PlateHolderFile(PlateHolderPath, plateHolderName).FilePath,
+                      new DataLayerFiles.PlateHolderFile(target.PlateHolderPath, plateHolderName).FilePath, true);
+            foreach (string assay in assays)
+            {
+                target.AssayCopyToDatalayer(AssayGet(assay));
+            }
+        }
+
+        /// <summary>
         /// The folders of a method zip unpacked in folder (Experiments/, Racks/, PlateHolders/,
         /// ScanJobs/, TeachIn/): the layout the scan configuration exports and ImportRemoteMethod reads.
         /// </summary>

@@ -111,18 +111,9 @@ namespace CYVELIA.SVReader.Modes.Scan
             {
                 DataLayer2 method = DataLayer2.MethodLayout(folder);
                 DataLayer2.ScanJobConfig config = LastScanConfig();
-                Directory.CreateDirectory(method.RackPath);
-                Directory.CreateDirectory(method.PlateHolderPath);
                 Directory.CreateDirectory(method.ScanJobPath);
                 var rack = _dataLayer.RackGet(config.RackName);
-                File.Copy(new DataLayerFiles.RackFile(_dataLayer.RackPath, config.RackName).FilePath,
-                          new DataLayerFiles.RackFile(method.RackPath, config.RackName).FilePath);
-                File.Copy(new DataLayerFiles.PlateHolderFile(_dataLayer.PlateHolderPath, rack.PlateHolderName).FilePath,
-                          new DataLayerFiles.PlateHolderFile(method.PlateHolderPath, rack.PlateHolderName).FilePath);
-                foreach (string assay in new HashSet<string>(config.Experiments.Values))
-                {
-                    method.AssayCopyToDatalayer(_dataLayer.AssayGet(assay));
-                }
+                _dataLayer.CopyMethodTo(method, config.RackName, rack.PlateHolderName, new HashSet<string>(config.Experiments.Values));
                 File.Copy(new DataLayerFiles.ScanJobConfigFile(_dataLayer.ScanJobPath, LastScanConfigName).FilePath,
                           new DataLayerFiles.ScanJobConfigFile(method.ScanJobPath, Path.GetFileNameWithoutExtension(fileName)).FilePath);
                 if (File.Exists(fileName))
