@@ -41,15 +41,10 @@ namespace CYVELIA.SVReader.Modes.View
         }
 
         /// <summary>
-        /// Called from any thread when the run starts; fills the list from the results folder.
+        /// Called on the GUI thread when the run starts; fills the list from the results folder.
         /// </summary>
         public void OnViewConfigStarted(string resultsDestPath)
         {
-            if (InvokeRequired)
-            {
-                Invoke(new Action<string>(OnViewConfigStarted), resultsDestPath);
-                return;
-            }
             m_lstScanJobs.BeginUpdate();
             m_lstScanJobs.Items.Clear();
             var resultsDir = new DirectoryInfo(resultsDestPath);

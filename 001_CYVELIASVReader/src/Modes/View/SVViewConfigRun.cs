@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using CYVELIA.SVReader.Interfaces;
+using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.Utils.Actions;
 using CYVELIA.SVReader.Utils.Mode;
 
@@ -33,7 +34,7 @@ namespace CYVELIA.SVReader.Modes.View
             }
             _gui.ScanJobChosen += Gui_ScanJobChosen;
             _gui.Finished += Gui_Finished;
-            _gui.OnViewConfigStarted(modeParams.DataLayer.ResultsDestPath);
+            _gui.InvokeIfRequired(() => _gui.OnViewConfigStarted(modeParams.DataLayer.ResultsDestPath));
         }
 
         public void Abort()

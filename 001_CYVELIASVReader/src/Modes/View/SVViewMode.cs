@@ -8,6 +8,7 @@ using CYVELIA.SVReader.DataLayer;
 using CYVELIA.SVReader.Experiment;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.Modes.Scan;
+using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.Utils.Mode;
 
 namespace CYVELIA.SVReader.Modes.View
@@ -82,7 +83,7 @@ namespace CYVELIA.SVReader.Modes.View
                 return;
             }
             _gui.Finished += Gui_Finished;
-            _gui.OnViewModeStarted(this);
+            _gui.InvokeIfRequired(() => _gui.OnViewModeStarted(this));
         }
 
         /// <summary>

@@ -53,16 +53,11 @@ namespace CYVELIA.SVReader.Modes.View
         }
 
         /// <summary>
-        /// Called from any thread when the mode starts: lists the job's wells and shows the first.
+        /// Called on the GUI thread when the mode starts: lists the job's wells and shows the first.
         /// A job without results shows the message and goes back to the choice.
         /// </summary>
         public void OnViewModeStarted(SVViewMode mode)
         {
-            if (InvokeRequired)
-            {
-                Invoke(new Action<SVViewMode>(OnViewModeStarted), mode);
-                return;
-            }
             _mode = mode;
             var result = mode.ScanJobResult;
             if (result == null)
