@@ -87,8 +87,9 @@ namespace CYVELIA.SVReader.Modes.Scan
             int mount = _mounts[_mountIndex];
             _jobId = _mountIndex == 0 ? _action.JobID : _action.JobID + "_M" + mount;
             string destFolder = _mountIndex == 0 ? _action.DestFolder : _action.DestFolder + "_M" + mount;
-            string rackName = _action.Rack ?? _dataLayer.ScanJobConfigGet(_action.ScanJobName).RackName;
-            ShowJob(rackName, mount);
+            DataLayer2.ScanJobConfig scanJob = _action.Rack == null ? _dataLayer.ScanJobConfigGet(_action.ScanJobName) : null;
+            string rackName = _action.Rack ?? scanJob.RackName;
+            ShowJob(rackName, mount, scanJob);
             if (_action.Rack != null)
             {
                 _reader.StartScan(_jobId, _action.Rack, _action.ScanPositions, mount, _action.Experiments, destFolder);
@@ -99,13 +100,16 @@ namespace CYVELIA.SVReader.Modes.Scan
             }
         }
 
-        private void ShowJob(string rackName, int mount)
+        /// <summary>
+        /// scanJob: the stored scan job the action names, null for the rack form.
+        /// </summary>
+        private void ShowJob(string rackName, int mount, DataLayer2.ScanJobConfig scanJob)
         {
             if (_gui == null) return;
             try
             {
                 Rack rack = _dataLayer.RackGet(rackName);
-                string[] positions = _action.ScanPositions ?? _dataLayer.ScanJobConfigGet(_action.ScanJobName).ScanPositionList;
+                string[] positions = _action.ScanPositions ?? scanJob.ScanPositionList;
                 string[] areas = (positions.Length == 0 ? new[] { "*" } : positions)
                     .SelectMany(p => rack.GetAreaIds(p, mount)).Distinct().ToArray();
                 var layout = new RackLayoutConfig(rack, _dataLayer.PlateHolderGet(rack.PlateHolderName));
