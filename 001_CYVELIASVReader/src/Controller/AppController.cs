@@ -374,7 +374,7 @@ namespace CYVELIA.SVReader.Controller
                         }
                         else
                         {
-                            SystemStatus.Current = SystemStatus.eStatus.SCAN_MODE;
+                            SystemStatus.Current = SystemStatus.eStatus.SCANJOB_CONFIG;
                             Mode = new ScanConfig();
                         }
                         break;
@@ -778,14 +778,16 @@ namespace CYVELIA.SVReader.Controller
         }
 
         /// <summary>
-        /// On error the current run is not cleaned up here, unlike the finished path. The status
+        /// On error the current run is cleaned up here, like the finished path. The status
         /// goes to READY and the start page is requested.
         /// </summary>
         private bool Handler_SelfTest_OnSelfTestError(SVAction action)
         {
+            HalDeviceControl.SetReady();
             HalDeviceControl.EnableErrorLED(true);
             CleanupSelfTest();
             SystemStatus.Current = SystemStatus.eStatus.READY;
+            CleanupRunMode();
             Startup(false);
             return true;
         }
@@ -1107,6 +1109,11 @@ namespace CYVELIA.SVReader.Controller
                     waitgui.Set();
                 });
                 waitgui.WaitOne(5000);
+            }
+            else
+            {
+                _curMode.Dispose();
+                _curMode = null;
             }
         }
 
