@@ -188,7 +188,7 @@ namespace CYVELIA.SVReader.Experiment
 						for (var i = 0; i < channelDatas.Count; i++)
 						{
 							var cd = channelDatas[i];
-							cd.PreProcImg = new ImagePlus(channelDatas[0].PreProcImg.Image, resPerPixelMm.Value, channelDatas[0].PreProcImg.Filename);
+							cd.PreProcImg = new ImagePlus(cd.PreProcImg.Image, resPerPixelMm.Value, cd.PreProcImg.Filename);
 
 							if (results != null)
 							{
@@ -218,7 +218,7 @@ namespace CYVELIA.SVReader.Experiment
 				for (var i = 0; i < channelDatas.Count; i++)
 				{
 					var cd = channelDatas[i];
-					cd.PreProcImg = new ImagePlus(channelDatas[0].PreProcImg.Image, resPerPixelMm.Value, channelDatas[0].PreProcImg.Filename);
+					cd.PreProcImg = new ImagePlus(cd.PreProcImg.Image, resPerPixelMm.Value, cd.PreProcImg.Filename);
 					results[i].ImageResolutionPixPerMm = cd.PreProcImg.ResolutionPixPerMm;
 				}
 			}
