@@ -168,8 +168,8 @@ namespace CYVELIA.SVReader.Experiment
             }
 
             // The default channel needs Globals.HalArrayReader with at least one sensor and one
-            // channel; it is not null-checked here.
-            if (addDefaultChannel && _channels.Count < 1)
+            // channel; without a hardware abstraction no default channel is added.
+            if (addDefaultChannel && _channels.Count < 1 && null != Globals.HalArrayReader)
             {
                 _channels.Add(new ChannelConfig(Globals.HalArrayReader.ImageSensors[0].Channels[0].ID,
                                                 Globals.HalArrayReader.ImageSensors[0].Channels[0].Intensity,
@@ -237,10 +237,12 @@ namespace CYVELIA.SVReader.Experiment
                 xml.XmlPath = "DebugSwitches";
                 xml.Write("DoImageProcessing", _doImageProcessing);
 
-                // DoShadingCorrection and DoRemap are not written, so on reload they come back
-                // with their default of true.
+                // DoShadingCorrection and DoRemap are written too, so on reload they keep their
+                // current values.
                 xml.Write("DoDarkImageCorrection", _doDarkImageCorrection);
                 xml.Write("DoFullRangeAdaption", _doFullRangeAdaption);
+                xml.Write("DoShadingCorrection", _doShadingCorrection);
+                xml.Write("DoRemap", _doRemap);
                 xml.Write("RestoreSaturation", _restoreSaturation);
 
                 xml.Write("SaveResultAsCSVFile", _saveResultAsCsvFile);
@@ -273,11 +275,12 @@ namespace CYVELIA.SVReader.Experiment
                 #region Workbook plugin configs
                 if (_pluginConfigs != null)
                 {
-                    // The foreach casts every plug-in config to IWorkbookPluginConfig, so a config
-                    // of another kind throws InvalidCastException and ends up in the catch below.
-                    foreach (IWorkbookPluginConfig pConfig in _pluginConfigs)
+                    // Only workbook plug-in configs are saved; configs of another kind are skipped.
+                    foreach (IPluginConfig pConfig in _pluginConfigs)
                     {
-                        pConfig.Save(xml);
+                        var workbookConfig = pConfig as IWorkbookPluginConfig;
+                        if (workbookConfig != null)
+                            workbookConfig.Save(xml);
                     }
                 }
 
