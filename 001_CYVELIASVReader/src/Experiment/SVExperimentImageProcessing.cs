@@ -59,12 +59,21 @@ namespace CYVELIA.SVReader.Experiment
                 {
                     // The enum value is cast straight to double and used as the rotation angle;
                     // nearest-neighbour interpolation keeps the original pixel values unblended.
-                    ImagingProxy.SVGeometry.RotateCenter(flipDstImg, out dstImg, (double)rotateMode, CYVELIA.Imaging.OpenCV.SVGeometry.eInterpolationMode.eNN);
+                    CSVImage rotateImg;
+                    ImagingProxy.SVGeometry.RotateCenter(flipDstImg, out rotateImg, (double)rotateMode, CYVELIA.Imaging.OpenCV.SVGeometry.eInterpolationMode.eNN);
+                    try
+                    {
+                        dstImg.Create(rotateImg);
+                    }
+                    finally
+                    {
+                        rotateImg.Dispose();
+                    }
                 }
                 else
                 {
-                    // With no rotation dstImg is filled in place; with rotation the out parameter
-                    // replaces only the local reference, so the caller's dstImg is not filled.
+                    // With no rotation dstImg is filled in place, as it is from the rotated copy
+                    // when rotating.
                     dstImg.Create(flipDstImg);
                 }
             }
