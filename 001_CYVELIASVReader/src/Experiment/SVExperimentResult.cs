@@ -276,7 +276,7 @@ namespace CYVELIA.SVReader.Experiment
             XMLHelper.GetAttributeFromNode(node, "Type", out m_ExperimentName);
 
             // Read always the channel config. Than we know which features and how many feature values
-            foreach (XmlNode item in xmlNode)
+            foreach (XmlNode item in node)
             {
                 if (item.Name.StartsWith("ChannelConfig"))
                 {
@@ -292,11 +292,11 @@ namespace CYVELIA.SVReader.Experiment
                 {
                     // The parent node is passed because ReadFromXml looks up the
                     // ReferencePatternResult child itself.
-                    m_referencePatternResult.ReadFromXml(xmlDoc, xmlNode);
+                    m_referencePatternResult.ReadFromXml(xmlDoc, node);
                 }
                 else if (item.Name == "RelationArrayToRefPattern")
                 {
-                    m_array2RefPat.ReadFromXml(xmlDoc, xmlNode);
+                    m_array2RefPat.ReadFromXml(xmlDoc, node);
                 }
             }
         }
