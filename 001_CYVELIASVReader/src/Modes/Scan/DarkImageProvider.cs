@@ -75,7 +75,15 @@ namespace CYVELIA.SVReader.Modes.Scan
         private void AcquisitionCompleted(long imageId, OperationResult result)
         {
             var ok = result.Ok;
+            if (!ok)
+            {
+                return;
+            }
             var imgTmp = Globals.HalArrayReader.ImageSensors[0].GetImage(imageId);
+            if (imgTmp == null)
+            {
+                return;
+            }
             CSVImage imgTarget;
             // HAL image never returns 32-bit images (due to marshalling restrictions)
             // When HAL specific image size is independent from Array Reader image size, than use Create() as 
