@@ -314,6 +314,7 @@ namespace CYVELIA.SVReader.Modes.Scan
             // Make sure the destination folder is created and empty!
             DataLayer2.SetupEmptyDirectory(_destFolder);
 
+            _isAborted = false;
             _curStatus = eStatus.READY;
         }
 
@@ -324,8 +325,8 @@ namespace CYVELIA.SVReader.Modes.Scan
         public void DeInit()
         {
             // This is set first, even when the job is not initialized, so that late finish events
-            // from experiments are tolerated. Init calls DeInit, so the flag is also true after
-            // every Init.
+            // from experiments are tolerated. Init calls DeInit and clears the flag again once
+            // initialization has completed.
             _isAborted = true;
 
             SVLogger.Info("SVScanJob2 DeInit");
@@ -366,6 +367,7 @@ namespace CYVELIA.SVReader.Modes.Scan
             // before MoveToNextScanRegion can index the list.
             _curScanAreaIdx = 0;
             _pendingExperiment = null;
+            _stopScanning = false;
             // A fresh result is created for each Start(), so results from a previous run are not
             // carried over.
             _result = new SVScanJobResult(_jobId, _plate.Name, DateTime.Now);
