@@ -169,6 +169,9 @@ namespace CYVELIA.SVReader.Modes.Scan
                     // mounts and positions must be applied after it.
                     this._boxPlateLayout.SelectedItem = this._rackName;
 
+                    if (plateHolderMountList.Length > 0)
+                        _plateHolderCheckboxes.ForEach(x => x.Checked = false);
+
                     foreach (var link in plateHolderMountList)
                     {
                         // Mount ids are 1-based and must be 1 to 4; any other value throws
