@@ -499,18 +499,22 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern
         private void OnstripBtnDelete_Click(object sender, EventArgs args)
         {
             Cursor.Current = Cursors.WaitCursor;
-            // If nothing is selected, SelectedGridItem is null and the next line throws. A
+            // If nothing is selected, SelectedGridItem is null and nothing is deleted. A
             // selected top-level item has a null Parent, so when the first test fails the else
-            // branch throws as well.
+            // branch removes nothing.
             GridItem selectedItem = _prpGridRefPattern.SelectedGridItem;
-            GridItem parentItem = _prpGridRefPattern.SelectedGridItem.Parent;
+            if (selectedItem == null || _refPatternResult == null)
+            {
+                return;
+            }
+            GridItem parentItem = selectedItem.Parent;
             // The user may select either a shape row or one of its child properties; in both cases
             // the owning shape is removed.
             if (selectedItem.Value is MicroArrayRefPattern2.Shape shape)
             {
                 _refPatternResult.ReferencePattern.RemoveShape(shape);
             }
-            else if (parentItem.Value is MicroArrayRefPattern2.Shape shape1)
+            else if (parentItem?.Value is MicroArrayRefPattern2.Shape shape1)
             {
                 _refPatternResult.ReferencePattern.RemoveShape(shape1);
             }
