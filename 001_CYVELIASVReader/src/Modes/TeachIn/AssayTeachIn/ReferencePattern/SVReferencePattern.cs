@@ -342,9 +342,12 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern
                 SVLogger.Warning("Assay/ReferencePattern/AquisitionWorker", e);
                 TriggerOnError(e); 
             }
-            _gui.ScanCanceled -= OnScanCanceled;
-            _localImager.OnTileScanned -= ImagerOnTileScanned;
-            UpdateProgressDlg(false);
+            finally
+            {
+                _gui.ScanCanceled -= OnScanCanceled;
+                _localImager.OnTileScanned -= ImagerOnTileScanned;
+                UpdateProgressDlg(false);
+            }
         }
 
         private void ImagerOnTileScanned(object sender, TileScanEventArgs e)
@@ -382,7 +385,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern
                 // ObjectDisposedException, which is ignored.
                 if (_gui.InvokeRequired)
                 {
-                    _gui.Invoke((MethodInvoker)(() => UpdateProgressDlg(show, progressInpercent, hint)));
+                    _gui.BeginInvoke((MethodInvoker)(() => UpdateProgressDlg(show, progressInpercent, hint)));
                 }
                 else
                     _gui.UpdateProgressDlg(show, progressInpercent, hint);
