@@ -301,6 +301,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
       catch (ThreadAbortException taex)
       {
         SVLogger.Info(taex.ToString());
+        Thread.ResetAbort();
       }
       catch (Exception ex)
       {
@@ -342,10 +343,12 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
     private void UpdateProgressDlg(bool show, double progressInpercent = 0, string hint = null)
     {
       // The call is moved to the form's thread, because the progress dialog can only be updated
-      // there and tile events arrive on other threads.
+      // there and tile events arrive on other threads. It is posted, not awaited: Abort joins
+      // the worker, maybe on the form's thread, and DeInit then clears _gui.
       if (_gui.InvokeRequired)
       {
-        _gui.Invoke((MethodInvoker) delegate { UpdateProgressDlg(show, progressInpercent, hint); });
+        var gui = _gui;
+        gui.BeginInvoke((MethodInvoker) delegate { gui.UpdateProgressDlg(show, progressInpercent, hint); });
         return;
       }
 
