@@ -339,6 +339,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis
             UpdateImageDisplay();
             // The list is rebuilt for each channel, keeping rows in step with the grid rectangles.
             ViewHelper.UpdateResultListView(_resultListView, ExperimentResult[_channelId]);
+            _lastActiveGridRect = -1;
             if(_cboImageToDisp.Text == SVExperiment2.eImages.MICROARRAY.ToString())
             {
                 SVExperimentConfig expCfg
