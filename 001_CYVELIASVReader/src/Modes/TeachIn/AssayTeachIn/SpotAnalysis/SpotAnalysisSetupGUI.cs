@@ -472,6 +472,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis
             UpdateImageDisplay();
 
             ViewHelper.UpdateResultListView(_resultListView, ExperimentResult[_channelId]);
+            _lastActiveGridRect = -1;
 
             DrawGrid();
             _imageDisplay.UpdateDisplay();
