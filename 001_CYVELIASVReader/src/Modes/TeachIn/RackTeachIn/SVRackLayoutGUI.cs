@@ -82,7 +82,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         {
             try
             {
-                SaveButtonClicked(false);
+                SaveButtonClicked?.Invoke(false);
                 var arrayLayoutConfig = new WinFormsControls.AreaSelection.RackLayoutConfig(_rackLayoutConfig.Rack, _plateHolder);
                 _rackUserControl.UpdateLayoutConfig(arrayLayoutConfig);
             }
