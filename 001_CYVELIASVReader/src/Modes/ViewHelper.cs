@@ -57,12 +57,12 @@ namespace CYVELIA.SVReader.Modes {
                             var feature = item.Features[i];
                             // Stops adding cells once every column is filled, so extra features
                             // such as the hidden contour and rectangle never shift into the wrong
-                            // column. A null feature is skipped, which moves the following values
-                            // one column to the left.
-                            if (feature == null || lstItem.SubItems.Count >= resultListView.Columns.Count) continue;
+                            // column. A null feature gets an empty cell, so the following values
+                            // keep their columns.
+                            if (lstItem.SubItems.Count >= resultListView.Columns.Count) continue;
                             // Doubles are shown with six decimals, for example 0.5 shows as
                             // 0.500000.
-                            var txt = feature is double ? string.Format("{0:0.000000}", feature) : feature.ToString();
+                            var txt = feature == null ? string.Empty : feature is double ? string.Format("{0:0.000000}", feature) : feature.ToString();
                             // Looks the name up by feature index, so this assumes the hidden
                             // headers come after every shown one.
                             lstItem.SubItems.Add(new ListViewItem.ListViewSubItem() { Text = txt, Name = visibleColumnNames[i] });
