@@ -37,6 +37,8 @@ namespace CYVELIA.SVReader.UserControls
                     // hidden for the REAL_COUNTER model.
                     m_btnSelfTest.Enabled = (Globals.SelfTestConfig != null);
                     m_btnSelfTest.Visible = (Globals.HalArrayReader != null && Globals.HalArrayReader.Model != Model.REAL_COUNTER);
+                    m_btnEnterTeachIn.Visible = true;
+                    m_btnTrayOpenClose.Visible = true;
                 }
                 else
                 {
