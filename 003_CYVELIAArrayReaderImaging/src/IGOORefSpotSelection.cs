@@ -30,9 +30,9 @@ namespace CYVELIA.ArrayReaderImaging
             this.m_lineColor = lineColor;
             this.m_curAngleDeltaDeg = 0.0;
             this.m_aVertices = new Point[1];
-            // The offset starts half a rectangle up and left of the top-left corner, and the
+            // The offset starts at the top-left corner, and the
             // drawing transform adds it to the rectangle position.
-            m_curPosOffsetPix = new Point(m_RectArea.Left - (m_RectArea.Width / 2), m_RectArea.Top - (m_RectArea.Height/ 2));
+            m_curPosOffsetPix = new Point(m_RectArea.Left, m_RectArea.Top);
             this.m_vertexMovePos = new Point(this.m_RectArea.Left, this.m_RectArea.Top);
             this.m_aVertices[(int)eVertices.MOVE] = this.m_vertexMovePos;
         }
