@@ -273,6 +273,13 @@ namespace ArrayReaderRemoteControl
             try
             {
                 Monitor.Enter(m_requestQueue);
+                var curRequest = m_curRequest;
+                m_curRequest = null;
+                if (curRequest != null)
+                {
+                    curRequest.Error = new Exception("COM layer closed");
+                    curRequest.EvWait.Set();
+                }
                 while (m_requestQueue.Count > 0)
                 {
                     var request = m_requestQueue.Dequeue();
@@ -632,7 +639,7 @@ namespace ArrayReaderRemoteControl
                                 {
                                     Trace.WriteLine("ProcessRecvdRequestWorkerThread: Exception within callback methode:" + ex);
                                     FireOnError(ex);
-                                    SendRecvdRequestResponse(null);
+                                    SendRecvdRequestResponse(new Telegram((byte)CmdId.NAK, null) { TelegramID = recvTelegram.TelegramID });
                                 }
                             }
                             else
@@ -714,9 +721,11 @@ namespace ArrayReaderRemoteControl
         /// <param name="err"></param>
         private void FireOnError(Exception err)
         {
-            if (OnError != null)
+            var onError = OnError;
+            if (onError != null)
             {
-                OnError.BeginInvoke(this, new ProtocolErrorEventArgs(err), null, null);
+                foreach (EventHandler<ProtocolErrorEventArgs> handler in onError.GetInvocationList())
+                    handler.BeginInvoke(this, new ProtocolErrorEventArgs(err), null, null);
             }
             else
             {
@@ -753,7 +762,17 @@ namespace ArrayReaderRemoteControl
         private void SendNewRequest(RequestItem request, ref byte[] aSendBuffer)
         {
             // serialize telegram 
-            int tBytes = SerializeTelegram(request.Query, ref aSendBuffer);
+            int tBytes;
+            try
+            {
+                tBytes = SerializeTelegram(request.Query, ref aSendBuffer);
+            }
+            catch (Exception ex)
+            {
+                request.Error = ex;
+                request.EvWait.Set();
+                return;
+            }
 
             // set first date of proposal
             request.Query.Timestamp = SVHighPerfCounter.Now;
