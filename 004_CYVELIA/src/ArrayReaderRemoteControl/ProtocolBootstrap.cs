@@ -49,6 +49,7 @@ namespace ArrayReaderRemoteControl
             }
             catch
             {
+                return ProtocolVersion.None;
             }
             return ProtocolVersion.V1;
         }
