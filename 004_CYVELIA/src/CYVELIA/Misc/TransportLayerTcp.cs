@@ -85,10 +85,12 @@ namespace CYVELIA.Misc {
         }
 
         public void Close() {
-            if (IsOpen == false) return;
-            m_netStream.Close();
-            m_netStream.Dispose();
-            m_netStream = null;
+            if (m_tcpClient == null) return;
+            if (m_netStream != null) {
+                m_netStream.Close();
+                m_netStream.Dispose();
+                m_netStream = null;
+            }
 
             m_tcpClient.Close();
             m_tcpClient = null;
