@@ -103,22 +103,27 @@ namespace Valrarix.ArrayReader.RemoteControl
 				// End the operation.
 				TcpClient client = listener.EndAcceptTcpClient(ar);
 
-				// close all old connections
-				foreach (RemoteConnection con in m_remoteConnections)
+				try
 				{
-					con.Dispose();
+					// close all old connections
+					foreach (RemoteConnection con in m_remoteConnections)
+					{
+						con.Dispose();
+					}
+					m_remoteConnections.Clear();
+
+					OnConnected();
+					// add connection
+					m_remoteConnections.Add(
+							new RemoteConnection(m_systemConfig,
+								m_reader, client, m_execTimeOutMs, 
+								OnDisconnected, OnError));
 				}
-				m_remoteConnections.Clear();
-
-				OnConnected();
-				// add connection
-				m_remoteConnections.Add(
-						new RemoteConnection(m_systemConfig,
-							m_reader, client, m_execTimeOutMs, 
-							OnDisconnected, OnError));
-
-				// wait for the next connection
-				m_tcpServer.BeginAcceptTcpClient(new AsyncCallback(DoAcceptTcpClientCallback), m_tcpServer);
+				finally
+				{
+					// wait for the next connection
+					m_tcpServer.BeginAcceptTcpClient(new AsyncCallback(DoAcceptTcpClientCallback), m_tcpServer);
+				}
 			}
 			catch (Exception exc)
 			{
