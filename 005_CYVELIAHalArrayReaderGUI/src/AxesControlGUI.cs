@@ -229,11 +229,14 @@ namespace CYVELIA.Hal.ArrayReader.GUI
             m_BtnPowerOn.Enabled = bEnable;
             m_BtnPowerOff.Enabled = bEnable;
             // X, Y and Z are applied in this order. The step width X/Y box and the GO button are
-            // shared by EnableXCtrls and EnableYCtrls, so their final state follows the Y call.
+            // shared by EnableXCtrls and EnableYCtrls, so they are set afterwards from X or Y.
             // The Z call does not touch GO.
             EnableXCtrls(bEnable ? m_Ctrl.IsAxisAvailable(AxesControl.eAxis.X) : false);
             EnableYCtrls(bEnable ? m_Ctrl.IsAxisAvailable(AxesControl.eAxis.Y) : false);
             EnableZCtrls(bEnable ? m_Ctrl.IsAxisAvailable(AxesControl.eAxis.Z) : false);
+            bool bXY = bEnable && (m_Ctrl.IsAxisAvailable(AxesControl.eAxis.X) || m_Ctrl.IsAxisAvailable(AxesControl.eAxis.Y));
+            m_TBoxStepWidthXY.Enabled = bXY;
+            m_BtnAbsMoveGo.Enabled = bXY;
             this.Update();
             return;
         }
@@ -445,6 +448,13 @@ namespace CYVELIA.Hal.ArrayReader.GUI
 
             if(m_Ctrl != null)
             {
+                m_Ctrl.OnError               -= new AxesControl.ErrorHandler(OnEventError);
+                m_Ctrl.OnMoveDone            -= new System.EventHandler(OnEventMoveDone);
+                m_Ctrl.OnRefDone             -= new System.EventHandler(OnEventRefDone);
+                m_Ctrl.OnTrayClosed          -= new System.EventHandler(OnEventTrayClosed);
+                m_Ctrl.OnTrayOpened          -= new System.EventHandler(OnEventTrayOpened);
+                m_Ctrl.OnExternalTrayClosing -= new System.EventHandler(OnEventExternalTrayClosing);
+                m_Ctrl.OnExternalTrayOpening -= new System.EventHandler(OnEventExternalTrayOpening);
                 m_Ctrl.Close();
             }
             m_Ctrl						= null;
