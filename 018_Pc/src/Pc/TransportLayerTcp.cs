@@ -69,10 +69,13 @@ namespace Pc
 
 		public void Close()
 		{
-			if (!IsOpen)
+			if (_tcpClient == null)
 				return;
-			_netStream.Close();
-			_netStream.Dispose();
+			if (_netStream != null)
+			{
+				_netStream.Close();
+				_netStream.Dispose();
+			}
 			_netStream = null;
 			_tcpClient.Close();
 			_tcpClient = null;
