@@ -218,13 +218,20 @@ namespace CYVELIA.Hal.ArrayReader
         {
             // With both limits at 3, a frame that never arrives gets three re-triggers, then a
             // reopen, and this repeats until the third reopen. The timeout after that lands here
-            // and stops the timer. This path only logs; the done handler is not called from it.
+            // and stops the timer. An active acquisition is then reported as failed to the done handler.
             if ((m_curAcqMode == eAcqMode.Standby) || (m_nofReOpens == MaxNofReOpens))
             {
                 m_timer.Change(Timeout.Infinite, Timeout.Infinite);
                 if (m_nofReOpens == MaxNofReOpens)
                 {
                     SVLogger.Error(">> AcquisitionTimeout: Max number of reopens reached");
+                    if ((m_curAcqMode != eAcqMode.Standby) && (m_acqDoneHandler != null))
+                    {
+                        m_acqDoneHandler(-1, new OperationResult(
+                                false,
+                                "Image acquisition error\n",
+                                new CameraException("Camera acquisition timeout\n", CameraException.ErrorCodes.ImageTransmissionError, new TimeoutException("Max number of reopens reached"))));
+                    }
                 }
                 return;
             }
@@ -272,10 +279,15 @@ namespace CYVELIA.Hal.ArrayReader
                     Camera.StartSnap();
                 }
                 Thread.Sleep(300);
+                var timer = m_timer;
+                if (timer == null)
+                {
+                    return;
+                }
                 // Re-arms the watchdog directly instead of calling TriggerCamera, which would
                 // reset m_nofReTriggers and keep recovery from ever escalating to a reopen.
                 var expTime = (int)Camera.ExposureTime + TimeOffsetMs;
-                m_timer.Change(expTime, Timeout.Infinite);
+                timer.Change(expTime, Timeout.Infinite);
                 Camera.DoTrigger();
             }
         }
