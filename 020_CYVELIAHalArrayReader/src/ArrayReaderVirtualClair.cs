@@ -143,9 +143,8 @@ namespace CYVELIA.Hal.ArrayReader
                 intensity = 0;
                 if (illumination != null)
                 {
-                    // The channel's stored intensity is corrected, not the requested illumination
-                    // intensity.
-                    intensity = CorrectIntensity(channel.Intensity);
+                    // The requested illumination intensity is corrected.
+                    intensity = CorrectIntensity(illumination.Intensity);
                 }
             }
 
