@@ -99,6 +99,7 @@ namespace CYVELIA.Hal.ArrayReader
             }
             catch (Exception exc)
             {
+                throw;
             }
             finally
             {
