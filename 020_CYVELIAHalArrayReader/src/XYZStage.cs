@@ -100,7 +100,11 @@ namespace CYVELIA.Hal.ArrayReader
             {
                 case StageSpecialPosition.Referencing:
                     _axesControl.Abort();
+                    _moveDone = done;
+                    // MoveRef blocks and raises no move-done event, so done is reported here.
                     _axesControl.MoveRef();
+                    if (done != null)
+                        done(new OperationResult());
                     break;
                 // RefTarget reports done right after the blocking call returns; it does not wait
                 // for an event.
