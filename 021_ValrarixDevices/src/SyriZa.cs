@@ -322,7 +322,10 @@ namespace Valrarix.Devices
                 // The abort flag is checked only between polls, so Abort() takes effect after the
                 // current Recv returns.
                 if (m_bAbortRecv)
+                {
+                    m_bAbortRecv = false;
                     throw new Exception("ElroVel RS232: Reading aborted");
+                }
             }		
         }
 
