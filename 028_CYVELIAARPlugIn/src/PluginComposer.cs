@@ -24,7 +24,7 @@ namespace CYVELIA.AR.PlugIn
             catch (System.Reflection.ReflectionTypeLoadException e)
             {
                 // Collects every loader message when an add-in assembly's types cannot be loaded;
-                // the text is built but never returned or thrown.
+                // the text is logged with the original exception, and the imports stay unfilled.
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
                 foreach (System.Exception exSub in e.LoaderExceptions)
@@ -43,9 +43,11 @@ namespace CYVELIA.AR.PlugIn
                     }
                     sb.AppendLine();
                 }
+                CYVELIA.Lib.Logging.SVLogger.Error("Add-ins in " + path + " not loaded: " + sb, e);
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                CYVELIA.Lib.Logging.SVLogger.Error("Add-ins in " + path + " not composed", e);
             }
         }
     }
