@@ -41,7 +41,7 @@ namespace CYVELIA.AR.PortScanner
 
         private ITransportLayer TryConnectComPort(string comPort)
         {
-            ITransportLayer transportLayer;
+            ITransportLayer transportLayer = null;
             LedController lc = null;
 
             try
@@ -59,11 +59,13 @@ namespace CYVELIA.AR.PortScanner
                     // port is rejected.
                     if (firmwareVersion == 0)
                     {
+                        (transportLayer as IDisposable)?.Dispose();
                         transportLayer = null;
                     }
                 }
                 catch (Exception ex)
                 {
+                    (transportLayer as IDisposable)?.Dispose();
                     transportLayer = null;
                     SVLogger.Debug(string.Format("PortScannerLEDCtrl, TryConnectComPort, Com Port={0}: {1}", comPort, ex.Message));
                 }
