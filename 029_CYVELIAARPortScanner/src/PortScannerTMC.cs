@@ -75,6 +75,7 @@ namespace CYVELIA.AR.PortScanner
             {
                 if (connected == false)
                 {
+                    if (transportLayer is IDisposable) ((IDisposable)transportLayer).Dispose();
                     transportLayer = null;
                 }
             }
@@ -91,6 +92,7 @@ namespace CYVELIA.AR.PortScanner
             {
                 if (connected == false)
                 {
+                    if (transportLayer is IDisposable) ((IDisposable)transportLayer).Dispose();
                     transportLayer = null;
                 }
             }
