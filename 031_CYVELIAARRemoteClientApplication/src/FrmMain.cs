@@ -168,6 +168,7 @@ namespace CYVELIA.AR.Remote.ClientApplication
             if (asyncStatus.Exception != null)
             {
                 SetErrorLog("initializing", asyncStatus.Exception);
+                UpdateGui();
                 return;
             }
             SetLog("Initialization done.");
@@ -200,7 +201,7 @@ namespace CYVELIA.AR.Remote.ClientApplication
                 // Covers only the sending of the request, not the wait for it to complete.
                 Cursor.Current = Cursors.WaitCursor;
                 // Blocks a second init request while one is still pending. The button comes back
-                // through UpdateGui once _initialized changes.
+                // through UpdateGui when the init is done or has failed.
                 _btnInit.Enabled = false;
                 _client.StartInit(ClientOnStartInitDone);
             }
@@ -231,9 +232,9 @@ namespace CYVELIA.AR.Remote.ClientApplication
 
         private void BtnCurInstrumentStatusClick(object sender, EventArgs e)
         {
-            SetLog(string.Format("Current instrument status = {0}", _client.CurInstrumentStatus));
             try
             {
+                SetLog(string.Format("Current instrument status = {0}", _client.CurInstrumentStatus));
                 _txtInstrStatus.Text = _client.CurInstrumentStatus.ToString();
             }
             catch (Exception ex)
