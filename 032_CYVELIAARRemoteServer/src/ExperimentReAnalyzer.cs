@@ -83,12 +83,19 @@ namespace CYVELIA.AR.Remote.Server
                     // name.
                     result.ExperimentName = assayName;
                     var analysisData = new ReAnalysisData(dataLayer1, scanJobResult, r, _systemConfig.ResultsDestPath);
-                    RecalcResult(ref result, analysisData);
+                    try
+                    {
+                        RecalcResult(ref result, analysisData);
 
-                    // The in-memory job result must hold the new result before the job XML is
-                    // written at the end.
-                    scanJobResult.ExchangeResult(result);
-                    analysisData.Experiment.SaveResults(result);
+                        // The in-memory job result must hold the new result before the job XML is
+                        // written at the end.
+                        scanJobResult.ExchangeResult(result);
+                        analysisData.Experiment.SaveResults(result);
+                    }
+                    finally
+                    {
+                        analysisData.DeInit();
+                    }
                     if (onProgressCb != null)
                         onProgressCb(r.ExperimentID, percentagePerStep);
                 }
@@ -192,6 +199,9 @@ namespace CYVELIA.AR.Remote.Server
             {
                 if (Experiment != null)
                     Experiment.DeInit();
+                if (SrcImages != null)
+                    foreach (var srcImage in SrcImages)
+                        srcImage.Dispose();
             }
         }
 
