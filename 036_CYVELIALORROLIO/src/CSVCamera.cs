@@ -244,7 +244,14 @@ namespace CYVELIA.LORROLIO
 		{
 			CSVImage DstImage = null;
 			this.GetImage(ref FrameInfo, out DstImage);
-			DstImage.GetImageData(out aImageData);
+			try
+			{
+				DstImage.GetImageData(out aImageData);
+			}
+			finally
+			{
+				DstImage.Dispose();
+			}
 		}
 		
 		/// <summary>
