@@ -267,6 +267,9 @@ namespace SelviRel.Imager
       int start = 0;
       int offset_h = start;
 
+      if (nofRows == 1) Traverse(new Point(0, 0), nofCols, eDir.Right, points);
+      else if (nofCols == 1) Traverse(new Point(0, 0), nofRows, eDir.Down, points);
+
       // Each pass walks one ring clockwise and then shrinks it by two in each direction. The loop
       // stops once every cell has been added.
       while (points.Count < nofCols * nofRows)
@@ -427,7 +430,7 @@ namespace SelviRel.Imager
     public static IEnumerable<Point> CreateL(int nofRows, int nofCols)
     {
       List<Point> points = new List<Point>();
-      for (int i = 0; i < nofRows; i++)
+      for (int i = 0; i < nofRows && i < nofCols; i++)
       {
         // Pass i runs along row i as far as column nofCols-1-i and then down that column. Example,
         // 3x3: (0,0),(1,0),(2,0),(2,1),(2,2), then (0,1),(1,1),(1,2), then (0,2).
