@@ -145,8 +145,11 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                                             (int)bkgMaskImgRotated.GetHeight() );
 
             // GetRoiSafe clips the rectangle to the image. A clipped ROI is then smaller than the
-            // masks, and the histogram pairs them as they are.
+            // masks, so the histograms use the matching part of each mask.
             CSVImageROI roi = GetRoiSafe(srcImage, (uint)rect.Left, (uint)rect.Top, (uint)rect.Width, (uint)rect.Height);
+            Rectangle clipped = Rectangle.Intersect(new Rectangle(0, 0, (int)srcImage.GetWidth(), (int)srcImage.GetHeight()), rect);
+            uint maskLeft = clipped.IsEmpty ? 0 : (uint)(clipped.X - rect.X);
+            uint maskTop = clipped.IsEmpty ? 0 : (uint)(clipped.Y - rect.Y);
 
             // Debug images are saved only for the second spot (index 1).
             if ( (i == 1) &&
@@ -162,7 +165,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
               }
             }
   
-            SVIPHistogram background = SVIPHistogram.Create(roi, bkgMaskImgRotated.GetROI());
+            SVIPHistogram background = SVIPHistogram.Create(roi, bkgMaskImgRotated.GetROI(maskLeft, maskTop, (uint)clipped.Width, (uint)clipped.Height));
 
             int minBkgColor = 0;
             int maxBkgColor = background.MaxColor; 
@@ -187,7 +190,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             uint   bkgArea   = (uint)background.GetArea(minBkgColor, maxBkgColor);
             uint   bkgSum    = (uint)background.GetPixValueSum(minBkgColor, maxBkgColor);
 
-            SVIPHistogram spot = SVIPHistogram.Create(roi, spotMaskImgRotated.GetROI());
+            SVIPHistogram spot = SVIPHistogram.Create(roi, spotMaskImgRotated.GetROI(maskLeft, maskTop, (uint)clipped.Width, (uint)clipped.Height));
             
             int minSpotColor = 0;
             int maxSpotColor = spot.MaxColor;
