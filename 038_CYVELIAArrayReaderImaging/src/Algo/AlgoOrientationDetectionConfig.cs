@@ -76,6 +76,13 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 			_xmlPath = "OrientationDetection";
 
 			// Load settings values
+			// This list must match the one in Save. A name that is here but not there is never
+			// written; a name that is in Save but not here throws KeyNotFoundException there.
+			string[] settingNames = { "BinThresholdPercent",
+				"JoinRadius",
+				"OpeningNeighborhoodSizeXY",
+				"BlobAreaMin",
+			};
 			try {
 				// The XML file keeps a single current path, so it must be set before each group of
 				// reads and set again in Save.
@@ -85,7 +92,11 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 				// The default "Classic" must be a BlobMethod member name, because
 				// BlobMethodsFromString parses each part with Enum.Parse.
 				_xmlFile.Read("BlobMethod", out blobMethodString, "Classic");
-				BlobMethods = this.BlobMethodsFromString(blobMethodString);
+				try {
+					BlobMethods = this.BlobMethodsFromString(blobMethodString);
+				} catch (ArgumentException) {
+					BlobMethods = this.BlobMethodsFromString("Classic");
+				}
 				_xmlFile.Read("HoughCircleSensitivitySliderUsed", out _houghCircleSensitivitySliderUsed, true);
 				_xmlFile.Read("HoughCircleGamma", out _houghCircleGamma, (double)1);
 				_xmlFile.Read("HoughCircleScale", out _houghCircleScale, (double)1);
@@ -100,13 +111,6 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 				_xmlFile.Read("RefPatternFittingMethod", out _refPatFittingMethod, "Classic");
 				_xmlFile.Read("AdvancedMaxMissingSpots", out _advancedMaxMissingSpot, 1);
 
-				// This list must match the one in Save. A name that is here but not there is never
-				// written; a name that is in Save but not here throws KeyNotFoundException there.
-				string[] settingNames = { "BinThresholdPercent",
-					"JoinRadius",
-					"OpeningNeighborhoodSizeXY",
-					"BlobAreaMin",
-				};
 				// Keys are stored in lower case, so GetSetting and SetSetting find them whatever
 				// the case of the name passed in.
 				foreach (string settingName in settingNames) {
@@ -118,7 +122,12 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 					_settings.Add(name, value);
 				}
 			} catch (Exception) {
-				// ignore
+				if (_blobMethods == null)
+					_blobMethods = this.BlobMethodsFromString("Classic");
+				foreach (string settingName in settingNames) {
+					if (!_settings.ContainsKey(settingName.ToLowerInvariant()))
+						_settings.Add(settingName.ToLowerInvariant(), 0);
+				}
 			}
 			
 			// Load debug settings
