@@ -204,13 +204,10 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             CSVImage invertedImage;
             if (_config.MarkerType == MicroArrayRefPattern2.Markers.DARK)
             {
-                // For dark markers the inverted copy replaces the caller's image, and the caller's
-                // image is disposed here. For bright markers the caller's image itself is used and
-                // disposed further down. Either way the caller must not use srcImage8 after a
-                // Hough run. Methods listed after HoughCircle in BlobMethods receive the disposed
-                // image.
+                // For dark markers an inverted copy is used and disposed further down. For bright
+                // markers the caller's image itself is used and stays owned by the caller, so
+                // methods listed after HoughCircle in BlobMethods receive it intact.
                 SVArithmetic.Invert(srcImage, out invertedImage);
-                srcImage.Dispose();
             }
             else
             {
@@ -252,8 +249,11 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                 _houghCircleSensitivityValues[_config.AlgoSettings.HoughCircleSensitivitySlider - 1].ContainsKey("Gamma") ? (double)_houghCircleSensitivityValues[_config.AlgoSettings.HoughCircleSensitivitySlider - 1]["Gamma"] : _config.AlgoSettings.HoughCircleGamma);
             }
 
-            // When no inversion was done, this disposes the caller's image.
-            invertedImage.Dispose();
+            // Only the inverted copy is disposed. The caller's image is left to the caller.
+            if (!ReferenceEquals(invertedImage, srcImage))
+            {
+                invertedImage.Dispose();
+            }
             roi.Dispose();
 
             return markerCandidates;
