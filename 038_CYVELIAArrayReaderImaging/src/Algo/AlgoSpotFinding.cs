@@ -35,6 +35,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
         private double m_resultScale = 1.0;
         private double m_resultAngle;
         private IGridView m_maGridView;
+        private SVMatrix2D m_tfMaToCroppedPix;
 
         #endregion - Member Variables
 
@@ -116,6 +117,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             var offSet = new SVVec2D(images[0].CropRoiLocation.X, images[0].CropRoiLocation.Y) * -1;
             var transform = new SVMatrix2D(offSet);
             transform = transform.Multiply(images[0].MicroarrayToCroppedGrid.Transform);
+            m_tfMaToCroppedPix = transform;
 
             if (images.Count > 0)
             {
@@ -525,7 +527,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 
                 // A candidate is kept only if it lies in a cell, reaches the minimum diameter (mm
                 // converted to pixels), fits its cell and has the configured shape.
-                if (foundSpotID >= 0 && diameter >= (int)(m_config.MinSpotDiameterMm*imgResPixPerMmXY + 0.5)
+                if (foundSpotID >= 0 && diameter >= (int)(m_config.MinSpotDiameterMm*imgResPixPerMmXY*m_resultScale + 0.5)
                     && IsBlobInsideTheGrid(blob, tfMa2Img, nomGrid) && blob.ShapeTypes.Contains(m_config.SpotShape))
                 {
                     var newResult = new Result
@@ -618,7 +620,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                     var boundRect = new RectangleF(p1.X, p1.Y, p2.X - p1.X, p2.Y - p1.Y);
                     // Any other result whose position lies inside this cell's rectangle is
                     // cleared, so one spot cannot be claimed by two cells.
-                    resultList.Where((query) => ((bi.spot.ID != query.ID) && boundRect.Contains((float)query.Pos.X, (float)query.Pos.Y))).ToList().ForEach((query) => { query.Found = false; query.Score = 0; });  //AllSpotResults in BNDRect
+                    resultList.Where((query) => { var q_mm = GetSpotPosInMm(new Point((int)query.Pos.X, (int)query.Pos.Y), m_tfMaToCroppedPix); return (bi.spot.ID != query.ID) && boundRect.Contains((float)q_mm.X, (float)q_mm.Y); }).ToList().ForEach((query) => { query.Found = false; query.Score = 0; });  //AllSpotResults in BNDRect
                 }
             }
         }
