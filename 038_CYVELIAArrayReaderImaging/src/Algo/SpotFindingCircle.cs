@@ -76,12 +76,13 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             }
             #endregion
 
-            // res is created once outside the channel loop, so matches from earlier channels stay
-            // in it and are listed again for every later channel.
+            // res is created once outside the channel loop and cleared at the start of each
+            // channel, so every channel lists only its own matches.
             var res = new List<Tuple<int, SVPatternMatching.FoundPattern>>();
             var ColorCount = 1;
             foreach (var imgData in images)
             {
+                res.Clear();
                 var workImg = imgData.ShadingCorrectedImg;
                 var imgCanny = CSVImageFactory.Create();
                 var blurringThreshold = 0; //default disabled
