@@ -118,15 +118,21 @@ namespace CYVELIA.ArrayReaderImaging
                     
 					System.Drawing.Point pos = new System.Drawing.Point((int) spotPositionsPix[i].X, (int) spotPositionsPix[i].Y);
 					// This centres the ROI on the spot. Near the image border Left or Top can be
-					// negative, and the uint cast then wraps. GetROISafe is what is left to handle
-					// that.
+					// negative, so the part outside the image is cut off from both the ROI and the
+					// masks below, keeping them aligned.
 					System.Drawing.Rectangle roiPos = new System.Drawing.Rectangle(pos.X - (int) ((float) bkgMaskCorr.GetWidth() * 0.5f),
 						pos.Y - (int) ((float) bkgMaskCorr.GetHeight() * 0.5f),
 						(int) bkgMaskCorr.GetWidth(),
 						(int) bkgMaskCorr.GetHeight());
 
 					
-					var roi = srcImage.GetROISafe( (uint)roiPos.Left, (uint)roiPos.Top, (uint)roiPos.Width, (uint)roiPos.Height);
+					int clipLeft = Math.Min(Math.Max(0, -roiPos.Left), roiPos.Width);
+					int clipTop = Math.Min(Math.Max(0, -roiPos.Top), roiPos.Height);
+					uint clipWidth = (uint)(roiPos.Width - clipLeft);
+					uint clipHeight = (uint)(roiPos.Height - clipTop);
+					var roi = srcImage.GetROISafe( (uint)(roiPos.Left + clipLeft), (uint)(roiPos.Top + clipTop), clipWidth, clipHeight);
+					var bkgMaskRoi = bkgMaskCorr.GetROI((uint)clipLeft, (uint)clipTop, clipWidth, clipHeight);
+					var spotMaskRoi = spotMaskCorr.GetROI((uint)clipLeft, (uint)clipTop, clipWidth, clipHeight);
 					// Only the second spot (i == 1) is copied to debugImages. The copies are
 					// added, so the masks can still be disposed in finally.
 					if(i == 1 && debugImages != null)
@@ -140,7 +146,7 @@ namespace CYVELIA.ArrayReaderImaging
 						}
 					}
 
-					var histRoi = SVIPHistogram.Create(roi, bkgMaskCorr.GetROI());
+					var histRoi = SVIPHistogram.Create(roi, bkgMaskRoi);
                     int lowerThresholdPix = 0;
                     int upperThresholdPix = histRoi.MaxColor;
                     // This clips off the extreme background pixels, for example dust. With bright
@@ -165,7 +171,7 @@ namespace CYVELIA.ArrayReaderImaging
 					var bkgArea = histRoi.GetArea(lowerThresholdPix, upperThresholdPix);
 					var bkgSum = histRoi.GetPixValueSum(lowerThresholdPix, upperThresholdPix);
 
-					var histSpot = SVIPHistogram.Create(roi, spotMaskCorr.GetROI());
+					var histSpot = SVIPHistogram.Create(roi, spotMaskRoi);
 					lowerThresholdPix = 0;
 					upperThresholdPix = histSpot.MaxColor;
 					// At 100 % (rounded) the whole range is kept. With bright spots, only pixels
