@@ -48,12 +48,30 @@ namespace CYVELIA.ArrayReaderImaging
         {
             m_maGridView = m_maBoxGrid.CreateView(tfMaToImgPix);
             List<Data> images = PreProcess(srcImages, imgResPixPerMmXY, debugImages);
-            List<Result> ret = FindSpots(tfMaToImgPix, debugImages, images, imgResPixPerMmXY);
+            try
+            {
+                List<Result> ret = FindSpots(tfMaToImgPix, debugImages, images, imgResPixPerMmXY);
 
-            // Results are filled in cropped, rotated and scaled coordinates; this maps them back
-            // to the source image. It uses the crop origin of the first image only, so all images
-            // share one crop ROI.
-            return TransformPositionCroppedToSrc(ret, images[0].CropRoiLocation, m_maGridView.Center);
+                // Results are filled in cropped, rotated and scaled coordinates; this maps them back
+                // to the source image. It uses the crop origin of the first image only, so all images
+                // share one crop ROI.
+                return TransformPositionCroppedToSrc(ret, images[0].CropRoiLocation, m_maGridView.Center);
+            }
+            finally
+            {
+                // The debug buffer holds the cropped, shading and corrected images, so they are
+                // disposed here only without one.
+                foreach (var image in images)
+                {
+                    image.Src?.Dispose();
+                    if (debugImages == null)
+                    {
+                        image.SrcCropped?.Dispose();
+                        image.ShadingFull?.Dispose();
+                        image.ShadingCorrectedImg?.Dispose();
+                    }
+                }
+            }
         }
 
         #endregion
