@@ -60,8 +60,12 @@ namespace CYVELIA.ArrayReaderImaging
 
                 // With a size of zero or less, the binary image is copied into MarkerDetection
                 // unchanged.
-                if (m_AlgoSettings.OpeningNeighborhoodSizeXY > 0)
-                    ImagingHelpers.Opening(Binary, out MarkerDetection, (uint)m_AlgoSettings.OpeningNeighborhoodSizeXY);
+                if (m_AlgoSettings.OpeningNeighborhoodSizeXY > 0) {
+                    SVAPI.CSVImage Opened = null;
+                    ImagingHelpers.Opening(Binary, out Opened, (uint)m_AlgoSettings.OpeningNeighborhoodSizeXY);
+                    tempImages.Add(Opened);
+                    MarkerDetection.Create(Opened);
+                }
                 else
                     MarkerDetection.Create(Binary);
 
