@@ -424,14 +424,14 @@ namespace CYVELIA.ArrayReaderImaging
                 uint nVirtualRowHeight = m_WellDistPixY < m_WellSizePixY ? m_WellSizePixY : m_WellDistPixY;
                 if (m_bfirstRowWritten)
                 {
-                    virtualRowImage.Create(m_SlideSizePixX, nVirtualRowHeight, m_BitsPerPixel, 1, false);
+                    virtualRowImage.Create(m_SlideSizePixX, Math.Min(nVirtualRowHeight, m_linesToComplete), m_BitsPerPixel, 1, false);
                 }
                 else
                 {
                     // with consideration of m_OffsetPixY 
                     uint nExtraDist = m_WellDistPixY >= m_WellSizePixY ? m_WellDistPixY - m_WellSizePixY : 0;
                     nVirtualRowHeight = m_WellSizePixY + nExtraDist / 2;
-                    virtualRowImage.Create(m_SlideSizePixX, m_OffsetPixY + nVirtualRowHeight, m_BitsPerPixel, 1, false);
+                    virtualRowImage.Create(m_SlideSizePixX, Math.Min(m_OffsetPixY + nVirtualRowHeight, m_linesToComplete), m_BitsPerPixel, 1, false);
                 }
                 SVLogger.Debug($"virtualRowImage; Width: {virtualRowImage.GetWidth()}; Height: {virtualRowImage.GetHeight()}");
                 // The row is pre-filled so that empty slots and the space around sub images show
