@@ -40,9 +40,9 @@ namespace CYVELIA.ArrayReaderImaging
             // Lower bounds are inclusive and upper bounds are exclusive.
             if (
                 pt.X < this.X 
-                || pt.X >= this.W
+                || pt.X >= this.X + this.W
                 || pt.Y < this.Y
-                || pt.Y >= this.H
+                || pt.Y >= this.Y + this.H
                 )
                 return false;
 
