@@ -40,9 +40,9 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                     {
                         edge = tile.Edges[Tile.eTileNeighbor.Top];
                         Tile.TileXYFromId(edge.ImageId, tileMatrix.GetLength(0), out neighbourX, out neighbourY);
-                        totalWidth += edge.RegistrationResult.Offset.Width;
-                        // Along the Top edge, the neighbour's own Offset is added only on the
-                        // height axis and not on the width. The Left edge below does the reverse.
+                        totalWidth += edge.RegistrationResult.Offset.Width + tileMatrix[neighbourX, neighbourY].Offset.Width;
+                        // Along the Top edge, the neighbour's own Offset is added on both axes,
+                        // as it is for the Left edge below.
                         totalHeight += edge.RegistrationResult.Offset.Height + tileMatrix[neighbourX, neighbourY].Offset.Height;
                         neighbourCount++;
                     }
@@ -52,7 +52,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                         edge = tile.Edges[Tile.eTileNeighbor.Left];
                         Tile.TileXYFromId(edge.ImageId, tileMatrix.GetLength(0), out neighbourX, out neighbourY);
                         totalWidth += edge.RegistrationResult.Offset.Width + tileMatrix[neighbourX, neighbourY].Offset.Width;
-                        totalHeight += edge.RegistrationResult.Offset.Height;
+                        totalHeight += edge.RegistrationResult.Offset.Height + tileMatrix[neighbourX, neighbourY].Offset.Height;
                         neighbourCount++;
                     }
 
