@@ -92,6 +92,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Cutter
 										// Resizing to one column collapses every row into a single
 										// value, so MinMax below compares rows.
 										SVGeometry.Resize(tmpSum.GetROI(), tmpSumHeight.GetROI(), SVGeometry.eInterpolationMode.eIM_BILINEAR);
+										if (tmpSum != null && !ReferenceEquals(tmpSum, SumImage)) tmpSum.Dispose();
 
 										// Find the edge of the single tiles in the overlap area
 										uint ySumChannelBorigin = (uint)((tmpSumHeight.GetHeight() - maxOverlapDimension.Height) / 2.0 + 0.5);
@@ -187,6 +188,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Cutter
 										// Resizing to one row collapses every column, so the cut
 										// is chosen per column.
 										SVGeometry.Resize(tmpSum.GetROI(), tmpSumWidth.GetROI(), SVGeometry.eInterpolationMode.eIM_BILINEAR);
+										if (tmpSum != null && !ReferenceEquals(tmpSum, SumImage)) tmpSum.Dispose();
 
 										// Find the edge of the single tiles in the overlap area
 										uint xSumChannelBorigin = (uint)((tmpSumWidth.GetWidth() - maxOverlapDimension.Width) / 2.0 + 0.5);
