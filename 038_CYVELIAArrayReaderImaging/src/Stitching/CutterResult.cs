@@ -12,6 +12,6 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
         public Rectangle GlobalRoi { get; set; }
         public string ImageId { get; set; }
         public Rectangle Roi { get; set; }
-        public List<Hole> Holes { get; set; }
+        public List<Hole> Holes { get; set; } = new List<Hole>();
     }
 }
