@@ -86,6 +86,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                                     // line looks alike in both images.
                                     SVArithmetic.AddWeighted(clippedTopTileBg.GetROI(), 0.5, clippedBottomTileBg.GetROI(), 0.5, 0, out edgeImage);
                                     SVGeometry.Resize(edgeImage.GetROI(), resizedImage.GetROI(), SVGeometry.eInterpolationMode.INTER_CUBIC);
+                                    if (!ReferenceEquals(edgeImage, sumImage)) edgeImage.Dispose();
 
                                     // Restricts the search to a CutAreaSize band centred in the
                                     // overlap. Example: height 100 and a cut size of 40 give an
@@ -158,6 +159,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                                     edgeImage.Create((uint)overlap.Width, (uint)overlap.Height, 16, 1, true);
                                     SVArithmetic.AddWeighted(clippedLeftTileBg.GetROI(), 0.5, clippedRightTileBg.GetROI(), 0.5, 0, out edgeImage);
                                     SVGeometry.Resize(edgeImage.GetROI(), resizedImage.GetROI(), SVGeometry.eInterpolationMode.INTER_CUBIC);
+                                    if (!ReferenceEquals(edgeImage, sumImage)) edgeImage.Dispose();
 
                                     uint cropOffset = (uint)(((double)resizedImage.GetWidth() - cutSize.Width) / 2.0 + 0.5);
 
