@@ -45,10 +45,9 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Optimizer
 					{
 						edge = myTile.Edges[Tile.eTileNeighbor.Top];
 						Tile.TileXYFromId(edge.ImageId, tileMatrix.GetLength(0), out col, out r);
-						offsetXsum += edge.RegistrationResult.Offset.Width;
-						// The top edge fixes the vertical position relative to the tile above, so
-						// only the Y term adds that neighbour's offset; the X term uses the edge
-						// offset alone.
+						offsetXsum += edge.RegistrationResult.Offset.Width + tileMatrix[col, r].Offset.Width;
+						// The top edge fixes the position relative to the tile above, so both the
+						// X and Y terms add that neighbour's offset.
 						offsetYsum += edge.RegistrationResult.Offset.Height + tileMatrix[col, r].Offset.Height;
 						offsetCount++;
 					}
@@ -58,7 +57,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Optimizer
 						edge = myTile.Edges[Tile.eTileNeighbor.Left];
 						Tile.TileXYFromId(edge.ImageId, tileMatrix.GetLength(0), out col, out r);
 						offsetXsum += edge.RegistrationResult.Offset.Width + tileMatrix[col, r].Offset.Width;
-						offsetYsum += edge.RegistrationResult.Offset.Height;
+						offsetYsum += edge.RegistrationResult.Offset.Height + tileMatrix[col, r].Offset.Height;
 						offsetCount++;
 					}
 					int x = 0;
