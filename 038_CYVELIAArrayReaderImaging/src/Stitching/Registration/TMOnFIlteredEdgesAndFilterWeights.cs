@@ -119,7 +119,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                                                                   (uint)realOverlapSize.Height));
 
                             // The weight is a ratio and is not limited to at most 1. If the raw
-                            // difference has no pixels, the division is by zero.
+                            // difference has no pixels, it counts as one pixel.
                             var weight = CalcMatchedAreaWeight(overlap1, overlap2);
 
                             result.Quality = foundPattern.Quality * weight;
@@ -202,7 +202,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                 ImagingProxy.SVBinarize.Threshold(difference_Temp, out difference_Temp, 5000, 65535, SVBinarize.eThresholdMode.ThreshBinary);
                 double valBlackPixels_Raw = SVStatistics.CountNonZero(difference_Temp);
 
-                return valBlackPixels_Filtered/valBlackPixels_Raw;
+                return valBlackPixels_Filtered/Math.Max(valBlackPixels_Raw, 1);
             }
         }
 
