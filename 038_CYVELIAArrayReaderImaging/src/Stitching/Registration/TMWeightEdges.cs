@@ -101,14 +101,17 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                         SVFiltering.Sobel(match2, out bpp2, 1, 0, 3);
 
                         // Keeps edge values of 16 and above before counting; the score is the
-                        // match quality times the mean edge count of the two areas.
+                        // match quality times the ratio of the edge counts of the two areas.
                         SVBinarize.Threshold(bpp1, out bpp1, 16, 255, ThresholdMode.TO_ZERO);
                         SVBinarize.Threshold(bpp2, out bpp2, 16, 255, ThresholdMode.TO_ZERO);
 
                         // calculate final quality with edge ratio - 1 is better
                         int match1Edges = SVStatistics.CountNonZero(bpp1);
                         int match2Edges = SVStatistics.CountNonZero(bpp2);
-                        result.Quality = pattern.Quality*((match1Edges + match2Edges)/2.0);
+                        int maxEdges = Math.Max(match1Edges, match2Edges);
+                        result.Quality = maxEdges == 0
+                                             ? 0.0
+                                             : pattern.Quality*((double) Math.Min(match1Edges, match2Edges)/maxEdges);
 
                         SVLogger.Debug(
                             "Stitching, TMWeightEdges Quality=" + result.Quality.ToString(CultureInfo.InvariantCulture));
