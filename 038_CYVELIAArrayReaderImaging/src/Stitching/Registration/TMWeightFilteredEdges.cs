@@ -138,9 +138,8 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                 ImagingProxy.SVBinarize.Threshold(image6, out image6, 5000.0, 65535.0, CYVELIA.Imaging.OpenCV.SVBinarize.eThresholdMode.V_BINARY);
                 num2 = CYVELIA.Imaging.OpenCV.SVStatistics.CountNonZero(image6);
             }
-            // If the overlaps differ nowhere above 5000 the divisor is zero and the floating-point
-            // result is infinity or NaN.
-            return (count / num2);
+            // If the overlaps differ nowhere above 5000 the divisor counts as one pixel.
+            return (count / Math.Max(num2, 1));
         }
 
         /// <summary>
