@@ -128,15 +128,17 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                                                               (uint) matchRegionSize.Width,
                                                               (uint) matchRegionSize.Height));
 
-                            // Counts only strong edges; the quality grows with the edge count, so
-                            // it is not limited to the 0 to 1 range.
+                            // Counts only strong edges; the quality is scaled by the ratio of the
+                            // edge counts, so it stays in the 0 to 1 range.
                             SVBinarize.Threshold(match1, out match1, 32000.0, 65535.0, ThresholdMode.TO_ZERO);
                             SVBinarize.Threshold(match2, out match2, 32000.0, 65535.0, ThresholdMode.TO_ZERO);
 
                             // calculate final quality with edge ratio - 1 is better
                             int match1Edges = SVStatistics.CountNonZero(match1);
                             int match2Edges = SVStatistics.CountNonZero(match2);
-                            result.Quality = pattern.Quality*((match1Edges + match2Edges)/2.0);
+                            int maxEdges = Math.Max(match1Edges, match2Edges);
+                            double edgeRatio = maxEdges == 0 ? 0.0 : (double) Math.Min(match1Edges, match2Edges)/maxEdges;
+                            result.Quality = pattern.Quality*edgeRatio;
                         }
                         finally
                         {
