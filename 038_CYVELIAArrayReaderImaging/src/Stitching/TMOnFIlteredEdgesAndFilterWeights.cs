@@ -147,7 +147,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
 
                 // The ratio is edge pixels present in both images and not overexposed in either,
                 // divided by pixels that differ by more than 5000 between the images. If no pixel
-                // differs, fullVal is zero.
+                // differs, fullVal counts as one pixel.
                 SVBinarize.Threshold(cvOvelap1Sobel, out cvOvelap1Sobel, 32000, 65535, SVBinarize.eThresholdMode.Binary);
                 SVBinarize.Threshold(cvOvelap2Sobel, out cvOvelap2Sobel, 32000, 65535, SVBinarize.eThresholdMode.Binary);
                 SVArithmetic.And(cvOvelap1Sobel, out cvOutputAnd, cvOvelap2Sobel);
@@ -165,7 +165,7 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                 SVBinarize.Threshold(cvThreshold, out cvThreshold, 5000, 65535, SVBinarize.eThresholdMode.Binary);
                 fullVal = SVStatistics.CountNonZero(cvThreshold);
 
-                return countVal / fullVal;
+                return countVal / Math.Max(fullVal, 1);
             }
         }
 
