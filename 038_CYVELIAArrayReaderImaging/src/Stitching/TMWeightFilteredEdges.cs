@@ -94,6 +94,9 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                         }
                     }
                 }
+
+                f32img1.Dispose();
+                f32img2.Dispose();
             }
 
             // A full collection runs after every match, which adds cost to each call.
@@ -132,8 +135,11 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                 // vertical edges. The And keeps the edges present in both overlaps.
                 SVFiltering.Sobel(overlap1, out grad_im1, 1, 0, 5);
                 SVFiltering.Sobel(overlap2, out grad_im2, 1, 0, 5);
+                CSVImage prevGrad1 = grad_im1, prevGrad2 = grad_im2;
                 SVBinarize.Threshold(grad_im1, out grad_im1, 32000, 65535, SVBinarize.eThresholdMode.CV_THRESH_BINARY);
                 SVBinarize.Threshold(grad_im2, out grad_im2, 32000, 65535, SVBinarize.eThresholdMode.CV_THRESH_BINARY);
+                ReleaseReplaced(prevGrad1, grad_im1);
+                ReleaseReplaced(prevGrad2, grad_im2);
                 SVArithmetic.And(grad_im1, out grad_binmasked, grad_im2);
 
                 // Pixels at or above 55000 are treated as saturated and removed from the common
@@ -141,22 +147,45 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                 SVBinarize.Threshold(overlap1, out thresh_mask, 55000, 65535, SVBinarize.eThresholdMode.CV_THRESH_BINARY);
                 SVBinarize.Threshold(overlap2, out thresh_mask2, 55000, 65535, SVBinarize.eThresholdMode.CV_THRESH_BINARY);
                 SVArithmetic.Sub(grad_binmasked, out dst, thresh_mask);
+                CSVImage prevDst = dst;
                 SVArithmetic.Sub(dst, out dst, thresh_mask2);
+                ReleaseReplaced(prevDst, dst);
 
                 // Binarizing again after the subtractions counts only the pixels that are still
                 // set.
+                prevDst = dst;
                 SVBinarize.Threshold(dst, out dst, 5000, 65535, SVBinarize.eThresholdMode.CV_THRESH_BINARY);
+                ReleaseReplaced(prevDst, dst);
 
                 targetSampledArea = SVStatistics.CountNonZero(dst);
 
                 // The denominator counts pixels where overlap1 minus overlap2 is above 5000.
+                prevDst = dst;
                 SVArithmetic.Sub(overlap1, out dst, overlap2);
+                ReleaseReplaced(prevDst, dst);
+                prevDst = dst;
                 SVBinarize.Threshold(dst, out dst, 5000, 65535, SVBinarize.eThresholdMode.CV_THRESH_BINARY);
+                ReleaseReplaced(prevDst, dst);
                 singleSampledArea = SVStatistics.CountNonZero(dst);
+
+                grad_im1.Dispose();
+                grad_im2.Dispose();
+                grad_binmasked.Dispose();
+                thresh_mask.Dispose();
+                thresh_mask2.Dispose();
+                dst.Dispose();
             }
 
             // This ratio is not clamped to the range 0 to 1.
             return targetSampledArea / singleSampledArea;
+        }
+
+        private static void ReleaseReplaced(CSVImage previous, CSVImage current)
+        {
+            if (!ReferenceEquals(previous, current))
+            {
+                previous.Dispose();
+            }
         }
 
         /// <summary>
