@@ -30,6 +30,12 @@ namespace CYVELIA.LORROLIO
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing && (m_Camera != null))
+            {
+                m_Camera.EvOpened -= new EventHandler(OnCameraOpened);
+                m_Camera.EvClosing -= new EventHandler(OnCameraClosing);
+                m_Camera = null;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
