@@ -59,6 +59,12 @@ namespace CYVELIA.SVReader
       }
     }
 
+    protected AlgoFlipConfig(SerializationInfo info, StreamingContext context)
+      : this()
+    {
+      m_direction = (eFlipMode)info.GetValue("Direction", typeof(eFlipMode));
+    }
+
     #endregion constructors
 
     #region class methods
