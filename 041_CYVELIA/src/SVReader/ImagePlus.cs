@@ -85,8 +85,8 @@ namespace CYVELIA.SVReader
 		/// </summary>
 		public void DisposeIfLowOnMemory()
 		{
-			// Already freed, so there is nothing to release again.
-			if (IsDisposed)
+			// Already freed, or no file to reload from, so nothing is released.
+			if (IsDisposed || String.IsNullOrWhiteSpace(Filename))
 			{
 				if (_image == null || _image.GetHandle() == 0)
 				{
