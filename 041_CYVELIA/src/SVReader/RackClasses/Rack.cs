@@ -22,8 +22,8 @@ namespace CYVELIA.SVReader.RackClasses
 
         private readonly int _colDigits = 1;
         private readonly string _name;
-        private readonly double _refPosXMm;
-        private readonly double _refPosYMm;
+        private double _refPosXMm;
+        private double _refPosYMm;
         private readonly string _version = "1";
 
         private double _refPosZMm;
@@ -89,8 +89,7 @@ namespace CYVELIA.SVReader.RackClasses
             xmlFile.XmlPath = "ChannelSettings";
             var names = xmlFile.GetChildNodeNames();
             // The array is sized by all child nodes, but only nodes starting with "ChannelSetting"
-            // are filled. The remaining slots stay null at the end, and Save would pass them to
-            // Save on a null element.
+            // are filled. The array is trimmed to the filled slots afterwards.
             _rackChannelSettings = new RackChannelSetting[names.Length];
             var i = 0;
             foreach (var name in names)
@@ -101,6 +100,7 @@ namespace CYVELIA.SVReader.RackClasses
                 _rackChannelSettings[i] = new RackChannelSetting(xmlFile);
                 i++;
             }
+            Array.Resize(ref _rackChannelSettings, i);
             // Must run after _config is built, because the correction uses the area size from the
             // layout.
             UnifyRackOrigin();
@@ -343,6 +343,7 @@ namespace CYVELIA.SVReader.RackClasses
             get { return _correctedRefPosXMm; }
             set
             {
+                _refPosXMm += value - _correctedRefPosXMm;
                 _correctedRefPosXMm = value;
             }
         }
@@ -352,6 +353,7 @@ namespace CYVELIA.SVReader.RackClasses
             get { return _correctedRefPosYMm; }
             set
             {
+                _refPosYMm += value - _correctedRefPosYMm;
                 _correctedRefPosYMm = value;
             }
         }
