@@ -47,6 +47,7 @@ namespace CYVELIA.SVReader
         {
             try
             {
+                string xml = ToXml();
                 // Deleting first ensures the new content fully replaces the old file.
                 if (File.Exists(fileName))
                 {
@@ -54,11 +55,12 @@ namespace CYVELIA.SVReader
                 }
                 using (StreamWriter writer = new StreamWriter(fileName))
                 {
-                    writer.Write(ToXml());
+                    writer.Write(xml);
                 }
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
