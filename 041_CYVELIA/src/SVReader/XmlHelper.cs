@@ -170,8 +170,9 @@ namespace CYVELIA.SVReader
         public static ArrayList ConvertStringToArrayList(string valueString, string contentType)
         {
             ArrayList rval = new ArrayList();
-            // The trailing "|" produces an empty last entry. Converters that return null for ""
-            // drop it, while others such as Int32Converter throw.
+            // The trailing "|" would produce an empty last entry, so it is removed before splitting.
+            if (valueString.EndsWith("|"))
+                valueString = valueString.Substring(0, valueString.Length - 1);
             string[] valueStringArray = valueString.Split('|');
             Type type = GetTypeFromString(contentType);
             if (type != null)
