@@ -47,7 +47,6 @@ namespace CYVELIA.LORROLIO
 
         private void UpdateListCtrl()
         {
-            m_DeviceMng = new CSVDeviceManager();
             // Clear before refilling so each refresh shows every device exactly once.
             m_DeviceListView.Items.Clear();
 
