@@ -197,7 +197,7 @@ namespace CYVELIA.LORROLIO
                 if (m_maxValue >= 0)
                     m_maxValue = Math.Ceiling(Math.Abs(m_maxValue / longStep)) * longStep;
                 else
-                    m_maxValue = -Math.Ceiling(Math.Abs(m_maxValue / longStep)) * longStep;
+                    m_maxValue = -Math.Floor(Math.Abs(m_maxValue / longStep)) * longStep;
 
                 if (m_minValue >= 0)
                     m_minValue = Math.Floor(Math.Abs(m_minValue / longStep)) * longStep;
@@ -214,13 +214,8 @@ namespace CYVELIA.LORROLIO
             // Positions of TickMarks
 
             // First long TickMark
-            int firstLongTick = (int)(Math.Floor(m_minValue / longStep) * longStep - m_minValue);
-            int firstShortTick = firstLongTick;
-            if (m_minValue < 0)
-            {
-                firstLongTick = (int)(Math.Ceiling(m_minValue / longStep) * longStep - m_minValue);
-                firstShortTick = firstLongTick;
-            }
+            double firstLongTick = Math.Ceiling(m_minValue / longStep) * longStep - m_minValue;
+            double firstShortTick = firstLongTick;
             
 
             // Short Tick Mark-Position finden
