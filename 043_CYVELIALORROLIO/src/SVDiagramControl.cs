@@ -361,11 +361,18 @@ namespace CYVELIA.LORROLIO
 			m_aZoomHistory.Add( new SZoomListEntry( (m_XAxis.AutoScale ? -1.0 : m_XAxis.MinValue), (m_XAxis.AutoScale ? -1.0 : m_XAxis.MaxValue), (m_YAxis.AutoScale ? -1.0 : m_YAxis.MinValue), (m_YAxis.AutoScale ? -1.0 : m_YAxis.MaxValue) ) );
 
 			// set zoom range
-			SetXAxisRange( Math.Round( xAxisMin ), Math.Round( xAxisMax ), false );
-			// Bounds are rounded to whole units with Math.Round's default to-even rule. A box from
+			if ( Math.Round( xAxisMin ) < Math.Round( xAxisMax ) )
+				SetXAxisRange( Math.Round( xAxisMin ), Math.Round( xAxisMax ), false );
+			else
+				SetXAxisRange( xAxisMin, xAxisMax, false );
+			// Bounds are rounded to whole units with Math.Round's default to-even rule, unless
+			// rounding would make them equal (0.1 to 0.4 stays 0.1..0.4). A box from
 			// 2.4 to 7.6 gives 2..8, and 2.5 rounds to 2 while 3.5 rounds to 4. Both setters pass
 			// false, so a single Invalidate below repaints.
-			SetYAxisRange( Math.Round( yAxisMin ), Math.Round( yAxisMax ), false );
+			if ( Math.Round( yAxisMin ) < Math.Round( yAxisMax ) )
+				SetYAxisRange( Math.Round( yAxisMin ), Math.Round( yAxisMax ), false );
+			else
+				SetYAxisRange( yAxisMin, yAxisMax, false );
 			Invalidate();
 
 			// enable menu commands
@@ -603,7 +610,8 @@ namespace CYVELIA.LORROLIO
 					Point wndPt = Value2WndCoord( dataSerie.Value( i ) );
 					pts.Add( wndPt );
 				}
-				g.DrawLines( new Pen( dataSerie.Color ), (Point[])pts.ToArray( typeof( Point ) ) );
+				if ( pts.Count > 1 )
+					g.DrawLines( new Pen( dataSerie.Color ), (Point[])pts.ToArray( typeof( Point ) ) );
 				return;
 			}
 
@@ -661,7 +669,8 @@ namespace CYVELIA.LORROLIO
 
 				// The outline is drawn before the bottom corners are added, so it has no vertical
 				// edges. The polygon is then closed along the plot bottom.
-				g.DrawLines( new Pen( dataSerie.Color ), (Point[])pts.ToArray( typeof( Point ) ) );
+				if ( pts.Count > 1 )
+					g.DrawLines( new Pen( dataSerie.Color ), (Point[])pts.ToArray( typeof( Point ) ) );
 
 				// insert bottom left coordinate
 				pts.Insert( 0, new Point( ( (Point)pts[ 0 ] ).X, m_plotArea.Bottom ) );
@@ -704,6 +713,7 @@ namespace CYVELIA.LORROLIO
 					if ( dataSerie.Value( tempIdx ).X >= m_XAxis.MinValue )
 						break;
 				}
+				if ( tempIdx >= dataSerie.Count ) return;
 				SVPointD lastPt = dataSerie.Value( tempIdx );
 				double sampleMaxValue = lastPt.Y;
 
