@@ -30,9 +30,10 @@ namespace CYVELIA.Imaging {
         throw new CSVImagingException(-1, "Unsupported source image format");
       }
 
-      // The destination needs at least 9 bits because every kernel writes ushort values; the upper
+      // The destination needs at least 9 bits because every kernel writes ushort values, except for
+      // factor 1, which copies; the upper
       // bound here tests the source again, so the destination's own maximum depth is not checked.
-      if ((dstRoi.GetNofChannels() != 1) || (dstRoi.GetNofBitsPerChannel() < 9) || (srcRoi.GetNofBitsPerChannel() > 16)) {
+      if ((dstRoi.GetNofChannels() != 1) || ((dstRoi.GetNofBitsPerChannel() < 9) && (binningXY != 1)) || (srcRoi.GetNofBitsPerChannel() > 16)) {
         throw new CSVImagingException(-1, "Unsupported source image format");
       }
 
@@ -109,10 +110,10 @@ namespace CYVELIA.Imaging {
       }
 
       dstImg = new CSVImage();
-      // The sum of n*n pixels needs about log2(n*n) more bits, rounded to the nearest whole bit.
+      // The sum of n*n pixels needs about log2(n*n) more bits, rounded up to a whole bit.
       // For example, 8 bit with 2x2 gives 8 + 2 = 10 bits, and 12 bit with 3x3 gives 12 +
-      // round(3.17) = 15 bits.
-      int bits = (int)srcImg.GetImageHeader().NofBitsPerChannel + (int)(Math.Log(binningXY * binningXY, 2) + 0.5);
+      // ceil(3.17) = 16 bits.
+      int bits = (int)srcImg.GetImageHeader().NofBitsPerChannel + (int)Math.Ceiling(Math.Log(binningXY * binningXY, 2));
       // The depth is capped at 16 because the kernels store ushort sums that saturate at 0xFFFF.
       bits = Math.Min(bits, 16);
       // The size uses the same truncating division as the checks in the ROI overload, so those
