@@ -107,6 +107,7 @@ namespace CYVELIA.Imaging
                 if( maskRoi == null )
                 {
                     CreateFromGrey16( srcRoi, 1, 1, ref dstHisto );
+                    dstHisto.m_HistoArea = srcRoi.GetWidth() * srcRoi.GetHeight();
                 }
                 else
                 {
@@ -226,7 +227,7 @@ namespace CYVELIA.Imaging
       	else
 				  dResult = (double)pixColorSum / (double)areaSum ;
       }
-      else if( (long)m_HistoArea * (brightestColor - darkestColor) > 0xFFFFFFFF )
+      else if( (long)m_HistoArea * brightestColor > 0xFFFFFFFF )
       {
 		    Int64 lPixColorSum = 0;
 		    Int64 lAreaSum = 0;
