@@ -33,7 +33,7 @@ namespace CYVELIA.Imaging
         {
             int sum = 0;
             int first = 0, last = 0;
-            SVIPHistogram hist = SVIPHistogram.Create(roi, null);
+            SVIPHistogram hist = SVIPHistogram.Create(referenceArea, null);
 
             int[] aHist = hist.Values;
             // The black and white references are taken at the 0.5% and 99.95% cumulative points of
