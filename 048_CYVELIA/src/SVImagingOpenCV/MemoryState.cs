@@ -41,6 +41,7 @@ namespace SVImagingOpenCV
             if (disposing)
             {
                 Module1.delete(_state);
+                _state = null;
             }                
             else
             {
