@@ -155,10 +155,9 @@ namespace CYVELIA.SVLib
         {
             get
             {
-                // This uses Transform on a difference vector, so it equals the step length only if
-                // Transform leaves the origin fixed.
+                // This transforms both ends of one step, so any translation in Transform cancels out.
                 var vec = Transform.Transform(new SVVec2D(m_baseGrid.Dx, 0));
-                return SVPointOperations.EuclideanDistance(new SVVec2D(), vec);
+                return SVPointOperations.EuclideanDistance(Transform.Transform(new SVVec2D()), vec);
             }
         }
 
@@ -167,7 +166,7 @@ namespace CYVELIA.SVLib
             get
             {
                 var vec = Transform.Transform(new SVVec2D(0, m_baseGrid.Dy));
-                return SVPointOperations.EuclideanDistance(new SVVec2D(), vec);
+                return SVPointOperations.EuclideanDistance(Transform.Transform(new SVVec2D()), vec);
             }
         }
 
