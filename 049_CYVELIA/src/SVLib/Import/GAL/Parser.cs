@@ -97,7 +97,7 @@ namespace CYVELIA.SVLib.Import.GAL
             
             while ((line = file.ReadLine()) != null)
             {
-                var split = line.Trim().Split('\t');
+                var split = line.Trim(' ').Split('\t');
                 // Every entry must have at least 4 tab-separated fields, whatever the header
                 // declares.
                 if (split.Length < 4)
