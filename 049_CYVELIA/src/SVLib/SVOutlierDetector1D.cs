@@ -75,20 +75,21 @@ namespace CYVELIA.SVLib
         private void InitIQR()
         {
             // Sort value before calculation of quartiles
-            Array.Sort(m_data);
+            double[] sorted = m_data.ToArray();
+            Array.Sort(sorted);
 
             // Calculate indices of the quartiles
-            int upperQuartileIndex = (int)Math.Floor(0.75 * m_data.Length) - 1;
-            upperQuartileIndex = upperQuartileIndex >= m_data.Length ? m_data.Length - 1 : upperQuartileIndex;
+            int upperQuartileIndex = (int)Math.Floor(0.75 * sorted.Length) - 1;
+            upperQuartileIndex = upperQuartileIndex >= sorted.Length ? sorted.Length - 1 : upperQuartileIndex;
             upperQuartileIndex = upperQuartileIndex < 0 ? 0 : upperQuartileIndex;
 
-            int lowerQuartileIndex = (int)Math.Floor(0.25 * m_data.Length) - 1;
-            lowerQuartileIndex = lowerQuartileIndex >= m_data.Length ? m_data.Length - 1 : lowerQuartileIndex;
+            int lowerQuartileIndex = (int)Math.Floor(0.25 * sorted.Length) - 1;
+            lowerQuartileIndex = lowerQuartileIndex >= sorted.Length ? sorted.Length - 1 : lowerQuartileIndex;
             lowerQuartileIndex = lowerQuartileIndex < 0 ? 0 : lowerQuartileIndex;
 
-            m_upperQuartile = m_data[upperQuartileIndex];
+            m_upperQuartile = sorted[upperQuartileIndex];
 
-            m_lowerQuartile = m_data[lowerQuartileIndex];
+            m_lowerQuartile = sorted[lowerQuartileIndex];
             m_interQuartileRange = m_upperQuartile - m_lowerQuartile;
 
         }
