@@ -446,11 +446,22 @@ namespace CYVELIA.SVLib
                     throw new System.ArgumentException("No SizeF");
                 retv = (T)(object)new System.Drawing.SizeF(float.Parse(vstrings[0], invariantCulture), float.Parse(vstrings[1], invariantCulture));
             }
+            else if (typeof(T) == typeof(System.Drawing.Color))
+            {
+                string[] vstrings = value.Split(';');
+                if (vstrings.Length != 4)
+                    throw new System.ArgumentException("No Color");
+                retv = (T)(object)System.Drawing.Color.FromArgb(int.Parse(vstrings[0], invariantCulture), int.Parse(vstrings[1], invariantCulture), int.Parse(vstrings[2], invariantCulture), int.Parse(vstrings[3], invariantCulture));
+            }
+            else if (typeof(T) == typeof(byte[]))
+            {
+                string[] vstrings = value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                retv = (T)(object)vstrings.Select(s => byte.Parse(s, invariantCulture)).ToArray();
+            }
             else
             {
                 var converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(T));
-                // Types without a converter from string, such as Color and byte[], fail here even
-                // though they can be written.
+                // Other types are parsed by their type converter from string.
                 retv = (T)converter.ConvertFrom(null, invariantCulture, value);
             }
             return retv;
