@@ -157,7 +157,7 @@ namespace WinFormsControls.AreaSelection
 			Match m1 = re.Match(areaId);
 			Match m2 = re.Match(areaIdComp);
 
-			if (m1.Groups.Count >= 3 && m2.Groups.Count >= 3)
+			if (m1.Success && m2.Success)
 			{
 				b = (m1.Groups[1].Value == m2.Groups[1].Value);
 				b &= (int.Parse(m1.Groups[2].Value) == int.Parse(m2.Groups[2].Value));
@@ -197,7 +197,7 @@ namespace WinFormsControls.AreaSelection
 		{
 			// Select-all only acts in multi selection and with both header lists filled. A repaint
 			// is requested either way.
-			if ((!SingleSelection) && (_layoutConfig.HeaderItemsTopList.Count > 0 && _layoutConfig.HeaderItemsLeftList.Count > 0))
+			if ((!SingleSelection) && _layoutConfig != null && (_layoutConfig.HeaderItemsTopList.Count > 0 && _layoutConfig.HeaderItemsLeftList.Count > 0))
 			{
 				if (!SingleSelection)
 				{
