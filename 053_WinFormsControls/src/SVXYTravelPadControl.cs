@@ -48,10 +48,10 @@ namespace WinFormsControls
             
             m_activeAreaMm = rectMm;
 
-            // Scales by the larger dimension so the whole range fits the control. For example, a
+            // Scales by the tighter axis so the whole range fits the control. For example, a
             // 200x100 pixel control and a 400x100 mm range give 0.5 px/mm and a 200x50 pixel area.
             // The factor is not recomputed on resize, so call this after the control has its size.
-            m_normFactor = Math.Max(this.ClientRectangle.Width, this.ClientRectangle.Height) / Math.Max(rectMm.Width, rectMm.Height);
+            m_normFactor = Math.Min(this.ClientRectangle.Width / rectMm.Width, this.ClientRectangle.Height / rectMm.Height);
 
             m_activeAreaSizePix = new SizeF((rectMm.Width * (float)m_normFactor), rectMm.Height * (float)m_normFactor);
         }
