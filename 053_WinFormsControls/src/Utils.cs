@@ -24,7 +24,9 @@ namespace WinFormsControls
                 ?? browsableAttr.GetType().GetField("<Browsable>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
 
             //change its value and you're done
-            if (fld != null)
+            if (fld != null && !ReferenceEquals(browsableAttr, BrowsableAttribute.Default)
+                && !ReferenceEquals(browsableAttr, BrowsableAttribute.Yes)
+                && !ReferenceEquals(browsableAttr, BrowsableAttribute.No))
             {
                 // The change reaches every instance of the type, because the attribute object is
                 // shared through the type's cached property descriptors.
@@ -45,10 +47,12 @@ namespace WinFormsControls
                 ?? roAttr.GetType().GetField("<IsReadOnly>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
 
             //change its value and you're done
-            if (fld != null)
+            if (fld != null && !ReferenceEquals(roAttr, ReadOnlyAttribute.Default)
+                && !ReferenceEquals(roAttr, ReadOnlyAttribute.Yes)
+                && !ReferenceEquals(roAttr, ReadOnlyAttribute.No))
             {
                 // Like SetBrowsable, this affects all instances of the type and silently does
-                // nothing if the field is missing.
+                // nothing if the field is missing or the attribute is not declared on the property.
                 fld.SetValue(roAttr, value);
             }
         }
