@@ -160,6 +160,40 @@ namespace CYVELIA.Tests
         }
 
         /// <summary>
+        /// Two channels analysed without orientation detection: each keeps its own image.
+        /// </summary>
+        [Test]
+        public void ExperimentExecution_KeepsEachChannelsImage()
+        {
+            Globals.SysConfig = new SystemConfig(_root, _root);
+            var config = ShippedData.StdDataLayer(_root).AssayGet("Example").GetExperimentConfig();
+            config.AlgoOrientationDetectionConfig.Active = false;
+            var result = new SVExperimentResult("A1", "Example");
+            var channelDatas = new List<ChannelData>();
+            var images = new List<CSVImage>();
+            for (int ch = 0; ch < 2; ch++)
+            {
+                var img = new CSVImage();
+                img.Create(40, 30, 16, 1, true);
+                images.Add(img);
+                channelDatas.Add(new ChannelData { PreProcImg = new ImagePlus(img, 100) });
+                result.Add(new SVExperimentChannelResult("A1", "Example", (ch + 1).ToString()));
+            }
+            try
+            {
+                new ExperimentExecution(config).ProcessChannels(channelDatas, result, 200);
+
+                Assert.AreSame(images[0], channelDatas[0].PreProcImg.Image);
+                Assert.AreSame(images[1], channelDatas[1].PreProcImg.Image);
+                Assert.AreEqual(200, result[1].ImageResolutionPixPerMm);
+            }
+            finally
+            {
+                images.ForEach(img => img.Dispose());
+            }
+        }
+
+        /// <summary>
         /// A scan job's result XML as the reader writes it, read back as the remote control and
         /// the re-analysis read it: header, experiments, channel attributes and each feature in
         /// the analysis' type.
