@@ -200,5 +200,19 @@ namespace CYVELIA.Tests
             Assert.AreEqual(0.35, saved.AlgoSpotFindingConfig.MinMatchQuality);
             Assert.AreEqual(0.45, saved.AlgoArrayAnalysisConfig.MaxSpotSizeMm);
         }
+
+        [Test]
+        public void ExperimentConfig_SaveKeepsTheSwitchedOffShadingCorrectionAndRemap()
+        {
+            var experimentConfig = ShippedData.StdDataLayer(_root).AssayGet("Example").GetExperimentConfig();
+            experimentConfig.DoShadingCorrection = false;
+            experimentConfig.DoRemap = false;
+
+            experimentConfig.Save();
+
+            var saved = ShippedData.StdDataLayer(_root).AssayGet("Example").GetExperimentConfig();
+            Assert.IsFalse(saved.DoShadingCorrection);
+            Assert.IsFalse(saved.DoRemap);
+        }
     }
 }
