@@ -673,11 +673,13 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
             // Deletion works when either a shape or one of its properties is selected. In the
             // second case, the owning shape is taken from the parent item.
             GridItem                selGridItem = _prpGridRefPattern.SelectedGridItem;
-            GridItem                parent      = _prpGridRefPattern.SelectedGridItem.Parent;
+            if(selGridItem == null || _refPatternResult == null)
+                return;
+            GridItem                parent      = selGridItem.Parent;
 
             if(selGridItem.Value is MicroArrayRefPattern2.Shape)
                 _refPatternResult.ReferencePattern.RemoveShape((MicroArrayRefPattern2.Shape)selGridItem.Value);
-            else if(parent.Value is MicroArrayRefPattern2.Shape)
+            else if(parent != null && parent.Value is MicroArrayRefPattern2.Shape)
                 _refPatternResult.ReferencePattern.RemoveShape((MicroArrayRefPattern2.Shape)parent.Value);
 
             UpdatePropertyGrid();
