@@ -160,6 +160,60 @@ namespace CYVELIA.Tests
         }
 
         /// <summary>
+        /// A scan job of area A1 of the example rack on the virtual reader (as above), handed to
+        /// the test before it is started.
+        /// </summary>
+        private void OnVirtualReader(Action<SVScanJob2, string> test)
+        {
+            ShippedData.UseVirtualCamera(_root, Path.Combine(_root, "Slides", "ExampleSlide.png"));
+            ShippedData.LoadDeviceConfig();
+            IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
+            try
+            {
+                Globals.HalArrayReader = reader;
+                Globals.ShadingCorrectionCoeffs = new Dictionary<string, CSVImage>();
+                Globals.RemapProperties = new Dictionary<string, SVRemap.Properties>();
+                Globals.SysConfig = new SystemConfig(_root, _root);
+                string dest = Path.Combine(_root, "Results", "Job1");
+                var job = new SVScanJob2();
+                job.Init(ShippedData.StdDataLayer(_root), "Job1", "ExampleSlide", new[] { "A1" }, 1, new Dictionary<string, string> { { "*", "Example" } }, dest);
+                test(job, dest);
+            }
+            finally
+            {
+                Globals.HalArrayReader = null;
+                reader.Dispose();
+                Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
+                ShippedData.LoadDeviceConfig();
+            }
+        }
+
+        /// <summary>
+        /// A listener failing on an experiment's result ends the job with that error; the job does
+        /// not stay running.
+        /// </summary>
+        [Test]
+        public void ScanJob_ReportsAFailingResultListenerAsItsError()
+        {
+            OnVirtualReader((job, dest) =>
+            {
+                var errors = new List<Exception>();
+                var done = new ManualResetEvent(false);
+                job.OnScanJobError += (id, ex) => { errors.Add(ex); done.Set(); };
+                job.OnScanJobFinished += (id, result) => done.Set();
+                job.OnScanJobIntermediateResult += (id, progress, result, images) =>
+                {
+                    SVExperiment2.DisposeImages(images);
+                    throw new IOException("listener failed");
+                };
+                job.Start();
+
+                Assert.IsTrue(done.WaitOne(60000), "scan job did not end");
+                Assert.That(errors.Select(e => e.Message), Is.EqualTo(new[] { "listener failed" }));
+            });
+        }
+
+        /// <summary>
         /// Two channels analysed without orientation detection: each keeps its own image.
         /// </summary>
         [Test]
