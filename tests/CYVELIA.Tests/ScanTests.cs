@@ -214,6 +214,32 @@ namespace CYVELIA.Tests
         }
 
         /// <summary>
+        /// A job stopped while it scans ends after its running area, and its next start scans
+        /// again.
+        /// </summary>
+        [Test]
+        public void ScanJob_StartsAgainAfterAStop()
+        {
+            OnVirtualReader((job, dest) =>
+            {
+                var errors = new List<Exception>();
+                var results = new List<SVScanJobResult>();
+                var done = new AutoResetEvent(false);
+                job.OnScanJobError += (id, ex) => { errors.Add(ex); done.Set(); };
+                job.OnScanJobFinished += (id, result) => { results.Add(result); done.Set(); };
+                job.OnScanJobIntermediateResult += (id, progress, result, images) => SVExperiment2.DisposeImages(images);
+                job.Start();
+                job.Stop();
+                Assert.IsTrue(done.WaitOne(60000), "stopped scan job did not end");
+
+                job.Start();
+                Assert.IsTrue(done.WaitOne(60000), "scan job started again did not end");
+                Assert.That(errors, Is.Empty);
+                Assert.AreEqual("A1", results[1].ExperimentResults.Single().ExperimentID);
+            });
+        }
+
+        /// <summary>
         /// Two channels analysed without orientation detection: each keeps its own image.
         /// </summary>
         [Test]
