@@ -594,7 +594,7 @@ namespace CYVELIA.ArrayReaderImaging
                 // Finds the corresponding spot id.
                 int spotId = FindSpotId(tfMa2Img, new Point((int)cogPoint.X, (int)cogPoint.Y));
                 // Skip the blob if id is -1, i.e. a spot not inside the array grid or too small.
-                if ((spotId >= 0) && (blobDiameter >= (int)(m_config.MinSpotDiameterMm * imgResPixPerMmXY + 0.5)))
+                if ((spotId >= 0) && (blobDiameter >= (int)(m_config.MinSpotDiameterMm * imgResPixPerMmXY * m_resultScale + 0.5)))
                 {
                     if (!IsBlobInsideTheGrid(spot, tfMa2Img, grid)) {
                         var debugMessage = $"AlgoSpotFinding(): blob outside grid spot ID={spotId}; pos={cogPoint};";
