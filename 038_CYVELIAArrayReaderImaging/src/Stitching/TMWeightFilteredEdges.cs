@@ -176,8 +176,9 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                 dst.Dispose();
             }
 
-            // This ratio is not clamped to the range 0 to 1.
-            return targetSampledArea / singleSampledArea;
+            // This ratio is not clamped to the range 0 to 1. Without differing pixels the divisor
+            // counts as one pixel.
+            return targetSampledArea / Math.Max(singleSampledArea, 1);
         }
 
         private static void ReleaseReplaced(CSVImage previous, CSVImage current)
