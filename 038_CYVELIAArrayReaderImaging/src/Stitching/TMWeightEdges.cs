@@ -119,9 +119,10 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                             var countLeft = SVStatistics.CountNonZero(cropped);
                             var countTop = SVStatistics.CountNonZero(sinkCropped);
 
-                            // The best match quality is scaled by the mean count of
+                            // The best match quality is scaled by the ratio of the counts of
                             // strong-gradient pixels in the two crops.
-                            result.Quality = matchResult.ElementAt(0).Quality * ((countLeft + countTop) / 2);
+                            var maxCount = Math.Max(countLeft, countTop);
+                            result.Quality = maxCount == 0 ? 0.0 : matchResult.ElementAt(0).Quality * ((double)Math.Min(countLeft, countTop) / maxCount);
                         }
                         #endregion
                     }
