@@ -103,9 +103,10 @@ namespace CYVELIA.ArrayReaderImaging.Stitching
                             int quality1 = SVStatistics.CountNonZero(ov1);
                             int quality2 = SVStatistics.CountNonZero(ov2);
 
-                            // Correlation is multiplied by the mean edge-pixel count. The quality
-                            // therefore grows with the overlap size and is not limited to 1.
-                            result.Quality = foundPattern.Quality * ((quality1 + quality2) / 2.0);
+                            // Correlation is multiplied by the ratio of the edge-pixel counts, so
+                            // the quality stays in the 0 to 1 range.
+                            int maxQuality = Math.Max(quality1, quality2);
+                            result.Quality = maxQuality == 0 ? 0.0 : foundPattern.Quality * ((double)Math.Min(quality1, quality2) / maxQuality);
                         }
                     }
                 }
