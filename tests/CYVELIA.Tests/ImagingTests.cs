@@ -315,5 +315,32 @@ namespace CYVELIA.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// A spot closer to the left and top image border than half the mask size: its ROI is cut
+        /// at the border, and the masks must be cut alike.
+        /// </summary>
+        [Test]
+        public void ArrayAnalysis_MeasuresSpotAtImageBorder()
+        {
+            string file = WriteFile("border.xml",
+                "<MicroArray><Layout NofSpotsX=\"1\" NofSpotsY=\"1\" SpotDistMmX=\"0.5\" SpotDistMmY=\"0.5\" />" +
+                "<MicroArrayAnalysis><Settings Active=\"True\" MinSpotSizeMm=\"0.1\" MaxSpotSizeMm=\"0.3\" /></MicroArrayAnalysis></MicroArray>");
+            var layout = new MicroArrayLayout(new SVXMLConfigFile(file, "MicroArray"));
+            var analysisConfig = new AlgoArrayAnalysisConfig(new SVXMLConfigFile(file, "MicroArray"));
+            using (var img = new CSVImage())
+            {
+                img.Create(200, 200, 16, 1, true);
+                Fill(img, (x, y) => 2000);
+                Disc(img, 12, 14, 9, 20000);
+
+                var analysis = new AlgoArrayAnalysis(layout, 0, PxPerMm, analysisConfig, MicroArrayRefPattern2.ShapeType.CIRCLE);
+                List<AlgoArrayAnalysis.Result> results = analysis.Analyze(img, new List<SVVec2D> { new SVVec2D(12, 14) }, null, true, null);
+
+                Assert.AreEqual(1, results.Count);
+                Assert.AreEqual(20000 / 65535.0, results[0].SpotMean, 200 / 65535.0);
+                Assert.AreEqual(2000 / 65535.0, results[0].BkgMean, 100 / 65535.0);
+            }
+        }
     }
 }
