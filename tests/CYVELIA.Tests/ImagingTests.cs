@@ -342,5 +342,30 @@ namespace CYVELIA.Tests
                 Assert.AreEqual(2000 / 65535.0, results[0].BkgMean, 100 / 65535.0);
             }
         }
+
+        /// <summary>
+        /// 2 x 2 tiles, each registered 3 px right and 2 px down of its top and left neighbour:
+        /// the last tile lies (6, 4) px from its nominal place, whichever neighbour it is placed by.
+        /// </summary>
+        [Test]
+        public void Stitching_AverageOffset_PlacesTileByBothNeighbours()
+        {
+            var tiles = new Tile[2, 2];
+            for (int y = 0; y < 2; y++)
+                for (int x = 0; x < 2; x++)
+                {
+                    tiles[x, y] = new Tile(Tile.IdFromXY(x, y, 2), new Point(x * 100, y * 100));
+                    if (x > 0)
+                        tiles[x, y].AddEgde(Tile.eTileNeighbor.Left, new Edge(Tile.IdFromXY(x - 1, y, 2), new Point()) { RegistrationResult = new RegistrationResult { Offset = new Size(3, 2) } });
+                    if (y > 0)
+                        tiles[x, y].AddEgde(Tile.eTileNeighbor.Top, new Edge(Tile.IdFromXY(x, y - 1, 2), new Point()) { RegistrationResult = new RegistrationResult { Offset = new Size(3, 2) } });
+                }
+
+            new ArrayReaderImaging.Stitching.Optimizer.AverageOffsetOptimization().Optimize(tiles);
+
+            Assert.AreEqual(new Size(3, 2), tiles[1, 0].Offset);
+            Assert.AreEqual(new Size(3, 2), tiles[0, 1].Offset);
+            Assert.AreEqual(new Size(6, 4), tiles[1, 1].Offset);
+        }
     }
 }
