@@ -81,6 +81,9 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                         }
                     }
                 }
+
+                image3.Dispose();
+                image4.Dispose();
             }
             // Forces a collection after the large temporary images are released.
             GC.Collect();
@@ -120,8 +123,11 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                 // strong vertical edges in each overlap.
                 ImagingProxy.SVFiltering.Sobel(overlap1, out image4, 1, 0, 5);
                 ImagingProxy.SVFiltering.Sobel(overlap2, out image5, 1, 0, 5);
+                CSVImage sobel1 = image4, sobel2 = image5;
                 ImagingProxy.SVBinarize.Threshold(image4, out image4, 32000.0, 65535.0, CYVELIA.Imaging.OpenCV.SVBinarize.eThresholdMode.V_BINARY);
                 ImagingProxy.SVBinarize.Threshold(image5, out image5, 32000.0, 65535.0, CYVELIA.Imaging.OpenCV.SVBinarize.eThresholdMode.V_BINARY);
+                ReleaseReplaced(sobel1, image4);
+                ReleaseReplaced(sobel2, image5);
 
                 // The AND leaves only edges present in both overlaps.
                 ImagingProxy.SVArithmetic.And(image4, out image, image5);
@@ -131,15 +137,38 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Registration
                 // Pixels above 55000 in either overlap are subtracted so saturated spots do not
                 // count as shared edges.
                 ImagingProxy.SVArithmetic.Sub(image, out image6, image2);
+                CSVImage previous = image6;
                 ImagingProxy.SVArithmetic.Sub(image6, out image6, image3);
+                ReleaseReplaced(previous, image6);
+                previous = image6;
                 ImagingProxy.SVBinarize.Threshold(image6, out image6, 5000.0, 65535.0, CYVELIA.Imaging.OpenCV.SVBinarize.eThresholdMode.V_BINARY);
+                ReleaseReplaced(previous, image6);
                 count = CYVELIA.Imaging.OpenCV.SVStatistics.CountNonZero(image6);
+                previous = image6;
                 ImagingProxy.SVArithmetic.Sub(overlap1, out image6, overlap2);
+                ReleaseReplaced(previous, image6);
+                previous = image6;
                 ImagingProxy.SVBinarize.Threshold(image6, out image6, 5000.0, 65535.0, CYVELIA.Imaging.OpenCV.SVBinarize.eThresholdMode.V_BINARY);
+                ReleaseReplaced(previous, image6);
                 num2 = CYVELIA.Imaging.OpenCV.SVStatistics.CountNonZero(image6);
+
+                image.Dispose();
+                image2.Dispose();
+                image3.Dispose();
+                image4.Dispose();
+                image5.Dispose();
+                image6.Dispose();
             }
             // If the overlaps differ nowhere above 5000 the divisor counts as one pixel.
             return (count / Math.Max(num2, 1));
+        }
+
+        private static void ReleaseReplaced(CSVImage previous, CSVImage current)
+        {
+            if (!ReferenceEquals(previous, current))
+            {
+                previous.Dispose();
+            }
         }
 
         /// <summary>
