@@ -146,5 +146,15 @@ namespace CYVELIA.Tests
             Assert.Throws<FileFormatException>(() => Parse("not a gal file\n"));
             Assert.Throws<ImportException>(() => Parse(Header + "2\t1\t1\tSpotA\tID-1\n"));
         }
+
+        [Test]
+        public void ReadsEmptySpotsWithoutNameAndId()
+        {
+            GALData data = Parse(Header + "1\t1\t1\tSpotA\tID-1\n1\t2\t1\t\t\n");
+            Assert.AreEqual(2, data.Entries.Count);
+            Assert.AreEqual(2, data.Entries[1].Column);
+            Assert.AreEqual("", data.Entries[1].Name);
+            Assert.AreEqual("", data.Entries[1].Id);
+        }
     }
 }
