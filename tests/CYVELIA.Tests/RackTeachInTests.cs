@@ -11,6 +11,7 @@ using CYVELIA.SVReader;
 using CYVELIA.SVReader.DataLayer;
 using CYVELIA.SVReader.Modes.TeachIn;
 using CYVELIA.SVReader.Modes.TeachIn.RackTeachIn;
+using CYVELIA.SVReader.RackClasses;
 using CYVELIA.SVReader.Utils;
 using CYVELIA.SVReader.Utils.Mode;
 using NUnit.Framework;
@@ -71,6 +72,24 @@ namespace CYVELIA.Tests
         {
             if (item.Label == label && item.PropertyDescriptor != null) return item;
             return item.GridItems.Cast<GridItem>().Select(c => FindGridItem(c, label)).FirstOrDefault(c => c != null);
+        }
+
+        [Test]
+        public void RackWithACommentAmongItsChannelSettingsIsSavedWhole()
+        {
+            string file = Path.Combine(m_racks, "Commented.svmpd");
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(m_racks, "ExampleSlide.svmpd")).Replace("<ChannelSettings />",
+                "<ChannelSettings><!-- white light --><ChannelSetting1 ExposureTimeMs=\"20\" IlluminationId=\"W\" Intensity=\"40\" /></ChannelSettings>"));
+            var dataLayer = new DataLayer2(Globals.SysConfig.ExperimentPath, m_racks, Globals.SysConfig.PlateHolderPath,
+                Globals.SysConfig.ScanJobPath, Globals.SysConfig.TeachInPath, Globals.SysConfig.ResultsDestPath);
+
+            Rack rack = dataLayer.RackGet("Commented");
+            rack.Save(file);
+
+            var saved = new SVXMLConfigFile(file, "Rack") { XmlPath = "ChannelSettings/ChannelSetting1" };
+            Assert.That(saved.Read("ExposureTimeMs", 0.0), Is.EqualTo(20.0));
+            Assert.That(saved.Read("IlluminationId", ""), Is.EqualTo("W"));
+            Assert.That(dataLayer.RackGet("Commented").Config.RackLayout.NofAreasX, Is.EqualTo(3));
         }
 
         [Test]
