@@ -241,6 +241,29 @@ namespace CYVELIA.Tests
             }
         }
 
+        [Test]
+        public void RemoteServiceServesTheNextClientAfterAFailedHandshake()
+        {
+            ReaderCore reader = CreateReader();
+            int port = Loopback.FreePort();
+            ArrayReaderService.Start(new SystemConfig(m_root, m_root), reader, "127.0.0.1", port, 5000);
+            // A client that connects and leaves without the handshake.
+            using (var probe = new TcpClient())
+                probe.Connect(IPAddress.Loopback, port);
+
+            var tcp = new TcpClient();
+            tcp.Connect(IPAddress.Loopback, port);
+            var transport = new TransportLayerTcp(tcp);
+            try
+            {
+                Assert.That(ProtocolBootstrap.Client(transport, 5000), Is.EqualTo(ProtocolBootstrap.ProtocolVersion.V1));
+            }
+            finally
+            {
+                transport.Dispose();
+            }
+        }
+
         /// <summary>
         /// A method as the scan configuration exports it: the shipped rack and assay under the name.
         /// </summary>
