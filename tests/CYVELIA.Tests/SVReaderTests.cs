@@ -265,6 +265,43 @@ namespace CYVELIA.Tests
         }
 
         /// <summary>
+        /// Two ends of one loopback TCP connection.
+        /// </summary>
+        private static TransportLayerTcp[] ConnectedPair()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var tcp = new TcpClient();
+                tcp.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                return new[] { new TransportLayerTcp(listener.AcceptTcpClient()), new TransportLayerTcp(tcp) };
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Test]
+        public void ARequestWhoseHandlerFailsIsAnsweredWithNak()
+        {
+            TransportLayerTcp[] ends = ConnectedPair();
+            var server = new Protocol(ends[0], (t, send) => { throw new InvalidOperationException("handler failed"); }, 1, 99, "server");
+            var client = new Protocol(ends[1], (t, send) => send(Telegram.GetACQ(t)), 100, 200, "client");
+            try
+            {
+                client.ExecuteTimeoutMs = 5000;
+                Assert.That(() => client.Execute(Protocol.CmdId.GetInstrumentState), Throws.Exception.With.Message.EqualTo("NAK"));
+            }
+            finally
+            {
+                client.Dispose();
+                server.Dispose();
+            }
+        }
+
+        /// <summary>
         /// A method as the scan configuration exports it: the shipped rack and assay under the name.
         /// </summary>
         private byte[] MethodZip(string name)
