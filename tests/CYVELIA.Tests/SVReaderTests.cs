@@ -301,6 +301,29 @@ namespace CYVELIA.Tests
             }
         }
 
+        [Test]
+        public void DisposingTheProtocolReleasesARequestAwaitingItsResponse()
+        {
+            TransportLayerTcp[] ends = ConnectedPair();
+            var received = new ManualResetEvent(false);
+            var server = new Protocol(ends[0], (t, send) => received.Set(), 1, 99, "server");
+            var client = new Protocol(ends[1], (t, send) => send(Telegram.GetACQ(t)), 100, 200, "client");
+            try
+            {
+                client.ExecuteTimeoutMs = 5000;
+                var call = System.Threading.Tasks.Task.Run(() => client.Execute(Protocol.CmdId.GetInstrumentState));
+                Assert.That(received.WaitOne(5000), "request not received");
+                client.Dispose();
+                Assert.That(() => call.Wait(10000), Throws.InstanceOf<AggregateException>()
+                    .With.InnerException.Message.EqualTo("COM layer closed"));
+            }
+            finally
+            {
+                client.Dispose();
+                server.Dispose();
+            }
+        }
+
         /// <summary>
         /// A method as the scan configuration exports it: the shipped rack and assay under the name.
         /// </summary>
