@@ -60,7 +60,6 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             }
 
             List<CSVBlob> blobs;
-            // the extraction may dispose the image it gets
             using (var work = new CSVImage(srcImage8))
             {
                 blobs = new AlgoSpotExtraction(extractionConfig).Run(work, resultImages).ToList();
