@@ -315,5 +315,57 @@ namespace CYVELIA.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// A spot closer to the left and top image border than half the mask size: its ROI is cut
+        /// at the border, and the masks must be cut alike.
+        /// </summary>
+        [Test]
+        public void ArrayAnalysis_MeasuresSpotAtImageBorder()
+        {
+            string file = WriteFile("border.xml",
+                "<MicroArray><Layout NofSpotsX=\"1\" NofSpotsY=\"1\" SpotDistMmX=\"0.5\" SpotDistMmY=\"0.5\" />" +
+                "<MicroArrayAnalysis><Settings Active=\"True\" MinSpotSizeMm=\"0.1\" MaxSpotSizeMm=\"0.3\" /></MicroArrayAnalysis></MicroArray>");
+            var layout = new MicroArrayLayout(new SVXMLConfigFile(file, "MicroArray"));
+            var analysisConfig = new AlgoArrayAnalysisConfig(new SVXMLConfigFile(file, "MicroArray"));
+            using (var img = new CSVImage())
+            {
+                img.Create(200, 200, 16, 1, true);
+                Fill(img, (x, y) => 2000);
+                Disc(img, 12, 14, 9, 20000);
+
+                var analysis = new AlgoArrayAnalysis(layout, 0, PxPerMm, analysisConfig, MicroArrayRefPattern2.ShapeType.CIRCLE);
+                List<AlgoArrayAnalysis.Result> results = analysis.Analyze(img, new List<SVVec2D> { new SVVec2D(12, 14) }, null, true, null);
+
+                Assert.AreEqual(1, results.Count);
+                Assert.AreEqual(20000 / 65535.0, results[0].SpotMean, 200 / 65535.0);
+                Assert.AreEqual(2000 / 65535.0, results[0].BkgMean, 100 / 65535.0);
+            }
+        }
+
+        /// <summary>
+        /// 2 x 2 tiles, each registered 3 px right and 2 px down of its top and left neighbour:
+        /// the last tile lies (6, 4) px from its nominal place, whichever neighbour it is placed by.
+        /// </summary>
+        [Test]
+        public void Stitching_AverageOffset_PlacesTileByBothNeighbours()
+        {
+            var tiles = new Tile[2, 2];
+            for (int y = 0; y < 2; y++)
+                for (int x = 0; x < 2; x++)
+                {
+                    tiles[x, y] = new Tile(Tile.IdFromXY(x, y, 2), new Point(x * 100, y * 100));
+                    if (x > 0)
+                        tiles[x, y].AddEgde(Tile.eTileNeighbor.Left, new Edge(Tile.IdFromXY(x - 1, y, 2), new Point()) { RegistrationResult = new RegistrationResult { Offset = new Size(3, 2) } });
+                    if (y > 0)
+                        tiles[x, y].AddEgde(Tile.eTileNeighbor.Top, new Edge(Tile.IdFromXY(x, y - 1, 2), new Point()) { RegistrationResult = new RegistrationResult { Offset = new Size(3, 2) } });
+                }
+
+            new ArrayReaderImaging.Stitching.Optimizer.AverageOffsetOptimization().Optimize(tiles);
+
+            Assert.AreEqual(new Size(3, 2), tiles[1, 0].Offset);
+            Assert.AreEqual(new Size(3, 2), tiles[0, 1].Offset);
+            Assert.AreEqual(new Size(6, 4), tiles[1, 1].Offset);
+        }
     }
 }

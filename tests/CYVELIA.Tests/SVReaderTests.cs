@@ -241,6 +241,89 @@ namespace CYVELIA.Tests
             }
         }
 
+        [Test]
+        public void RemoteServiceServesTheNextClientAfterAFailedHandshake()
+        {
+            ReaderCore reader = CreateReader();
+            int port = Loopback.FreePort();
+            ArrayReaderService.Start(new SystemConfig(m_root, m_root), reader, "127.0.0.1", port, 5000);
+            // A client that connects and leaves without the handshake.
+            using (var probe = new TcpClient())
+                probe.Connect(IPAddress.Loopback, port);
+
+            var tcp = new TcpClient();
+            tcp.Connect(IPAddress.Loopback, port);
+            var transport = new TransportLayerTcp(tcp);
+            try
+            {
+                Assert.That(ProtocolBootstrap.Client(transport, 5000), Is.EqualTo(ProtocolBootstrap.ProtocolVersion.V1));
+            }
+            finally
+            {
+                transport.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Two ends of one loopback TCP connection.
+        /// </summary>
+        private static TransportLayerTcp[] ConnectedPair()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var tcp = new TcpClient();
+                tcp.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                return new[] { new TransportLayerTcp(listener.AcceptTcpClient()), new TransportLayerTcp(tcp) };
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Test]
+        public void ARequestWhoseHandlerFailsIsAnsweredWithNak()
+        {
+            TransportLayerTcp[] ends = ConnectedPair();
+            var server = new Protocol(ends[0], (t, send) => { throw new InvalidOperationException("handler failed"); }, 1, 99, "server");
+            var client = new Protocol(ends[1], (t, send) => send(Telegram.GetACQ(t)), 100, 200, "client");
+            try
+            {
+                client.ExecuteTimeoutMs = 5000;
+                Assert.That(() => client.Execute(Protocol.CmdId.GetInstrumentState), Throws.Exception.With.Message.EqualTo("NAK"));
+            }
+            finally
+            {
+                client.Dispose();
+                server.Dispose();
+            }
+        }
+
+        [Test]
+        public void DisposingTheProtocolReleasesARequestAwaitingItsResponse()
+        {
+            TransportLayerTcp[] ends = ConnectedPair();
+            var received = new ManualResetEvent(false);
+            var server = new Protocol(ends[0], (t, send) => received.Set(), 1, 99, "server");
+            var client = new Protocol(ends[1], (t, send) => send(Telegram.GetACQ(t)), 100, 200, "client");
+            try
+            {
+                client.ExecuteTimeoutMs = 5000;
+                var call = System.Threading.Tasks.Task.Run(() => client.Execute(Protocol.CmdId.GetInstrumentState));
+                Assert.That(received.WaitOne(5000), "request not received");
+                client.Dispose();
+                Assert.That(() => call.Wait(10000), Throws.InstanceOf<AggregateException>()
+                    .With.InnerException.Message.EqualTo("COM layer closed"));
+            }
+            finally
+            {
+                client.Dispose();
+                server.Dispose();
+            }
+        }
+
         /// <summary>
         /// A method as the scan configuration exports it: the shipped rack and assay under the name.
         /// </summary>

@@ -160,6 +160,120 @@ namespace CYVELIA.Tests
         }
 
         /// <summary>
+        /// A scan job of area A1 of the example rack on the virtual reader (as above), handed to
+        /// the test before it is started.
+        /// </summary>
+        private void OnVirtualReader(Action<SVScanJob2, string> test)
+        {
+            ShippedData.UseVirtualCamera(_root, Path.Combine(_root, "Slides", "ExampleSlide.png"));
+            ShippedData.LoadDeviceConfig();
+            IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
+            try
+            {
+                Globals.HalArrayReader = reader;
+                Globals.ShadingCorrectionCoeffs = new Dictionary<string, CSVImage>();
+                Globals.RemapProperties = new Dictionary<string, SVRemap.Properties>();
+                Globals.SysConfig = new SystemConfig(_root, _root);
+                string dest = Path.Combine(_root, "Results", "Job1");
+                var job = new SVScanJob2();
+                job.Init(ShippedData.StdDataLayer(_root), "Job1", "ExampleSlide", new[] { "A1" }, 1, new Dictionary<string, string> { { "*", "Example" } }, dest);
+                test(job, dest);
+            }
+            finally
+            {
+                Globals.HalArrayReader = null;
+                reader.Dispose();
+                Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
+                ShippedData.LoadDeviceConfig();
+            }
+        }
+
+        /// <summary>
+        /// A listener failing on an experiment's result ends the job with that error; the job does
+        /// not stay running.
+        /// </summary>
+        [Test]
+        public void ScanJob_ReportsAFailingResultListenerAsItsError()
+        {
+            OnVirtualReader((job, dest) =>
+            {
+                var errors = new List<Exception>();
+                var done = new ManualResetEvent(false);
+                job.OnScanJobError += (id, ex) => { errors.Add(ex); done.Set(); };
+                job.OnScanJobFinished += (id, result) => done.Set();
+                job.OnScanJobIntermediateResult += (id, progress, result, images) =>
+                {
+                    SVExperiment2.DisposeImages(images);
+                    throw new IOException("listener failed");
+                };
+                job.Start();
+
+                Assert.IsTrue(done.WaitOne(60000), "scan job did not end");
+                Assert.That(errors.Select(e => e.Message), Is.EqualTo(new[] { "listener failed" }));
+            });
+        }
+
+        /// <summary>
+        /// A job stopped while it scans ends after its running area, and its next start scans
+        /// again.
+        /// </summary>
+        [Test]
+        public void ScanJob_StartsAgainAfterAStop()
+        {
+            OnVirtualReader((job, dest) =>
+            {
+                var errors = new List<Exception>();
+                var results = new List<SVScanJobResult>();
+                var done = new AutoResetEvent(false);
+                job.OnScanJobError += (id, ex) => { errors.Add(ex); done.Set(); };
+                job.OnScanJobFinished += (id, result) => { results.Add(result); done.Set(); };
+                job.OnScanJobIntermediateResult += (id, progress, result, images) => SVExperiment2.DisposeImages(images);
+                job.Start();
+                job.Stop();
+                Assert.IsTrue(done.WaitOne(60000), "stopped scan job did not end");
+
+                job.Start();
+                Assert.IsTrue(done.WaitOne(60000), "scan job started again did not end");
+                Assert.That(errors, Is.Empty);
+                Assert.AreEqual("A1", results[1].ExperimentResults.Single().ExperimentID);
+            });
+        }
+
+        /// <summary>
+        /// Two channels analysed without orientation detection: each keeps its own image.
+        /// </summary>
+        [Test]
+        public void ExperimentExecution_KeepsEachChannelsImage()
+        {
+            Globals.SysConfig = new SystemConfig(_root, _root);
+            var config = ShippedData.StdDataLayer(_root).AssayGet("Example").GetExperimentConfig();
+            config.AlgoOrientationDetectionConfig.Active = false;
+            var result = new SVExperimentResult("A1", "Example");
+            var channelDatas = new List<ChannelData>();
+            var images = new List<CSVImage>();
+            for (int ch = 0; ch < 2; ch++)
+            {
+                var img = new CSVImage();
+                img.Create(40, 30, 16, 1, true);
+                images.Add(img);
+                channelDatas.Add(new ChannelData { PreProcImg = new ImagePlus(img, 100) });
+                result.Add(new SVExperimentChannelResult("A1", "Example", (ch + 1).ToString()));
+            }
+            try
+            {
+                new ExperimentExecution(config).ProcessChannels(channelDatas, result, 200);
+
+                Assert.AreSame(images[0], channelDatas[0].PreProcImg.Image);
+                Assert.AreSame(images[1], channelDatas[1].PreProcImg.Image);
+                Assert.AreEqual(200, result[1].ImageResolutionPixPerMm);
+            }
+            finally
+            {
+                images.ForEach(img => img.Dispose());
+            }
+        }
+
+        /// <summary>
         /// A scan job's result XML as the reader writes it, read back as the remote control and
         /// the re-analysis read it: header, experiments, channel attributes and each feature in
         /// the analysis' type.
