@@ -26,7 +26,7 @@ using SelviRel.Imager;
 namespace CYVELIA.Tests
 {
     /// <summary>
-    /// The assay teach-in (issue 14): the reference pattern step takes the slide's image on the
+    /// The assay teach-in: the reference pattern step takes the slide's image on the
     /// virtual reader, finds the assay's reference marks in it and saves the pattern at the place
     /// found.
     /// </summary>

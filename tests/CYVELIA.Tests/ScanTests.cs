@@ -18,7 +18,7 @@ using NUnit.Framework;
 namespace CYVELIA.Tests
 {
     /// <summary>
-    /// The scan (issue 11): the data layer over the shipped example data, a scan job through
+    /// The scan: the data layer over the shipped example data, a scan job through
     /// SVScanJob2 on the virtual reader, and the result XML read back.
     /// </summary>
     [TestFixture]
@@ -324,7 +324,7 @@ namespace CYVELIA.Tests
         }
 
         /// <summary>
-        /// R13: the backup of a scan job zips its result files and its parameters (not its
+        /// The backup of a scan job zips its result files and its parameters (not its
         /// images) into &lt;job&gt;/.BACKUP.
         /// </summary>
         [Test]

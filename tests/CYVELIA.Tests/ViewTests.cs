@@ -14,7 +14,7 @@ using NUnit.Framework;
 namespace CYVELIA.Tests
 {
     /// <summary>
-    /// The view mode (issue 13): a stored scan job, written with the result classes the scan
+    /// The view mode: a stored scan job, written with the result classes the scan
     /// writes with, is opened and shown per well and channel.
     /// </summary>
     [TestFixture, Apartment(System.Threading.ApartmentState.STA)]

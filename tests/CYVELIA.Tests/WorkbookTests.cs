@@ -163,7 +163,7 @@ namespace CYVELIA.Tests
         }
 
         /// <summary>
-        /// The reader's scan job finish (issue 18): the shipped example assay, whose workbook
+        /// The reader's scan job finish: the shipped example assay, whose workbook
         /// analysis is active, gets its template filled from the job's wells and its channel's
         /// settings; switched off, no workbook is made.
         /// </summary>
