@@ -518,9 +518,9 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn
         {
             // Saturation false colour applies only to images other than the marker detection
             // image, whatever the check box says.
-            bool showsation     = ((string)_cboImageToDisp.SelectedItem != ImageTypes.MARKER_DETECTION.ToString());
+            bool showSaturation = ((string)_cboImageToDisp.SelectedItem != ImageTypes.MARKER_DETECTION.ToString());
 
-            _imageDisplay.FalseColorMode = (showsation && _chkShowSaturation.Checked)
+            _imageDisplay.FalseColorMode = (showSaturation && _chkShowSaturation.Checked)
                 ? SVImageDisplayControl.eFalseColorMode.Saturation
                 : SVImageDisplayControl.eFalseColorMode.None;
         }
