@@ -81,20 +81,20 @@ namespace CYVELIA.SVReader.Utils.Grid
                 if (found)
                     nomPos = new Point((int)gi.Features[header.IndexOf(SVExperimentChannelResult.POS_NOM_X)], (int)gi.Features[header.IndexOf(SVExperimentChannelResult.POS_NOM_Y)]);
 
-                Color freqColor = Color.Red;
+                Color spotFrameColorNotFound = Color.Red;
                 Color fillColor = Color.Blue;
                 // Always true here, so the colour choice depends only on the marker type.
                 if (applyMicroarrayTransform)
                 {
                     if (microArray.ReferencePattern.MarkerType == CYVELIA.ArrayReaderImaging.MicroArray.MicroArrayRefPattern2.Markers.DARK)
                     {
-                        freqColor = Color.FromArgb(50, freqColor);
+                        spotFrameColorNotFound = Color.FromArgb(50, spotFrameColorNotFound);
                         fillColor = Color.FromArgb(30, fillColor);
                     }
                     else
                     {
-                        freqColor = Color.Yellow;
-                        freqColor = Color.FromArgb(70, freqColor);
+                        spotFrameColorNotFound = Color.Yellow;
+                        spotFrameColorNotFound = Color.FromArgb(70, spotFrameColorNotFound);
                         fillColor = Color.FromArgb(30, fillColor);
                     }
                 }
@@ -128,8 +128,8 @@ namespace CYVELIA.SVReader.Utils.Grid
                         // Corner 2 and corner 0 are opposite diagonals; this gives a positive-size
                         // rectangle only when the transform keeps their order on both axes.
                         Rectangle gridRect = Rectangle.FromLTRB(p[2].X, p[2].Y, p[0].X, p[0].Y);
-                        MicroarrayGridItem trafit = new MicroarrayGridItem(id, gridRect);
-                        microarrayGridRects.Add(trafit);
+                        MicroarrayGridItem microarrayGridItem = new MicroarrayGridItem(id, gridRect);
+                        microarrayGridRects.Add(microarrayGridItem);
                     }
 
                     Color textColor = Color.Red;
