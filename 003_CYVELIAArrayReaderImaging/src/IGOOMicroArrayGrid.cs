@@ -148,9 +148,7 @@ namespace CYVELIA.ArrayReaderImaging
         protected override void OnDraw(Graphics g, SVCoordTransform coordTransform)
         {
             var zoomX = coordTransform.ZoomX;
-            var pen = m_lineColor;
-
-            using (var redPen = new Pen(pen, (float)(1 * zoomX)))
+            using (var redPen = new Pen(m_lineColor, (float)(1 * zoomX)))
             {
                 var startX = this.m_arrayRect.Left;
                 var startY = this.m_arrayRect.Top;

@@ -60,9 +60,7 @@ namespace CYVELIA.ArrayReaderImaging
         protected override void OnDraw(Graphics g, SVCoordTransform coordTransform)
         {
             var zoomX = coordTransform.ZoomX;
-            var pen = m_lineColor;
-
-            using (var redPen = new Pen(pen, (float)(1 * zoomX)))
+            using (var redPen = new Pen(m_lineColor, (float)(1 * zoomX)))
             {
                 // Both sides are scaled by ZoomX, so the vertical size takes the horizontal zoom.
                 var roiWidth = (int)(this.m_RectArea.Width * zoomX);

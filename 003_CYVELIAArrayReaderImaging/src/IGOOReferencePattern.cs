@@ -211,9 +211,7 @@ namespace CYVELIA.ArrayReaderImaging
 
         private void DrawRefSpot(Graphics g, Point centerPt, Size ferretSize, MicroArrayRefPattern2.ShapeType shapeType, double zoom)
         {
-         var pen = m_lineColor;
-
-            using (var redPen = new Pen(pen, (float)(1 * zoom)))
+            using (var redPen = new Pen(m_lineColor, (float)(1 * zoom)))
             {
                 // The Feret size is scaled by the zoom on a local copy, so the stored spot size
                 // stays in image pixels.
