@@ -23,13 +23,13 @@ namespace CYVELIA.Hal.ArrayReader
         /// </summary>
         private class ClairChannel : IChannel
         {
-            public ClairChannel(int ledIndex, string id, string description, double intensity, double exposueriemMs)
+            public ClairChannel(int ledIndex, string id, string description, double intensity, double exposureTimeMs)
             {
                 LedIndex = ledIndex;
                 ID = id;
                 Description = description;
                 Intensity = intensity;
-                ExposureTimeMs = exposueriemMs;
+                ExposureTimeMs = exposureTimeMs;
             }
 
             public int LedIndex { get; private set; }

@@ -18,13 +18,13 @@ namespace CYVELIA.Hal.ArrayReader
         {
             public int LedIndex { get; private set; }
             
-            public ClairReflexChannel(int ledIndex, string id, string description, double intensity, double exposueriemMs)
+            public ClairReflexChannel(int ledIndex, string id, string description, double intensity, double exposureTimeMs)
             {
                 LedIndex = ledIndex;
                 ID = id;
                 Description = description;
                 Intensity = intensity;
-                ExposureTimeMs = exposueriemMs;
+                ExposureTimeMs = exposureTimeMs;
             }
 
             #region IChannel members

@@ -291,13 +291,13 @@ namespace CYVELIA.Hal.ArrayReader
 		/// </summary>
 		private class Flair2Channel : IChannel
 		{
-			public Flair2Channel(int ledIndex, string id, string description, double intensity, double exposueriemMs)
+			public Flair2Channel(int ledIndex, string id, string description, double intensity, double exposureTimeMs)
 			{
 				this.LedIndex = ledIndex;
 				this.ID = id;
 				this.Description = description;
 				this.Intensity = intensity;
-				this.ExposureTimeMs = exposueriemMs;
+				this.ExposureTimeMs = exposureTimeMs;
 			}
 			public int LedIndex { get; private set; }
 			public string ID { get; private set; }

@@ -303,13 +303,13 @@ namespace CYVELIA.Hal.ArrayReader
         // ExposureTimeMs or/and intensity may be cached, but actual values may differ.
         private class ClairChannel : IChannel
         {
-            public ClairChannel(int ledIndex, string id, string description, double intensity, double exposueriemMs)
+            public ClairChannel(int ledIndex, string id, string description, double intensity, double exposureTimeMs)
             {
                 this.LedIndex = ledIndex;
                 this.ID = id;
                 this.Description = description;
                 this.Intensity = intensity;
-                this.ExposureTimeMs = exposueriemMs;
+                this.ExposureTimeMs = exposureTimeMs;
             }
             public int LedIndex { get; private set; }
             public string ID { get; private set; }

@@ -272,13 +272,13 @@ namespace CYVELIA.Hal.ArrayReader
         private class ClairReflexChannel : CYVELIA.Hal.Interfaces.IChannel
         {
             public int LedIndex { get; private set;  }
-            public ClairReflexChannel(int ledIndex, string id, string description, double intensity, double exposueriemMs)
+            public ClairReflexChannel(int ledIndex, string id, string description, double intensity, double exposureTimeMs)
             {
                 LedIndex = ledIndex;
                 ID = id;
                 Description = description;
                 Intensity = intensity;
-                ExposureTimeMs = exposueriemMs;
+                ExposureTimeMs = exposureTimeMs;
             }
             public string ID { get; private set; }
             public string Description { get; private set; }

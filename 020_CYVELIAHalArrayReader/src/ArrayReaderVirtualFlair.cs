@@ -151,13 +151,13 @@ namespace CYVELIA.Hal.ArrayReader
         // ExposureTimeMs or/and intensity may be cached, but actual values may differ.
         private class VirtualChannel : IChannel
         {
-            public VirtualChannel(int ledIndex, string id, string description, double intensity, double exposueriemMs)
+            public VirtualChannel(int ledIndex, string id, string description, double intensity, double exposureTimeMs)
             {
                 this.LedIndex = ledIndex;
                 this.ID = id;
                 this.Description = description;
                 this.Intensity = intensity;
-                this.ExposureTimeMs = exposueriemMs;
+                this.ExposureTimeMs = exposureTimeMs;
             }
             public int LedIndex { get; private set; }
 
