@@ -840,9 +840,9 @@ namespace CYVELIA.Hal.ArrayReader
 
 		protected void SetCameraCapCurrent(int capID, object value)
 		{
-			if (Camera.IsCapSupported((int)capID))
+			if (Camera.IsCapSupported(capID))
 			{
-				Camera.SetCapCurrent((int)capID, value);
+				Camera.SetCapCurrent(capID, value);
 			}
 		}
 

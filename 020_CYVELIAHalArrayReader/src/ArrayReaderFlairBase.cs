@@ -11,7 +11,7 @@ namespace CYVELIA.Hal.ArrayReader
     // ====================================================================================================
     internal abstract class ArrayReaderFlairBase : ArrayReaderBase
     {
-        private const int TimeOffsetMs = (int)2000; // [ms]
+        private const int TimeOffsetMs = 2000; // [ms]
         private const int MaxNofReTriggers = 3;
         private const int MaxNofReOpens = 3;
         protected MiscCalibdata m_miscCalibData;
