@@ -155,7 +155,7 @@ namespace Valrarix.Devices
 
             // The native call writes the device handle straight into m_hUSBDevice, which IsOpen
             // reads.
-            int Status = SVUsb2OpenBoardWithSerial(out m_hUSBDevice, m_DeviceSerial, (string)BitfileName, ref phMutex, ref DevWasOpen);
+            int Status = SVUsb2OpenBoardWithSerial(out m_hUSBDevice, m_DeviceSerial, BitfileName, ref phMutex, ref DevWasOpen);
             if (Status < 0)
                 throw new Exception(string.Format("ElroVel RS232: Error opening USB connection error={0}", Status));
 
