@@ -631,10 +631,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis
                 if (_editResultsCurrentSubitem.Name == "Id" || _editResultsCurrentSubitem.Name == "Name")
                 {
                     int i, j;
-                    Rectangle rectangle = _editResultsCurrentSubitem.Bounds;
-                    i = rectangle.Left + 2;
-                    Rectangle rectangle1 = _editResultsCurrentSubitem.Bounds;
-                    j = rectangle1.Width;
+                    i = _editResultsCurrentSubitem.Bounds.Left + 2;
+                    j = _editResultsCurrentSubitem.Bounds.Width;
                     _txtEditResults.SetBounds(i + _resultListView.Left, _editResultsCurrentSubitem.Bounds.Top + _resultListView.Top,
                                              j, _editResultsCurrentSubitem.Bounds.Height);
                     _txtEditResults.Text = _editResultsCurrentSubitem.Text;
