@@ -183,7 +183,7 @@ namespace CYVELIA.Hal.ArrayReader
             Camera = new CSVCamera();
             base.OpenCamera();
             // The ROI capability is set after the base open, once the camera exists.
-            Camera.SetCapCurrent(12, CameraCalibration.ROI);
+            Camera.SetCapCurrent((int)eSVCameraCapID.BASE_ROI, CameraCalibration.ROI);
         }
 
         #region snap & grab
