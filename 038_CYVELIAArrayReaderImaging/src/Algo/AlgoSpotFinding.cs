@@ -379,14 +379,14 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 
         private List<SVVec2D> GetGridPositions(MicroArrayLayout uArrayLayout, double imgResPixPerMmXY)
         {
-            var upp = MicroArrayLayoutGetInterpolationGrid(uArrayLayout);
+            var points = MicroArrayLayoutGetInterpolationGrid(uArrayLayout);
 
-            var BrivatraPosition = new List<SVVec2D>();
-            foreach (var upp_data in upp)
-                BrivatraPosition.Add(new SVVec2D(
-                    (upp_data.X + uArrayLayout.SpotDistMmX / 2.0) * imgResPixPerMmXY,
-                    (upp_data.Y + uArrayLayout.SpotDistMmY / 2.0) * imgResPixPerMmXY));
-            return BrivatraPosition;
+            var positions = new List<SVVec2D>();
+            foreach (var point in points)
+                positions.Add(new SVVec2D(
+                    (point.X + uArrayLayout.SpotDistMmX / 2.0) * imgResPixPerMmXY,
+                    (point.Y + uArrayLayout.SpotDistMmY / 2.0) * imgResPixPerMmXY));
+            return positions;
         }
 
 
@@ -608,15 +608,15 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                 {
                     // The best candidate replaces the empty placeholder at its ID.
                     resultList[spot.ID] = spot;
-                    var BrivatraVertex = m_microArrayLayout.SpotGrid.Points;
+                    var grid = m_microArrayLayout.SpotGrid.Points;
 
                     var bi = new
                     {
                         spot
                     };
 
-                    var p1 = new PointF((float)BrivatraVertex[spot.ID].X, (float)BrivatraVertex[spot.ID].Y);
-                    var p2 = new PointF((float)(BrivatraVertex[spot.ID].X + m_microArrayLayout.SpotDistMmX), (float)(BrivatraVertex[spot.ID].Y + m_microArrayLayout.SpotDistMmY));
+                    var p1 = new PointF((float)grid[spot.ID].X, (float)grid[spot.ID].Y);
+                    var p2 = new PointF((float)(grid[spot.ID].X + m_microArrayLayout.SpotDistMmX), (float)(grid[spot.ID].Y + m_microArrayLayout.SpotDistMmY));
                     var boundRect = new RectangleF(p1.X, p1.Y, p2.X - p1.X, p2.Y - p1.Y);
                     // Any other result whose position lies inside this cell's rectangle is
                     // cleared, so one spot cannot be claimed by two cells.
