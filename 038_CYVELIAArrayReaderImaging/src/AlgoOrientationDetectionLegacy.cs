@@ -989,10 +989,10 @@ namespace CYVELIA.ArrayReaderImaging
             }
             double iSTDX = SVStatistics.StdDev(varX);
             double iSTDY = SVStatistics.StdDev(varY);
-            double qowx = iSTDX + iSTDY;
-            if (qowx > 1e-323)
+            double stdDevSum = iSTDX + iSTDY;
+            if (stdDevSum > 1e-323)
             {
-                return 1 / qowx;
+                return 1 / stdDevSum;
             }
             return 0;
         }
