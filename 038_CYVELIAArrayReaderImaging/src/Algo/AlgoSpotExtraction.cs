@@ -139,7 +139,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
         /// <returns>A list of detected markers.</returns>
         private List<CSVBlob> FindAndRefineBlobsClassic(CSVImage srcImage, SVImageBuffer resultImages)
         {
-            SVBlobberResultOpenCV measureResultBobberer = null;
+            SVBlobberResultOpenCV measureResultBlobber = null;
 
             try
             {
@@ -171,17 +171,17 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                 // 400-pixel width: radius 100, area about 31415. The width division is integer
                 // division, so a width of 403 also gives radius 100.
                 var areaMax = (uint)(Math.PI * Math.Pow(morphResult.GetWidth() / 4, 2));
-                measureResultBobberer = SVBlobberOpenCV.Label(
+                measureResultBlobber = SVBlobberOpenCV.Label(
                     new CSVImageROI(new Point(), morphResult.GetWidth(), morphResult.GetHeight(), morphResult),
                     (uint)_config.AlgoSettings.BlobAreaMin,
                     areaMax);
                 // The blob list is taken before the finally block disposes the labelling result,
                 // so the list must not depend on that result staying alive.
-                return measureResultBobberer.GetBlobList();
+                return measureResultBlobber.GetBlobList();
             }
             finally
             {
-                measureResultBobberer?.Dispose();
+                measureResultBlobber?.Dispose();
             }
         }
 
