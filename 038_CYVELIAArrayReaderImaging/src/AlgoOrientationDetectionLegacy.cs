@@ -726,7 +726,7 @@ namespace CYVELIA.ArrayReaderImaging
                                 // shifting text position to separate indices.
                                 contour.Y -= 3;
                                 contour.X += i * 6;
-                                blobImage.AddGOOText(contour, i.ToString() + ((MicroArrayRefPattern2.ShapeType)shape.Type).ToString().Substring(0, 2), 3, "Arial", Color.Blue, Color.Transparent);
+                                blobImage.AddGOOText(contour, i.ToString() + shape.Type.ToString().Substring(0, 2), 3, "Arial", Color.Blue, Color.Transparent);
                             }
                             //add all candidates                                    
                             PointF myContour = (PointF)currentBlob.CenterOfGravity;

@@ -309,8 +309,8 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                     worksScale,
                     m_config.BkgAvgAreaPix,
                     // the matches number of sample points, important for antigenSpacing = 1
-                    (int)(m_microArrayLayout.NofSpotsX + 1), 
-                    (int)(m_microArrayLayout.NofSpotsY + 1),
+                    m_microArrayLayout.NofSpotsX + 1, 
+                    m_microArrayLayout.NofSpotsY + 1,
                     debugImages != null))
                 {
                     CSVImage testImage = null;

@@ -211,7 +211,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                 {
                     // Rows are addressed by stride, as lines may be padded beyond diameter + 1
                     // bytes.
-                    byte* pSrcY = (byte*)circleROI.GetWriteAccess() + iy * circleROI.GetNextLineBytes();
+                    byte* pSrcY = circleROI.GetWriteAccess() + iy * circleROI.GetNextLineBytes();
                     for (jj = 0; jj <= diameter; jj++)
                     {
                         var c = imgBitmap.GetPixel(jj, iy);

@@ -305,8 +305,8 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Cutter
 					results[column, row] = cutterResult;
 
 					// Calculate size of stitching result
-					resultImageSize.Width = Math.Max(resultImageSize.Width, (int)cutterResult.GlobalRoi.Right);
-					resultImageSize.Height = Math.Max(resultImageSize.Height, (int)cutterResult.GlobalRoi.Bottom);
+					resultImageSize.Width = Math.Max(resultImageSize.Width, cutterResult.GlobalRoi.Right);
+					resultImageSize.Height = Math.Max(resultImageSize.Height, cutterResult.GlobalRoi.Bottom);
 				}
 			}
 

@@ -48,19 +48,19 @@ namespace CYVELIA.ArrayReaderImaging.Stitching.Tests
         public void InitOptimizationAlgos()
         {
             _registrationAlgos = new List<IRegistration>();
-            _registrationAlgos.Add(new TMWeightEdges() as IRegistration);
-            _registrationAlgos.Add(new TMOnFIlteredEdgesAndFilterWeights() as IRegistration);
-            _registrationAlgos.Add(new TMWithSobelAndDustFilter() as IRegistration);
-            _registrationAlgos.Add(new TMWeightFilteredEdges() as IRegistration);
+            _registrationAlgos.Add(new TMWeightEdges());
+            _registrationAlgos.Add(new TMOnFIlteredEdgesAndFilterWeights());
+            _registrationAlgos.Add(new TMWithSobelAndDustFilter());
+            _registrationAlgos.Add(new TMWeightFilteredEdges());
         }
 
         public void InitRegistrationAlgos()
         {
             _optimizationsAlgos = new List<ITilePositionOptimization>();
-            _optimizationsAlgos.Add(new AverageOffsetOptimization() as ITilePositionOptimization);
-            _optimizationsAlgos.Add(new MinimumSpanningTreeOptimization() as ITilePositionOptimization);
-            _optimizationsAlgos.Add(new HighestRegQualityOptimization() as ITilePositionOptimization);
-            _optimizationsAlgos.Add(new TopLeftOffsetOptimization() as ITilePositionOptimization);
+            _optimizationsAlgos.Add(new AverageOffsetOptimization());
+            _optimizationsAlgos.Add(new MinimumSpanningTreeOptimization());
+            _optimizationsAlgos.Add(new HighestRegQualityOptimization());
+            _optimizationsAlgos.Add(new TopLeftOffsetOptimization());
         }
 
         /// <summary>
