@@ -23,13 +23,13 @@ namespace CYVELIA.Hal.ArrayReader
         /// </summary>
         private class ClairChannel : IChannel
         {
-            public ClairChannel(int ledIndex, string id, string description, double intensity, double exposueriemMs)
+            public ClairChannel(int ledIndex, string id, string description, double intensity, double exposureTimeMs)
             {
                 LedIndex = ledIndex;
                 ID = id;
                 Description = description;
                 Intensity = intensity;
-                ExposureTimeMs = exposueriemMs;
+                ExposureTimeMs = exposureTimeMs;
             }
 
             public int LedIndex { get; private set; }
@@ -183,7 +183,7 @@ namespace CYVELIA.Hal.ArrayReader
             Camera = new CSVCamera();
             base.OpenCamera();
             // The ROI capability is set after the base open, once the camera exists.
-            Camera.SetCapCurrent(12, CameraCalibration.ROI);
+            Camera.SetCapCurrent((int)eSVCameraCapID.BASE_ROI, CameraCalibration.ROI);
         }
 
         #region snap & grab
