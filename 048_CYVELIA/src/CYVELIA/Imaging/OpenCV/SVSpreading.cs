@@ -12,82 +12,83 @@ namespace CYVELIA.Imaging.OpenCV
         /// Sets every 8-bit pixel whose mask byte is 1 to the maximum value. The mask must be at
         /// least as wide and tall as the image ROI, one byte per pixel.
         /// </summary>
-        protected static unsafe void wm(CSVImage roi, CSVImage saturatedPixels)
+        protected static unsafe void RestoreSaturatedPixels8(CSVImage roi, CSVImage saturatedPixels)
         {
-            CSVImageROI roi2 = roi.GetROI();
-            CSVImageROI cSVImageROI = saturatedPixels.GetROI();
-            uint imageHeader = roi.GetImageHeader().NofBitsPerChannel - 1;
+            CSVImageROI imageRoi = roi.GetROI();
+            CSVImageROI maskRoi = saturatedPixels.GetROI();
+            uint shift = roi.GetImageHeader().NofBitsPerChannel - 1;
             // Maximum pixel value, 2 << (bits - 1) minus 1; for 8 bits that is 2 << 7 - 1 = 255.
-            int num = (int)((ulong)(2 << (int)(unchecked((ulong)imageHeader))) - 1);
-            uint width = roi2.GetWidth();
-            uint height = roi2.GetHeight();
-            uint num2 = 0u;
+            int maxValue = (int)((ulong)(2 << (int)(unchecked((ulong)shift))) - 1);
+            uint width = imageRoi.GetWidth();
+            uint height = imageRoi.GetHeight();
+            uint y = 0u;
             if (0u < height)
             {
                 do
                 {
-                    void* readAccess = (void*)((byte*)roi2.GetReadAccess() + roi2.GetNextLineBytes() * num2);
-                    byte* writeAccess = (byte*)cSVImageROI.GetWriteAccess() + cSVImageROI.GetNextLineBytes() * num2;
+                    void* readAccess = (void*)((byte*)imageRoi.GetReadAccess() + imageRoi.GetNextLineBytes() * y);
+                    byte* writeAccess = (byte*)maskRoi.GetWriteAccess() + maskRoi.GetNextLineBytes() * y;
                     if (0u < width)
                     {
                         byte* ptr = (byte*)readAccess;
-                        // Distance from image row to mask row, so ptr + num3 reads the mask byte
-                        // for the same column.
-                        nint num3 = (nint)(writeAccess - (byte*)readAccess);
-                        uint num4 = width;
+                        // Distance from image row to mask row, so ptr + maskOffset reads the mask
+                        // byte for the same column.
+                        nint maskOffset = (nint)(writeAccess - (byte*)readAccess);
+                        uint remaining = width;
                         do
                         {
                             // Only a mask value of exactly 1 marks a saturated pixel; any other
                             // value leaves the pixel as it is.
-                            if (*(byte*)(num3 + ptr) == 1)
+                            if (*(byte*)(maskOffset + ptr) == 1)
                             {
-                                *(sbyte*)ptr = (sbyte)num;
+                                *(sbyte*)ptr = (sbyte)maxValue;
                             }
                             ptr++;
-                            num4 -= 1u;
+                            remaining -= 1u;
                         }
-                        while (num4 > 0u);
+                        while (remaining > 0u);
                     }
-                    num2 += 1u;
+                    y += 1u;
                 }
-                while (num2 < height);
+                while (y < height);
             }
         }
         /// <summary>
-        /// 16-bit version of wm; pixels are read as ushort while the mask stays one byte per pixel.
+        /// 16-bit version of RestoreSaturatedPixels8; pixels are read as ushort while the mask stays
+        /// one byte per pixel.
         /// </summary>
-        protected static unsafe void wn(CSVImage roi, CSVImage saturatedPixels)
+        protected static unsafe void RestoreSaturatedPixels16(CSVImage roi, CSVImage saturatedPixels)
         {
-            CSVImageROI roi2 = roi.GetROI();
-            CSVImageROI cSVImageROI = saturatedPixels.GetROI();
-            uint imageHeader = roi.GetImageHeader().NofBitsPerChannel - 1;
+            CSVImageROI imageRoi = roi.GetROI();
+            CSVImageROI maskRoi = saturatedPixels.GetROI();
+            uint shift = roi.GetImageHeader().NofBitsPerChannel - 1;
             // For 16 bits this is 2 << 15 - 1 = 65535; for 12 bits stored in 16, 4095.
-            int num = (int)((ulong)(2u << (int)(unchecked((ulong)imageHeader))) - 1uL);
-            uint width = roi2.GetWidth();
-            uint height = roi2.GetHeight();
-            uint num2 = 0u;
+            int maxValue = (int)((ulong)(2u << (int)(unchecked((ulong)shift))) - 1uL);
+            uint width = imageRoi.GetWidth();
+            uint height = imageRoi.GetHeight();
+            uint y = 0u;
             if (0u < height)
             {
                 do
                 {
-                    ushort* ptr = (ushort*)((byte*)roi2.GetReadAccess() + roi2.GetNextLineBytes() * num2);
-                    byte* ptr2 = (byte*)cSVImageROI.GetWriteAccess() + cSVImageROI.GetNextLineBytes() * num2;
-                    uint num3 = 0u;
+                    ushort* ptr = (ushort*)((byte*)imageRoi.GetReadAccess() + imageRoi.GetNextLineBytes() * y);
+                    byte* ptr2 = (byte*)maskRoi.GetWriteAccess() + maskRoi.GetNextLineBytes() * y;
+                    uint x = 0u;
                     if (0u < width)
                     {
                         do
                         {
-                            if (ptr2[num3] == 1)
+                            if (ptr2[x] == 1)
                             {
-                                ptr[num3] = (ushort)num;
+                                ptr[x] = (ushort)maxValue;
                             }
-                            num3 += 1u;
+                            x += 1u;
                         }
-                        while (num3 < width);
+                        while (x < width);
                     }
-                    num2 += 1u;
+                    y += 1u;
                 }
-                while (num2 < height);
+                while (y < height);
             }
         }
         /// <summary>
@@ -97,103 +98,103 @@ namespace CYVELIA.Imaging.OpenCV
         {
             if (img.GetImageHeader().NofBitsPerChannel == 8u)
             {
-                wm(img, saturatedPixels);
+                RestoreSaturatedPixels8(img, saturatedPixels);
             }
             else
             {
-                wn(img, saturatedPixels);
+                RestoreSaturatedPixels16(img, saturatedPixels);
             }
         }
         /// <summary>
         /// Scales each 8-bit pixel by max / (max - meanvalue) and clips at max. With meanvalue 55:
         /// 255 / 200, so 100 becomes 127 and 220 is clipped to 255.
         /// </summary>
-        protected static unsafe void wo(CSVImageROI srcDstRoi, int meanvalue)
+        protected static unsafe void FullRangeAdaption8(CSVImageROI srcDstRoi, int meanvalue)
         {
             uint width = srcDstRoi.GetWidth();
             uint height = srcDstRoi.GetHeight();
             uint nofBitsPerChannel = srcDstRoi.GetNofBitsPerChannel() - 1u;
-            uint num = (uint)((2L << (int)((ulong)nofBitsPerChannel)) - 1L);
-            uint num2 = num - (uint)meanvalue;
+            uint maxValue = (uint)((2L << (int)((ulong)nofBitsPerChannel)) - 1L);
+            uint divisor = maxValue - (uint)meanvalue;
             // meanvalue equal to max would divide by zero; the divisor is forced to 1 instead.
-            if (num2 == 0u)
+            if (divisor == 0u)
             {
-                num2 = 1u;
+                divisor = 1u;
             }
-            uint num3 = 0u;
+            uint y = 0u;
             if (0u < height)
             {
                 do
                 {
-                    byte* ptr = (byte*)srcDstRoi.GetWriteAccess() + srcDstRoi.GetNextLineBytes() * num3;
-                    uint num4 = 0u;
+                    byte* ptr = (byte*)srcDstRoi.GetWriteAccess() + srcDstRoi.GetNextLineBytes() * y;
+                    uint x = 0u;
                     if (0u < width)
                     {
                         do
                         {
-                            uint num5 = (uint)(*(byte*)((long)ptr + (long)((ulong)num4)) * num) / num2;
+                            uint scaled = (uint)(*(byte*)((long)ptr + (long)((ulong)x)) * maxValue) / divisor;
                             // Clip so a scaled value above max does not wrap when narrowed to a
                             // byte.
-                            if (num5 > num)
+                            if (scaled > maxValue)
                             {
-                                *(sbyte*)((long)ptr + (long)((ulong)num4)) = (sbyte)num;
+                                *(sbyte*)((long)ptr + (long)((ulong)x)) = (sbyte)maxValue;
                             }
                             else
                             {
-                                *(sbyte*)((long)ptr + (long)((ulong)num4)) = (sbyte)num5;
+                                *(sbyte*)((long)ptr + (long)((ulong)x)) = (sbyte)scaled;
                             }
-                            num4 += 1u;
+                            x += 1u;
                         }
-                        while (num4 < width);
+                        while (x < width);
                     }
-                    num3 += 1u;
+                    y += 1u;
                 }
-                while (num3 < height);
+                while (y < height);
             }
         }
         /// <summary>
-        /// 16-bit version of wo; the product pixel * max is computed in uint, so for 16 bits values
-        /// near 65535 square to just under 2^32.
+        /// 16-bit version of FullRangeAdaption8; the product pixel * max is computed in uint, so for
+        /// 16 bits values near 65535 square to just under 2^32.
         /// </summary>
-        protected static unsafe void wp(CSVImageROI srcDstRoi, int meanvalue)
+        protected static unsafe void FullRangeAdaption16(CSVImageROI srcDstRoi, int meanvalue)
         {
             uint width = srcDstRoi.GetWidth();
             uint height = srcDstRoi.GetHeight();
             uint nofBitsPerChannel = srcDstRoi.GetNofBitsPerChannel() - 1u;
-            uint num = (uint)((2L << (int)((ulong)nofBitsPerChannel)) - 1L);
-            uint num2 = num - (uint)meanvalue;
-            if (num2 == 0u)
+            uint maxValue = (uint)((2L << (int)((ulong)nofBitsPerChannel)) - 1L);
+            uint divisor = maxValue - (uint)meanvalue;
+            if (divisor == 0u)
             {
-                num2 = 1u;
+                divisor = 1u;
             }
-            uint num3 = 0u;
+            uint y = 0u;
             if (0u < height)
             {
                 do
                 {
-                    ushort* ptr = (ushort*)((byte*)srcDstRoi.GetWriteAccess() + srcDstRoi.GetNextLineBytes() * num3);
-                    uint num4 = 0u;
+                    ushort* ptr = (ushort*)((byte*)srcDstRoi.GetWriteAccess() + srcDstRoi.GetNextLineBytes() * y);
+                    uint x = 0u;
                     if (0u < width)
                     {
                         do
                         {
-                            // Byte offset num4 * 2 addresses the num4-th 16-bit pixel in the row.
-                            uint num5 = (uint)(*(ushort*)((byte*)ptr + num4 * 2u) * num) / num2;
-                            if (num5 > num)
+                            // Byte offset x * 2 addresses the x-th 16-bit pixel in the row.
+                            uint scaled = (uint)(*(ushort*)((byte*)ptr + x * 2u) * maxValue) / divisor;
+                            if (scaled > maxValue)
                             {
-                                *(short*)((byte*)ptr + num4 * 2u) = (short)num;
+                                *(short*)((byte*)ptr + x * 2u) = (short)maxValue;
                             }
                             else
                             {
-                                *(short*)((byte*)ptr + num4 * 2u) = (short)num5;
+                                *(short*)((byte*)ptr + x * 2u) = (short)scaled;
                             }
-                            num4 += 1u;
+                            x += 1u;
                         }
-                        while (num4 < width);
+                        while (x < width);
                     }
-                    num3 += 1u;
+                    y += 1u;
                 }
-                while (num3 < height);
+                while (y < height);
             }
         }
         /// <summary>
@@ -204,11 +205,11 @@ namespace CYVELIA.Imaging.OpenCV
         {
             if (srcDstRoi.GetNofBitsPerChannel() == 8u)
             {
-                wo(srcDstRoi, meanvalue);
+                FullRangeAdaption8(srcDstRoi, meanvalue);
             }
             else
             {
-                wp(srcDstRoi, meanvalue);
+                FullRangeAdaption16(srcDstRoi, meanvalue);
             }
         }
     }
