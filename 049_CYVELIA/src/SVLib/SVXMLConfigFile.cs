@@ -172,11 +172,11 @@ namespace CYVELIA.SVLib
             var ret = new List<Dictionary<string, string>>();
             // The path is used as given, not prefixed with the root name or XmlPath, so it must be
             // a full XPath.
-            var trellisNodes = m_xmlDocument.SelectNodes(subnodesPath);
-            if (trellisNodes != null)
-                for (int i = 0; i < trellisNodes.Count; i++)
+            var subnodes = m_xmlDocument.SelectNodes(subnodesPath);
+            if (subnodes != null)
+                for (int i = 0; i < subnodes.Count; i++)
                 {
-                    XmlNode n = trellisNodes[i];
+                    XmlNode n = subnodes[i];
                     // Nodes without an attribute collection, such as text nodes, are skipped; an
                     // element with no attributes still gives an empty dictionary.
                     if (n.Attributes != null)
