@@ -52,7 +52,7 @@ namespace CYVELIA.Imaging.OpenCV {
                     header.HeightPix,
                     8/*BitsPerChannel*/,
                     header.NofChannels,
-                    false/*bUseLicunits*/);
+                    false/*bClear*/);
 
                 Threshold16To8(ImgSrc.GetROI(), ImgDst.GetROI(), dThreshold, dMaxValue, Mode);
             }

@@ -84,7 +84,7 @@ namespace CYVELIA.Imaging.OpenCV {
                 SizeY,
                 header.NofBitsPerChannel,
                 header.NofChannels,
-                false/*bUseLicunits*/);
+                false/*bClear*/);
 
             Resize(ImgSrc.GetROI(), ImgDst.GetROI(), InterPMode);
         }
