@@ -105,11 +105,11 @@ namespace CYVELIA.SVCARHAL
             return result;
         }
         [HandleProcessCorruptedStateExceptions]
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool t)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Both paths free the native block and null the pointer, so a second call frees
             // nothing.
-            if (t)
+            if (disposing)
             {
                 SEEPROMData* v = m_pConfig;
                 if (v != null)
