@@ -90,9 +90,7 @@ namespace CYVELIA.SVCARHAL
         }
         float ConvDoubleToFloat(double value)
         {
-            double t = value;
-            var result = float.Parse(t.ToString());
-            return result;
+            return float.Parse(value.ToString());
         }
         /// <summary>
         /// Goes through text so the double gets the float's printed value: 0.1f yields 0.1, not
@@ -100,9 +98,7 @@ namespace CYVELIA.SVCARHAL
         /// </summary>
         double ConvFloatToDouble(float value)
         {
-            float t = value;
-            var result = double.Parse(t.ToString());
-            return result;
+            return double.Parse(value.ToString());
         }
         [HandleProcessCorruptedStateExceptions]
         protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
