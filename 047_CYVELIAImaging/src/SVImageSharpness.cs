@@ -23,9 +23,9 @@ namespace CYVELIA.Imaging
                 return 0;
             else
             {
-                double mue = SVStatistics.StdDev(SVConversion.RoiToArray(roi));
+                double stdDev = SVStatistics.StdDev(SVConversion.RoiToArray(roi));
 
-                return Math.Min(1, mue * 2 / (referenceWhiteCounts - referenceBlackCounts));
+                return Math.Min(1, stdDev * 2 / (referenceWhiteCounts - referenceBlackCounts));
             }
         }
 
@@ -60,8 +60,8 @@ namespace CYVELIA.Imaging
                 return 0;
             else
             {
-                double mue = SVStatistics.StdDev(SVConversion.RoiToArray(roi));
-                return Math.Min(1, mue * 2 / (last - first));
+                double stdDev = SVStatistics.StdDev(SVConversion.RoiToArray(roi));
+                return Math.Min(1, stdDev * 2 / (last - first));
             }
 
         }
@@ -76,8 +76,8 @@ namespace CYVELIA.Imaging
                 return 0;
             else
             {
-                double mue = SVStatistics.StdDev(SVConversion.RoiToArray(roi));
-                double sharpness = mue * 2 / (maxCounts - minCounts);
+                double stdDev = SVStatistics.StdDev(SVConversion.RoiToArray(roi));
+                double sharpness = stdDev * 2 / (maxCounts - minCounts);
                 return Math.Min(1, sharpness);
             }
 
