@@ -353,7 +353,7 @@ namespace CYVELIA.Imaging.OpenCV
                 // with a 16-pixel border gives 1248.
                 int width = ((int)srcImg.GetWidth() - m_properties.BorderClippingXPix * 2);
                 int height = ((int)srcImg.GetHeight() - m_properties.BorderClippingYPix * 2);
-                CSVImageROI crop = new CSVImageROI(new System.Drawing.Point((int)m_properties.BorderClippingXPix, (int)m_properties.BorderClippingYPix), (uint)width, (uint)height, srcImg);
+                CSVImageROI crop = new CSVImageROI(new System.Drawing.Point(m_properties.BorderClippingXPix, m_properties.BorderClippingYPix), (uint)width, (uint)height, srcImg);
 
                 dstImg.Create(crop);
 
@@ -369,15 +369,13 @@ namespace CYVELIA.Imaging.OpenCV
                         -333,
                         "The Image size differs from the map size");
 
-                Properties m_properties2 = this.m_properties as Properties;
-
                 bool needsClipping;
                 CSVImage pDstRemapperImg;
 
                 // With no border to trim, the remap writes straight into dstImg. Otherwise it
                 // writes into m_tempImg, and the crop is taken from there.
-                if (m_properties2.BorderClippingXPix <= 0 &&
-                    m_properties2.BorderClippingYPix <= 0)
+                if (m_properties.BorderClippingXPix <= 0 &&
+                    m_properties.BorderClippingYPix <= 0)
                 {
                     needsClipping = false;
 
@@ -398,7 +396,7 @@ namespace CYVELIA.Imaging.OpenCV
                 {
                     int width = (int) srcImg.GetWidth() - (m_properties.BorderClippingXPix*2);
                     int height = (int) srcImg.GetHeight() - (m_properties.BorderClippingYPix*2);
-                    CSVImageROI crop = new CSVImageROI(new System.Drawing.Point((int)m_properties.BorderClippingXPix, (int)m_properties.BorderClippingYPix), (uint)width, (uint)height, m_tempImg);
+                    CSVImageROI crop = new CSVImageROI(new System.Drawing.Point(m_properties.BorderClippingXPix, m_properties.BorderClippingYPix), (uint)width, (uint)height, m_tempImg);
                     dstImg.Create(crop);
                 }
 
