@@ -147,10 +147,10 @@ namespace CYVELIA.Imaging {
         uint y1 = y * 2;
         // Source rows are found from the line stride, not from the width, so padded lines and ROIs
         // inside a larger image are handled.
-        row0 = (byte*)srcRoi.GetReadAccess() + ((int)(srcRoi.GetNextLineBytes() * y1));
-        row1 = (byte*)srcRoi.GetReadAccess() + ((int)(srcRoi.GetNextLineBytes() * (y1 + 1)));
+        row0 = srcRoi.GetReadAccess() + ((int)(srcRoi.GetNextLineBytes() * y1));
+        row1 = srcRoi.GetReadAccess() + ((int)(srcRoi.GetNextLineBytes() * (y1 + 1)));
 
-        resw = (ushort*)((byte*)dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * y)));
+        resw = (ushort*)(dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * y)));
 
         mod = 0;
         for (x = 0; x < nx; x++) {
@@ -194,10 +194,10 @@ namespace CYVELIA.Imaging {
         uint y1 = y * 2;
 
         // a and c are source rows 2y and 2y+1, which are the two rows of this output row's block.
-        ushort* a = (ushort*)((byte*)(srcRoi.GetReadAccess()) + ((int)(srcRoi.GetNextLineBytes() * y1)));
-        ushort* c = (ushort*)((byte*)(srcRoi.GetReadAccess()) + ((int)(srcRoi.GetNextLineBytes() * (y1 + 1))));
+        ushort* a = (ushort*)(srcRoi.GetReadAccess() + ((int)(srcRoi.GetNextLineBytes() * y1)));
+        ushort* c = (ushort*)(srcRoi.GetReadAccess() + ((int)(srcRoi.GetNextLineBytes() * (y1 + 1))));
 
-        ushort* buf = (ushort*)((byte*)(dstRoi.GetWriteAccess()) + ((int)(dstRoi.GetNextLineBytes() * y)));
+        ushort* buf = (ushort*)(dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * y)));
 
         d = a;
         b = c;
@@ -246,11 +246,11 @@ namespace CYVELIA.Imaging {
       int cY = 2;
 
       for (by = 0; by < ny; by++) {
-        a1 = (byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 1));
-        a0 = (byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 2));
-        d = (byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * cY);
+        a1 = srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 1));
+        a0 = srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 2));
+        d = srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * cY);
 
-        ushort* res = (ushort*)((byte*)dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * by)));
+        ushort* res = (ushort*)(dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * by)));
 
         mod = 0;
         for (bx = 0; bx < nx; bx++) {
@@ -313,11 +313,11 @@ namespace CYVELIA.Imaging {
       int cY = 2;
 
       for (by = 0; by < ny; by++) {
-        a1 = (ushort*)((byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 1)));
-        a0 = (ushort*)((byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 2)));
-        d = (ushort*)((byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * cY));
+        a1 = (ushort*)(srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 1)));
+        a0 = (ushort*)(srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 2)));
+        d = (ushort*)(srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * cY));
 
-        ushort* res = (ushort*)((byte*)dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * by)));
+        ushort* res = (ushort*)(dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * by)));
 
         mod = 0;
         for (bx = 0; bx < nx; bx++) {
@@ -382,12 +382,12 @@ namespace CYVELIA.Imaging {
       int cY = 2;
 
       for (by = 0; by < ny; by++) {
-        a33 = (byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY + 1));
-        a22 = (byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY));
-        a11 = (byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 1));
-        a00 = (byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 2));
+        a33 = srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY + 1));
+        a22 = srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY));
+        a11 = srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 1));
+        a00 = srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 2));
 
-        ushort* res = (ushort*)((byte*)dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * by)));
+        ushort* res = (ushort*)(dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * by)));
 
         mod = 0;
         for (bx = 0; bx < nx; bx++) {
@@ -455,12 +455,12 @@ namespace CYVELIA.Imaging {
       int cY = 2;
 
       for (by = 0; by < ny; by++) {
-        a33 = (ushort*)((byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY + 1)));
-        a22 = (ushort*)((byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY)));
-        a11 = (ushort*)((byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 1)));
-        a00 = (ushort*)((byte*)srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 2)));
+        a33 = (ushort*)(srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY + 1)));
+        a22 = (ushort*)(srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY)));
+        a11 = (ushort*)(srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 1)));
+        a00 = (ushort*)(srcRoi.GetReadAccess() + ((int)srcRoi.GetNextLineBytes() * (cY - 2)));
 
-        ushort* res = (ushort*)((byte*)dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * by)));
+        ushort* res = (ushort*)(dstRoi.GetWriteAccess() + ((int)(dstRoi.GetNextLineBytes() * by)));
 
         mod = 0;
         for (bx = 0; bx < nx; bx++) {

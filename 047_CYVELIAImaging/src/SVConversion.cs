@@ -54,7 +54,7 @@ namespace CYVELIA.Imaging
                     // Each row is found from the base pointer plus the stride (GetNextLineBytes),
                     // never width times pixel size, because rows may be padded. The pointer is
                     // advanced as a pointer, so 64-bit addresses are kept.
-                    pSrc = (byte*)(roi.GetReadAccess() + roi.GetNextLineBytes() * iy);
+                    pSrc = (roi.GetReadAccess() + roi.GetNextLineBytes() * iy);
                     pDst = (ushort*)(roiDst.GetWriteAccess() + roiDst.GetNextLineBytes() * iy);
 
                     for (ix = 0; ix < width; ix++)
@@ -314,7 +314,7 @@ namespace CYVELIA.Imaging
             for (iy = 0; iy < height; iy++)
             {
                 UInt16* pSrc = (UInt16*)(SrcRoi.GetReadAccess() + SrcRoi.GetNextLineBytes() * iy);
-                byte* pDst = (byte*)(DstRoi.GetWriteAccess() + DstRoi.GetNextLineBytes() * iy);
+                byte* pDst = (DstRoi.GetWriteAccess() + DstRoi.GetNextLineBytes() * iy);
 
                 //lookup table approach:
                 if (width > 0)
@@ -344,7 +344,7 @@ namespace CYVELIA.Imaging
             for (iy = 0; iy < height; iy++)
             {
                 UInt16* pSrc = (UInt16*)(SrcRoi.GetReadAccess() + SrcRoi.GetNextLineBytes() * iy);
-                byte* pDst = (byte*)(DstRoi.GetWriteAccess() + DstRoi.GetNextLineBytes() * iy);
+                byte* pDst = (DstRoi.GetWriteAccess() + DstRoi.GetNextLineBytes() * iy);
 
                 for (ix = 0; ix < width; ix++)
                 {

@@ -526,8 +526,8 @@ namespace CYVELIA.Imaging
                 // Rows are addressed by line pitch.
                 srcLineOffs = (int)srcRoi.GetNextLineBytes() * ly;
                 maskLineOffs = (int)maskRoi.GetNextLineBytes() * ly;
-                srcPtr = (byte*)(srcRoi.GetReadAccess() + srcLineOffs);
-                maskPtr = (byte*)(maskRoi.GetReadAccess() + maskLineOffs);
+                srcPtr = (srcRoi.GetReadAccess() + srcLineOffs);
+                maskPtr = (maskRoi.GetReadAccess() + maskLineOffs);
                 
                int lx = 0 ;
                while ( lx < lXmax )
@@ -562,7 +562,7 @@ namespace CYVELIA.Imaging
             while (ly < lYmax)
             {
                 lLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
-                lpPixelCoordinate = (byte*)(srcRoi.GetReadAccess() + lLineOffs);
+                lpPixelCoordinate = (srcRoi.GetReadAccess() + lLineOffs);
                 uint lx = 0;
                 while (lx < lXmax)
                 {
@@ -601,7 +601,7 @@ namespace CYVELIA.Imaging
 				  srcLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
 				  maskLineOffs = (int)maskRoi.GetNextLineBytes() * (int)ly;
 				  srcPtr = (ushort*)(srcRoi.GetReadAccess() + srcLineOffs);
-				  maskPtr = (byte*)(maskRoi.GetReadAccess() + maskLineOffs);
+				  maskPtr = (maskRoi.GetReadAccess() + maskLineOffs);
 				  
 				  uint lx = 0;
 				  while (lx < lXmax)
@@ -630,7 +630,7 @@ namespace CYVELIA.Imaging
 					  srcLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
 					  maskLineOffs = (int)maskRoi.GetNextLineBytes() * (int)ly;
 					  srcPtr = (ushort*)(srcRoi.GetReadAccess() + srcLineOffs);
-					  maskPtr = (byte*)(maskRoi.GetReadAccess() + maskLineOffs);
+					  maskPtr = (maskRoi.GetReadAccess() + maskLineOffs);
 					  
 					  uint lx = 0;
 					  while (lx < lXmax)
@@ -759,7 +759,7 @@ namespace CYVELIA.Imaging
             while (ly < y)
             {
                 lLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
-                lpPixelCoordinate = (byte*)(srcRoi.GetWriteAccess() + lLineOffs + (int)ColorChannel);
+                lpPixelCoordinate = (srcRoi.GetWriteAccess() + lLineOffs + (int)ColorChannel);
                 lx = 0;
                 while (lx < x)
                 {

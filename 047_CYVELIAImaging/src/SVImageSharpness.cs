@@ -114,7 +114,7 @@ namespace CYVELIA.Imaging
 
                         if (bitdepth == 8)
                         {
-                            byte* src = (byte*)roi.GetReadAccess();
+                            byte* src = roi.GetReadAccess();
                             focusValue = ComputeFocusValueFcia8(src, mean, width, height, stride);
                         }
                         else if (bitdepth == 16)
@@ -136,7 +136,7 @@ namespace CYVELIA.Imaging
 
                         if (bitdepth == 8)
                         {
-                            byte* src = (byte*)(roi.GetReadAccess());
+                            byte* src = roi.GetReadAccess();
                             focusValue = ComputeFocusValueFsg8(src, width, height, stride);
                         }
                         else if (bitdepth == 16)

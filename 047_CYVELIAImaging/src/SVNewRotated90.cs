@@ -68,8 +68,8 @@ namespace CYVELIA.Imaging
                 lDstPixelOffs = (int)dstRoi.GetNextPixelBytes() * (int)(lYmax - 1 - ly);
                 lSrcLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
                 lDstLineOffs = (int)dstRoi.GetNextLineBytes();
-                lpDstPixelCoordinate = (byte*)(dstRoi.GetWriteAccess() + lDstPixelOffs);
-               lpSrcPixelCoordinate = (byte*)(srcRoi.GetReadAccess() + lSrcLineOffs);
+                lpDstPixelCoordinate = (dstRoi.GetWriteAccess() + lDstPixelOffs);
+               lpSrcPixelCoordinate = (srcRoi.GetReadAccess() + lSrcLineOffs);
                 
                 uint lx = 0;
                 while ( lx < lXmax )
@@ -98,7 +98,7 @@ namespace CYVELIA.Imaging
                 int lDstPixelOffs = (int)dstRoi.GetNextPixelBytes() * (int)(lYmax - 1 - ly);
                 lSrcLineOffs = (int)srcRoi.GetNextLineBytes() * (int)ly;
                 int lDstLineOffs = (int)dstRoi.GetNextLineBytes();
-                lpDstPixelCoordinate = (byte*)(dstRoi.GetWriteAccess() + lDstPixelOffs);
+                lpDstPixelCoordinate = (dstRoi.GetWriteAccess() + lDstPixelOffs);
                 lpSrcPixelCoordinate = (ushort*)(srcRoi.GetReadAccess() + lSrcLineOffs);
 
                 uint lx = 0;

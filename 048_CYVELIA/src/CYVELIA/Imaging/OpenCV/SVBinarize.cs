@@ -125,8 +125,8 @@ namespace CYVELIA.Imaging.OpenCV {
 		{
             // Each row start is recomputed from the line stride in bytes, because rows may be
             // padded. The cast to byte* keeps the offset in bytes rather than in 16-bit elements.
-            UInt16* pSrcData = (UInt16*)((byte*)SrcRoi.GetReadAccess() + (SrcRoi.GetNextLineBytes() * y));
-            byte* pDstData = (byte*)DstRoi.GetWriteAccess() + (DstRoi.GetNextLineBytes() * y);
+            UInt16* pSrcData = (UInt16*)(SrcRoi.GetReadAccess() + (SrcRoi.GetNextLineBytes() * y));
+            byte* pDstData = DstRoi.GetWriteAccess() + (DstRoi.GetNextLineBytes() * y);
 			// A pixel equal to the threshold becomes 0.
 			for (x = 0; x < w; x++)
 			{
@@ -138,8 +138,8 @@ namespace CYVELIA.Imaging.OpenCV {
 	{
         for (y = 0; y < h; y++)
 		{
-            UInt16* pSrcData = (UInt16*)((byte*)SrcRoi.GetReadAccess() + (SrcRoi.GetNextLineBytes() * y));
-            byte* pDstData = (byte*)DstRoi.GetWriteAccess() + (DstRoi.GetNextLineBytes() * y);
+            UInt16* pSrcData = (UInt16*)(SrcRoi.GetReadAccess() + (SrcRoi.GetNextLineBytes() * y));
+            byte* pDstData = DstRoi.GetWriteAccess() + (DstRoi.GetNextLineBytes() * y);
 
 			// Pixels strictly below the threshold get maxValue and all others get 0.
 			for (x = 0; x < w; x++)

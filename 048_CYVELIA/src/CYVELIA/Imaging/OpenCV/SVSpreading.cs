@@ -26,8 +26,8 @@ namespace CYVELIA.Imaging.OpenCV
             {
                 do
                 {
-                    void* readAccess = (void*)((byte*)imageRoi.GetReadAccess() + imageRoi.GetNextLineBytes() * y);
-                    byte* writeAccess = (byte*)maskRoi.GetWriteAccess() + maskRoi.GetNextLineBytes() * y;
+                    void* readAccess = (void*)(imageRoi.GetReadAccess() + imageRoi.GetNextLineBytes() * y);
+                    byte* writeAccess = maskRoi.GetWriteAccess() + maskRoi.GetNextLineBytes() * y;
                     if (0u < width)
                     {
                         byte* ptr = (byte*)readAccess;
@@ -71,8 +71,8 @@ namespace CYVELIA.Imaging.OpenCV
             {
                 do
                 {
-                    ushort* ptr = (ushort*)((byte*)imageRoi.GetReadAccess() + imageRoi.GetNextLineBytes() * y);
-                    byte* ptr2 = (byte*)maskRoi.GetWriteAccess() + maskRoi.GetNextLineBytes() * y;
+                    ushort* ptr = (ushort*)(imageRoi.GetReadAccess() + imageRoi.GetNextLineBytes() * y);
+                    byte* ptr2 = maskRoi.GetWriteAccess() + maskRoi.GetNextLineBytes() * y;
                     uint x = 0u;
                     if (0u < width)
                     {
@@ -126,7 +126,7 @@ namespace CYVELIA.Imaging.OpenCV
             {
                 do
                 {
-                    byte* ptr = (byte*)srcDstRoi.GetWriteAccess() + srcDstRoi.GetNextLineBytes() * y;
+                    byte* ptr = srcDstRoi.GetWriteAccess() + srcDstRoi.GetNextLineBytes() * y;
                     uint x = 0u;
                     if (0u < width)
                     {
@@ -172,7 +172,7 @@ namespace CYVELIA.Imaging.OpenCV
             {
                 do
                 {
-                    ushort* ptr = (ushort*)((byte*)srcDstRoi.GetWriteAccess() + srcDstRoi.GetNextLineBytes() * y);
+                    ushort* ptr = (ushort*)(srcDstRoi.GetWriteAccess() + srcDstRoi.GetNextLineBytes() * y);
                     uint x = 0u;
                     if (0u < width)
                     {
