@@ -1643,7 +1643,7 @@ namespace CYVELIA.Lib.Imaging
                 SVIGOO currIGOO;
                 for (idx = 0; idx < m_IGOOList.Count; idx++)
                 {
-                    currIGOO = (SVIGOO)m_IGOOList[idx];
+                    currIGOO = m_IGOOList[idx];
                     if (currIGOO.Visible && currIGOO.Enabled)
                     {
                         interactivePtIdx = currIGOO.HitTest(mousePosWndCoord, GOODrawingSurface);

@@ -866,7 +866,7 @@ namespace CYVELIA.LORROLIO
 			if ( m_aZoomHistory.Count == 0 ) return;
 			// The first entry holds the state before the first zoom. Restoring it and clearing the
 			// list undoes every step.
-			SZoomListEntry zoomValues = (SZoomListEntry)m_aZoomHistory[ 0 ];
+			SZoomListEntry zoomValues = m_aZoomHistory[ 0 ];
 			DoZoomBack( zoomValues );
 			// remove all history items
 			m_aZoomHistory.Clear();
@@ -877,7 +877,7 @@ namespace CYVELIA.LORROLIO
 			if ( m_aZoomHistory.Count == 0 ) return;
 
 			// Entries are undone newest first.
-			SZoomListEntry zoomValues = (SZoomListEntry)m_aZoomHistory[ m_aZoomHistory.Count - 1 ];
+			SZoomListEntry zoomValues = m_aZoomHistory[ m_aZoomHistory.Count - 1 ];
 
 			DoZoomBack( zoomValues );
 

@@ -59,7 +59,7 @@ namespace CYVELIA.LORROLIO
 			{
 				// Doubles compare false against NaN, so NaN samples are stored but never move
 				// MinValueY or MaxValueY.
-				double tmpV = (double) aValues[i];
+				double tmpV = aValues[i];
 				m_aValues.Add(new SVPointD(i ,tmpV));
 
 				if(tmpV > m_maxValueY)

@@ -104,7 +104,7 @@ namespace CYVELIA.SVReader
 
             // No upper-case conversion here, unlike IsMatching: "a4" gives 32, not 0. Example:
             // "C4" gives 2.
-            return (int)(wellID[0] - 'A');
+            return wellID[0] - 'A';
         }
 
         // utility function to convert a well id like 'A4' to int values for row and col

@@ -110,7 +110,7 @@ namespace CYVELIA.SVLib
 
             if (EncodedType == typeof(byte))
             {
-                return (byte)Buffer[Offset];
+                return Buffer[Offset];
             }
             else if (EncodedType == typeof(sbyte))
             {
