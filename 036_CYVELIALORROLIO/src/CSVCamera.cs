@@ -194,8 +194,7 @@ namespace CYVELIA.LORROLIO
 			{
 				result = 1;
 			}
-			bool tmp = result != 0;
-			return tmp;
+			return result != 0;
 		}
 		
 		public virtual void  StartGrab()
