@@ -38,8 +38,8 @@ namespace WinFormsControls.AreaSelection
 			_btnSelectAll.MouseClick += OnBtnSelectDeslectMouseClick;
 			// The button fills the 20 px corner where the row and column header strips meet.
 			_btnSelectAll.Location = new Point(0, 0);
-			_btnSelectAll.Width = 20;
-			_btnSelectAll.Height = 20;
+			_btnSelectAll.Width = BaseLayoutConfig.HeaderWidthLeft;
+			_btnSelectAll.Height = BaseLayoutConfig.HeaderHeightTop;
             
 			_btnSelectAll.Font = _headerFont;
 			Controls.Add(_btnSelectAll);
@@ -266,13 +266,13 @@ namespace WinFormsControls.AreaSelection
                 }
 			    
 				// draw rack background
-				e.Graphics.FillRectangle(new SolidBrush(_rackBackColor), new Rectangle(ClientRectangle.Left, ClientRectangle.Top, _layoutConfig.PlateSizePixel.Width + 20, _layoutConfig.PlateSizePixel.Height + 20));
+				e.Graphics.FillRectangle(new SolidBrush(_rackBackColor), new Rectangle(ClientRectangle.Left, ClientRectangle.Top, _layoutConfig.PlateSizePixel.Width + BaseLayoutConfig.HeaderWidthLeft, _layoutConfig.PlateSizePixel.Height + BaseLayoutConfig.HeaderHeightTop));
 
 				// draw row header background
-				e.Graphics.FillRectangle(new SolidBrush(_headerBackColor), new Rectangle(ClientRectangle.Left, ClientRectangle.Top, 20, _layoutConfig.PlateSizePixel.Height + 20));
+				e.Graphics.FillRectangle(new SolidBrush(_headerBackColor), new Rectangle(ClientRectangle.Left, ClientRectangle.Top, BaseLayoutConfig.HeaderWidthLeft, _layoutConfig.PlateSizePixel.Height + BaseLayoutConfig.HeaderHeightTop));
 
 				// draw column header background
-				e.Graphics.FillRectangle(new SolidBrush(_headerBackColor), new Rectangle(ClientRectangle.Left, ClientRectangle.Top, _layoutConfig.PlateSizePixel.Width + 20, 20));
+				e.Graphics.FillRectangle(new SolidBrush(_headerBackColor), new Rectangle(ClientRectangle.Left, ClientRectangle.Top, _layoutConfig.PlateSizePixel.Width + BaseLayoutConfig.HeaderWidthLeft, BaseLayoutConfig.HeaderHeightTop));
 
 				// draw right border background
 				e.Graphics.FillRectangle(new SolidBrush(_headerBackColor), new Rectangle(ClientRectangle.Left + _layoutConfig.PlateSizePixel.Width + 20, ClientRectangle.Top, 20, _layoutConfig.PlateSizePixel.Height + 20));
