@@ -230,7 +230,7 @@ namespace CYVELIA.WorkbookAnalysis
 			while (svr.Length > 0)
 			{
 				int l = Array.IndexOf(Characters.ToCharArray(), svr[svr.Length - 1], 1);
-				ul += l*(int) Math.Pow(26, ln);
+				ul += l*(int) Math.Pow(NewLetterDistance, ln);
 				svr.Length -= 1;
 				++ln;
 			}
