@@ -108,25 +108,14 @@ namespace CYVELIA.Tests
         [Test]
         public void ScanJob_OnVirtualReader_FindsTheGeneratedSlidesSpots()
         {
-            ShippedData.UseVirtualCamera(_root, Path.Combine(_root, "Slides", "ExampleSlide.png"));
-            ShippedData.LoadDeviceConfig();
-            IArrayReader reader = ArrayReaderFactory.Create(_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
-            try
+            OnVirtualReader((job, dest) =>
             {
-                Globals.HalArrayReader = reader;
-                Globals.ShadingCorrectionCoeffs = new Dictionary<string, CSVImage>();
-                Globals.RemapProperties = new Dictionary<string, SVRemap.Properties>();
-                Globals.SysConfig = new SystemConfig(_root, _root);
-
-                string dest = Path.Combine(_root, "Results", "Job1");
-                var job = new SVScanJob2();
                 var errors = new List<Exception>();
                 SVScanJobResult jobResult = null;
                 var done = new ManualResetEvent(false);
                 job.OnScanJobError += (id, ex) => { errors.Add(ex); done.Set(); };
                 job.OnScanJobFinished += (id, result) => { jobResult = result; done.Set(); };
                 job.OnScanJobIntermediateResult += (id, progress, result, images) => SVExperiment2.DisposeImages(images);
-                job.Init(ShippedData.StdDataLayer(_root), "Job1", "ExampleSlide", new[] { "A1" }, 1, new Dictionary<string, string> { { "*", "Example" } }, dest);
                 job.Start();
 
                 Assert.IsTrue(done.WaitOne(120000), "scan job did not end");
@@ -149,19 +138,12 @@ namespace CYVELIA.Tests
                 }
                 Assert.IsTrue(File.Exists(Path.Combine(dest, "Job1_A1_ChannelConfig1.csv")));
                 Assert.IsTrue(File.Exists(Path.Combine(dest, experiment[0].StoredImageFileName)));
-            }
-            finally
-            {
-                Globals.HalArrayReader = null;
-                reader.Dispose();
-                Environment.SetEnvironmentVariable("LORROLIO_DEVICE_CONFIG", null);
-                ShippedData.LoadDeviceConfig();
-            }
+            });
         }
 
         /// <summary>
-        /// A scan job of area A1 of the example rack on the virtual reader (as above), handed to
-        /// the test before it is started.
+        /// A scan job of area A1 of the example rack on the virtual reader, handed to the test before
+        /// it is started.
         /// </summary>
         private void OnVirtualReader(Action<SVScanJob2, string> test)
         {
