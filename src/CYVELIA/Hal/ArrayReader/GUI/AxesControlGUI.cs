@@ -52,18 +52,9 @@ namespace CYVELIA.Hal.ArrayReader.GUI
         {
             try
             {
-                // Handlers are detached from the old controller before it is closed, so its late
-                // events cannot reach this panel.
                 if (m_Ctrl != null)
                 {
-                    m_Ctrl.OnError               -= new AxesControl.ErrorHandler(OnEventError);
-                    m_Ctrl.OnMoveDone            -= new System.EventHandler(OnEventMoveDone);
-                    m_Ctrl.OnRefDone             -= new System.EventHandler(OnEventRefDone);
-                    m_Ctrl.OnTrayClosed          -= new System.EventHandler(OnEventTrayClosed);
-                    m_Ctrl.OnTrayOpened          -= new System.EventHandler(OnEventTrayOpened);
-                    m_Ctrl.OnExternalTrayClosing -= new System.EventHandler(OnEventExternalTrayClosing);
-                    m_Ctrl.OnExternalTrayOpening -= new System.EventHandler(OnEventExternalTrayOpening);
-                    m_Ctrl.Close();
+                    CloseCtrl();
                     m_Ctrl = null;
                 }
                 m_Ctrl = ctrl;
@@ -433,6 +424,22 @@ namespace CYVELIA.Hal.ArrayReader.GUI
             m_InfoUpdateTimer.Start();
             m_TBoxStatus.Text			= "<Connected> " + DeviceAddr;
         }
+        /// <summary>
+        /// Handlers are detached from the controller before it is closed, so its late events
+        /// cannot reach this panel.
+        /// </summary>
+        private void CloseCtrl()
+        {
+            m_Ctrl.OnError               -= new AxesControl.ErrorHandler(OnEventError);
+            m_Ctrl.OnMoveDone            -= new System.EventHandler(OnEventMoveDone);
+            m_Ctrl.OnRefDone             -= new System.EventHandler(OnEventRefDone);
+            m_Ctrl.OnTrayClosed          -= new System.EventHandler(OnEventTrayClosed);
+            m_Ctrl.OnTrayOpened          -= new System.EventHandler(OnEventTrayOpened);
+            m_Ctrl.OnExternalTrayClosing -= new System.EventHandler(OnEventExternalTrayClosing);
+            m_Ctrl.OnExternalTrayOpening -= new System.EventHandler(OnEventExternalTrayOpening);
+            m_Ctrl.Close();
+        }
+
         public void DisconnectDevice()
         {
 			m_InfoUpdateTimer.Stop();
@@ -448,14 +455,7 @@ namespace CYVELIA.Hal.ArrayReader.GUI
 
             if(m_Ctrl != null)
             {
-                m_Ctrl.OnError               -= new AxesControl.ErrorHandler(OnEventError);
-                m_Ctrl.OnMoveDone            -= new System.EventHandler(OnEventMoveDone);
-                m_Ctrl.OnRefDone             -= new System.EventHandler(OnEventRefDone);
-                m_Ctrl.OnTrayClosed          -= new System.EventHandler(OnEventTrayClosed);
-                m_Ctrl.OnTrayOpened          -= new System.EventHandler(OnEventTrayOpened);
-                m_Ctrl.OnExternalTrayClosing -= new System.EventHandler(OnEventExternalTrayClosing);
-                m_Ctrl.OnExternalTrayOpening -= new System.EventHandler(OnEventExternalTrayOpening);
-                m_Ctrl.Close();
+                CloseCtrl();
             }
             m_Ctrl						= null;
 
