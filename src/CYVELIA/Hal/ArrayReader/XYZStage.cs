@@ -100,7 +100,6 @@ namespace CYVELIA.Hal.ArrayReader
             {
                 case StageSpecialPosition.Referencing:
                     _axesControl.Abort();
-                    _moveDone = done;
                     // MoveRef blocks and raises no move-done event, so done is reported here.
                     _axesControl.MoveRef();
                     if (done != null)
