@@ -49,6 +49,7 @@ namespace Valrarix.ArrayReader.RemoteControl
 			}
 			else
 			{
+				m_transportLayer.Dispose();
 				throw new Exception("unknown protocol version: " + protVer);
 			}
 			
