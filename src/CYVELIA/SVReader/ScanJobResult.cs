@@ -45,22 +45,15 @@ namespace CYVELIA.SVReader
         /// <param name="fileName"></param>
         public virtual void SaveToXmlFile(string fileName)
         {
-            try
+            string xml = ToXml();
+            // Deleting first ensures the new content fully replaces the old file.
+            if (File.Exists(fileName))
             {
-                string xml = ToXml();
-                // Deleting first ensures the new content fully replaces the old file.
-                if (File.Exists(fileName))
-                {
-                    File.Delete(fileName);
-                }
-                using (StreamWriter writer = new StreamWriter(fileName))
-                {
-                    writer.Write(xml);
-                }
+                File.Delete(fileName);
             }
-            catch (Exception)
+            using (StreamWriter writer = new StreamWriter(fileName))
             {
-                throw;
+                writer.Write(xml);
             }
         }
     }
