@@ -184,7 +184,9 @@ namespace CYVELIA.SVReader.Experiment
             // gives "J1_E7.xml".
             string fileName = Path.Combine(filePath, (jobId + "_" + ExperimentID + ".xml"));
 
-            // Deleted first so that an existing file with older results is fully replaced.
+            // The XML is built before the old file is deleted, so a failing conversion keeps it;
+            // deleting first makes the new results fully replace an existing file.
+            string xml = ToXml();
             if (File.Exists(fileName))
             {
                 File.Delete(fileName);
@@ -192,7 +194,7 @@ namespace CYVELIA.SVReader.Experiment
 
             using (var file = new StreamWriter(fileName))
             {
-                file.Write(ToXml());
+                file.Write(xml);
             }
         }
 
