@@ -351,22 +351,10 @@ namespace CYVELIA.SVReader.Controller
                         break;
 
                     case eRuns.SCANJOB_CONFIG:
+                    case eRuns.SCAN_MODE:
                         // Without an array reader the scan, configuration and teach-in modes
                         // cannot run, so the start page is shown instead and runMode is changed to
                         // match it.
-                        if (Globals.HalArrayReader == null)
-                        {
-                            Mode = new StartPage(_scannerConnected);
-                            runMode = eRuns.START_PAGE;
-                        }
-                        else
-                        {
-                            SystemStatus.Current = SystemStatus.eStatus.SCANJOB_CONFIG;
-                            Mode = new ScanConfig();
-                        }
-                        break;
-
-                    case eRuns.SCAN_MODE:
                         if (Globals.HalArrayReader == null)
                         {
                             Mode = new StartPage(_scannerConnected);
