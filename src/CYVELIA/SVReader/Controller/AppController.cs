@@ -771,7 +771,6 @@ namespace CYVELIA.SVReader.Controller
         /// </summary>
         private bool Handler_SelfTest_OnSelfTestError(SVAction action)
         {
-            HalDeviceControl.SetReady();
             HalDeviceControl.EnableErrorLED(true);
             CleanupSelfTest();
             SystemStatus.Current = SystemStatus.eStatus.READY;
