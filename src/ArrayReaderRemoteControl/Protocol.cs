@@ -708,10 +708,12 @@ namespace ArrayReaderRemoteControl
         /// </summary>
         private void FireOnClosed()
         {
-            if (OnClosed == null)
+            var onClosed = OnClosed;
+            if (onClosed == null)
                 return;
 
-            OnClosed.BeginInvoke(this, null, null, null);
+            foreach (EventHandler handler in onClosed.GetInvocationList())
+                handler.BeginInvoke(this, null, null, null);
         }
 
 
