@@ -59,13 +59,13 @@ namespace CYVELIA.AR.PortScanner
                     // port is rejected.
                     if (firmwareVersion == 0)
                     {
-                        (transportLayer as IDisposable)?.Dispose();
+                        transportLayer.Dispose();
                         transportLayer = null;
                     }
                 }
                 catch (Exception ex)
                 {
-                    (transportLayer as IDisposable)?.Dispose();
+                    transportLayer?.Dispose();
                     transportLayer = null;
                     SVLogger.Debug(string.Format("PortScannerLEDCtrl, TryConnectComPort, Com Port={0}: {1}", comPort, ex.Message));
                 }
