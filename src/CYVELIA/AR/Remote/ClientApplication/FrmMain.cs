@@ -201,7 +201,7 @@ namespace CYVELIA.AR.Remote.ClientApplication
                 // Covers only the sending of the request, not the wait for it to complete.
                 Cursor.Current = Cursors.WaitCursor;
                 // Blocks a second init request while one is still pending. The button comes back
-                // through UpdateGui when the init is done or has failed.
+                // through UpdateGui when the init's callback reports it done or failed.
                 _btnInit.Enabled = false;
                 _client.StartInit(ClientOnStartInitDone);
             }
