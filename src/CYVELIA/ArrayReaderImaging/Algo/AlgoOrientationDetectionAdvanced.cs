@@ -59,11 +59,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                 extractionConfig.SpotRadiusMax = Math.Max(extractionConfig.SpotRadiusMax, (int)Math.Round(dia));
             }
 
-            List<CSVBlob> blobs;
-            using (var work = new CSVImage(srcImage8))
-            {
-                blobs = new AlgoSpotExtraction(extractionConfig).Run(work, resultImages).ToList();
-            }
+            List<CSVBlob> blobs = new AlgoSpotExtraction(extractionConfig).Run(srcImage8, resultImages).ToList();
             result.FoundBlobs = blobs;
 
             // only blobs that fit one of the pattern's shapes are candidates
