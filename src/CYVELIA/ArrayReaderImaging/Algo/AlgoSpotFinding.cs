@@ -35,7 +35,6 @@ namespace CYVELIA.ArrayReaderImaging.Algo
         private double m_resultScale = 1.0;
         private double m_resultAngle;
         private IGridView m_maGridView;
-        private SVMatrix2D m_tfMaToCroppedPix;
 
         #endregion - Member Variables
 
@@ -117,7 +116,6 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             var offSet = new SVVec2D(images[0].CropRoiLocation.X, images[0].CropRoiLocation.Y) * -1;
             var transform = new SVMatrix2D(offSet);
             transform = transform.Multiply(images[0].MicroarrayToCroppedGrid.Transform);
-            m_tfMaToCroppedPix = transform;
 
             if (images.Count > 0)
             {
@@ -149,7 +147,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
             }
 
             // Filter results and choose the best results
-            FilterSpotResults(candidateBlobsList, ref results);
+            FilterSpotResults(candidateBlobsList, transform, ref results);
 
             return results;
         }
@@ -599,7 +597,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
         /// compares every ID against the bounding rectangle ofs the neighbrouing Spots if he 
         /// can fit in, if yes, i am using the biggest blob ID. If it's not stick. Except there vsibility is zero.
         /// </summary>
-        private void FilterSpotResults(Dictionary<int, List<Result>> blobList, ref List<Result> resultList)
+        private void FilterSpotResults(Dictionary<int, List<Result>> blobList, SVMatrix2D tfMaToCroppedPix, ref List<Result> resultList)
         {
             foreach (var item in blobList.Keys)
             {
@@ -620,7 +618,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
                     var boundRect = new RectangleF(p1.X, p1.Y, p2.X - p1.X, p2.Y - p1.Y);
                     // Any other result whose position lies inside this cell's rectangle is
                     // cleared, so one spot cannot be claimed by two cells.
-                    resultList.Where((query) => { var q_mm = GetSpotPosInMm(new Point((int)query.Pos.X, (int)query.Pos.Y), m_tfMaToCroppedPix); return (bi.spot.ID != query.ID) && boundRect.Contains((float)q_mm.X, (float)q_mm.Y); }).ToList().ForEach((query) => { query.Found = false; query.Score = 0; });  //AllSpotResults in BNDRect
+                    resultList.Where((query) => { var q_mm = GetSpotPosInMm(new Point((int)query.Pos.X, (int)query.Pos.Y), tfMaToCroppedPix); return (bi.spot.ID != query.ID) && boundRect.Contains((float)q_mm.X, (float)q_mm.Y); }).ToList().ForEach((query) => { query.Found = false; query.Score = 0; });  //AllSpotResults in BNDRect
                 }
             }
         }
