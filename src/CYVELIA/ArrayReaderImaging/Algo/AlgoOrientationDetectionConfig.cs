@@ -53,6 +53,12 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 		
 		// General and debug settings
 		private readonly Dictionary<string, int> _settings;
+		// The general settings that the constructor reads and Save writes
+		private static readonly string[] SettingNames = { "BinThresholdPercent",
+			"JoinRadius",
+			"OpeningNeighborhoodSizeXY",
+			"BlobAreaMin",
+		};
 		/// <summary>
 		/// Keys in _settings that start with this prefix come from DebugSettings, which keeps debug
 		/// values apart from the general settings held in the same dictionary.
@@ -76,13 +82,6 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 			_xmlPath = "OrientationDetection";
 
 			// Load settings values
-			// This list must match the one in Save. A name that is here but not there is never
-			// written; a name that is in Save but not here throws KeyNotFoundException there.
-			string[] settingNames = { "BinThresholdPercent",
-				"JoinRadius",
-				"OpeningNeighborhoodSizeXY",
-				"BlobAreaMin",
-			};
 			try {
 				// The XML file keeps a single current path, so it must be set before each group of
 				// reads and set again in Save.
@@ -113,7 +112,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 
 				// Keys are stored in lower case, so GetSetting and SetSetting find them whatever
 				// the case of the name passed in.
-				foreach (string settingName in settingNames) {
+				foreach (string settingName in SettingNames) {
 					string name = settingName.ToLowerInvariant();
 					int value;
 					// A missing entry reads as 0, so BinThresholdPercent, JoinRadius and the rest
@@ -124,7 +123,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 			} catch (Exception) {
 				if (_blobMethods == null)
 					_blobMethods = this.BlobMethodsFromString("Classic");
-				foreach (string settingName in settingNames) {
+				foreach (string settingName in SettingNames) {
 					if (!_settings.ContainsKey(settingName.ToLowerInvariant()))
 						_settings.Add(settingName.ToLowerInvariant(), 0);
 				}
@@ -173,12 +172,7 @@ namespace CYVELIA.ArrayReaderImaging.Algo
 				_xmlFile.Write("RefPatternFittingMethod", _refPatFittingMethod);
 				_xmlFile.Write("AdvancedMaxMissingSpots", _advancedMaxMissingSpot);
 				
-				string[] settingNames = { "BinThresholdPercent",
-					"JoinRadius",
-					"OpeningNeighborhoodSizeXY",
-					"BlobAreaMin",
-				};
-				foreach (string settingName in settingNames) {
+				foreach (string settingName in SettingNames) {
 					// Uses the indexer rather than GetSetting, so a key that was never loaded
 					// throws here.
 					_xmlFile.Write(settingName, _settings[settingName.ToLowerInvariant()]);
