@@ -10,12 +10,14 @@ using CYVELIA.Hal.ArrayReader;
 using CYVELIA.Hal.Interfaces;
 using CYVELIA.Imaging.OpenCV;
 using CYVELIA.LORROLIO;
+using CYVELIA.SVCARCommon;
 using CYVELIA.SVReader;
 using CYVELIA.SVReader.DataLayer;
 using CYVELIA.SVReader.Interfaces;
 using CYVELIA.SVReader.Modes.TeachIn;
 using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn;
 using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection;
+using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection.Model;
 using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.ReferencePattern;
 using CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.SpotAnalysis.Model;
 using CYVELIA.SVReader.Utils;
@@ -213,6 +215,26 @@ namespace CYVELIA.Tests
             var saved = ShippedData.StdDataLayer(_root).AssayGet("Example").GetExperimentConfig();
             Assert.IsFalse(saved.DoShadingCorrection);
             Assert.IsFalse(saved.DoRemap);
+        }
+
+        [Test]
+        public void FileSelection_AnExistingAssayChosenAfterNewIsEdited()
+        {
+            var page = new FileSelectionGUI();
+            page.CreateControl();
+            page.Init(ShippedData.StdDataLayer(_root));
+            var list = (ListView)page.Controls.Find("m_listAssayFiles", true)[0];
+            FileResult result = null;
+            page.Finished += (s, e) => result = (FileResult)e.Result;
+
+            ((ToolStrip)page.Controls.Find("m_toolStripArrayLayout", true)[0]).Items["m_stripBtnNew"].PerformClick();
+            list.SelectedIndices.Clear();
+            list.Items.Cast<ListViewItem>().Single(i => i.Text == "Example").Selected = true;
+            page.OnButtonNextClicked(null, EventArgs.Empty);
+
+            Assert.AreEqual("Example", result.AssayName);
+            Assert.AreEqual(eFileEditMode.EDIT_FILE, result.AssayEditMode);
+            page.Dispose();
         }
     }
 }

@@ -98,8 +98,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
         public void Init(DataLayer2 dataLayer)
         {
             m_dataLayer = dataLayer;
-            // Only Init sets EDIT_FILE. Once New is pressed, the mode stays CREATE_FILE for every
-            // later selection until Init runs again.
+            // Rows of saved assays are edited; only the row that New adds carries CREATE_FILE in
+            // its Tag.
             m_AssayFileEditMode = eFileEditMode.EDIT_FILE;
 
             FillFileList();
@@ -210,7 +210,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
                     return null;
                 }
 
-                ret = new FileResult(assayName, m_AssayFileEditMode);
+                ret = new FileResult(assayName, selectedItem.Tag as eFileEditMode? ?? m_AssayFileEditMode);
             }
             else
             {
@@ -301,7 +301,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
             newItem.BeginEdit();
             // Selecting the new row makes it the item that Next and activation read.
             newItem.Selected = true;
-            m_AssayFileEditMode = eFileEditMode.CREATE_FILE;
+            newItem.Tag = eFileEditMode.CREATE_FILE;
         }
 
         private void OnStripBtnDelete_Click(object sender, EventArgs e)
