@@ -93,6 +93,30 @@ namespace CYVELIA.Tests
         }
 
         [Test]
+        public void AnExistingRackChosenAfterNewIsEdited()
+        {
+            var dataLayer = new DataLayer2(Globals.SysConfig.ExperimentPath, m_racks, Globals.SysConfig.PlateHolderPath,
+                Globals.SysConfig.ScanJobPath, Globals.SysConfig.TeachInPath, Globals.SysConfig.ResultsDestPath);
+            using (var files = new SVRackFileSelectionGUI())
+            {
+                files.CreateControl();
+                files.OnRackTeachInStepStarted(dataLayer);
+                RackFileResult result = null;
+                files.Finished += (s, e) => result = (RackFileResult)e.Result;
+
+                // New, then the user picks the shipped rack instead
+                Field<ToolStripButton>(files, "m_stripBtnNew").PerformClick();
+                ListView list = Field<ListView>(files, "m_listRackFiles");
+                list.SelectedIndices.Clear();
+                list.Items.Cast<ListViewItem>().Single(i => i.Text == "ExampleSlide").Selected = true;
+                files.OnButtonNextClicked(null, EventArgs.Empty);
+
+                Assert.AreEqual("ExampleSlide", result.RackName);
+                Assert.AreEqual(CYVELIA.SVCARCommon.eFileEditMode.EDIT_FILE, result.RackEditMode);
+            }
+        }
+
+        [Test]
         public void TeachInStoresTheChangedReferencePositionInTheRackFile()
         {
             File.Copy(Path.Combine(m_racks, "ExampleSlide.svmpd"), Path.Combine(m_racks, "Teach.svmpd"));

@@ -107,8 +107,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         /// </summary>
         public void OnRackTeachInStepStarted(DataLayer2 dataLayer)
         {
-            // Starting the step resets the mode to EDIT_FILE and rebuilds the list, so a new row
-            // that was never finished is dropped.
+            // Rows of saved racks are edited; only the row that New adds carries CREATE_FILE in
+            // its Tag. Rebuilding the list drops a new row that was never finished.
             m_dataLayer = dataLayer;
             m_RackFileEditMode = SVCARCommon.eFileEditMode.EDIT_FILE;
             FillFileList();
@@ -187,7 +187,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                     item.BeginEdit();
                     return rackFileResult;
                 }
-                rackFileResult = new RackFileResult(selectedFileName, m_RackFileEditMode);
+                rackFileResult = new RackFileResult(selectedFileName, item.Tag as SVCARCommon.eFileEditMode? ?? m_RackFileEditMode);
             }
             else
             {
@@ -275,7 +275,7 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
             item.ListView.LabelEdit = true;
             item.BeginEdit();
             item.Selected = true;
-            m_RackFileEditMode = SVCARCommon.eFileEditMode.CREATE_FILE;
+            item.Tag = SVCARCommon.eFileEditMode.CREATE_FILE;
         }
 
         private void OnStripBtnDelete_Click(object sender, EventArgs e)
