@@ -218,6 +218,20 @@ namespace CYVELIA.Tests
         }
 
         [Test]
+        public void ExperimentConfig_FailingSaveKeepsThePreviousFile()
+        {
+            var experimentConfig = ShippedData.StdDataLayer(_root).AssayGet("Example").GetExperimentConfig();
+            string file = Path.Combine(_root, "Experiments", "Example", "Example.svexp");
+            string before = File.ReadAllText(file);
+            experimentConfig.DoRemap = false;
+            experimentConfig.Channels.Add(null);   // a channel that cannot be saved
+
+            Assert.Throws<NullReferenceException>(() => experimentConfig.Save());
+
+            Assert.AreEqual(before, File.ReadAllText(file));
+        }
+
+        [Test]
         public void FileSelection_AnExistingAssayChosenAfterNewIsEdited()
         {
             var page = new FileSelectionGUI();

@@ -213,6 +213,8 @@ namespace CYVELIA.SVReader.Experiment
         public void Save(string path, string name)
         {
             string expConfigFileName = Path.Combine(path, name + ".svexp");
+            // Every write saves the file, so the previous contents are kept to be put back.
+            byte[] previousFile = File.Exists(expConfigFileName) ? File.ReadAllBytes(expConfigFileName) : null;
 
             try
             {
@@ -289,16 +291,22 @@ namespace CYVELIA.SVReader.Experiment
             }
             catch
             {
-                // should not happen, but if an error occurs, delete the corrupt settings file
+                // should not happen, but if an error occurs, put the previous file back, or
+                // delete the partial file of a new one
                 if (File.Exists(expConfigFileName))
                 {
-                    // A failing delete is swallowed so the original exception is what gets
-                    // rethrown.
-                    try { File.Delete(expConfigFileName); }
+                    // A failing restore or delete is swallowed so the original exception is what
+                    // gets rethrown.
+                    try
+                    {
+                        if (previousFile != null) File.WriteAllBytes(expConfigFileName, previousFile);
+                        else File.Delete(expConfigFileName);
+                    }
                     catch { }
                 }
 
-                // After the partial file is removed, the caller still sees the original error.
+                // After the partial file is restored or removed, the caller still sees the
+                // original error.
                 throw;
             }
         }
