@@ -33,9 +33,6 @@ namespace Valrarix.AppStd
     public Paths(String appName, bool forceLocal)
       : this("Valrarix", appName, forceLocal)
     {
-      // Runs after the chained constructor, so this overload always reports not installed, even
-      // when that constructor found no marker.
-      Installed = false;
     }
 
     public Paths(String companyName, String appName, bool forceLocal)
