@@ -169,5 +169,39 @@ namespace CYVELIA.Tests
 			Mouse("OnMouseDown", MouseButtons.Left, new Point(vertexWnd.X + 20, vertexWnd.Y + 10));
 			Assert.That(actions.Last(), Is.EqualTo(CSVEventIGOOInteraction.eAction.GRAB_START));
 		}
+
+		[Test]
+		public void UserIGOO_ReleasedOutsideTheImage_EndsTheDrag()
+		{
+			SquareIGOO igoo = new SquareIGOO(new Point(20, 30));
+			m_display.AddUserIGOO(igoo);
+			m_display.MouseLBtnMode = SVImageDisplayControl.eMouseLBtnMode.INTERACTION;
+			var actions = new List<CSVEventIGOOInteraction.eAction>();
+			m_display.IGOOInteraction += (s, e) => actions.Add(e.Action);
+			Point vertexWnd;
+			using (Bitmap bmp = Render())
+				vertexWnd = FindBox(bmp, IsRed).Location;
+			Point outside = new Point(m_view.Width - 2, m_view.Height - 2);
+
+			Mouse("OnMouseDown", MouseButtons.Left, vertexWnd);
+			Mouse("OnMouseUp", MouseButtons.Left, outside);
+			Assert.That(actions.Last(), Is.EqualTo(CSVEventIGOOInteraction.eAction.GRAB_END));
+
+			// with no button held the IGOO no longer follows the mouse
+			Mouse("OnMouseMove", MouseButtons.None, new Point(vertexWnd.X + 20, vertexWnd.Y + 10));
+			Assert.That(igoo.Moves, Is.Empty);
+		}
+
+		[Test]
+		public void ZoomingInAboveAndOutBelowTheZoomTable_StaysAtItsEnds()
+		{
+			Point center = new Point(50, 40);
+			m_view.Zoom(64f, center);
+			m_view.ZoomIn(center);
+			m_view.Zoom(0.1f, center);
+			m_view.ZoomOut(center);
+			// zoomed out below the table's smallest factor: fit to window, which is zoom 1 here
+			Assert.That(m_display.ZoomFactor, Is.EqualTo(1.0).Within(0.01));
+		}
 	}
 }

@@ -368,6 +368,13 @@ namespace CYVELIA.Lib.Imaging
                 return;
             }
 
+            // Nothing lies above a factor at or beyond the largest table entry, whether it is a
+            // free factor or the fit-to-window one.
+            if (m_curZoomFactor >= m_aZOOM_FACTORS[m_aZOOM_FACTORS.Length - 1])
+            {
+                return;
+            }
+
             // Index 255 marks a free zoom factor set by Zoom()
             if (m_curZoomIdx == 255)
             {
@@ -446,11 +453,11 @@ namespace CYVELIA.Lib.Imaging
             if (m_curZoomIdx == 255)
             {
                 // A free factor (index 255) is mapped to the nearest table entry below it. The
-                // loop can reach index 0, whose -1 is always smaller, so a factor below 0.125 maps
-                // to 0.
+                // loop stops at index 1, so a factor at or below 0.125 maps to 1 and the step
+                // below falls back to fit-to-window.
                 for (int n = m_aZOOM_FACTORS.Length - 1; n >= 0; --n)
                 {
-                    if (m_aZOOM_FACTORS[n] < m_curZoomFactor)
+                    if (m_aZOOM_FACTORS[n] < m_curZoomFactor || n == 1)
                     {
                         m_curZoomIdx = n;
                         break;
@@ -779,6 +786,15 @@ namespace CYVELIA.Lib.Imaging
                     return;
                 }
 
+                // END_DRAG is sent wherever the mouse is released, so a drag ends with its button
+                // also outside the image area.
+                if (m_selIGOO != null)
+                {
+                    FireOnIGOOInteraction(this, new IGOOInteractionArgs(IGOOInteractionArgs.eAction.END_DRAG, m_selIGOO.IGOO));
+                    
+                    m_selIGOO = null;
+                }
+
                 if (m_imgSrc == null || m_curImgHeader == null ||
                     !m_curImageDrawingArea.Contains(ptWndCoord))
                 {
@@ -786,15 +802,6 @@ namespace CYVELIA.Lib.Imaging
                 }
 
                 Point ptImgCoord = WndToImgCoord(ptWndCoord);
-                
-                // END_DRAG is sent only when the mouse is released inside the image area; outside
-                // it, the selection persists until the next release inside or MouseLeave.
-                if (m_selIGOO != null)
-                {
-                    FireOnIGOOInteraction(this, new IGOOInteractionArgs(IGOOInteractionArgs.eAction.END_DRAG, m_selIGOO.IGOO));
-                    
-                    m_selIGOO = null;
-                }
             }
             catch (System.Exception exc)
             {
