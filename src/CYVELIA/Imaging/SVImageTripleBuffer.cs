@@ -184,7 +184,7 @@ namespace CYVELIA.Imaging
 
         /// <summary>
         /// Every slot carrying this id becomes READY and is stamped with the current time, making
-        /// it the newest; a slot the reader holds under the same id is released as well.
+        /// it the newest; a slot the reader holds under the same id stays with the reader.
         /// </summary>
         [SecuritySafeCritical]
         public void BufferUpdated(long imageId)
@@ -194,7 +194,7 @@ namespace CYVELIA.Imaging
                 for (int i = 0; i < this.m_tripleBuffer.Length; i++)
                 {
                     SVImageTripleBuffer.BufferItem bufferItem = this.m_tripleBuffer[i];
-                    if (bufferItem.ImageId == imageId)
+                    if (bufferItem.ImageId == imageId && bufferItem.Status != SVImageTripleBuffer.eItemStatus.IN_READ)
                     {
                         bufferItem.Status = SVImageTripleBuffer.eItemStatus.READY;
                         DateTime now = DateTime.Now;
@@ -205,8 +205,8 @@ namespace CYVELIA.Imaging
         }
 
         /// <summary>
-        /// Releases only the lowest-index IN_UPDATE slot; its timestamp is unchanged and the id set
-        /// by GetFreeBuffer stays.
+        /// Releases only the lowest-index IN_UPDATE slot; its timestamp is unchanged and it loses
+        /// the id set by GetFreeBuffer, so GetImage does not return its partly written image.
         /// </summary>
         [SecuritySafeCritical]
         public void DiscardUpdate()
@@ -217,6 +217,7 @@ namespace CYVELIA.Imaging
                 if (bufferItem.Status == SVImageTripleBuffer.eItemStatus.IN_UPDATE)
                 {
                     bufferItem.Status = SVImageTripleBuffer.eItemStatus.READY;
+                    bufferItem.ImageId = -1L;
                 }
                 else
                 {
@@ -224,6 +225,7 @@ namespace CYVELIA.Imaging
                     if (bufferItem2.Status == SVImageTripleBuffer.eItemStatus.IN_UPDATE)
                     {
                         bufferItem2.Status = SVImageTripleBuffer.eItemStatus.READY;
+                        bufferItem2.ImageId = -1L;
                     }
                     else
                     {
@@ -231,6 +233,7 @@ namespace CYVELIA.Imaging
                         if (bufferItem3.Status == SVImageTripleBuffer.eItemStatus.IN_UPDATE)
                         {
                             bufferItem3.Status = SVImageTripleBuffer.eItemStatus.READY;
+                            bufferItem3.ImageId = -1L;
                         }
                     }
                 }
