@@ -53,6 +53,17 @@ namespace CYVELIA.Tests
         }
 
         [Test]
+        public void SixteenBitThresholdInvertsUpToTheThresholdAndRefusesModesWithoutAnEightBitForm()
+        {
+            CSVImage ramp = Make(8, 1, 16, (x, y) => 1000 * x), bin;
+            SVBinarize.Threshold(ramp, out bin, 3000, 255, SVBinarize.eThresholdMode.BINARIZE_INV);
+            Assert.AreEqual(8, bin.GetImageHeader().NofBitsPerChannel);
+            Assert.AreEqual(255, At(bin, 3, 0));
+            Assert.AreEqual(0, At(bin, 4, 0));
+            Assert.Throws<COCVException>(() => SVBinarize.Threshold(ramp, out bin, 3000, 255, SVBinarize.eThresholdMode.TO_ZERO));
+        }
+
+        [Test]
         public void OpeningRemovesSpecksAndKeepsASquare()
         {
             CSVImage img = Make(40, 40, 8, (x, y) => InSquare(x, y, 5, 5, 10) || (x == 30 && y == 30) ? 255 : 0), opened;

@@ -118,7 +118,7 @@ namespace CYVELIA.Imaging.OpenCV {
 	// The fraction is dropped and only the low 16 bits are kept, so 70000 becomes 4464.
 	UInt16 threshold = (UInt16)((uint)dThreshold & 0xFFFF);
 
-	// Only BINARIZE and BINARIZE_INV have a branch in this routine.
+	// Only BINARIZE and BINARIZE_INV have a branch in this routine; the other modes are refused.
 	if (Mode == eThresholdMode.BINARIZE)
 	{
         for (y = 0; y < h; y++)
@@ -141,12 +141,16 @@ namespace CYVELIA.Imaging.OpenCV {
             UInt16* pSrcData = (UInt16*)(SrcRoi.GetReadAccess() + (SrcRoi.GetNextLineBytes() * y));
             byte* pDstData = DstRoi.GetWriteAccess() + (DstRoi.GetNextLineBytes() * y);
 
-			// Pixels strictly below the threshold get maxValue and all others get 0.
+			// Pixels above the threshold get 0 and all others get maxValue.
 			for (x = 0; x < w; x++)
 			{
-                *pDstData++ = (*pSrcData++ < threshold) ? maxValue : (byte)0;
+                *pDstData++ = (*pSrcData++ > threshold) ? (byte)0 : maxValue;
             }
 		}
+	}
+	else
+	{
+		throw new COCVException(-1, "Unsupported threshold mode");
 	}
 }
 
