@@ -161,6 +161,17 @@ namespace CYVELIA.Tests
         }
 
         [Test]
+        public void ShadingCorrectionBrightensAPixelNeedingAGainAboveEightAsMuchAsItCan()
+        {
+            // gain 9 at the dark pixel: beyond the 16-bit coefficient's range, so the largest one
+            CSVImage reference = Make(4, 1, 16, (x, y) => x == 0 ? 1000 : 9000), corrected;
+            using (CSVImage coeffs = SVShadingCorrection.CalcCoeffsFromRefImage(reference, 1))
+                SVShadingCorrection.DoCorrection(reference.GetROI(), coeffs, out corrected);
+            Assert.AreEqual(1000 * 65535 >> 13, At(corrected, 0, 0));
+            Assert.AreEqual(9000, At(corrected, 1, 0));
+        }
+
+        [Test]
         public void IcpStepPairsNearestPointsAndRecoversTheRigidTransform()
         {
             var src = new System.Collections.Generic.List<Point> { new Point(0, 0), new Point(100, 0), new Point(0, 50), new Point(80, 90) };

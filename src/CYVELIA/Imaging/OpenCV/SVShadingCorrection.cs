@@ -223,8 +223,10 @@ namespace CYVELIA.Imaging.OpenCV
                         if (tmp > minCorrFactor &&
                             tmp < maxCorrFactor)
                         {
+                            // 16 bits hold gains below 8; a larger one is stored as the
+                            // largest coefficient instead of wrapping to a small gain.
                             coeffData[p] =
-                                (ushort)(((uint)(tmp * m_COEFF_BASE)) & 0xFFFF);
+                                (ushort)Math.Min((uint)(tmp * m_COEFF_BASE), 0xFFFFu);
                         }
                         else
                         {
@@ -278,7 +280,8 @@ namespace CYVELIA.Imaging.OpenCV
 
                     if (tmp > minCorrFactor &&
                         tmp < maxCorrFactor)
-                        *coeffData = (ushort)(((uint)(tmp * m_COEFF_BASE)) & 0xFFFF);
+                        // Gains of 8 and more are stored as the largest coefficient, as above.
+                        *coeffData = (ushort)Math.Min((uint)(tmp * m_COEFF_BASE), 0xFFFFu);
                     else
                         *coeffData = (ushort)m_COEFF_BASE;
 
