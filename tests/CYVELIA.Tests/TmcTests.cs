@@ -75,7 +75,43 @@ namespace CYVELIA.Tests
                     Assert.AreEqual(10, axes.GetCurPos(AxesControl.eAxis.X), 1e-9);
                     Assert.AreEqual(60, axes.GetCurPos(AxesControl.eAxis.Y), 1e-9);
                     Assert.AreEqual(2, axes.GetCurPos(AxesControl.eAxis.Z), 1e-9);
+
+                    // one axis alone: the others stay where they are
+                    axes.MovePosAbs(AxesControl.eAxis.Y, 30);
+                    Assert.AreEqual(10, axes.GetCurPos(AxesControl.eAxis.X), 1e-9);
+                    Assert.AreEqual(30, axes.GetCurPos(AxesControl.eAxis.Y), 1e-9);
+                    Assert.AreEqual(2, axes.GetCurPos(AxesControl.eAxis.Z), 1e-9);
                     axes.Close();
+                }
+            }
+            finally
+            {
+                File.Delete(configFile);
+            }
+        }
+
+        [Test]
+        public void AxesControlStoresTheCorrectedReferenceTargetOfItsCalibration()
+        {
+            string configFile = Path.GetTempFileName();
+            File.WriteAllText(configFile, "<SystemConfig><TMCAxesConfig FineReferencingWaitMs=\"600\"/></SystemConfig>");
+            AxesControlConfig.AxisConfig axis = new AxesControlConfig.AxisConfig(0.005, 0, 100);
+            // reference offsets 1, 2 and 0.5 mm; the target at 20/30/3 mm lies at 21/32/3.5 mm on the stage
+            var calibration = new AxesControlCalibration(new[] { 1.0, 2.0, 0.5 }, new[] { 0.005, 0.005, 0.005 }, 0,
+                new[] { 100.0, 150.0, 5.0 }, new[] { 20.0, 30.0, 3.0 }, new System.Drawing.RectangleF(0, 0, 100, 100));
+            var axes = new CYVELIA.Hal.ArrayReader.SVTMCAxesControl();
+            try
+            {
+                using (StandInDevice device = new StandInDevice("tmc --ref-ms 300"))
+                {
+                    axes.Open(device.Transport(), calibration, new SVTMCAxesControlConfig(new[] { axis, axis, axis }, configFile));
+                    axes.Close();
+                    using (TmcController tmc = new TmcController(device.Transport(), 1))
+                    {
+                        Assert.AreEqual(4200, tmc.ReadDataFromEEProm((byte)TmcEepromMap.EepromReg.RR_RefTargetPos_X_Low));
+                        Assert.AreEqual(6400, tmc.ReadDataFromEEProm((byte)TmcEepromMap.EepromReg.RR_RefTargetPos_Y_Low));
+                        Assert.AreEqual(700, tmc.ReadDataFromEEProm((byte)TmcEepromMap.EepromReg.RR_RefTargetPos_Z));
+                    }
                 }
             }
             finally

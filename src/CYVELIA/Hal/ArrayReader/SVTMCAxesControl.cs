@@ -395,8 +395,8 @@ namespace CYVELIA.Hal.ArrayReader
     ///<param name="newPosMm">The new axis position in mm</param>
     public override void MovePosAbs(eAxis axis, double newPosMm)
     {
-      double[] newPos = new double[3];
-      // The other axes stay at zero, so they are moved to position 0 too, not kept where they are.
+      // The other axes keep their present positions.
+      double[] newPos = new double[] { GetCurPos(eAxis.X), GetCurPos(eAxis.Y), GetCurPos(eAxis.Z) };
       newPos[(int)axis] = newPosMm;
       MovePosAbs(newPos);
     }
@@ -526,7 +526,7 @@ namespace CYVELIA.Hal.ArrayReader
       }
 
       if (cornerRefPos.Length > 2) // z coordinate available
-        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_RefTargetPos_Z, (int)MmToUSteps(eAxis.Z, aPosAbsMm[2]));
+        WriteDataToEEProm(TmcEepromMap.EepromReg.RR_RefTargetPos_Z, (int)MmToUSteps(eAxis.Z, cornerRefPos[2]));
     }
 
     int ReadDataFromEEProm(TmcEepromMap.EepromReg addr)
@@ -972,6 +972,8 @@ namespace CYVELIA.Hal.ArrayReader
                   {
                     if (m_disableLightbarrierZ2)
                       LightbarrierZ2Enable(enable: false);    // 0=Enable   1=Disable
+                    // The closed tray is back in the working range, where Y2 is watched again.
+                    m_aControlledLightBarriers = m_Cfg.ZAxisActive ? new bool[] { true, true, true, true, true, true } : new bool[] { true, true, true, true, false, false };
                     SystemState = eFSM.READY;
                     if (m_CallBlocker.IsBlocking)
                       m_CallBlocker.Unblock();
