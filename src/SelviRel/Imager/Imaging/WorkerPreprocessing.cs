@@ -95,6 +95,9 @@ namespace SelviRel.Imager.Imaging
             while (!_cancellation.IsCancellationRequested)
             {
                 _event.WaitOne();
+                // Reset before the queue is read, so a ticket enqueued while the queue is being
+                // emptied sets the event again and is not left waiting.
+                _event.Reset();
 
                 while (!_cancellation.IsCancellationRequested && !_queue.IsEmpty)
                 {
@@ -108,7 +111,6 @@ namespace SelviRel.Imager.Imaging
                     }
                 }
 
-                _event.Reset();
                 IsActive = false;
             }
             SVLogger.Debug("WorkerPreprocessing, Task ended");
