@@ -46,7 +46,7 @@ namespace CYVELIA.Tests
             Directory.Delete(m_root, true);
         }
 
-        private IImager CreateImager(RectangleF areaMm, List<Exception> errors)
+        private IImager CreateImager(RectangleF areaMm, List<Exception> errors, CSVImage shadingCoeffs = null)
         {
             m_reader = ArrayReaderFactory.Create(m_root, null, (step, info, done, result) => { }, EArrayReaderHALMode.Virtual);
             var mount = new PlateHolderMount(1, new RectangleF(10, 10, 80, 30), new AlgoRotateConfig());
@@ -55,13 +55,16 @@ namespace CYVELIA.Tests
             {
                 new ChannelConfig(ChannelHelpers.HalId2IllumId(IlluminationId.FITCTrueGreen), 0.5, 10)
             };
+            var coeffs = new Dictionary<string, CSVImage>();
+            if (shadingCoeffs != null)
+                coeffs.Add(ChannelHelpers.HalId2IllumId(IlluminationId.FITCTrueGreen), shadingCoeffs);
             var imgPars = new SelviRelImagerParams(
                 channels,
-                new Dictionary<string, CSVImage>(),
+                coeffs,
                 new Dictionary<string, SVRemap.Properties>(),
                 scanArea,
                 m_reader,
-                algorithmCfg: new AlgoRegistrationConfig());
+                algorithmCfg: new AlgoRegistrationConfig()) { DoShadingCorrection = shadingCoeffs != null };
             return ImagerFactory.Create(imagerParams: imgPars, onError: ex => { lock (errors) errors.Add(ex); });
         }
 
@@ -88,6 +91,22 @@ namespace CYVELIA.Tests
 
             // The same imager scans again (as the assay teach-in does) and waits for its own stitching.
             Assert.That(imager.DoScanArea().ScannedImages.Single().GetWidth(), Is.EqualTo(1600));
+        }
+
+        [Test]
+        public void AFailingPreprocessingEndsTheScanWithItsError()
+        {
+            var errors = new List<Exception>();
+            // shading coefficients of another size than the camera's image: the correction throws
+            var coeffs = new CSVImage();
+            coeffs.Create(10, 10, 16, 1, true);
+            IImager imager = CreateImager(new RectangleF(2, 2, 8, 2), errors, coeffs);
+
+            var scan = System.Threading.Tasks.Task.Run(() => imager.DoScanArea());
+
+            Assert.That(scan.Wait(60000), "the scan waits for the failed tile");
+            Assert.That(scan.Result.ScannedImages, Is.Null);
+            Assert.That(() => { lock (errors) return errors.OfType<COCVException>().Count(); }, Is.EqualTo(1).After(5000, 50));
         }
 
         [Test]

@@ -120,6 +120,9 @@ namespace SelviRel.Imager
             }
 
             _evWaitForImgAcq.Set();
+            // The aborted preprocessing delivers no further tiles, so the wait for the last one
+            // ends here.
+            _evAllTilesScanned.Set();
 
         }
 
@@ -246,7 +249,7 @@ namespace SelviRel.Imager
                 if (imagerParams.Channels != null)
                 {
                     _workerPreprocessing =
-                        new WorkerPreprocessing(imagerParams.Channels.Count, OnPreprocessingDone);
+                        new WorkerPreprocessing(imagerParams.Channels.Count, OnPreprocessingDone, OnPreprocessingError);
                     for (int i = 0; i < imagerParams.Channels.Count; i++)
                     {
                         _workerPreprocessing.AddChannel(i, _scanArea.FlipConfig, _scanArea.RotateConfig);
@@ -654,6 +657,14 @@ namespace SelviRel.Imager
                 }
                 _procTickets.Clear();
             }
+        }
+
+        private void OnPreprocessingError(Exception ex)
+        {
+            // The failed tile is never stitched, so the scan ends with the error instead of
+            // waiting for its last tile.
+            Handler_OnError(ex);
+            _evAllTilesScanned.Set();
         }
 
         private void AddTile(List<CSVImage> preProcImages, int tileId)

@@ -21,6 +21,7 @@ namespace SelviRel.Imager.Imaging
         private readonly ScanIPPreprocessing[] _algoPreprocessing;
         private readonly int _channelCount;
         private readonly Action<ProcessingTicket> _onPreprocessingResult;
+        private readonly Action<Exception> _onError;
 
         private bool _disposed;
         private readonly Task _tsk;
@@ -32,13 +33,14 @@ namespace SelviRel.Imager.Imaging
 
         #region public methods
 
-        public WorkerPreprocessing(int channelCount, Action<ProcessingTicket> onPreprocessingResult)
+        public WorkerPreprocessing(int channelCount, Action<ProcessingTicket> onPreprocessingResult, Action<Exception> onError)
         {
             // Every slot from 0 to channelCount-1 must be filled by AddChannel before Init, Abort
             // or the first enqueue, or those throw on a null entry.
             _algoPreprocessing = new ScanIPPreprocessing[channelCount];
             _channelCount = channelCount;
             _onPreprocessingResult = onPreprocessingResult;
+            _onError = onError;
 
             // The task starts at once and waits on _event until the first ticket is enqueued.
             _tsk = Task.Factory.StartNew(Worker);
@@ -107,7 +109,17 @@ namespace SelviRel.Imager.Imaging
                     ProcessingTicket ticket;
                     if (_queue.TryDequeue(out ticket))
                     {
-                        _algoPreprocessing[ticket.ChannelIdx].Preprocess(ticket, _onPreprocessingResult);
+                        try
+                        {
+                            _algoPreprocessing[ticket.ChannelIdx].Preprocess(ticket, _onPreprocessingResult);
+                        }
+                        catch (Exception ex)
+                        {
+                            // Without this ticket its tile is never complete, so the worker stops
+                            // and reports the error instead of ending its task unseen.
+                            _cancellation.Cancel();
+                            _onError(ex);
+                        }
                     }
                 }
 
