@@ -567,7 +567,10 @@ namespace CYVELIA.ArrayReaderImaging
             CSVImage temp;
 
             if (m_referencePattern.MarkerType == MicroArrayRefPattern2.Markers.BRIGHT)
+            {
                 SVArithmetic.Invert(Image, out temp);
+                imagesToDeallocate.Add(temp);
+            }
             else
                 temp = Image;
 
