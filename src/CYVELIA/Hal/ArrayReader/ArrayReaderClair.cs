@@ -263,12 +263,14 @@ namespace CYVELIA.Hal.ArrayReader
         }
 
         /// <summary>
-        /// On a capture error the handlers are only detached; _done is not called and the snap
+        /// On a capture error the handlers are detached and _done reports the failure; the snap
         /// timer keeps running.
         /// </summary>
         public void OnCameraCaptureError(CSVCamera sender, CSVException e)
         {
             UnregisterCameraEventHandlers();
+            if (_done != null)
+                _done(-1, new OperationResult(false, "Image acquisition error\n", e));
         }
 
         /// <summary>
