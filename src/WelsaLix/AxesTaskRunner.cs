@@ -93,7 +93,9 @@ namespace WelsaLix
             try
             {
                 taskParams.Work.Run(taskParams.Context);
-                taskParams.AsyncWait.Set(canceled: false);
+                // Run returns quietly after an abort, so the abort event tells an aborted task
+                // from a finished one.
+                taskParams.AsyncWait.Set(canceled: _abortEvent.WaitOne(0));
             }
             catch (Exception ex)
             {
