@@ -32,7 +32,6 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
 
         private DataLayer2 m_dataLayer;
         private readonly ListViewColumnSorter m_columnSorter;
-        private SVCARCommon.eFileEditMode m_RackFileEditMode;
         #endregion
 
         #region Constructor
@@ -107,10 +106,8 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
         /// </summary>
         public void OnRackTeachInStepStarted(DataLayer2 dataLayer)
         {
-            // Rows of saved racks are edited; only the row that New adds carries CREATE_FILE in
-            // its Tag. Rebuilding the list drops a new row that was never finished.
+            // Rebuilding the list drops a new row that was never finished.
             m_dataLayer = dataLayer;
-            m_RackFileEditMode = SVCARCommon.eFileEditMode.EDIT_FILE;
             FillFileList();
    
 
@@ -187,7 +184,9 @@ namespace CYVELIA.SVReader.Modes.TeachIn.RackTeachIn
                     item.BeginEdit();
                     return rackFileResult;
                 }
-                rackFileResult = new RackFileResult(selectedFileName, item.Tag as SVCARCommon.eFileEditMode? ?? m_RackFileEditMode);
+                // Rows of saved racks are edited; only the row that New adds carries CREATE_FILE
+                // in its Tag.
+                rackFileResult = new RackFileResult(selectedFileName, item.Tag as SVCARCommon.eFileEditMode? ?? SVCARCommon.eFileEditMode.EDIT_FILE);
             }
             else
             {

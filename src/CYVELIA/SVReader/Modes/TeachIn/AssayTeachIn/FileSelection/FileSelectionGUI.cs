@@ -66,8 +66,6 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
 
         private readonly ListViewColumnSorter m_columnSorter;
 
-        private eFileEditMode m_AssayFileEditMode;
-
         #endregion
 
         #endregion
@@ -98,9 +96,6 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
         public void Init(DataLayer2 dataLayer)
         {
             m_dataLayer = dataLayer;
-            // Rows of saved assays are edited; only the row that New adds carries CREATE_FILE in
-            // its Tag.
-            m_AssayFileEditMode = eFileEditMode.EDIT_FILE;
 
             FillFileList();
         }
@@ -210,7 +205,9 @@ namespace CYVELIA.SVReader.Modes.TeachIn.AssayTeachIn.FileSelection
                     return null;
                 }
 
-                ret = new FileResult(assayName, selectedItem.Tag as eFileEditMode? ?? m_AssayFileEditMode);
+                // Rows of saved assays are edited; only the row that New adds carries CREATE_FILE
+                // in its Tag.
+                ret = new FileResult(assayName, selectedItem.Tag as eFileEditMode? ?? eFileEditMode.EDIT_FILE);
             }
             else
             {
