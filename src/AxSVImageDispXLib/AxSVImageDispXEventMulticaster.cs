@@ -29,7 +29,7 @@ namespace AxSVImageDispXLib
             this.parent.RaiseOnException(this.parent, new _DSVImageDispXEvents_ExceptionEvent(lErrorCode, strErrorString));
         }
 
-        public virtual void MouseClickEvent(int lMouseAction, int lMousePosX, int lMousePosY, int lImgPosX, int lImgPosY)
+        public virtual void MouseClick(int lMouseAction, int lMousePosX, int lMousePosY, int lImgPosX, int lImgPosY)
         {
             this.parent.RaiseOnMouseClickEvent(this.parent, new _DSVImageDispXEvents_MouseClickEvent(lMouseAction, lMousePosX, lMousePosY, lImgPosX, lImgPosY));
         }
